@@ -1,0 +1,78 @@
+using Core.Db.Mongo;
+using System;
+using System.Collections.Generic;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+
+namespace Core.Db.JsonConverters;
+
+/// <summary>
+/// Item case list converter. It clears the case fields and also the parsed form data and the shared
+/// item id.
+/// </summary>
+public class ItemCaseViewModelListForbiddenConverter : JsonConverter<ItemCaseViewModelList>
+{
+    /// <summary>
+    /// Private options so the write does not reach this converter again.
+    /// </summary>
+    static readonly JsonSerializerOptions camelOptions = new()
+    {
+        PropertyNamingPolicy = JsonNamingPolicy.CamelCase
+    };
+    static ItemCaseViewModelListForbiddenConverter()
+    {
+        camelOptions.Converters.Add(new StringToLongConverter());
+    }
+    public override ItemCaseViewModelList Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
+    {
+        return JsonSerializer.Deserialize<ItemCaseViewModelList>(ref reader, camelOptions);
+    }
+    public override void Write(Utf8JsonWriter writer, ItemCaseViewModelList value, JsonSerializerOptions options)
+    {
+        // The object is changed in place, so the caller's instance is also left blanked.
+        if (value.IsForbidden)
+        {
+            value.Id = 0;
+            value.CaseOfficerIds = new List<long>();
+            value.CaseOfficers = new List<string>();
+            value.CaseOfficerGroupIds = new List<long>();
+            value.CaseOfficerGroups = new List<string>();
+            value.OffenseTypeId = 0;
+            value.OffenseType = null;
+            value.OffenseDescription = null;
+            value.OffenseLocation = null;
+            value.OffenseDate = null;
+            value.FollowUpDate = null;
+            value.Active = false;
+            value.OfficeName = null;
+            value.CreatorId = 0;
+            value.Creator = null;
+            // new DateTime() is the minimum date.
+            value.CreatedDate = new System.DateTime();
+            value.OrganizationName = null;
+            value.Items = null;
+            value.NextItemId = null;
+            value.Media = null;
+            value.MediaAmount = 0;
+            value.RootMediaFolderId = 0;
+            value.FormData = null;
+            value.FormDataAmount = 0;
+            value.Notes = null;
+            value.NotesAmount = 0;
+            value.ItemsNotesAmount = 0;
+            value.Tags = null;
+            value.TagsAmount = 0;
+            value.PeopleAmount = 0;
+            value.TasksAmount = 0;
+            value.HistoriesAmount = 0;
+            value.ClosedDate = null;
+            value.ReviewDate = null;
+            value.PermissionAmount = 0;
+            value.Version = null;
+            value.FormDataParsed = null;
+            // The shared item id is cleared too, so it cannot link to the item.
+            value.SharedItemId = null;
+        }
+        JsonSerializer.Serialize(writer, value, camelOptions);
+    }
+}

@@ -1,0 +1,12 @@
+using Core.Db;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
+
+namespace Core.Db.Migrations
+{
+    [DbContext(typeof(TrackerContext))]
+    [Migration("20220123190133_AutoDispositionsTranslate")]
+    public partial class AutoDispositionsTranslate : Migration { }
+}

@@ -1,0 +1,15 @@
+using Core.Db;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace Core.Db.Migrations
+{
+    [DbContext(typeof(TrackerContext))]
+    [Migration("20230213054725_DispositionAUthorizationActionItem")]
+    public partial class DispositionAUthorizationActionItem : Migration
+    {
+    }
+}

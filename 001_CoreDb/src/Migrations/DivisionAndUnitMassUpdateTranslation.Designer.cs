@@ -1,0 +1,10 @@
+#nullable disable
+
+using Microsoft.EntityFrameworkCore.Migrations;
+
+namespace Core.Db.Migrations
+{
+    public partial class DivisionAndUnitMassUpdateTranslation : Migration
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace Core.Db.Migrations
+{
+    public partial class FixIfOwnerTranslation : Migration
+    {
+        public FixIfOwnerTranslation()
+        {
+        }
+    }
+}

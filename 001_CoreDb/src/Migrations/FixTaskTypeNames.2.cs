@@ -1,0 +1,9 @@
+using Microsoft.EntityFrameworkCore.Metadata;
+using Microsoft.EntityFrameworkCore.Migrations;
+
+namespace Core.Db.Migrations
+{
+    public partial class FixTaskTypeNames : Migration
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using Core.Db.Data;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+
+namespace Core.Db.Migrations
+{
+    public partial class MassImprtCustomFormTransationFix : Migration
+    {
+
+    }
+}

@@ -1,0 +1,17 @@
+using Core.Db;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
+
+#nullable disable
+
+namespace Core.Db.Migrations
+{
+    public partial class MediaAccessEmailBodyUpdate : Migration
+    {
+        public MediaAccessEmailBodyUpdate()
+        {
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Core.Db.Migrations;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
+
+#nullable disable
+
+namespace Core.Db.Migrations
+{
+    public partial class NoteTasksSourceId : Migration
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Metadata;
+using Microsoft.EntityFrameworkCore.Migrations;
+using Microsoft.EntityFrameworkCore;
+
+#nullable disable
+
+namespace Core.Db.Migrations
+{
+    public partial class OfficeDateTimeFormat : Migration { }
+}

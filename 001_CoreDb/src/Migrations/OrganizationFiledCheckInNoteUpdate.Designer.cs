@@ -1,0 +1,16 @@
+#nullable disable
+
+using Core.Db;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
+
+namespace Core.Db.Migrations
+{
+    [DbContext(typeof(TrackerContext))]
+    [Migration("20220912054116_OrganizationFiledCheckInNoteUpdate")]
+    public partial class OrganizationFiledCheckInNoteUpdate : Migration
+    {
+    }
+}

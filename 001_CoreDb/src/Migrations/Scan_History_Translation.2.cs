@@ -1,0 +1,11 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace Core.Db.Migrations
+{
+    public partial class Scan_History_Translation : Migration
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Core.Db;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+
+namespace Core.Db.Migrations
+{
+    public partial class SendNewDeviceNotificationOrgSettings : Migration
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace Core.Db.Migrations;
+
+public partial class ShareMediaTranslate : Migration
+{
+}

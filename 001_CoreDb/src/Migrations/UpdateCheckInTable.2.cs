@@ -1,0 +1,11 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace Core.Db.Migrations
+{
+    /// <inheritdoc />
+    public partial class UpdateCheckInTable : Migration
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using Microsoft.EntityFrameworkCore.Metadata;
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace Core.Db.Migrations
+{
+    /// <inheritdoc />
+    public partial class UpdateTransferTable : Migration
+    {
+    }
+}

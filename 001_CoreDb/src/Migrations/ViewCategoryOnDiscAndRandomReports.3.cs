@@ -1,0 +1,14 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Metadata;
+using Microsoft.EntityFrameworkCore.Migrations;
+
+
+#nullable disable
+
+namespace Core.Db.Migrations
+{
+    public partial class ViewCategoryOnDiscAndRandomReports : Migration
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+
+namespace Core.Db.Migrations
+{
+    /// <inheritdoc />
+    public partial class WorkflowMultiFilters : Migration
+    {
+    }
+}

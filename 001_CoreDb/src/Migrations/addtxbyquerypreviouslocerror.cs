@@ -1,0 +1,9 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+namespace Core.Db.Migrations
+{
+    /// <inheritdoc />
+    public partial class addtxbyquerypreviouslocerror : Migration
+    {
+    }
+}

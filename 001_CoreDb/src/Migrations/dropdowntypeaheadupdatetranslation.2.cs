@@ -1,0 +1,10 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace Core.Db.Migrations
+{
+    public partial class dropdowntypeaheadupdatetranslation : Migration
+    {
+    }
+}

@@ -1,0 +1,6 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+namespace Core.Db.Migrations
+{
+    public partial class locationlegacybarcode : Migration { }
+}

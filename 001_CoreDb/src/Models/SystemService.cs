@@ -1,0 +1,44 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace Core.Db.Models
+{
+    /// <summary>
+    /// Ids are assigned by the caller, not by the database. Each service reports in by updating
+    /// LastResponseTime.
+    /// </summary>
+    public class SystemService
+    {
+        [Key]
+        [DatabaseGenerated(DatabaseGeneratedOption.None)]
+        public long Id { get; set; }
+
+        [Required]
+        public string Name { get; set; }
+
+        public DateTimeOffset LastResponseTime { get; set; }
+
+        [NotMapped]
+        public SystemServiceStatus Status
+        {
+            get
+            {
+                // MinValue means the service has never reported, which gives None.
+                var lastUpdate = LastResponseTime;
+
+                if(LastResponseTime == DateTimeOffset.MinValue)
+                {
+                    return SystemServiceStatus.None;
+                }
+                // Compares against local Now. DateTimeOffset subtraction takes offsets into
+                // account.
+                var tsp = (DateTimeOffset.Now - lastUpdate);
+                var minutes = tsp.TotalMinutes;
+                // 2 minutes or less is Healthy and 5 minutes or less is Warning. For example, 3.5
+                // minutes gives Warning and 6 gives Error.
+                return minutes <= 2 ? SystemServiceStatus.Healthy : minutes <= 5 ? SystemServiceStatus.Warning : SystemServiceStatus.Error;  
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Core.Db.Models;
+
+/// <summary>
+/// Value 1 is not used; OfficerAndSupervisor is 2.
+/// </summary>
+public enum TaskDeliveryOption
+{
+    Officer = 0,
+    OfficerAndSupervisor = 2
+}

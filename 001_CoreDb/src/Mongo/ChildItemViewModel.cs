@@ -1,0 +1,12 @@
+namespace Core.Db.Mongo
+{
+    /// <summary>
+    /// A lightweight reference to an item, built by ItemViewModel.AsReference.
+    /// </summary>
+    public class ChildItemViewModel
+    {
+        public long Id { get; set; }
+        public string Description { get; set; }
+        public long SequentialOrgId { get; set; }
+    }
+}

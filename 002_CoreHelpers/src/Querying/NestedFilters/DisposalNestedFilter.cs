@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+using System.Linq;
+using Core.Db.Models;
+using Core.Helpers.Querying.EF;
+using Core.Helpers.GeneralViewModels;
+using Core.Helpers.General;
+using Core.Helpers.Helpers;
+
+namespace Core.Helpers.Querying.NestedFilters
+{
+    /// <summary>
+    /// Resolves a saved disposal search to item ids through the relational store, then maps them to
+    /// document-store ids.
+    /// </summary>
+    public class DisposalNestedFilter : INestedFilter
+    {
+        private readonly IEfQueryBuilder<Disposal> _disposalQueryBuilder;
+        private readonly IJsonConverter _jsonConverter;
+        private readonly IItemHelper _itemHelper;
+
+        private SavedSearch _savedSearch;
+        private string _clientDate;
+        private string _clientTz;
+        private long _timeZoneOffset;
+
+        public DisposalNestedFilter(IEfQueryBuilder<Disposal> disposalQueryBuilder, IJsonConverter jsonConverter, IItemHelper itemHelper)
+        {
+            _disposalQueryBuilder = disposalQueryBuilder;
+            _jsonConverter = jsonConverter;
+            _itemHelper = itemHelper;
+        }
+
+        /// <summary>
+        /// Must run before GetNestedSearchIds; the date, zone and offset shape date criteria when
+        /// the stored search is rebuilt.
+        /// </summary>
+        public void Configure(SavedSearch savedSearch, string clientDate, string clientTz, long timeZoneOffset)
+        {
+            _savedSearch = savedSearch;
+            _clientDate = clientDate;
+            _clientTz = clientTz;
+            _timeZoneOffset = timeZoneOffset;
+        }
+
+        public IEnumerable<long> GetNestedSearchIds()
+        {
+            //returns resulting list of items
+            var results = new List<long>();
+
+            var model = _jsonConverter.ConvertToModel<SavedSearchParamsViewModel>(_savedSearch.SearchParameters);
+            // Office ids chosen in the stored fields restrict the rebuilt search.
+            var offices = _jsonConverter.GetIdsFromStaticFieldList(model.Fields, StringConstants.OfficeSelectionName);
+            var filteredQuery = _disposalQueryBuilder.CreateQuery(model.ToSearchViewModel(_clientDate, _clientTz, _timeZoneOffset, offices), _savedSearch.OrganizationId, _savedSearch.UserId);
+            // One entry per item per matching disposal, so duplicates are possible before mapping.
+            var sqlIds = filteredQuery.SelectMany(x => x.ItemIds).Select(i => i.ItemId).ToList();
+            // Callers receive document-store ids rather than relational item ids.
+            results = _itemHelper.GetMongoIdsFromSqlIds(sqlIds);
+            return results;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Core.Helpers.QueueAccess
+{
+    /// <summary>
+    /// Queues a verification request for a background worker.
+    /// </summary>
+    public interface IVerificationQueueWriter
+    {
+        void QueueVerificationRequest(VerificationRequest verificationRequest);
+    }
+}

@@ -1,0 +1,15 @@
+using Core.Db;
+using Core.Db.Models;
+using Core.Db.SharingOrgs;
+
+namespace Core.Helpers.Translations
+{
+    public interface IPersonTranslateHeadings
+    {
+        /// <summary>
+        /// Gets person column headings in the given language template. isHistory selects the
+        /// history layout.
+        /// </summary>
+        string GetTranslatedHeadings(long orgId, long? languageTemplateId, bool showCasePersonFields, bool isHistory = false);
+    }
+}
