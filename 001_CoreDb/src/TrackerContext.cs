@@ -22,7 +22,6 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Core.Db.Mongo;
-using Core.Models;
 #pragma warning disable CS1591
 
 namespace Core.Db

@@ -1,5 +1,4 @@
 using AutoMapper;
-using Core.Db.Context;
 using Elasticsearch.Net;
 using MongoDB.Bson;
 using Nest;

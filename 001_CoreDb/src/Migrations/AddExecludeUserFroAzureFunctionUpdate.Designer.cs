@@ -1,5 +1,3 @@
-using Core.Db.Contexts;
-using Core.Framework.Models.Helpers.Enums;
 
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;

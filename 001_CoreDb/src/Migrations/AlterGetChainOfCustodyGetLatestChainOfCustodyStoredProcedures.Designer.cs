@@ -6,7 +6,6 @@ using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
 using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
 using Microsoft.Extensions.Logging;
-using PropertyTrackApi.Data.Entities;
 namespace Core.Db.Migrations
 {
     [DbContext(typeof(TrackerContext))]

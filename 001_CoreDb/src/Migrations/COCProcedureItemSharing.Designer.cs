@@ -5,8 +5,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace Core.Db.Migrations
 {
-    [DbContext(typeof(TrackerContext))]
-    [Migration("20221212095754_COCProcedureItemSharing")]
     public partial class COCProcedureItemSharing : Migration
     {
         protected override void Down(MigrationBuilder migrationBuilder)

@@ -3,7 +3,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 namespace Core.Db.Migrations
 {
     using Microsoft.EntityFrameworkCore;
-    using Db.Contexts;
     using Microsoft.EntityFrameworkCore.Infrastructure;
     
     [DbContext(typeof(TrackerContext))]

@@ -1,5 +1,3 @@
-using AutoStamper.Helpers;
-using AutoStamper.Models;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;

@@ -1,4 +1,3 @@
-using Core.Db.Contexts;
 using Microsoft.EntityFrameworkCore.Migrations;
 using System;
 

@@ -1,5 +1,3 @@
-using Core.Enums.Abstracts;
-using Core.Models;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Design;
 using Microsoft.EntityFrameworkCore.Infrastructure;

@@ -131,7 +131,7 @@ namespace Core.Db.Models
     /// Base note attached to any entity through EntityId; the note type sets what EntityId points
     /// at.
     /// </summary>
-    public class Note : INoteBase
+    public class Note : INoteBase, ICLPEntity
     {
         #region Properties
         /// <summary>
@@ -248,7 +248,7 @@ namespace Core.Db.Models
     /// <summary>
     /// Request model that carries the note type and organisation for a note not tied to one type.
     /// </summary>
-    public class NoteViewModelRequest : Note, INote
+    public class NoteViewModelRequest : Note, Mongo.INote, IClpEntityContainer
     {
         public long OrganizationId { get; set; }
         public NoteTypeEnum NoteType { get; set; }
@@ -264,7 +264,7 @@ namespace Core.Db.Models
     /// Read from a database view that combines the note tables.
     /// </summary>
     [Table("NotesView")]
-    public class NoteView : Note, INote, IDbEntity
+    public class NoteView : Note, Mongo.INote, IDbEntity, IClpEntityContainer
     {
         public long OrganizationId { get; set; }
         public NoteTypeEnum NoteType { get; set; }

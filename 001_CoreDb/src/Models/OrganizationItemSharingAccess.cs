@@ -1,4 +1,3 @@
-using Core.Db.Constants;
 using Core.Db.Models.Enums;
 using System;
 using System.ComponentModel.DataAnnotations;

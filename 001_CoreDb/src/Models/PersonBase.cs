@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using Core.Db.Constants;
 using Core.Db.Helpers;
 using Newtonsoft.Json;
 

@@ -1,6 +1,5 @@
 using Core.Db.Helpers;
 using Core.Db.Mongo;
-using Core.Db.Settings;
 using System.Collections.Concurrent;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;

@@ -1,5 +1,4 @@
 using Core.Db.Helpers;
-using Core.Db.Models.Casework.ItemModels;
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization.Attributes;
 using System;

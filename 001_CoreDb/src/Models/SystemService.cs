@@ -35,9 +35,9 @@ namespace Core.Db.Models
                 // account.
                 var tsp = (DateTimeOffset.Now - lastUpdate);
                 var minutes = tsp.TotalMinutes;
-                // 2 minutes or less is Healthy and 5 minutes or less is Warning. For example, 3.5
-                // minutes gives Warning and 6 gives Error.
-                return minutes <= 2 ? SystemServiceStatus.Healthy : minutes <= 5 ? SystemServiceStatus.Warning : SystemServiceStatus.Error;  
+                // 2 minutes or less is Green and 5 minutes or less is Yellow. For example, 3.5
+                // minutes gives Yellow and 6 gives Red.
+                return minutes <= 2 ? SystemServiceStatus.Green : minutes <= 5 ? SystemServiceStatus.Yellow : SystemServiceStatus.Red;  
             }
         }
     }

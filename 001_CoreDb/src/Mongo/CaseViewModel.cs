@@ -13,7 +13,7 @@ namespace Core.Db.Mongo
     /// The full case document. It is also the custom-data host and the permission entity for the
     /// case.
     /// </summary>
-    public class CaseViewModel : ICustomData, ICLPEntity, ICaseMinified
+    public class CaseViewModel : ICustomData, ICLPEntity, ICaseMinified, IClpEntityContainer
     {
         static CaseViewModel()
         {

@@ -10,7 +10,7 @@ namespace Core.Db.Mongo
     /// Note records as shown to callers; EntityName and NoteTypeName are marked NotMapped, so
     /// Entity Framework does not store them.
     /// </summary>
-    public class NoteViewModel : INote
+    public class NoteViewModel : INote, ICLPEntity, IClpEntityContainer
     {
         public long Id { get; set; }
 
@@ -76,7 +76,7 @@ namespace Core.Db.Mongo
     /// <summary>
     /// Collection properties start as empty lists, so a fresh instance never has them null.
     /// </summary>
-    public class PersonViewModel : ICustomData, ICLPEntity
+    public class PersonViewModel : ICustomData, ICLPEntity, IClpEntityContainer
     {
         public List<FormDatumPersonMongo> FormData { get; set; } = new List<FormDatumPersonMongo>();
 

@@ -13,7 +13,7 @@ namespace Core.Db.Mongo
     /// The full item document. It is also the custom-data host, the permission entity and the
     /// location model for the item.
     /// </summary>
-    public class ItemViewModel : ICustomData, ICLPEntity, ILocationModel
+    public class ItemViewModel : ICustomData, ICLPEntity, ILocationModel, IClpEntityContainer
     {
         static ItemViewModel()
         {

@@ -1,0 +1,10 @@
+namespace Core.Db.ImporterModels
+{
+    /// <summary>
+    /// One cell of an imported sheet, as TrackerImportContext bulk inserts it.
+    /// </summary>
+    public class ImportCell
+    {
+        public long Id { get; set; }
+    }
+}

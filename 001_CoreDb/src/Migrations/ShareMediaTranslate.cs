@@ -1,9 +1,0 @@
-using Microsoft.EntityFrameworkCore.Migrations;
-
-#nullable disable
-
-namespace Core.Db.Migrations;
-
-public partial class ShareMediaTranslate : Migration
-{
-}

@@ -1,9 +1,0 @@
-using Core.Data;
-using Microsoft.EntityFrameworkCore;
-using Microsoft.EntityFrameworkCore.Infrastructure;
-using Microsoft.EntityFrameworkCore.Migrations;
-
-namespace Core.Db.Migrations
-{
-    public partial class WorkflowItemTransaction : Migration { }
-}

@@ -1,7 +1,0 @@
-using Microsoft.EntityFrameworkCore.Infrastructure;
-using Microsoft.EntityFrameworkCore.Migrations;
-
-namespace Core.Db.Migrations
-{
-    public partial class addcustomstring : Migration { }
-}

@@ -1,6 +1,0 @@
-using Microsoft.EntityFrameworkCore.Migrations;
-
-namespace Core.Db.Migrations
-{
-    public partial class locationlegacybarcode : Migration { }
-}

@@ -1,9 +1,0 @@
-using Microsoft.EntityFrameworkCore.Migrations;
-
-namespace Core.Db.Migrations
-{
-    /// <inheritdoc />
-    public partial class soundexsearchtranslation : Migration
-    {
-    }
-}

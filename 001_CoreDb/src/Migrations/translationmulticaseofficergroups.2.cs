@@ -1,8 +1,0 @@
-using Microsoft.EntityFrameworkCore.Migrations;
-
-namespace Core.Db.Migrations
-{
-    public partial class translationmulticaseofficergroups : Migration
-    {
-    }
-}

@@ -1,0 +1,10 @@
+namespace Core.Db.Models
+{
+    /// <summary>
+    /// Alert row (the Alerts table).
+    /// </summary>
+    public class Alert
+    {
+        public long Id { get; set; }
+    }
+}

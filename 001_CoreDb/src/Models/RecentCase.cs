@@ -1,0 +1,10 @@
+namespace Core.Db.Models
+{
+    /// <summary>
+    /// A case that a user opened recently.
+    /// </summary>
+    public class RecentCase
+    {
+        public long Id { get; set; }
+    }
+}

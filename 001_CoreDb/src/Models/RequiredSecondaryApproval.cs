@@ -1,0 +1,18 @@
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace Core.Db.Models
+{
+    /// <summary>
+    /// Secondary point of approval for disposition, per category and organization.
+    /// </summary>
+    public class RequiredSecondaryApproval
+    {
+        public long Id { get; set; }
+        public long CategoryId { get; set; }
+        [ForeignKey(nameof(CategoryId))]
+        public Category Category { get; set; }
+        public long OrganizationId { get; set; }
+        [ForeignKey(nameof(OrganizationId))]
+        public Organization Organization { get; set; }
+    }
+}

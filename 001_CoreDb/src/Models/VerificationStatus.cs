@@ -1,0 +1,10 @@
+namespace Core.Db.Models
+{
+    /// <summary>
+    /// Status of a verification.
+    /// </summary>
+    public class VerificationStatus
+    {
+        public long Id { get; set; }
+    }
+}

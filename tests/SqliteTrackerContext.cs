@@ -1,0 +1,48 @@
+using Core.Db;
+using Microsoft.Data.Sqlite;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Metadata;
+
+namespace Backend.Tests;
+
+/// <summary>
+/// TrackerContext on an in-memory SQLite connection, the stand-in for SQL Server. SQL Server fills
+/// the identity and computed columns that are not keys (Guid, CreateDateTime, TimeStamp) through
+/// the defaults of the real schema; here the same columns get SQLite defaults.
+/// </summary>
+public class SqliteTrackerContext : TrackerContext
+{
+    public SqliteTrackerContext(DbContextOptions<TrackerContext> options) : base(options)
+    {
+    }
+
+    public static SqliteTrackerContext Create(SqliteConnection connection = null)
+    {
+        if (connection == null)
+        {
+            connection = new SqliteConnection("DataSource=:memory:");
+            connection.Open();
+        }
+        var options = new DbContextOptionsBuilder<TrackerContext>().UseSqlite(connection).Options;
+        var db = new SqliteTrackerContext(options);
+        db.Database.EnsureCreated();
+        return db;
+    }
+
+    protected override void OnModelCreating(ModelBuilder modelBuilder)
+    {
+        base.OnModelCreating(modelBuilder);
+        foreach (var property in modelBuilder.Model.GetEntityTypes().SelectMany(e => e.GetProperties()))
+        {
+            if (property.ValueGenerated == ValueGenerated.Never || property.IsPrimaryKey() || property.GetDefaultValueSql() != null)
+                continue;
+            var type = Nullable.GetUnderlyingType(property.ClrType) ?? property.ClrType;
+            if (type == typeof(Guid))
+                property.SetDefaultValueSql("(upper(hex(randomblob(16))))");
+            else if (type == typeof(DateTime) || type == typeof(DateTimeOffset))
+                property.SetDefaultValueSql("CURRENT_TIMESTAMP");
+            else if (type.IsPrimitive)
+                property.SetDefaultValueSql("0");
+        }
+    }
+}
