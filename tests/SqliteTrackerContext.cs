@@ -2,13 +2,15 @@ using Core.Db;
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata;
+using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
 
 namespace Backend.Tests;
 
 /// <summary>
 /// TrackerContext on an in-memory SQLite connection, the stand-in for SQL Server. SQL Server fills
 /// the identity and computed columns that are not keys (Guid, CreateDateTime, TimeStamp) through
-/// the defaults of the real schema; here the same columns get SQLite defaults.
+/// the defaults of the real schema; here the same columns get SQLite defaults. SQLite cannot
+/// compare DateTimeOffset values, so they are stored as EF Core's binary (UTC ordered) form.
 /// </summary>
 public class SqliteTrackerContext : TrackerContext
 {
@@ -29,6 +31,18 @@ public class SqliteTrackerContext : TrackerContext
         return db;
     }
 
+    /// <summary>
+    /// A factory like the one the host hands to the helpers: each call gives a new context on the
+    /// same database.
+    /// </summary>
+    public static Func<TrackerContext> Factory(SqliteConnection connection) => () => Create(connection);
+
+    protected override void ConfigureConventions(ModelConfigurationBuilder configurationBuilder)
+    {
+        base.ConfigureConventions(configurationBuilder);
+        configurationBuilder.Properties<DateTimeOffset>().HaveConversion<DateTimeOffsetToBinaryConverter>();
+    }
+
     protected override void OnModelCreating(ModelBuilder modelBuilder)
     {
         base.OnModelCreating(modelBuilder);
@@ -39,9 +53,9 @@ public class SqliteTrackerContext : TrackerContext
             var type = Nullable.GetUnderlyingType(property.ClrType) ?? property.ClrType;
             if (type == typeof(Guid))
                 property.SetDefaultValueSql("(upper(hex(randomblob(16))))");
-            else if (type == typeof(DateTime) || type == typeof(DateTimeOffset))
+            else if (type == typeof(DateTime))
                 property.SetDefaultValueSql("CURRENT_TIMESTAMP");
-            else if (type.IsPrimitive)
+            else if (type.IsPrimitive || type == typeof(DateTimeOffset))
                 property.SetDefaultValueSql("0");
         }
     }

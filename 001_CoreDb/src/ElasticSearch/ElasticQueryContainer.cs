@@ -12,12 +12,18 @@ public class ElasticQueryContainer
     public List<QueryContainer> notQuery { get; set; }
 
     /// <summary>
-    /// All three lists start empty so callers can add clauses without null checks.
+    /// Clauses each of which becomes its own "must not" alternative among the should clauses.
+    /// </summary>
+    public List<QueryContainer> notOrQuery { get; set; }
+
+    /// <summary>
+    /// All four lists start empty so callers can add clauses without null checks.
     /// </summary>
     public ElasticQueryContainer()
     {
         orQuery = new List<QueryContainer>();
         andQuery = new List<QueryContainer>();
         notQuery = new List<QueryContainer>();
+        notOrQuery = new List<QueryContainer>();
     }
 }

@@ -21,5 +21,7 @@ public enum AccessType
     CreateGroupTag = 12,
     CreateUserTag = 13,
     IfOwnerUpdate = 14,
-    IfOwnerDelete = 15
+    IfOwnerDelete = 15,
+    Checkin = 16,
+    Undispose = 17
 }

@@ -103,6 +103,14 @@ namespace Core.Db.Models
         public string TaskNumber => Tsk?.TaskNumber;
 
         /// <summary>
+        /// The second line of a system note, shown under Text; not stored.
+        /// </summary>
+        [NotMapped]
+        public string Detail { get; set; }
+
+        public override string ToString() => string.IsNullOrEmpty(Detail) ? Text : $"{Text}<br>{Detail}";
+
+        /// <summary>
         /// Overridden to keep histories out of JSON for task notes.
         /// </summary>
         [ForeignKey("NoteId")]

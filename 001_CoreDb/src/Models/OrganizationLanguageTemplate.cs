@@ -19,5 +19,6 @@ namespace Core.Db.Models
         [ForeignKey("LanguageTemplateId")]
         public LanguageTemplate LanguageTemplate { get; set; }
         public bool IsDefault { get; set; }
+        public bool IsActive { get; set; }
     }
 }

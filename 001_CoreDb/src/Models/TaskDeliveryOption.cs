@@ -6,5 +6,9 @@ namespace Core.Db.Models;
 public enum TaskDeliveryOption
 {
     Officer = 0,
-    OfficerAndSupervisor = 2
+    OfficerAndSupervisor = 2,
+    /// <summary>
+    /// No delivery option applies (supervisors are off); never stored.
+    /// </summary>
+    None = -1
 }

@@ -8,5 +8,6 @@ public enum TskNotificationStatus
     Created = 0,
     Opened = 1,
     Updated = 2,
-    Closed = 3
+    Closed = 3,
+    Assigned = 4
 }

@@ -10,5 +10,7 @@ public enum TskSource
     ProcessItemsPastDueScheduledJob = 3,
     TasksOfCaseReviewDatesScheduledJob = 4,
     TaskEscalations = 5,
-    Workflow = 6
+    Workflow = 6,
+    TaskCreation = 7,
+    System = 8
 }

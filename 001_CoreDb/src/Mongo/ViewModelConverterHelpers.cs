@@ -8,7 +8,7 @@ namespace Core.Db.Mongo
 {
     public static class ViewModelConverterHelpers
     {
-        public static List<TagViewModel> GetTagViewModels(BsonDocument source, IMapper mapper)
+        public static List<TagViewModel> GetTagViewModels(this BsonDocument source, IMapper mapper)
         {
             // A missing Tags field gives null here, and so does a stored BSON null, because it
             // maps to .NET null. Either way the result is an empty list.

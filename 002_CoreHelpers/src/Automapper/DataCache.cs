@@ -1,13 +1,9 @@
 using Core.Db;
 using Core.Db.Helpers;
 using Core.Db.Models;
-using Core.Db.Models.Attachments;
 using Core.Db.Mongo;
-using Core.Db.Mongo.CaseForms;
-using Core.Db.Mongo.TrackerForms;
 using Core.Helpers.Extensions;
 using Core.Helpers.General;
-using Core.Helpers.Settings;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
@@ -690,6 +686,15 @@ namespace Core.Helpers.Automapper
                 }
             }
             return dict;
+        }
+
+        /// <summary>
+        /// The names of a person from the fast cache, as AddPersonCache put them there; null when
+        /// the person was not added.
+        /// </summary>
+        public PersonNamesContainer ItemSearchPerson(long personId)
+        {
+            return cacheStrategy.GetFast<PersonNamesContainer>(String.Format(PersonCacheKey, personId));
         }
 
         /// <summary>

@@ -17,7 +17,6 @@ using System.Threading.Tasks;
 using Core.Helpers.Extensions;
 using Core.Db.Mongo;
 using Core.Db.Helpers;
-using Core.Db.Identity.Models;
 
 namespace Core.Helpers.DiscrepancyReports;
 

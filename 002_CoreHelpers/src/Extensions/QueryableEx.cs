@@ -171,7 +171,7 @@ namespace Core.Helpers.Extensions
                 case "taskstate":  
                     // Splits tasks into two groups only: complete (1) and everything else (0). The
                     // order within each group is left to any later ThenSort.
-                    return query.Sort(t => t.Status == TskStatus.Complete ? 1 : 0, orderByAsc);
+                    return query.Sort(t => t.Status == TskStatus.Closed ? 1 : 0, orderByAsc);
                 case "status":
                     return query.Sort(t => t.Status, orderByAsc);
                 default:
@@ -243,7 +243,7 @@ namespace Core.Helpers.Extensions
                     return query.ThenSort(t => t.TaskNumber, orderByAsc);
 
                 case "taskstate":
-                    return query.ThenSort(t => t.Status == TskStatus.Complete ? 1 : 0, orderByAsc);
+                    return query.ThenSort(t => t.Status == TskStatus.Closed ? 1 : 0, orderByAsc);
 
                 case "duedate":
                     return query.ThenSort(t => t.DueDate, orderByAsc);

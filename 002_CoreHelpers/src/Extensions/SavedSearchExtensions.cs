@@ -7,9 +7,10 @@ namespace Core.Helpers.Extensions
     {
         /// <summary>
         /// Maps stored search parameters onto a live search. Office ids and the client's date, zone
-        /// and offset come from the current request rather than the saved search.
+        /// and offset come from the current request rather than the saved search, as do the case
+        /// officer ids that the case searches pass.
         /// </summary>
-        public static SearchViewModel ToSearchViewModel(this SavedSearchParamsViewModel source, List<long> officeIds, string clientDate, string clientTz, long timezoneOffset) => new()
+        public static SearchViewModel ToSearchViewModel(this SavedSearchParamsViewModel source, string clientDate, string clientTz, long timezoneOffset, List<long> officeIds, List<string> caseOfficerIds = null) => new()
         {
             Tags = source.TagsToSearch,
             IsSearchingInSublocations = source.SearchSublocations,
@@ -19,7 +20,8 @@ namespace Core.Helpers.Extensions
             ClientDate = clientDate,
             ClientTz = clientTz,
             TimezoneOffset = timezoneOffset,
-            PeopleIds = source.PeopleIds
+            PeopleIds = source.PeopleIds,
+            CaseOfficerIds = caseOfficerIds
         };
     }
 }

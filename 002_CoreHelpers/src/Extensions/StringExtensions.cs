@@ -16,5 +16,15 @@ namespace Core.Helpers.Extensions
                 _ => input.First().ToString().ToUpper() + input[1..]
             };
         }
+
+        /// <summary>
+        /// Splits a custom field sort key written "{formId}.{field name}" into the form id and the
+        /// field name; the name may itself contain dots.
+        /// </summary>
+        public static (long, string) GetCustomFieldParams(this string customField)
+        {
+            var separator = customField.IndexOf('.');
+            return (Convert.ToInt64(customField.Substring(0, separator)), customField.Substring(separator + 1));
+        }
     }
 }

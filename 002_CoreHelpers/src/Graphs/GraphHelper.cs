@@ -140,7 +140,7 @@ namespace Core.Helpers.Graphs
                         ItemsChartMonthNames = monthNames,
                     });
 
-                    await AddUpdateData(GraphType.ItemsCheckedInAndDisposed, orgId, null, dataString);
+                    await AddUpdateData(GraphType.CheckedInAndDisposedItems, orgId, null, dataString);
                 }
             }
         }
@@ -219,7 +219,7 @@ namespace Core.Helpers.Graphs
                     MonthNames = monthNames,
                 });
 
-                await AddUpdateData(GraphType.NewItemsByMonth, orgId, userId, dataString);
+                await AddUpdateData(GraphType.NewItems, orgId, userId, dataString);
             }
         }
 

@@ -22,7 +22,6 @@ using Core.Helpers.GeneralViewModels;
 using Core.Helpers.Mongo;
 using Core.Helpers.Permissions;
 using Core.Helpers.Tasks;
-using Core.Helpers.Tasks.ServiceInterfaces;
 using Core.Helpers.Translations;
 using Microsoft.EntityFrameworkCore;
 using MongoDB.Bson;
@@ -292,7 +291,7 @@ namespace Core.Helpers.Helpers
             var itemBson = await mongoItemHandler.GetItemBson(itemId, orgId, OrgFilterType.BothOnly);
 
             if (doAddHistory)
-                await mongoItemHandler.AddItemHistory(itemBson, userId, HistoryType.Updated, orgId);
+                await mongoItemHandler.AddItemHistory(itemBson, userId, HistoryType.Update, orgId);
             else
                 CacheItemHistory(itemId, itemBson);
 
@@ -509,7 +508,7 @@ namespace Core.Helpers.Helpers
             foundItem["DisposeAfterDate"] = itemActions.DisposeAfterDate;
 
             await mongoItems.UpdateOneAsync(byId, mongoUpdate);
-            await mongoItemHandler.AddItemHistory(foundItem, userId, HistoryType.Updated, orgId);
+            await mongoItemHandler.AddItemHistory(foundItem, userId, HistoryType.Update, orgId);
         }
 
         private async Task UpdateItemDispoAuthInES(DispoAuthItemActionsView itemActions)
@@ -556,7 +555,7 @@ namespace Core.Helpers.Helpers
                             .Params(v => v
                                 .Add("elem1", seqOrgId)
                                 .Add("elem2", description)))
-                        .Conflicts(Conflicts.Proceed)
+                        .Conflicts(Elasticsearch.Net.Conflicts.Proceed)
                         .Refresh(true)
                     );
                 // A failed ES response is raised so the caller does not treat the index as
@@ -1134,7 +1133,7 @@ namespace Core.Helpers.Helpers
                 return 0;
             }
 
-            await mongoItemHandler.AddItemHistory(doc, userId, HistoryType.Updated, orgId);
+            await mongoItemHandler.AddItemHistory(doc, userId, HistoryType.Update, orgId);
 
             return count;
         }
@@ -1240,7 +1239,7 @@ namespace Core.Helpers.Helpers
                             .Source(sb.ToString())
                             .Params(v => v
                                 .Add(fieldToUpdate, updateValue)))
-                        .Conflicts(Conflicts.Proceed)
+                        .Conflicts(Elasticsearch.Net.Conflicts.Proceed)
                         .Refresh(true)
                     );
                 if (!esResult.IsValid)
@@ -1574,11 +1573,11 @@ namespace Core.Helpers.Helpers
 
                 compositeFilterNoAccessToOffice = compositeFilterNoAccessToOffice & barcodeOptionsFilter & extraAndLegacyBarcodesFilter.restricted;
 
-                var userOffices = permissionsHelper.GetOfficesWithAccess(ModelType.Item, AccessType.List, orgId, userId).ToArray();
+                var userOffices = permissionsHelper.GetOfficesWithAccess(ModelType.Items, AccessType.List, orgId, userId).ToArray();
                 var noAccessToOfficeFilter = builder.Nin("CurrentOfficeId", userOffices);
                 compositeFilterNoAccessToOffice = compositeFilterNoAccessToOffice & noAccessToOfficeFilter;
 
-                var ownerOfficesOnlyOwner = permissionsHelper.GetOfficesWithOnlyOwner(ModelType.Item, AccessType.List, orgId, userId).ToArray();
+                var ownerOfficesOnlyOwner = permissionsHelper.GetOfficesWithOnlyOwner(ModelType.Items, AccessType.List, orgId, userId).ToArray();
                 if (ownerOfficesOnlyOwner.Any())
                 {
                     var officeNotForTheOwnerFilter = builder.Nin("CurrentOfficeId", ownerOfficesOnlyOwner);
@@ -1634,7 +1633,7 @@ namespace Core.Helpers.Helpers
             // written.
             if (res == 0) return res;
 
-            await mongoItemHandler.AddItemHistory(itemBson, userId, HistoryType.Updated, orgId);
+            await mongoItemHandler.AddItemHistory(itemBson, userId, HistoryType.Update, orgId);
 
             return res;
         }
@@ -1806,7 +1805,7 @@ namespace Core.Helpers.Helpers
             caseLevelPermissionsHelper.PopulateBase(orgId);
             var isNotOwner = item.SubmittedById != userId;
             if (isNotOwner)
-                isNotOwner = await caseLevelPermissionsHelper.IsIfOwnerRestrictionApplied(id, userId, officeId, ModelType.Item, AccessType.List, hasAdminAccess);
+                isNotOwner = await caseLevelPermissionsHelper.IsIfOwnerRestrictionApplied(id, userId, officeId, ModelType.Items, AccessType.List, hasAdminAccess);
             if (isNotOwner)
             {
                 return null;
@@ -1828,7 +1827,7 @@ namespace Core.Helpers.Helpers
             caseLevelPermissionsHelper.PopulateBase(orgId);
             var isNotOwner = itemBson["SubmittedById"].AsInt64 != userId;
             if (isNotOwner)
-                isNotOwner = await caseLevelPermissionsHelper.IsIfOwnerRestrictionApplied(id, userId, officeId, ModelType.Item, AccessType.List, hasAdminAccess);
+                isNotOwner = await caseLevelPermissionsHelper.IsIfOwnerRestrictionApplied(id, userId, officeId, ModelType.Items, AccessType.List, hasAdminAccess);
             if (isNotOwner)
             {
                 return null;
@@ -1859,7 +1858,7 @@ namespace Core.Helpers.Helpers
             caseLevelPermissionsHelper.PopulateBase(orgId);
             var isNotOwner = item.SubmittedById != userId;
             if (isNotOwner)
-                isNotOwner = await caseLevelPermissionsHelper.IsIfOwnerRestrictionApplied(item.Id, userId, officeId, ModelType.Item, AccessType.List, hasAdminAccess);
+                isNotOwner = await caseLevelPermissionsHelper.IsIfOwnerRestrictionApplied(item.Id, userId, officeId, ModelType.Items, AccessType.List, hasAdminAccess);
             if (isNotOwner)
             {
                 return null;
@@ -1884,10 +1883,10 @@ namespace Core.Helpers.Helpers
 
         public async Task<bool> HasUserAccessToItemInDifferentOffice(ItemViewModel item, long orgId, long userId)
         {
-            var hasItemsListOfficeAccess = permissionsHelper.HasAccess(ModelType.Item, AccessType.List, orgId, item.CurrentOfficeId, userId, false);
+            var hasItemsListOfficeAccess = permissionsHelper.HasAccess(ModelType.Items, AccessType.List, orgId, item.CurrentOfficeId, userId, false);
             // IfOwner access is checked only when List access is missing, and only for the
             // submitter.
-            var hasItemsIfOwnerOfficeAccess = !hasItemsListOfficeAccess && item.SubmittedById == userId && permissionsHelper.HasAccess(ModelType.Item, AccessType.IfOwner, orgId, item.CurrentOfficeId, userId, false);
+            var hasItemsIfOwnerOfficeAccess = !hasItemsListOfficeAccess && item.SubmittedById == userId && permissionsHelper.HasAccess(ModelType.Items, AccessType.IfOwner, orgId, item.CurrentOfficeId, userId, false);
             var hasItemsListOfficeAccessForSharedItem = false;
             var hasItemsIfOwnerOfficeAccessForSharedItem = false;
 
@@ -1895,8 +1894,8 @@ namespace Core.Helpers.Helpers
             // that home office.
             if (item.CustodyOrgId.HasValue && item.LastHomeOfficeId.HasValue)
             {
-                hasItemsListOfficeAccessForSharedItem = permissionsHelper.HasAccess(ModelType.Item, AccessType.List, orgId, item.LastHomeOfficeId.Value, userId, false);
-                hasItemsIfOwnerOfficeAccessForSharedItem = !hasItemsListOfficeAccessForSharedItem && item.SubmittedById == userId && permissionsHelper.HasAccess(ModelType.Item, AccessType.IfOwner, orgId, item.LastHomeOfficeId.Value, userId, false);
+                hasItemsListOfficeAccessForSharedItem = permissionsHelper.HasAccess(ModelType.Items, AccessType.List, orgId, item.LastHomeOfficeId.Value, userId, false);
+                hasItemsIfOwnerOfficeAccessForSharedItem = !hasItemsListOfficeAccessForSharedItem && item.SubmittedById == userId && permissionsHelper.HasAccess(ModelType.Items, AccessType.IfOwner, orgId, item.LastHomeOfficeId.Value, userId, false);
             }
 
             // Case-level permissions decide only when no office-level access was found.

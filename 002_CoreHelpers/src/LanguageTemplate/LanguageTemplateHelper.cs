@@ -29,7 +29,7 @@ public class LanguageTemplateHelper : ILanguageTemplateHelper
         var templates = await query.ToListAsync();
         // A template assigned to the user but inactive or from another org is not in the list, so
         // it falls through.
-        var templateToReturn = templates.FirstOrDefault(t => t.Id == user?.OrganizationLanguageTemplateId);
+        var templateToReturn = templates.FirstOrDefault(t => t.Id == user?.LanguageTemplateId);
         if (templateToReturn != null)
         {
             return templateToReturn.Id;

@@ -3,7 +3,6 @@ using Core.Db;
 using Core.Db.Helpers;
 using Core.Db.Models;
 using Core.Db.Mongo;
-using Core.Helpers.BasicViewModels;
 using Core.Helpers.Files;
 using Core.Helpers.Permissions;
 using Core.Helpers.Translations;
@@ -18,7 +17,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Core.Db.Helpers.ModelTypeHelpers;
 using System.Text;
 using MoreLinq;
 using Core.Helpers.GeneralViewModels;
@@ -149,7 +147,7 @@ namespace Core.Helpers.Media
 				MediaUploadType.CheckOut => "GENERAL.CHECKOUT",
 				MediaUploadType.Transfer => "GENERAL.TRANSFER",
 				MediaUploadType.Move => "GENERAL.MOVE",
-				MediaUploadType.Disposition => "GENERAL.DISPOSAL",
+				MediaUploadType.Disposal => "GENERAL.DISPOSAL",
 				_ => string.Empty,
 			};
 			// Types with no heading key get an empty name and no translation call.
@@ -387,7 +385,7 @@ namespace Core.Helpers.Media
 			var caseMedia = mediumCollection.Where(medium => medium.MediaType == MediaUploadType.Case && medium.EntityId > 0).ToList();
 			var itemMedia = mediumCollection.Where(medium => medium.MediaType == MediaUploadType.Item && medium.EntityId > 0).ToList();
 			var transactionMedia = mediumCollection.Where(medium => (medium.MediaType == MediaUploadType.CheckIn
-				|| medium.MediaType == MediaUploadType.CheckOut || medium.MediaType == MediaUploadType.Disposition
+				|| medium.MediaType == MediaUploadType.CheckOut || medium.MediaType == MediaUploadType.Disposal
 				|| medium.MediaType == MediaUploadType.Transfer || medium.MediaType == MediaUploadType.Move) && medium.EntityId > 0).ToList();
 
 			if (caseMedia.Any())
@@ -615,7 +613,7 @@ namespace Core.Helpers.Media
 				}
 
 				//Disposal TRANSACTION
-				var transactionMediaDisposal = transactionMedia.Where(k => k.MediaType == MediaUploadType.Disposition).ToList();
+				var transactionMediaDisposal = transactionMedia.Where(k => k.MediaType == MediaUploadType.Disposal).ToList();
 				if (transactionMediaDisposal.Any())
 				{
 					mediaTypeAssociation.Append("<ul><li><b>Item Disposal Transaction</b></li>");
@@ -814,7 +812,7 @@ namespace Core.Helpers.Media
 			{
 				// The office id set is computed from the first result's organization but not used
 				// afterwards. Each medium still gets its details.
-				var officeIdsWithAccess = _permissionsHelper.GetOfficeIdsAccessible(userId, ModelType.Medium, AccessType.View, hasAdminAccess, results[0]?.OrganizationId ?? 0, true, true);
+				var officeIdsWithAccess = _permissionsHelper.GetOfficeIdsAccessible(userId, ModelType.Media, AccessType.Get, hasAdminAccess, results[0]?.OrganizationId ?? 0, true, true);
 				foreach (var medium in results)
 				{
 					await SetMediumDetails(medium, hasThumbnailAccess, restrictThumbnailToOwner, userId, orgId, languageTemplateId);

@@ -115,8 +115,8 @@ namespace Core.Helpers.Tasks
                 if (hasAdminAccess == false)
                 {
                     var hasOfficeAccess = _permissionsHelper.HasAccess<ACLOrganizations, Organization>(
-                        ModelType.Organization,
-                        AccessType.Write,
+                        ModelType.Organizations,
+                        AccessType.Update,
                         organizationId,
                         officeId,
                         userId,
@@ -248,7 +248,7 @@ namespace Core.Helpers.Tasks
                 Message = newTask.Message,
                 DateCreated = DateTimeOffset.UtcNow,
                 DateUpdated = null,
-                Status = TskStatus.Open,
+                Status = TskStatus.New,
                 AssignedUsers = new List<TskUser>(),
                 UserGroups = new List<UserGroupTsk>(),
                 AssignedGroups = new List<TskGroup>(),
@@ -257,7 +257,7 @@ namespace Core.Helpers.Tasks
                 Items = new List<ItemViewModel>(),
                 OrganizationId = organizationId,
                 OfficeId = officeId,
-                Source = TskSource.Web,
+                Source = TskSource.User,
                 DueDate = newTask.DueDate,
                 TaskTemplateId = newTask.TaskTemplateId,
                 TaskTypeId = newTask.TaskTypeId,
@@ -368,7 +368,7 @@ namespace Core.Helpers.Tasks
             {
                 postNoteAttachmentsContext = await _tasksAttachments.SetTaskAttachments(
                     task.Id,
-                    AttachmentsMode.Add,
+                    AttachmentsMode.AppendOnly,
                     taskAttachments,
                     false,
                     await _tasksPermissions.IsTaskToBeRestricted(taskAttachments, userId, organizationId),
@@ -656,7 +656,7 @@ namespace Core.Helpers.Tasks
             if (isMassUpdate == false)
             {
                 postNoteContextAttachments = await _tasksAttachments.SetTaskAttachments(taskFromDb.Id,
-                AttachmentsMode.Add,
+                AttachmentsMode.AppendOnly,
                 editedTaskValues.TaskAttachments,
                 isPrimaryTaskRestricted,
                 isEditedTaskToBeRestricted,
@@ -789,7 +789,7 @@ namespace Core.Helpers.Tasks
 
             taskFromDb.DueDate = task.DueDate;
             taskFromDb.DateUpdated = updateDate;
-            taskFromDb.Status = TskStatus.Pending;
+            taskFromDb.Status = TskStatus.PendingApproval;
 
             await db.SaveChangesAsync();
             var editedTaskValues = _mapper.Map<EditedTaskBasicInfo>(taskFromDb);

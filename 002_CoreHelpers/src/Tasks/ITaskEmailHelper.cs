@@ -20,7 +20,7 @@ namespace Core.Helpers.Tasks
         /// same edit.
         /// </summary>
         Task<List<EmailMessage>> GetTaskEmailFormattedNotifications(Tsk task, long userId, string generalBodyContent, string attachmentsBodyContent, 
-            EditedTaskBasicInfo oldTaskValues, EditedTaskBasicInfo newTaskValues, TskSource notificationSource = TskSource.WebUI);
+            EditedTaskBasicInfo oldTaskValues, EditedTaskBasicInfo newTaskValues, TskSource notificationSource = TskSource.User);
 
         /// <summary>
         /// The body dictionaries are keyed by task id and are optional. userGroupId 0 means no

@@ -6,24 +6,18 @@ using AutoMapper;
 using Core.Db;
 using Core.Db.ElasticSearch;
 using Core.Db.Models.Enums;
-using Core.Db.Models.Models;
 using Core.Helpers.Automapper;
 using Core.Helpers.Helpers;
 using Core.Helpers.Mongo;
 using Core.Helpers.People;
 using Core.Helpers.Permissions;
-using Core.Helpers.Tasks.TaskActions;
 using Core.Helpers.Translations;
-using Core.Helpers.UserSupervisors;
 using Microsoft.EntityFrameworkCore;
 using MongoDB.Bson;
 using MongoDB.Driver;
 using Core.Db.Models;
 using Core.Db.Mongo;
 using Core.Helpers.GeneralViewModels;
-using Core.Db.Models.Mongo.Item;
-using Core.Helpers.AccessControlEngine;
-using Core.Helpers.User;
 
 namespace Core.Helpers.Tasks
 {
@@ -118,7 +112,7 @@ namespace Core.Helpers.Tasks
                 // attached and entities that are new.
                 var taskAttachmentsFromDb = taskFromDb.TaskAttachments;
 
-                if (mode == AttachmentsMode.Replace)
+                if (mode == AttachmentsMode.Overwrite)
                 {
                     // In Replace mode, any stored attachment missing from taskAttachments is
                     // dropped. Callers must therefore pass the full set, not just the changes.
@@ -129,7 +123,7 @@ namespace Core.Helpers.Tasks
                 {
                     // In Append mode an entity already on the task is skipped entirely. It gets no
                     // review-date update, no disposition reset and no duplicate row.
-                    if (mode == AttachmentsMode.Append && taskFromDb.TaskAttachments.Any(a =>
+                    if (mode == AttachmentsMode.AppendOnly && taskFromDb.TaskAttachments.Any(a =>
                         a.EntityId == taskAttachment.EntityId && a.EntityType == taskAttachment.EntityType))
                     {
                         continue;
@@ -163,9 +157,9 @@ namespace Core.Helpers.Tasks
                         // Only items whose disposition authorization is Pending are moved to
                         // NotApproved. An item with no status field, or any other status, is
                         // attached without being changed.
-                        if (item != null && item.TryGetValue("DispositionAuthorizationStatusId", out var statusId) && statusId == DispoAuthStatus.Pending)
+                        if (item != null && item.TryGetValue("DispositionAuthorizationStatusId", out var statusId) && statusId == DispoAuthStatus.PendingApproval)
                         {
-                            item["DispositionAuthorizationStatusId"] = (long)DispoAuthStatus.NotApproved;
+                            item["DispositionAuthorizationStatusId"] = (long)DispoAuthStatus.NotApprovedForDisposition;
 
                             await esItemUpdateHelper.UpdateDocAsync(item, false, 0);
                             await mongoItemHandler.ReplaceItem(item, organizationId);
@@ -191,7 +185,7 @@ namespace Core.Helpers.Tasks
                 if (isTaskAlreadyRestricted && !isTaskToBeRestricted)
                 {
                     var relatedEntities = _caseLevelPermissionsHelper.GetNotesRelatedToTask(taskId);
-                    _caseLevelPermissionsHelper.RemoveEntityCLPs(new CLPEntityIdAndType(taskId, PermissionsEntityType.Tsk), relatedEntities);
+                    _caseLevelPermissionsHelper.RemoveEntityCLPs(new CLPEntityIdAndType(taskId, PermissionsEntityType.Task), relatedEntities);
                     db.SaveChangesNoHistory();
                 }
                 else if (isTaskToBeRestricted)
@@ -204,7 +198,7 @@ namespace Core.Helpers.Tasks
 
                     if (parentEntityType == PermissionsEntityType.Case || parentEntityType == PermissionsEntityType.Item)
                     {
-                        _caseLevelPermissionsHelper.SetEntityCLP(new CLPEntityIdAndType(taskId, PermissionsEntityType.Tsk),
+                        _caseLevelPermissionsHelper.SetEntityCLP(new CLPEntityIdAndType(taskId, PermissionsEntityType.Task),
                         new CLPEntityIdAndType(taskAttachments.First().EntityId, parentEntityType));
 
                         db.SaveChangesNoHistory();
@@ -366,8 +360,7 @@ namespace Core.Helpers.Tasks
                     }
                 }
 
-                // Each NoteTask is joined through its string form. If that form does not include
-                // Text and Detail, the posted note will not contain them.
+                // Each NoteTask is joined through its string form, its Text and Detail.
                 var noteText = String.Join("<br>", notes);
 
                 await _noteTaskHelper.PostNoteTask(userId, organizationId, new[] { taskId }, noteText,
@@ -557,6 +550,41 @@ namespace Core.Helpers.Tasks
         }
 
         /// <summary>
+        /// For each of the tasks, the owners of its attached cases (their creators) and items (their
+        /// submitters) in the organization; a task without such attachments gets empty lists.
+        /// </summary>
+        public List<TaskAttachmentsOwners> GetTaskAttachmentsOwners(ICollection<long> taskIds, long organizationId)
+        {
+            using var db = _dbFactory.Invoke();
+            var taskAttachments = db.TaskAttachments.Where(t => taskIds.Contains(t.TaskId)).ToList();
+
+            var caseIds = taskAttachments.Where(t => t.EntityType == TaskAttachmentType.Case).Select(t => t.EntityId).Distinct().ToList();
+            var caseOwners = caseIds.Count == 0 ? new Dictionary<long, long>() : _mongoCases
+                .Find(Builders<BsonDocument>.Filter.Eq("OrganizationId", organizationId) & Builders<BsonDocument>.Filter.In("_id", caseIds))
+                .Project(Builders<BsonDocument>.Projection.Include("CreatorId"))
+                .ToList()
+                .ToDictionary(c => c["_id"].AsInt64, c => c["CreatorId"].AsInt64);
+
+            var itemIds = taskAttachments.Where(t => t.EntityType == TaskAttachmentType.Item).Select(t => t.EntityId).Distinct().ToList();
+            var itemOwners = itemIds.Count == 0 ? new Dictionary<long, long>() : _mongoItems
+                .Find(Builders<BsonDocument>.Filter.Eq("CreatingOrgId", organizationId) & Builders<BsonDocument>.Filter.In("_id", itemIds))
+                .Project(Builders<BsonDocument>.Projection.Include("SubmittedById"))
+                .ToList()
+                .ToDictionary(i => i["_id"].AsInt64, i => i["SubmittedById"].AsInt64);
+
+            return taskIds.Select(taskId =>
+            {
+                var attachments = taskAttachments.Where(t => t.TaskId == taskId).ToList();
+                return new TaskAttachmentsOwners
+                {
+                    TaskId = taskId,
+                    CaseOwnerIds = attachments.Where(t => t.EntityType == TaskAttachmentType.Case && caseOwners.ContainsKey(t.EntityId)).Select(t => caseOwners[t.EntityId]).Distinct().ToList(),
+                    ItemOwnerIds = attachments.Where(t => t.EntityType == TaskAttachmentType.Item && itemOwners.ContainsKey(t.EntityId)).Select(t => itemOwners[t.EntityId]).Distinct().ToList()
+                };
+            }).ToList();
+        }
+
+        /// <summary>
         /// Reports whether at least one attached case or item is hidden from userId by the owner
         /// restrictions. It stops at the first restricted kind it finds. With both flags off it
         /// returns false without querying anything.
@@ -651,7 +679,7 @@ namespace Core.Helpers.Tasks
                 SetTaskUsers(task, userSupervisors);
                 SetTaskGroups(task, userSupervisors);
 
-                task.Status = TskStatus.DispositionPending;
+                task.Status = TskStatus.PendingApproval;
                 
 
                 await db.SaveChangesAsync();

@@ -118,7 +118,7 @@ namespace Core.Helpers.Transactions
         {
             var items = tx.Transaction.Items.ToList();
 
-            var permissionsError = await GetPermissionsErrorMessage(items, userId, isAdmin, isOrgAdmin, orgId, officeId, languageTemplateId, ModelType.CheckIn, tx.Transaction.LocationId, isUndisposalRequest);
+            var permissionsError = await GetPermissionsErrorMessage(items, userId, isAdmin, isOrgAdmin, orgId, officeId, languageTemplateId, ModelType.CheckIns, tx.Transaction.LocationId, isUndisposalRequest);
 
             if (!string.IsNullOrEmpty(permissionsError))
             {
@@ -465,14 +465,14 @@ namespace Core.Helpers.Transactions
 
             // Check-ins skip the office test because the items being checked in may sit in another
             // office or org.
-            if (modelType != ModelType.CheckIn && await AreItemsFromDifferentOffice(itemsIds, officeId))
+            if (modelType != ModelType.CheckIns && await AreItemsFromDifferentOffice(itemsIds, officeId))
             {
                 return "Can only edit items from current office";
             }
 
             // Disposal is refused while any item has a custody org, even when custody is the
             // caller's own org.
-            if (modelType == ModelType.Disposal && AnyItemsShared(items))
+            if (modelType == ModelType.Disposals && AnyItemsShared(items))
             {
                 return translationsHelperBase.GetTranslationOrDefault("TRANSACTION.SHARED_ITEM_CAN_NOT_DISPOSED.MESSAGE",
                     "Shared Item can not be disposed.", languageTemplateId);
@@ -487,14 +487,14 @@ namespace Core.Helpers.Transactions
             // An item shared to another organization blocks every transaction type except a
             // check-in that CanCheckInSharedItems allows. The second call runs only for check-ins,
             // so other types never query SQL here.
-            if (AnyItemsSharedToDifferentOrganization(items, orgId) && (modelType != ModelType.CheckIn || !await CanCheckInSharedItems(itemsIds, orgId)))
+            if (AnyItemsSharedToDifferentOrganization(items, orgId) && (modelType != ModelType.CheckIns || !await CanCheckInSharedItems(itemsIds, orgId)))
             {
                 return translationsHelperBase.GetTranslationOrDefault("TRANSACTION.SOME_ITEMS_IN_SHARED_ORG.MESSAGE",
                 "Can not perform this transaction. One or more selected item(s) are currently shared to a different organization.", languageTemplateId);
             }
 
             // Transfers skip the location-access test because checked-out items have no location.
-            if (modelType != ModelType.Transfer)
+            if (modelType != ModelType.Transfers)
             {
                 var idsOfLocationsUserCanAccess = await locationHelper.GetAccessibleLocations(userId, isAdmin, orgId);
                 var doesUserHaveAccessToLocsForAllItems = permissionsHelper.AllItemLocationsAccessibleByUser(items, idsOfLocationsUserCanAccess);
@@ -511,7 +511,7 @@ namespace Core.Helpers.Transactions
             var accessType = AccessType.Checkin;
             if (isUndisposalRequest)
             {
-                modelType = ModelType.Disposal;
+                modelType = ModelType.Disposals;
                 accessType = AccessType.Undispose;
             }
 
@@ -525,7 +525,7 @@ namespace Core.Helpers.Transactions
 
             var currentItemsStatusIds = await itemHelper.GetItemsStatusIdsList(items.Select(x => x.Id), orgId);
 
-            if (modelType == ModelType.CheckIn)
+            if (modelType == ModelType.CheckIns)
             {
                 // A check-in accepts items that are Out or Disposed. Disposed items additionally
                 // need undispose rights, which are checked by GetCheckInErrorMessage.
@@ -548,7 +548,7 @@ namespace Core.Helpers.Transactions
                 }
             }
 
-            if (modelType == ModelType.Transfer)
+            if (modelType == ModelType.Transfers)
             {
                 if (currentItemsStatusIds.Any(statusId => statusId != itemStatusList.Out))
                 {
@@ -556,7 +556,7 @@ namespace Core.Helpers.Transactions
                 }
             }
 
-            if (modelType == ModelType.CheckOut)
+            if (modelType == ModelType.CheckOuts)
             {
                 if (currentItemsStatusIds.Any(statusId => statusId != itemStatusList.In))
                 {
@@ -564,7 +564,7 @@ namespace Core.Helpers.Transactions
                 }
             }
 
-            if (modelType == ModelType.Move)
+            if (modelType == ModelType.Moves)
             {
                 if (currentItemsStatusIds.Any(statusId => statusId != itemStatusList.In))
                 {
@@ -572,7 +572,7 @@ namespace Core.Helpers.Transactions
                 }
             }
 
-            if (modelType == ModelType.Disposal)
+            if (modelType == ModelType.Disposals)
             {
                 // A plain disposal rejects any already disposed item; an undisposal requires all
                 // items to be disposed.
@@ -755,7 +755,7 @@ namespace Core.Helpers.Transactions
             var hasDisposedItems = items.Any(i => i.StatusId == itemStatusList.Disposed);
             // Undispose rights come from admin flags or from case-level access that includes the
             // current office.
-            var officeIdsWithUndisposeAccess = permissionsHelper.GetOfficeIdsAccessible(userId, ModelType.Disposal, AccessType.Undispose, IsAdmin, orgId, true, true);
+            var officeIdsWithUndisposeAccess = permissionsHelper.GetOfficeIdsAccessible(userId, ModelType.Disposals, AccessType.Undispose, IsAdmin, orgId, true, true);
 
             var hasUndisposeCLP = officeIdsWithUndisposeAccess.Contains(officeId);
             var hasUndisposePermissions = IsOrgAdmin || IsAdmin || hasUndisposeCLP;
@@ -945,7 +945,7 @@ namespace Core.Helpers.Transactions
         {
             var items = tx.Transaction.Items.ToList();
 
-            var permissionsError = await GetPermissionsErrorMessage(items, userId, isAdmin, isOrgAdmin, orgId, officeId, languageTemplateId, ModelType.Move);
+            var permissionsError = await GetPermissionsErrorMessage(items, userId, isAdmin, isOrgAdmin, orgId, officeId, languageTemplateId, ModelType.Moves);
 
             if (!string.IsNullOrEmpty(permissionsError))
             {
@@ -1162,7 +1162,7 @@ namespace Core.Helpers.Transactions
         {
             var items = tx.Transaction.Items.ToList();
 
-            var permissionsError = await GetPermissionsErrorMessage(items, userId, isAdmin, isOrgAdmin, orgId, officeId, languageTemplateId, ModelType.Transfer);
+            var permissionsError = await GetPermissionsErrorMessage(items, userId, isAdmin, isOrgAdmin, orgId, officeId, languageTemplateId, ModelType.Transfers);
 
             if (!string.IsNullOrEmpty(permissionsError))
             {
@@ -1336,7 +1336,7 @@ namespace Core.Helpers.Transactions
 
             var items = tx.Transaction.Items.ToList();
 
-            var permissionsError = await GetPermissionsErrorMessage(items, userId, isAdmin, isOrgAdmin, orgId, officeId, languageTemplateId, ModelType.CheckOut);
+            var permissionsError = await GetPermissionsErrorMessage(items, userId, isAdmin, isOrgAdmin, orgId, officeId, languageTemplateId, ModelType.CheckOuts);
 
             if (!string.IsNullOrEmpty(permissionsError))
             {
@@ -1516,7 +1516,7 @@ namespace Core.Helpers.Transactions
                 .Set(nameof(ItemViewModel.Custodian), takenByName)
                 .Set(nameof(ItemViewModel.LocationId), default(int?))
                 .Set(nameof(ItemViewModel.Location), default(string))
-                .Set(nameof(ItemViewModel.LocationFullPath), string.Empty);
+                .Set(nameof(ItemViewModel.FullLocation), string.Empty);
 
             await mongoFactory.GetCollection<BsonDocument>("items")
                 .UpdateManyAsync(selectedItemsFilter, changedToEachItem);
@@ -1636,7 +1636,7 @@ namespace Core.Helpers.Transactions
 
             var items = tx.Transaction.Items.ToList();
 
-            var permissionsError = await GetPermissionsErrorMessage(items, userId, isAdmin, isOrgAdmin, orgId, officeId, languageTemplateId, ModelType.Disposal);
+            var permissionsError = await GetPermissionsErrorMessage(items, userId, isAdmin, isOrgAdmin, orgId, officeId, languageTemplateId, ModelType.Disposals);
 
             if (!string.IsNullOrEmpty(permissionsError))
             {
@@ -1715,7 +1715,7 @@ namespace Core.Helpers.Transactions
                 .Set(nameof(ItemViewModel.Status), itemStatusList.DisposedName)
                 .Set(nameof(ItemViewModel.LocationId), BsonNull.Value)
                 .Set(nameof(ItemViewModel.Location), BsonNull.Value)
-                .Set(nameof(ItemViewModel.LocationFullPath), string.Empty)
+                .Set(nameof(ItemViewModel.FullLocation), string.Empty)
                 .Set(nameof(ItemViewModel.CustodianId), BsonNull.Value)
                 .Set(nameof(ItemViewModel.Custodian), BsonNull.Value)
                 .Set(nameof(ItemViewModel.DispositionAuthorizationStatusId), dispoAuthStatusId)

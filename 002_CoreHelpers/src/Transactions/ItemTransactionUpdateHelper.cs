@@ -82,7 +82,7 @@ namespace Core.Helpers.Transactions
 
                     // History is written only after the form data has been cleaned, so the record
                     // holds the cleaned fields.
-                    await itemHelper.AddItemHistoryForMultipleBsonItems(itemsList, userId, HistoryType.Modified, orgId);
+                    await itemHelper.AddItemHistoryForMultipleBsonItems(itemsList, userId, HistoryType.Update, orgId);
 
                     swLocal.Stop();
 

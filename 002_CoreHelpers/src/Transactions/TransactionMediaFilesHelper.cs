@@ -96,7 +96,7 @@ namespace Core.Helpers.Transactions
 
                     // The chain-of-custody entry needs medium.Id, which exists only after the save
                     // above.
-                    await mediaCocHelper.AddCoC(medium.MediaType, transactionId, medium.Id, userId, medium.MediaFolderId, ActivityType.Added);
+                    await mediaCocHelper.AddCoC(medium.MediaType, transactionId, medium.Id, userId, medium.MediaFolderId, ActivityType.Create);
                 }
             }
         }

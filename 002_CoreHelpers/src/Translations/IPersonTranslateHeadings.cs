@@ -1,6 +1,5 @@
 using Core.Db;
 using Core.Db.Models;
-using Core.Db.SharingOrgs;
 
 namespace Core.Helpers.Translations
 {

@@ -17,7 +17,6 @@ using Core.Helpers.General;
 using Core.Helpers.GeneralViewModels;
 using Core.Helpers.Querying.ES.ESQueryTypes;
 using Core.Helpers.Querying.ES.ESQueryTypes.CustomFieldTypes;
-using Core.Helpers.Querying.ES.ESQueryTypes.SourceFilterTypes;
 using Core.Helpers.Querying.ES.ESQueryTypes.StaticFieldTypes;
 using Core.Helpers.Querying.NestedFilters;
 using Elasticsearch.Net;

@@ -23,7 +23,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
-using static Core.Helpers.StringConstants;
+using static Core.Helpers.Querying.StringConstants;
 
 namespace Core.Helpers.Querying.ES
 {
@@ -289,7 +289,7 @@ namespace Core.Helpers.Querying.ES
             var paramList = new List<List<QueryContainer>>();
             // Checkbox form ids are resolved once for all search strings, then reused for each
             // string's form-field query.
-            var checkBoxFormIds = await GetSearchCheckBoxFormIds(searchStrings, orgId, ModelType.Item, db);
+            var checkBoxFormIds = await GetSearchCheckBoxFormIds(searchStrings, orgId, ModelType.Items, db);
             // Each search string is lowercased to match the lowercase LC fields. Each string gets
             // its own list of per-field queries, which is passed to the base global search.
             foreach (var searchString in searchStrings.Select(x => x.ToLower()))
@@ -340,7 +340,7 @@ namespace Core.Helpers.Querying.ES
                     searchString));
                 lst.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.RecoveredByLC),
                     searchString));
-                lst.Add(await GetFormFieldsForGlobalSearch(db, orgId, searchString, ModelType.Item, checkBoxFormIds));
+                lst.Add(await GetFormFieldsForGlobalSearch(db, orgId, searchString, ModelType.Items, checkBoxFormIds));
                 lst.Add(SetTagQueryForGlobalSearch(searchString));
                 lst.Add(SetBarcodeQueryForGlobalSearch(searchString));
                 paramList.Add(lst);

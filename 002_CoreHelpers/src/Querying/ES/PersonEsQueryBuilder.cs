@@ -115,7 +115,7 @@ namespace Core.Helpers.Querying.ES
             List<List<QueryContainer>> paramList = new List<List<QueryContainer>>();
             // Checkbox form ids are fetched once for all search strings and reused for every
             // string's form field query.
-            var checkBoxFormIds = await GetSearchCheckBoxFormIds(searchStrings, orgId, ModelType.User, db);
+            var checkBoxFormIds = await GetSearchCheckBoxFormIds(searchStrings, orgId, ModelType.Users, db);
 
             // Search strings are lowercased to match the lowercase LC fields.
             foreach (var searchString in searchStrings.Select(x => x.ToLower()))
@@ -135,7 +135,7 @@ namespace Core.Helpers.Querying.ES
                     SetQueryForGlobalSearch(_propUtils.GetPropertyName<PersonViewModelES>(x => x.Race), searchString),
                     SetQueryForGlobalSearch(_propUtils.GetPropertyName<PersonViewModelES>(x => x.Gender), searchString),
 
-                    await GetFormFieldsForGlobalSearch(db, orgId, searchString, ModelType.User, checkBoxFormIds)
+                    await GetFormFieldsForGlobalSearch(db, orgId, searchString, ModelType.Users, checkBoxFormIds)
                 };
 
                 paramList.Add(lst);
@@ -402,6 +402,17 @@ namespace Core.Helpers.Querying.ES
 
             return queryBase;
         }
+
+        /// <summary>
+        /// People carry no barcodes; barcode scans search items only.
+        /// </summary>
+        public override Task<ISearchResponse<ItemViewModelES>> PerformBarcodeGuidSearch<T>(long orgId, long officeId,
+            List<Guid> barcodeGuids, int scanBatchSize) =>
+            throw new NotSupportedException("Barcode search is not supported for people.");
+
+        public override Task<ISearchResponse<ItemViewModelES>> PerformBarcodesSearch<T>(long orgId, long officeId,
+            IEnumerable<string> barcodeList, int scanBatchSize) =>
+            throw new NotSupportedException("Barcode search is not supported for people.");
 
         protected override string NestedProjectionProperty => "People";
         /// <summary>

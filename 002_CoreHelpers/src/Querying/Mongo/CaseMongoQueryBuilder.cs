@@ -71,11 +71,11 @@ namespace Core.Helpers.Querying.Mongo {
             var caseOffenseQueryFields = staticFields.Where(c =>
                 c.SearchCriteria == SearchCriteria.StartsWith || c.SearchCriteria == SearchCriteria.Regex).ToList();
 
-            if (caseOffenseQueryFields.Any(c => c.FieldName == nameof(CaseViewModel.CaseNumberLC))) {
+            if (caseOffenseQueryFields.Any(c => c.FieldName == MongoConstants.CaseNumberLC)) {
                 return "OfficeId_1_CaseNumberLC_1";
-            } else if (caseOffenseQueryFields.Any(c => c.FieldName == nameof(CaseViewModel.OffenseDescriptionLC))) {
+            } else if (caseOffenseQueryFields.Any(c => c.FieldName == MongoConstants.CaseOffenseDescriptionLC)) {
                 return "OfficeId_1_OffenseDescriptionLC_1";
-            } else if (caseOffenseQueryFields.Any(c => c.FieldName == nameof(CaseViewModel.OffenseLocationLC))) {
+            } else if (caseOffenseQueryFields.Any(c => c.FieldName == MongoConstants.CaseOffenseLocationLC)) {
                 return "OfficeId_1_OffenseLocationLC_1";
             } else if (caseOffenseQueryFields.Any(c => c.FieldName == nameof(CaseViewModel.ReviewDateNotes))) {
                 return "OfficeId_1_ReviewDateNotes_1";

@@ -2,7 +2,6 @@ using System.Threading.Tasks;
 using AutoMapper;
 using Core.Db.Models;
 using Core.Helpers.Extensions;
-using Core.Helperers.Extensions;
 using Core.Helpers.FieldsSettings;
 using Core.Helpers.GeneralViewModels;
 using MongoDB.Bson;
@@ -70,7 +69,7 @@ namespace Core.Helpers.Querying.Mongo
 
                 var excludeHiddenFieldsProject = BsonSerializer.Deserialize<BsonDocument>(excludeHiddenFieldsProjectBson);
 
-                itemsAggregation = itemsAggregation.AppendStage(excludeHiddenFieldsProject);
+                itemsAggregation = itemsAggregation.AppendStage<BsonDocument>(excludeHiddenFieldsProject);
             }
 
 
@@ -151,19 +150,19 @@ namespace Core.Helpers.Querying.Mongo
             var sortStr = sort1Str + sort2Str;
             var sortBson = BsonSerializer.Deserialize<BsonDocument>(sortStr);
 
-            var queriedItems = itemsAggregation.AppendStage(projectBson).Unwind("FormData");
+            var queriedItems = itemsAggregation.AppendStage<BsonDocument>(projectBson).Unwind("FormData");
             if (isOrderByCustomField)
             {
-                queriedItems = queriedItems.AppendStage(hasForm1Bson).AppendStage(addCustomField1Bson);
+                queriedItems = queriedItems.AppendStage<BsonDocument>(hasForm1Bson).AppendStage<BsonDocument>(addCustomField1Bson);
             }
             if (isThenOrderByCustomField)
             {
-                queriedItems = queriedItems.AppendStage(hasForm2Bson).AppendStage(addCustomField2Bson);
+                queriedItems = queriedItems.AppendStage<BsonDocument>(hasForm2Bson).AppendStage<BsonDocument>(addCustomField2Bson);
             }
             // The first sort makes $first pick the best FormData entry for each document. Grouping
             // loses order, so the sort runs again before paging. Page 1 with size 20 skips 0 and
             // takes 20.
-            queriedItems = queriedItems.AppendStage(sortBson).AppendStage(groupFieldsBson).AppendStage(sortBson).Skip((model.PageNumber - 1) * model.PageSize).Limit(model.PageSize);
+            queriedItems = queriedItems.AppendStage<BsonDocument>(sortBson).AppendStage<BsonDocument>(groupFieldsBson).AppendStage<BsonDocument>(sortBson).Skip((model.PageNumber - 1) * model.PageSize).Limit(model.PageSize);
             var docs = (await queriedItems.ToListAsync()).Select(x => x["document"].AsBsonDocument).ToList();
             var result = await mapper.AutoMap<BsonDocument, T>(docs);
             return result;

@@ -3,6 +3,7 @@ using System.Linq;
 using Core.Db.Models;
 using Core.Db.Mongo;
 using Core.Helpers.General;
+using Core.Helpers.Extensions;
 using Core.Helpers.GeneralViewModels;
 using Core.Helpers.Querying.ES;
 

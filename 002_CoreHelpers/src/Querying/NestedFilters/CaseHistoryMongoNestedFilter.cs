@@ -5,6 +5,7 @@ using System.Linq.Expressions;
 using Core.Db.Models;
 using Core.Db.Mongo;
 using Core.Helpers.General;
+using Core.Helpers.Extensions;
 using Core.Helpers.GeneralViewModels;
 using Core.Helpers.Querying.Mongo;
 using MongoDB.Bson;

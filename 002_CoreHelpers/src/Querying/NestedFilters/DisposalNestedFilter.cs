@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Core.Db.Models;
 using Core.Helpers.Querying.EF;
+using Core.Helpers.Extensions;
 using Core.Helpers.GeneralViewModels;
 using Core.Helpers.General;
 using Core.Helpers.Helpers;

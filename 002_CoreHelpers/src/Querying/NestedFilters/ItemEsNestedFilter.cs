@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Core.Db.Models;
 using Core.Helpers.Querying.ES;
 using Core.Db.Mongo;
+using Core.Helpers.Extensions;
 using Core.Helpers.GeneralViewModels;
 using Core.Helpers.General;
 

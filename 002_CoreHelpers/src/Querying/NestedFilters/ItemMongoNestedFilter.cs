@@ -5,6 +5,7 @@ using MongoDB.Bson;
 using MongoDB.Driver;
 using Core.Helpers.Querying.Mongo;
 using Core.Db.Mongo;
+using Core.Helpers.Extensions;
 using Core.Helpers.GeneralViewModels;
 using Core.Helpers.General;
 

@@ -106,7 +106,7 @@ namespace Core.Helpers.Querying.ES.V2
         /// match on either field is enough. Office filter is added whenever officeField is set, so
         /// an empty officeIds list matches no documents.
         /// </summary>
-        protected void SetOfficesAndOrg(long orgId, string orgField, List<long> officeIds, string officeField, string secondaryOrgField = null)
+        protected void SetOfficesAndOrg(long orgId, string orgField, List<long> officeIds, string officeField = null, string secondaryOrgField = null)
         {
             var boolQuery = new ElasticQueryContainer();
             if (orgId > 0)
@@ -192,9 +192,9 @@ namespace Core.Helpers.Querying.ES.V2
             // filtered by the and-groups alone.
             var minShouldMatchCount = orQueries.Any() ? 1 : 0;
 
-            var request = new SearchRequest(NestIndices.From<TViewModel>())
+            var request = new SearchRequest(NestIndices.Index<TViewModel>())
             {
-                Source = new SourceFilter { Excludes = GetFieldsToExcludeFromSource() },
+                Source = new Nest.SourceFilter { Excludes = GetFieldsToExcludeFromSource() },
                 Query = new QueryContainer(
                     new BoolQuery
                     {
@@ -358,7 +358,7 @@ namespace Core.Helpers.Querying.ES.V2
             var andQueries = this.queryContainerHolder.AndQueries.Select(x => GetQueries(x)).ToList();
             var minShouldMatchCount = orQueries.Any() ? 1 : 0;
 
-            var request = new CountRequest(NestIndices.From<TViewModel>())
+            var request = new CountRequest(NestIndices.Index<TViewModel>())
             {
                 Query = new QueryContainer(
                     new BoolQuery

@@ -29,5 +29,34 @@ namespace Core.Helpers.Querying.ES.V2
         {
             this.mapper = mapper;
         }
+
+        /// <summary>
+        /// Restricts results to the organization and offices before the user filters run; notes
+        /// have no hidden fields.
+        /// </summary>
+        public override async Task<Tuple<List<NoteViewModel>, long>> PerformSearchAsync(SearchViewModelV2 model, long orgId)
+        {
+            SetOfficesAndOrg(orgId, "OrganizationId", model.OfficeIds, "OfficeId");
+            var response = await PerformSearchAsync(model, null);
+            var docs = await mapper.AutoMap<NoteViewModelES, NoteViewModel>(response.Documents.ToList());
+            return Tuple.Create(docs, response.Total);
+        }
+
+        public override async Task<double> PerformESCalculation(SearchViewModelV2 model, long orgId)
+        {
+            SetOfficesAndOrg(orgId, "OrganizationId", model.OfficeIds, "OfficeId");
+            return Convert.ToDouble(await PerformESCalculation(model));
+        }
+
+        /// <summary>
+        /// Returns the scroll id with the batch so the caller can fetch the next one.
+        /// </summary>
+        public override async Task<Tuple<List<NoteViewModel>, long, string>> PerformSearchScroll(SearchViewModelV2 model, long orgId)
+        {
+            SetOfficesAndOrg(orgId, "OrganizationId", model.OfficeIds, "OfficeId");
+            var response = await PerformSearchScroll(model);
+            var docs = await mapper.AutoMapDoNotCondense<NoteViewModelES, NoteViewModel>(response.Documents.ToList());
+            return Tuple.Create(docs, response.Total, response.ScrollId);
+        }
     }
 }

@@ -53,7 +53,7 @@ namespace Core.Helpers.Querying.ES.V2
             // Hidden fields are looked up per organisation for people records and passed into the
             // search, so fields the organisation has hidden are left out.
             var hiddenFields = organizationFieldsSettingsHelper
-                .GetHiddenFields(Db.Models.FieldEntityType.People, orgId);
+                .GetHiddenFields(Db.Models.FieldEntityType.Person, orgId);
 
             // Each timing log covers one stage only, because the stopwatch is restarted after
             // every log line.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Core.Db.ElasticSearch;
 using Core.Db.Mongo;
 using Core.Helpers.General;
 using Core.Helpers.GeneralViewModels;

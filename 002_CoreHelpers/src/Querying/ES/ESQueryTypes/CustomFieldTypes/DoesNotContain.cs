@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Core.Db.ElasticSearch;
 using Core.Db.Mongo;
 using Core.Helpers.GeneralViewModels;
 using Nest;

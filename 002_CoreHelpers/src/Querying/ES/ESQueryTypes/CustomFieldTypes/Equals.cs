@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Core.Db.ElasticSearch;
 using Core.Db.Mongo;
 using Core.Helpers.GeneralViewModels;
 using Nest;

@@ -1,3 +1,4 @@
+using Core.Db.ElasticSearch;
 using Core.Helpers.GeneralViewModels;
 using Nest;
 using System;

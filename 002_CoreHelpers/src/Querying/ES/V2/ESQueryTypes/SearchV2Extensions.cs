@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Core.Helpers.Querying.ES.V2.EsQueryTypes
+namespace Core.Helpers.Querying.ES.V2.ESQueryTypes
 {
     public static class SearchV2Extensions
     {

@@ -1,9 +1,10 @@
+using Core.Db.ElasticSearch;
 using Core.Helpers.Querying.ES.V2.ESQueryTypes.StaticFieldTypes;
 using Core.Helpers.GeneralViewModels;
 using System.Diagnostics.CodeAnalysis;
 using Nest;
 
-namespace Core.Helpers.Querying.ES.V2.EsQueryTypes.StaticFieldTypes
+namespace Core.Helpers.Querying.ES.V2.ESQueryTypes.StaticFieldTypes
 {
     /// <summary>
     /// Matches a name by sound against a companion field. That field is named after the static

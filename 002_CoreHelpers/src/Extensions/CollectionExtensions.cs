@@ -1,0 +1,54 @@
+using System.Linq.Expressions;
+using Microsoft.EntityFrameworkCore;
+
+namespace Core.Helpers.Extensions
+{
+    public static class CollectionExtensions
+    {
+        /// <summary>
+        /// Cuts the list into consecutive chunks of at most size elements, in order.
+        /// </summary>
+        public static IEnumerable<List<T>> Split<T>(this List<T> source, int size)
+        {
+            for (var i = 0; i < source.Count; i += size)
+            {
+                yield return source.GetRange(i, Math.Min(size, source.Count - i));
+            }
+        }
+
+        /// <summary>
+        /// Adds the entity, or, when a row with the same key values exists, copies the entity's
+        /// values onto that row and hands it back through entity. The key expression selects the
+        /// properties to match on, e.g. x => new { x.EntityId, x.Value }.
+        /// </summary>
+        public static void AddOrUpdate<T>(this DbSet<T> set, ref T entity, Expression<Func<T, object>> key) where T : class
+        {
+            var body = key.Body is UnaryExpression unary ? unary.Operand : key.Body;
+            var members = body is NewExpression newExpression
+                ? newExpression.Arguments.Cast<MemberExpression>().Select(m => m.Member.Name)
+                : new[] { ((MemberExpression)body).Member.Name };
+            var parameter = Expression.Parameter(typeof(T), "x");
+            Expression match = null;
+            foreach (var name in members)
+            {
+                var value = typeof(T).GetProperty(name).GetValue(entity);
+                var property = Expression.Property(parameter, name);
+                var equal = Expression.Equal(property, Expression.Constant(value, property.Type));
+                match = match == null ? equal : Expression.AndAlso(match, equal);
+            }
+            var existing = set.FirstOrDefault(Expression.Lambda<Func<T, bool>>(match, parameter));
+            if (existing == null)
+            {
+                set.Add(entity);
+                return;
+            }
+            var entry = set.Entry(existing);
+            var keyNames = entry.Metadata.FindPrimaryKey().Properties.Select(p => p.Name).ToHashSet();
+            foreach (var property in entry.Properties.Where(p => !keyNames.Contains(p.Metadata.Name)))
+            {
+                property.CurrentValue = typeof(T).GetProperty(property.Metadata.Name)?.GetValue(entity) ?? property.CurrentValue;
+            }
+            entity = existing;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Core.Helpers.General;
+
+/// <summary>
+/// Resolves services from the host's service provider; the host hands it in.
+/// </summary>
+public interface IDependencyInjectionFactory
+{
+    T GetService<T>();
+}

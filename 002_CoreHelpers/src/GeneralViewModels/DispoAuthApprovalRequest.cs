@@ -1,0 +1,8 @@
+namespace Core.Helpers.GeneralViewModels;
+
+/// <summary>
+/// A request to approve or reject a disposal authorization note task.
+/// </summary>
+public class DispoAuthApprovalRequest
+{
+}

@@ -1,0 +1,17 @@
+namespace Core.Helpers.GeneralViewModels;
+
+/// <summary>
+/// Paging values for a task list page.
+/// </summary>
+public class TaskPaginationInfo
+{
+}
+
+/// <summary>
+/// A page of tasks with its paging values.
+/// </summary>
+public class TaskListAndPaginationInfo(TaskPaginationInfo paginationInfo, List<TaskViewModel> tasks)
+{
+    public TaskPaginationInfo PaginationInfo { get; } = paginationInfo;
+    public List<TaskViewModel> Tasks { get; } = tasks;
+}

@@ -1,0 +1,9 @@
+namespace Core.Helpers.LanguageTemplate;
+
+/// <summary>
+/// The language template that applies to a user in an organization.
+/// </summary>
+public interface ILanguageTemplateHelper
+{
+    Task<long> CurrentLanguageTemplateId(long? userId, long orgId);
+}

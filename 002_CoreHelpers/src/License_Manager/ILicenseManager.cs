@@ -1,0 +1,10 @@
+namespace Core.Helpers.License_Manager
+{
+    /// <summary>
+    /// Upkeep of the licence seats that users hold.
+    /// </summary>
+    public interface ILicenseManager
+    {
+        Task CleanExpiredLicenses(long orgId);
+    }
+}

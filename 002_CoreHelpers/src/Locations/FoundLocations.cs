@@ -1,0 +1,11 @@
+namespace Core.Helpers.Locations
+{
+    /// <summary>
+    /// Typeahead results and whether they were found by barcode.
+    /// </summary>
+    public class FoundLocations
+    {
+        public IEnumerable<LocationTypeAdheadViewModel> Locations { get; set; }
+        public bool IsFoundByBarcode { get; set; }
+    }
+}
