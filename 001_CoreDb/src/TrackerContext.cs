@@ -787,6 +787,8 @@ namespace Core.Db
 
             modelBuilder.Entity<LocationHierarchy>().HasNoKey();
 
+            modelBuilder.Entity<Location>().HasMany(x => x.Hierarchies).WithOne().HasForeignKey(h => h.Id);
+
             modelBuilder.Entity<LocationAndSublocationsGuidBarcode>().HasNoKey();
 
             modelBuilder.Entity<DiscrepancyReportSummary>().HasOne(x => x.Location).WithMany(x => x.DiscrepancyReportSummaries);

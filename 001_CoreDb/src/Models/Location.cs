@@ -41,6 +41,11 @@ public class Location
 
     public ICollection<GroupLocation> GroupLocations { get; set; } = new List<GroupLocation>();
 
+    /// <summary>
+    /// The location's rows of LocationHierarchyView (same Id), which carry its lineage.
+    /// </summary>
+    public ICollection<Hierarchy> Hierarchies { get; set; }
+
     //The Id of the immediate parent Location.
     public long? ParentId { get; set; }
     public Location Parent { get; set; }
