@@ -14,5 +14,10 @@ namespace Core.Helpers.Helpers
         Task<List<long>> GetItemsStatusIdsList(IEnumerable<long> itemIds, long orgId);
         Task<List<BsonDocument>> GetItemsInLocations(List<long> allLocationsMoved, long officeId);
         Task AddItemHistoryForMultipleBsonItems(List<BsonDocument> mongoItems, long userId, HistoryType historyType, long orgId);
+        /// <summary>
+        /// Sets the items' disposition authorization status to Pending Approval; returns null, or an
+        /// error naming the ids not found, in which case nothing is changed.
+        /// </summary>
+        Task<string> SetPendingDispoAuthApproval(List<long> itemIds, long orgId);
     }
 }
