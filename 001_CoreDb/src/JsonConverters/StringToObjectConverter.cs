@@ -55,6 +55,7 @@ public class StringToObjectConverter : JsonConverter<object?>
                         object bsonObject = JsonSerializer.Deserialize<object>(ref reader, options);
                         l_list.Add(bsonObject.ToString());
                     }
+                    if (reader.TokenType == JsonTokenType.StartArray) reader.Skip();
                 }
                 return l_list;
 
