@@ -51,5 +51,9 @@ namespace Core.Db.Models
         public string? DateTimeFormat { get; set; }
         public bool UseDateFormatOnly { get; set; }
         public bool DateTimeOverwriteUsers { get; set; }
+        /// <summary>
+        /// The office that barcode scans made here are matched against: the office itself.
+        /// </summary>
+        public long BarcodeEndpoint => Id;
     }
 }

@@ -8,5 +8,9 @@ namespace Core.Db.Mongo
         public long Id { get; set; }
         public string Description { get; set; }
         public long SequentialOrgId { get; set; }
+        /// <summary>
+        /// Dotted form ("5.2"); references written before it was added have none.
+        /// </summary>
+        public string SequentialCaseId { get; set; }
     }
 }

@@ -162,12 +162,16 @@ namespace Core.Db.Mongo
         public int TasksAmount { get; set; }
         public long HistoriesAmount { get; set; }
         public string Version { get; set; }
+        /// <summary>
+        /// A locked item takes no new child entries.
+        /// </summary>
+        public bool Locked { get; set; }
 
         /// <summary>
-        /// Copies only the id, description and SequentialOrgId for use in a parent's ChildItems
-        /// list.
+        /// Copies only the id, description, SequentialOrgId and SequentialCaseId for use in a
+        /// parent's ChildItems list.
         /// </summary>
-        public ChildItemViewModel AsReference() => new ChildItemViewModel() { Id = this.Id, Description = this.Description, SequentialOrgId = this.SequentialOrgId };
+        public ChildItemViewModel AsReference() => new ChildItemViewModel() { Id = this.Id, Description = this.Description, SequentialOrgId = this.SequentialOrgId, SequentialCaseId = this.SequentialCaseId };
 
         public long? CheckoutReasonId { get; set; }
         public long? CheckoutTakenById { get; set; }
@@ -216,6 +220,20 @@ namespace Core.Db.Mongo
         public string DisposalNotes { get; set; }
 
         public string Witness { get; set; }
+
+        /// <summary>
+        /// The description cut to 21 characters (18 plus "..."), as in the mini item lists.
+        /// </summary>
+        public string ShortDescription => Description != null && Description.Length > 21 ? Description.Substring(0, 18) + "..." : Description;
+
+        public string FullDescriptionWithSequentialOrgId() => $"{Description} - orgNumber {SequentialOrgId}";
+
+        /// <summary>
+        /// Asks to confirm a scan of a checked-out item; the caller fills in _ITEM_ and _CONTAINER_
+        /// (a restricted item is not named).
+        /// </summary>
+        public string GenerateConfirmationMessage() => $"{(IsForbidden ? "This item" : "_ITEM_")} is checked out from _CONTAINER_. Do you want to continue?";
+
         /// <summary>
         /// Not stored, and the name begins with a lower-case letter, so JSON output uses that
         /// casing unless a naming policy changes it.
