@@ -365,9 +365,9 @@ public class DiscReportMethods : IDiscReportMethods
 
         // Only the LocationId of each matching item is projected, so the per-report count below
         // can test container results without loading whole item documents.
-        List<long> itemLocationIds = await _mongoItems.Find(auditLocInOrgFilter)
-            .Project(x => x.GetValue("LocationId").AsInt64)
-            .ToListAsync();
+        List<long> itemLocationIds = (await _mongoItems.Find(auditLocInOrgFilter)
+            .Project(x => x["LocationId"])
+            .ToListAsync()).Select(x => x.AsInt64).ToList();
 
         foreach (var discrepancy in model)
         {

@@ -46,10 +46,10 @@ namespace Core.Helpers.Inventory
             long countAfterTakingSubset)
         {
             // grab item ids to shuffle
-            var itemIds = await _mongoItems
+            var itemIds = (await _mongoItems
                 .Find(queryFilter)
-                .Project(x => x.GetValue("_id").AsInt64)
-                .ToListAsync();
+                .Project(x => x["_id"])
+                .ToListAsync()).Select(x => x.AsInt64).ToList();
 
             #nullable enable
             // Every matching id is loaded into memory and shuffled in place before taking the

@@ -1,0 +1,94 @@
+using AutoMapper;
+using Core.Db.Models;
+using Core.Db.Mongo;
+using Core.Helpers.Automapper;
+using Core.Helpers.General;
+using Core.Helpers.GeneralViewModels;
+using Microsoft.Data.Sqlite;
+using Microsoft.Extensions.Logging.Abstractions;
+using MongoDB.Bson;
+using Stubs.Mongo;
+using Xunit;
+
+namespace Backend.Tests;
+
+public class AutomapperTests
+{
+    [Fact]
+    public void EntityTaskConverter_HidesMessageNotesAndLoginsOutsideTheDetailedView()
+    {
+        // AutoMapper 10.1.1 on .NET 10 throws while flattening Tsk.User by name; exact names avoid that.
+        var mapper = new MapperConfiguration(cfg =>
+        {
+            cfg.SourceMemberNamingConvention = cfg.DestinationMemberNamingConvention = new ExactMatchNamingConvention();
+            cfg.CreateMap<Tsk, EntityTaskViewModel>().ConvertUsing(new EntityTaskViewModelConverter());
+        }).CreateMapper();
+        var task = new Tsk
+        {
+            Id = 9, Title = "Review", Message = "Details",
+            AssignedUsers = new List<TskUser> { new() { User = new User { Id = 3, FirstName = "Ann", LastName = "Lee", UserName = "alee" } } },
+            UserGroups = new List<UserGroupTsk> { new() { UserGroup = new UserGroup { Id = 4, Name = "Clerks" } } },
+            TaskAttachments = new List<TaskAttachment> { new() { EntityId = 7, EntityType = TaskAttachmentType.Item } },
+            TaskTemplate = new TaskTemplate { TaskSubTypeId = 2, TaskType = new TaskType { Id = 5, Name = "Disposal" } }
+        };
+        task.Notes.Add(new NoteTask());
+        EntityTaskViewModel Map(bool detailed) => mapper.Map<EntityTaskViewModel>(task, o => o.Items[EntityTaskViewModelConverter.DetailedView] = detailed);
+
+        var full = Map(true);
+        Assert.Equal(("Details", "Ann Lee (alee)", 1), (full.Message, full.AssignedUsers.Single().Text, full.Notes.Count));
+        Assert.Equal(("Clerks", 7L, TaskAttachmentType.Item), (full.UserGroups.Single().Text, full.Entities.Single().EntityId, full.Entities.Single().EntityType));
+        Assert.Equal((0L, 5L, "Disposal", 2L, ""), (full.TaskTemplateId, full.TaskTypeId, full.TaskType, full.TaskSubTypeId, full.TaskSubType));
+        var brief = Map(false);
+        Assert.Equal(("", "Ann Lee", null), (brief.Message, brief.AssignedUsers.Single().Text, brief.Notes));
+    }
+
+    [Fact]
+    public void ItemHistoryConverter_MapsTheItemThenSetsTheHistoryFields()
+    {
+        IMapper mapper = null;
+        mapper = new MapperConfiguration(cfg =>
+        {
+            cfg.CreateMap<ItemHistory, ItemHistoryViewModel>();
+            cfg.CreateMap<ItemHistoryMongo, ItemHistoryViewModel>().ConvertUsing<ItemHistoryMongoToItemHistoryViewModelConverter>();
+        }).CreateMapper(_ => new ItemHistoryMongoToItemHistoryViewModelConverter(mapper));
+        var at = new DateTime(2026, 2, 3, 4, 5, 6, DateTimeKind.Utc);
+        var history = new ItemHistoryMongo
+        {
+            HistoryId = ObjectId.GenerateNewId(), TimeStamp = at, HistoryUserId = 2, HistoryUserName = "Ann Lee",
+            HistoryType = HistoryType.Update, SeqOrgItemHistoryId = 11, Item = new ItemHistory { Id = 5, Description = "Knife" }
+        };
+
+        var vm = mapper.Map<ItemHistoryViewModel>(history);
+
+        Assert.Equal((5L, "Knife"), (vm.Id, vm.Description));
+        Assert.Equal((history.HistoryId, 2L, "Ann Lee", HistoryType.Update, 11L), (vm.HistoryId, vm.HistoryUserId, vm.HistoryUserName, vm.HistoryType, vm.SeqOrgItemHistoryId));
+        Assert.Equal(at, vm.TimeStamp.Value.UtcDateTime);
+    }
+
+    [Fact]
+    public void ItemCaseConverter_ReadsCaseFieldsByNameAndSkipsUnreadableFormData()
+    {
+        using var connection = new SqliteConnection("DataSource=:memory:");
+        connection.Open();
+        var dbFactory = SqliteTrackerContext.Factory(connection);
+        var json = new JsonConverter(dbFactory);
+        var forms = new FormListConverter(null, new DataCache(dbFactory, new InMemoryMongoFactory(), json, new SingleServerMemoryCacheStrategy(), NullLogger<DataCache>.Instance));
+        // Called directly: AutoMapper 10.1.1 on .NET 10 cannot register any map from BsonDocument.
+        var converter = new ItemCaseViewModelListConverter(dbFactory, new MapperConfiguration(_ => { }).CreateMapper(), new PropUtils(), forms);
+        var created = new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc);
+        var doc = new BsonDocument
+        {
+            { "_id", 8L }, { "CaseNumber", "C-8" }, { "CaseOfficerIds", new BsonArray { 3L } }, { "CreatedDate", created },
+            { "OffenseDate", BsonNull.Value }, { "ReviewDateNotes", BsonNull.Value }, { "FormDataAmount", 2 }, { "FormData", new BsonArray
+            {
+                new BsonDocument { { "Data", "{}" }, { "FormId", 1L } }, new BsonDocument { { "Data", new BsonDocument() }, { "FormId", 99L } }
+            } }
+        };
+
+        var vm = converter.Convert(doc, null, null);
+
+        Assert.Equal((8L, "C-8", created, 2), (vm.Id, vm.CaseNumber, vm.CreatedDate, vm.FormDataAmount));
+        Assert.Equal(new long[] { 3 }, vm.CaseOfficerIds);
+        Assert.Equal((null, "", 0, 0), (vm.OffenseDate, vm.ReviewDateNotes, vm.Tags.Count, vm.FormDataParsed.Count));
+    }
+}
