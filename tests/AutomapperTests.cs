@@ -17,10 +17,9 @@ public class AutomapperTests
     [Fact]
     public void EntityTaskConverter_HidesMessageNotesAndLoginsOutsideTheDetailedView()
     {
-        // AutoMapper 10.1.1 on .NET 10 throws while flattening Tsk.User by name; exact names avoid that.
         var mapper = new MapperConfiguration(cfg =>
         {
-            cfg.SourceMemberNamingConvention = cfg.DestinationMemberNamingConvention = new ExactMatchNamingConvention();
+            cfg.ShouldMapMethod = _ => false;
             cfg.CreateMap<Tsk, EntityTaskViewModel>().ConvertUsing(new EntityTaskViewModelConverter());
         }).CreateMapper();
         var task = new Tsk
@@ -73,8 +72,14 @@ public class AutomapperTests
         var dbFactory = SqliteTrackerContext.Factory(connection);
         var json = new JsonConverter(dbFactory);
         var forms = new FormListConverter(null, new DataCache(dbFactory, new InMemoryMongoFactory(), json, new SingleServerMemoryCacheStrategy(), NullLogger<DataCache>.Instance));
-        // Called directly: AutoMapper 10.1.1 on .NET 10 cannot register any map from BsonDocument.
-        var converter = new ItemCaseViewModelListConverter(dbFactory, new MapperConfiguration(_ => { }).CreateMapper(), new PropUtils(), forms);
+        // Registered as the host does; AutoMapper 10.1.1 on .NET 10 needs method mapping off to take
+        // a map from BsonDocument.
+        IMapper mapper = null;
+        mapper = new MapperConfiguration(cfg =>
+        {
+            cfg.ShouldMapMethod = _ => false;
+            cfg.CreateMap<BsonDocument, ItemCaseViewModelList>().ConvertUsing<ItemCaseViewModelListConverter>();
+        }).CreateMapper(_ => new ItemCaseViewModelListConverter(dbFactory, mapper, new PropUtils(), forms));
         var created = new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc);
         var doc = new BsonDocument
         {
@@ -85,7 +90,7 @@ public class AutomapperTests
             } }
         };
 
-        var vm = converter.Convert(doc, null, null);
+        var vm = mapper.Map<ItemCaseViewModelList>(doc);
 
         Assert.Equal((8L, "C-8", created, 2), (vm.Id, vm.CaseNumber, vm.CreatedDate, vm.FormDataAmount));
         Assert.Equal(new long[] { 3 }, vm.CaseOfficerIds);
