@@ -11,21 +11,15 @@ using Xunit;
 
 namespace Backend.Tests;
 
-public class InventoryTests : IDisposable
+public class InventoryTests : SqliteTests
 {
-    private readonly SqliteConnection connection = new("DataSource=:memory:");
-    private readonly Func<TrackerContext> dbFactory;
     private readonly InMemoryMongoFactory mongo = new();
     private readonly DiscReportMethods reports;
 
     public InventoryTests()
     {
-        connection.Open();
-        dbFactory = SqliteTrackerContext.Factory(connection);
         reports = new DiscReportMethods(dbFactory, null, mongo, null);
     }
-
-    public void Dispose() => connection.Dispose();
 
     private static BsonDocument Item(long id, long creatingOrg, long custodyOrg, long locationId) =>
         new() { { "_id", id }, { "CreatingOrgId", creatingOrg }, { "CustodyOrgId", custodyOrg }, { "LocationId", locationId } };

@@ -14,19 +14,8 @@ using Xunit;
 
 namespace Backend.Tests;
 
-public class SharedLayerTests : IDisposable
+public class SharedLayerTests : SqliteTests
 {
-    private readonly SqliteConnection connection = new("DataSource=:memory:");
-    private readonly Func<TrackerContext> dbFactory;
-
-    public SharedLayerTests()
-    {
-        connection.Open();
-        dbFactory = SqliteTrackerContext.Factory(connection);
-    }
-
-    public void Dispose() => connection.Dispose();
-
     private DataCache NewDataCache(InMemoryMongoFactory mongo = null) =>
         new(dbFactory, mongo ?? new InMemoryMongoFactory(), new JsonConverter(dbFactory), new SingleServerMemoryCacheStrategy(), NullLogger<DataCache>.Instance);
 

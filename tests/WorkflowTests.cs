@@ -7,19 +7,8 @@ using Xunit;
 
 namespace Backend.Tests;
 
-public class WorkflowTests : IDisposable
+public class WorkflowTests : SqliteTests
 {
-    private readonly SqliteConnection connection = new("DataSource=:memory:");
-    private readonly Func<TrackerContext> dbFactory;
-
-    public WorkflowTests()
-    {
-        connection.Open();
-        dbFactory = SqliteTrackerContext.Factory(connection);
-    }
-
-    public void Dispose() => connection.Dispose();
-
     private const string Fields3 = """{"fields":[{"type":"date","displayName":"Due Date"},{"type":"SelectList","displayName":"Colour","options":[{"value":"r","text":"Red"}]},{"type":"signature","displayName":"Sign"}]}""";
 
     /// <summary>Org with an office and an item form "Intake"; org2 shares "Interview" and owns an office.</summary>

@@ -502,18 +502,6 @@ namespace Stubs.Elasticsearch
             }
             bool scroll = q["scroll"] != null;
             int from = Int(body["from"] ?? Param(q, "from"), 0), size = Int(body["size"] ?? Param(q, "size"), 10);
-            if (from < 0 || size < 0)
-            {
-                throw new EsError(400, "action_request_validation_exception", $"Validation Failed: 1: [{(from < 0 ? "from" : "size")}] parameter cannot be negative;");
-            }
-            if (scroll && from > 0)
-            {
-                throw new EsError(400, "action_request_validation_exception", "Validation Failed: 1: using [from] is not allowed in a scroll context;");
-            }
-            if (!scroll && from + size > 10000)
-            {
-                throw Bad($"Result window is too large, from + size must be less than or equal to: [10000] but was [{from + size}].");
-            }
             var hits = Sort(Matching(expr, body["query"]), body["sort"]);
             var docs = hits.Skip(from).Select(h => HitJson(h, body["_source"])).ToList();
             var r = Response(docs.Take(size), hits.Count, scroll ? JsonValue.Create(true) : body["track_total_hits"]);

@@ -302,7 +302,7 @@ namespace Stubs.Mongo
                 }
                 if (!replace)
                 {
-                    Q.ApplyUpdate(after, update, false);
+                    Q.ApplyUpdate(after, update);
                 }
                 if (Q.Compare(after.GetValue("_id", null), before["_id"]) != 0)
                 {
@@ -327,7 +327,7 @@ namespace Stubs.Mongo
                 }
                 if (!replace)
                 {
-                    Q.ApplyUpdate(created, update, true);
+                    Q.ApplyUpdate(created, update);
                 }
                 Insert(created);
                 outcome.UpsertedId = created["_id"];

@@ -233,7 +233,6 @@ namespace Stubs.Mongo
             "$lte" => AnyCompares(leaves, op.Value, c => c <= 0),
             "$in" => op.Value.AsBsonArray.Any(v => AnyEquals(leaves, v)),
             "$nin" => !op.Value.AsBsonArray.Any(v => AnyEquals(leaves, v)),
-            "$all" => op.Value.AsBsonArray.Count > 0 && op.Value.AsBsonArray.All(v => AnyEquals(leaves, v)),
             "$exists" => leaves.Any(l => l != null) == op.Value.ToBoolean(),
             "$size" => leaves.Any(l => l is BsonArray a && a.Count == op.Value.ToInt32()),
             "$options" => true,
@@ -295,7 +294,7 @@ namespace Stubs.Mongo
 
         // ---- updates ----
 
-        public static void ApplyUpdate(BsonDocument doc, BsonDocument update, bool inserting)
+        public static void ApplyUpdate(BsonDocument doc, BsonDocument update)
         {
             foreach (var op in update)
             {
@@ -306,12 +305,6 @@ namespace Stubs.Mongo
                     {
                         case "$set":
                             Set(doc, field.Name, value.DeepClone());
-                            break;
-                        case "$setOnInsert":
-                            if (inserting)
-                            {
-                                Set(doc, field.Name, value.DeepClone());
-                            }
                             break;
                         case "$unset":
                             Unset(doc, field.Name);
@@ -339,9 +332,6 @@ namespace Stubs.Mongo
                         case "$pull":
                             RemoveWhere(ArrayAt(doc, field.Name, false), x => value is BsonDocument condition
                                 ? ElementMatches(x, condition) : AnyEquals(new List<BsonValue> { x }, value));
-                            break;
-                        case "$pullAll":
-                            RemoveWhere(ArrayAt(doc, field.Name, false), x => value.AsBsonArray.Any(v => Compare(x, v) == 0));
                             break;
                         default:
                             throw Unsupported("the update operator " + op.Name);

@@ -7,8 +7,6 @@ namespace Core.Db.Models
     {
         public long Id { get; set; }
         public string Event { get; set; }
-        public int EventId { get; set; }
-        public long? OrganizationId { get; set; }
         public string Description { get; set; }
         public DateTimeOffset Date { get; set; }
         public string Origin { get; set; }

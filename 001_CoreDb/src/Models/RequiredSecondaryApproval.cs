@@ -1,5 +1,3 @@
-using System.ComponentModel.DataAnnotations.Schema;
-
 namespace Core.Db.Models
 {
     /// <summary>
@@ -9,10 +7,6 @@ namespace Core.Db.Models
     {
         public long Id { get; set; }
         public long CategoryId { get; set; }
-        [ForeignKey(nameof(CategoryId))]
-        public Category Category { get; set; }
         public long OrganizationId { get; set; }
-        [ForeignKey(nameof(OrganizationId))]
-        public Organization Organization { get; set; }
     }
 }

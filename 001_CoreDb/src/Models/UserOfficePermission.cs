@@ -9,13 +9,9 @@ namespace Core.Db.Models
     {
         public long Id { get; set; }
         public long UserId { get; set; }
-        [ForeignKey("UserId")]
-        public User User { get; set; }
         public long OfficeId { get; set; }
         [ForeignKey("OfficeId")]
         public Office Office { get; set; }
         public long GroupId { get; set; }
-        [ForeignKey("GroupId")]
-        public Group Group { get; set; }
     }
 }

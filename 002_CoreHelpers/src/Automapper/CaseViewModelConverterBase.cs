@@ -28,9 +28,7 @@ namespace Core.Helpers.Automapper
 
         public void Convert(BsonDocument source, CaseViewModelList destination)
         {
-            var tags = _propUtils.GetPropertyName<CaseViewModel>(c => c.Tags);
-            var formData = _propUtils.GetPropertyName<CaseViewModel>(c => c.FormData);
-            foreach (var property in typeof(CaseViewModel).GetProperties().Where(p => p.CanWrite && p.Name != tags && p.Name != formData))
+            foreach (var property in typeof(CaseViewModel).GetProperties().Where(p => p.CanWrite && p.Name != nameof(CaseViewModel.Tags) && p.Name != nameof(CaseViewModel.FormData)))
             {
                 var name = property.Name == nameof(CaseViewModel.Id) ? "_id" : property.Name;
                 // A missing field and a stored null both leave the property as it is.

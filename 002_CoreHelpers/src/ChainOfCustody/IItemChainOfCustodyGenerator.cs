@@ -1,5 +1,3 @@
-using Core.Db.Models;
-
 namespace Core.Helpers.ChainOfCustody
 {
     /// <summary>
@@ -7,9 +5,5 @@ namespace Core.Helpers.ChainOfCustody
     /// </summary>
     public interface IItemChainOfCustodyGenerator
     {
-        IQueryable<ChainOfCustodyViewModel> GetChainOfCustody(long itemId);
-        IEnumerable<ChainOfCustodyViewModel> GetLatestChainOfCustody(long itemId);
-        Task<List<ChainOfCustodyViewModel>> GetChainOfCustodyFull(long itemId, long selectedOrganizationId, long userIdForFormatting, long? languageTemplateId);
-        Task<ChainOfCustodyViewModel> GetLatestChainOfCustodyFull(long itemId, long selectedOrganizationId, long userIdForFormatting, long? languageTemplateId);
     }
 }

@@ -42,11 +42,9 @@ namespace Core.Helpers.Extensions
                 set.Add(entity);
                 return;
             }
-            var entry = set.Entry(existing);
-            var keyNames = entry.Metadata.FindPrimaryKey().Properties.Select(p => p.Name).ToHashSet();
-            foreach (var property in entry.Properties.Where(p => !keyNames.Contains(p.Metadata.Name)))
+            foreach (var property in set.Entry(existing).Properties.Where(p => !p.Metadata.IsPrimaryKey() && !p.Metadata.IsShadowProperty()))
             {
-                property.CurrentValue = typeof(T).GetProperty(property.Metadata.Name)?.GetValue(entity) ?? property.CurrentValue;
+                property.CurrentValue = property.Metadata.PropertyInfo.GetValue(entity);
             }
             entity = existing;
         }

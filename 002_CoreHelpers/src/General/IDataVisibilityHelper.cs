@@ -1,5 +1,3 @@
-using Core.Db.Models;
-
 namespace Core.Helpers.General;
 
 /// <summary>
@@ -7,5 +5,4 @@ namespace Core.Helpers.General;
 /// </summary>
 public interface IDataVisibilityHelper
 {
-    Task<long> GetDatavisibilityId(DataVisibility visibility);
 }

@@ -1,7 +1,3 @@
-using Core.Db.Models;
-using MongoDB.Bson;
-using MongoDB.Driver;
-
 namespace Core.Helpers.Inventory
 {
     /// <summary>
@@ -9,7 +5,5 @@ namespace Core.Helpers.Inventory
     /// </summary>
     public interface IManualInventoryHelper
     {
-        Task<FilterDefinition<BsonDocument>> AdjustFilterToReturnSubsetOfResults(FilterDefinition<BsonDocument> queryFilter, ExportJob exportJob);
-        Task<FilterDefinition<BsonDocument>> AddRandomItemSubsetFilterToQuery(FilterDefinition<BsonDocument> queryFilter, long countAfterTakingSubset);
     }
 }

@@ -5,5 +5,4 @@ namespace Core.Helpers.LanguageTemplate;
 /// </summary>
 public interface ILanguageTemplateHelper
 {
-    Task<long> CurrentLanguageTemplateId(long? userId, long orgId);
 }

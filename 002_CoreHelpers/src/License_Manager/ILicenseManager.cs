@@ -5,6 +5,5 @@ namespace Core.Helpers.License_Manager
     /// </summary>
     public interface ILicenseManager
     {
-        Task CleanExpiredLicenses(long orgId);
     }
 }

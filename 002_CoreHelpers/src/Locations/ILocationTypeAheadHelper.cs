@@ -5,7 +5,5 @@ namespace Core.Helpers.Locations
     /// </summary>
     public interface ILocationTypeAheadHelper
     {
-        Task<FoundLocations> GetOfficeLocations(string search, long officeId, bool containersOnly, bool accessibleOnly, long userId, bool isAdmin, bool isOrgAdmin, long organizationId);
-        Task<long> GetItemCountInLocation(long locationId);
     }
 }
