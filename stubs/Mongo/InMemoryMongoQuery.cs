@@ -239,6 +239,7 @@ namespace Stubs.Mongo
             "$regex" => AnyEquals(leaves, op.Value as BsonRegularExpression ?? new BsonRegularExpression(op.Value.AsString, ops.GetValue("$options", "").AsString)),
             "$not" => !(IsOperatorDocument(op.Value) ? MatchOperators(leaves, op.Value.AsBsonDocument) : AnyEquals(leaves, op.Value)),
             "$elemMatch" => leaves.Any(l => l is BsonArray a && a.Any(element => ElementMatches(element, op.Value.AsBsonDocument))),
+            "$type" => Candidates(leaves).Any(c => c != null && (int)c.BsonType == op.Value.ToInt32()),
             _ => throw Unsupported("the filter operator " + op.Name),
         });
 

@@ -7,5 +7,6 @@ namespace Core.Helpers.Charts
     {
         public string Label { get; set; }
         public long Value { get; set; }
+        public string Color { get; set; }
     }
 }

@@ -5,4 +5,5 @@ namespace Core.Helpers.GeneralViewModels;
 /// </summary>
 public class DispoAuthApprovalRequest
 {
+    public long TaskId { get; set; }
 }

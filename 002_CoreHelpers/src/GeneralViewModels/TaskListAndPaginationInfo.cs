@@ -5,6 +5,10 @@ namespace Core.Helpers.GeneralViewModels;
 /// </summary>
 public class TaskPaginationInfo
 {
+    public int PageNumber { get; set; }
+    public int PageSize { get; set; }
+    public int TotalCount { get; set; }
+    public int TotalPages { get; set; }
 }
 
 /// <summary>

@@ -107,10 +107,10 @@ namespace Core.Helpers.Tasks
                 var attachedEntities = taskAttachments.Except(taskFromDb.TaskAttachments, comparer).ToList();
                 var detachedEntities = taskFromDb.TaskAttachments.Except(taskAttachments, comparer).ToList();
 
-                // This keeps a reference to the stored collection before Replace swaps it out. The
+                // This keeps a copy of the stored collection before Replace swaps it out. The
                 // note step uses it to split the incoming list into entities that were already
                 // attached and entities that are new.
-                var taskAttachmentsFromDb = taskFromDb.TaskAttachments;
+                var taskAttachmentsFromDb = taskFromDb.TaskAttachments.ToList();
 
                 if (mode == AttachmentsMode.Overwrite)
                 {
