@@ -1,0 +1,132 @@
+using Core.Db.Models;
+using Core.Helpers.GeneralViewModels;
+using Core.Helpers.Helpers;
+using Core.Helpers.Tasks;
+using Microsoft.EntityFrameworkCore;
+using MongoDB.Bson;
+using Stubs.Mongo;
+using Xunit;
+
+namespace Backend.Tests;
+
+public class TasksTests : SqliteTests
+{
+    private readonly InMemoryMongoFactory mongo = new();
+    private readonly long orgId, otherOrgId, officeId, annId, bobId, generalTypeId, generalTemplateId, auditTemplateId;
+    private int created;
+
+    /// <summary>Org with users ann (the creator) and bob, task types General and Audit with a template each; another org.</summary>
+    public TasksTests()
+    {
+        using var db = dbFactory();
+        var (org, office) = TrackerContextTests.AddOrganization(db);
+        var (other, _) = TrackerContextTests.AddOrganization(db, "Other");
+        var ann = TrackerContextTests.NewUser(org, office, "ann");
+        var bob = TrackerContextTests.NewUser(org, office, "bob");
+        db.Users.AddRange(ann, bob);
+        var general = new TaskTemplate { Title = "General", OrganizationId = org.Id, EmailUser = true, TaskType = new TaskType { Name = "General", OrganizationId = org.Id } };
+        var audit = new TaskTemplate { Title = "Audit", OrganizationId = org.Id, TaskType = new TaskType { Name = "Audit", OrganizationId = org.Id } };
+        db.TaskTemplates.AddRange(general, audit);
+        db.SaveChangesNoHistory();
+        (orgId, otherOrgId, officeId, annId, bobId) = (org.Id, other.Id, office.Id, ann.Id, bob.Id);
+        (generalTypeId, generalTemplateId, auditTemplateId) = (general.TaskTypeId, general.Id, audit.Id);
+    }
+
+    private static TaskAttachment At(TaskAttachmentType type, long id) => new() { EntityType = type, EntityId = id };
+
+    /// <summary>A task created by ann, each one a day after the one before.</summary>
+    private long AddTask(string number, TskStatus status, long org, long templateId, params TaskAttachment[] attachments)
+    {
+        using var db = dbFactory();
+        var task = new Tsk
+        {
+            TaskNumber = number, Status = status, OrganizationId = org, OfficeId = officeId, TaskTypeId = generalTypeId, TaskTemplateId = templateId,
+            User_Id = annId, DateCreated = new DateTimeOffset(2026, 1, 1, 0, 0, 0, TimeSpan.Zero).AddDays(++created),
+            AssignedUsers = new List<TskUser>(), TaskAttachments = attachments.ToList()
+        };
+        db.Tsks.Add(task);
+        db.SaveChangesNoHistory();
+        return task.Id;
+    }
+
+    [Fact]
+    public async Task ItemTaskCount_CountsTheItemsTasksInTheOrganizationWhateverTheirStatus()
+    {
+        AddTask("A", TskStatus.New, orgId, generalTemplateId, At(TaskAttachmentType.Item, 101));
+        AddTask("B", TskStatus.Closed, orgId, generalTemplateId, At(TaskAttachmentType.Item, 101), At(TaskAttachmentType.Person, 7));
+        AddTask("C", TskStatus.New, orgId, generalTemplateId, At(TaskAttachmentType.Item, 202));
+        AddTask("D", TskStatus.New, otherOrgId, generalTemplateId, At(TaskAttachmentType.Item, 101));
+        var itemHelper = new ItemHelper(mongo, null, null, null, null, dbFactory, null, new TasksHelper(dbFactory, mongo, null, null), null, null, null, null, null, null);
+
+        Assert.Equal(2, await itemHelper.GetItemTasksCount(101, orgId));
+        Assert.Equal(0, await itemHelper.GetItemTasksCount(303, orgId));
+    }
+
+    [Fact]
+    public async Task TasksHelper_MembersTheWebApiCalls()
+    {
+        var t1 = AddTask("T-1", TskStatus.New, orgId, generalTemplateId, At(TaskAttachmentType.Item, 101), At(TaskAttachmentType.Person, 7));
+        var t2 = AddTask("T-2", TskStatus.Closed, orgId, auditTemplateId, At(TaskAttachmentType.Item, 101), At(TaskAttachmentType.Case, 501),
+            At(TaskAttachmentType.Person, 7), At(TaskAttachmentType.Person, 8));
+        var t3 = AddTask("T-3", TskStatus.New, orgId, generalTemplateId, At(TaskAttachmentType.Item, 102));
+        using (var db = dbFactory())
+        {
+            db.Add(new TskUser { Tsk_Id = t1, User_Id = bobId });
+            db.Add(new ModelTypeModel { Id = 1, Name = "Cases" });
+            db.Forms.Add(new Form { Name = "Case", OrganizationId = orgId, ModelTypeId = 1,
+                Schema = """{"fields":[{"name":"color","type":"selectlist","options":[{"value":"1","text":"Red"}]}]}""" });
+            db.SaveChangesNoHistory();
+        }
+        mongo.GetCollection<BsonDocument>("cases").InsertMany(new[]
+        {
+            new BsonDocument { { "_id", 501L }, { "OrganizationId", orgId }, { "Items", new BsonArray { 101L } }, { "CaseOfficerIds", new BsonArray { bobId } },
+                { "FormData", new BsonArray { new BsonDocument("Data", new BsonDocument("color", "1")) } } },
+            new BsonDocument { { "_id", 502L }, { "OrganizationId", otherOrgId }, { "FormData", new BsonArray { new BsonDocument("Data", new BsonDocument("color", "2")) } } }
+        });
+        mongo.GetCollection<BsonDocument>("items").InsertMany(new[]
+        {
+            new BsonDocument { { "_id", 101L }, { "CreatingOrgId", orgId }, { "PrimaryCaseOfficerIds", new BsonArray { bobId, annId } }, { "DispositionAuthorizationActionId", 5L } },
+            new BsonDocument { { "_id", 102L }, { "CreatingOrgId", orgId }, { "DispositionAuthorizationActionId", 5 } }
+        });
+        var helper = new TasksHelper(dbFactory, mongo, null, null);
+
+        Assert.Equal(new[] { "1" }, await helper.GetCustomFieldValues(new List<long> { 501, 502 }, TaskAttachmentType.Case, "color", orgId));
+        Assert.Equal(new[] { "Red", "9" }, await helper.GetCustomFieldValuesNames(new List<string> { "1", "9" }, "color", orgId));
+        Assert.Equal(1, await helper.GetEntityTasksCount(101, TaskAttachmentType.Item, false, "bob", null, null, orgId));
+        Assert.Equal(1, await helper.GetEntityTasksCount(101, TaskAttachmentType.Item, null, null, generalTypeId, null, orgId));
+        Assert.Equal(2, await helper.CountCaseItemsTasks(501, orgId));
+        using (var db = dbFactory())
+        {
+            Assert.Equal(new[] { t2 }, helper.GetCaseItemsTasksAttachments(db, 501, true, "T-", orgId).Select(a => a.TaskId).ToArray());
+            Assert.Equal("T-2", helper.SortTasksByType(db.Tsks, true, 0).Select(t => t.TaskNumber).First());
+        }
+        var page = await helper.GetEntityTasksPage(101, TaskAttachmentType.Item, new TaskPaginationInfo { PageNumber = 2, PageSize = 1 }, orgId, annId, true);
+        Assert.Equal("T-1", page.Single().TaskNumber);
+        Assert.Equal(("T-1", null), (await helper.GetTaskNumber(t1, orgId), await helper.GetTaskNumber(t1, otherOrgId)));
+        Assert.Equal((true, false, false), (await helper.UpdateTaskStatus(t1, orgId), await helper.UpdateTaskStatus(t1, orgId), await helper.UpdateTaskStatus(t2, orgId)));
+        Assert.Equal(new[] { "ann@example.org", "bob@example.org" }, (await helper.GetTaskOfficersEmails((int)t2)).Order());
+        Assert.Equal((true, false), (await helper.AllItemsActionsSet(t1), await helper.AllItemsActionsSet(t3)));
+
+        await helper.UpdateTasksForMergedPeople(8, 7);
+        using var check = dbFactory();
+        Assert.Equal(new[] { (t1, 8L), (t2, 8L) }, check.TaskAttachments.Where(a => a.EntityType == TaskAttachmentType.Person)
+            .AsEnumerable().Select(a => (a.TaskId, a.EntityId)).Order());
+        Assert.Equal(TskStatus.InProgress, check.Tsks.Find(t1).Status);
+    }
+
+    [Fact]
+    public async Task NoteTaskHelper_PostsTheApprovalDecisionAsASystemNote()
+    {
+        var task = AddTask("T-1", TskStatus.Approved, orgId, generalTemplateId);
+        var helper = new NoteTaskHelper(dbFactory);
+
+        await helper.PostNoteTaskApproval(new DispoAuthApprovalRequest { TaskId = task }, true, annId, orgId, officeId);
+        await helper.PostNoteTaskApproval(new DispoAuthApprovalRequest { TaskId = task }, false, annId, orgId, officeId);
+        await helper.PostNoteTaskApproval(new DispoAuthApprovalRequest { TaskId = task }, true, annId, otherOrgId, officeId);
+
+        using var db = dbFactory();
+        var notes = db.NoteTasks.Include(n => n.Histories).OrderBy(n => n.Id).ToList();
+        Assert.Equal(new[] { "Approved for Disposition", "Rejected for Disposition" }, notes.Select(n => n.Text));
+        Assert.All(notes, n => Assert.Equal((task, task, TskSource.System, n.Text), (n.TskId, n.EntityId, n.Source.Value, n.Histories.Single().Text)));
+    }
+}
