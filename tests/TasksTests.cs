@@ -1,9 +1,15 @@
+using Core.Db;
 using Core.Db.Models;
+using Core.Helpers.Auto_Disposition;
+using Core.Helpers.Automapper;
+using Core.Helpers.General;
 using Core.Helpers.GeneralViewModels;
 using Core.Helpers.Helpers;
 using Core.Helpers.Tasks;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Logging.Abstractions;
 using MongoDB.Bson;
+using Stubs.Email;
 using Stubs.Mongo;
 using Xunit;
 
@@ -12,10 +18,14 @@ namespace Backend.Tests;
 public class TasksTests : SqliteTests
 {
     private readonly InMemoryMongoFactory mongo = new();
-    private readonly long orgId, otherOrgId, officeId, annId, bobId, generalTypeId, generalTemplateId, auditTemplateId;
+    private readonly OutboxEmailService outbox = new();
+    private readonly long orgId, otherOrgId, officeId, annId, bobId, generalTypeId, generalTemplateId, auditTemplateId, dispoTemplateId;
     private int created;
 
-    /// <summary>Org with users ann (the creator) and bob, task types General and Audit with a template each; another org.</summary>
+    /// <summary>
+    /// Org with users ann (the creator) and bob, task types General, Audit and Disposition Authorization with a
+    /// template each (the last uses the disposition authorization actions); another org.
+    /// </summary>
     public TasksTests()
     {
         using var db = dbFactory();
@@ -26,10 +36,32 @@ public class TasksTests : SqliteTests
         db.Users.AddRange(ann, bob);
         var general = new TaskTemplate { Title = "General", OrganizationId = org.Id, EmailUser = true, TaskType = new TaskType { Name = "General", OrganizationId = org.Id } };
         var audit = new TaskTemplate { Title = "Audit", OrganizationId = org.Id, TaskType = new TaskType { Name = "Audit", OrganizationId = org.Id } };
-        db.TaskTemplates.AddRange(general, audit);
+        var dispo = new TaskTemplate { Title = "Dispo", OrganizationId = org.Id, UseDispositionAuthorizationActions = true,
+            TaskType = new TaskType { Name = "Disposition Authorization", OrganizationId = org.Id } };
+        db.TaskTemplates.AddRange(general, audit, dispo);
         db.SaveChangesNoHistory();
         (orgId, otherOrgId, officeId, annId, bobId) = (org.Id, other.Id, office.Id, ann.Id, bob.Id);
-        (generalTypeId, generalTemplateId, auditTemplateId) = (general.TaskTypeId, general.Id, audit.Id);
+        (generalTypeId, generalTemplateId, auditTemplateId, dispoTemplateId) = (general.TaskTypeId, general.Id, audit.Id, dispo.Id);
+    }
+
+    private long AddUser(TrackerContext db, string name)
+    {
+        var user = TrackerContextTests.NewUser(db.Organizations.Find(orgId), db.Offices.Find(officeId), name);
+        db.Users.Add(user);
+        db.SaveChangesNoHistory();
+        return user.Id;
+    }
+
+    private void AddItem(long id, BsonValue dispositionActionId) => mongo.GetCollection<BsonDocument>("items")
+        .InsertOne(new BsonDocument { { "_id", id }, { "CreatingOrgId", orgId }, { "DispositionAuthorizationActionId", dispositionActionId } });
+
+    /// <summary>DispoAuthHelper as the host builds it; the item helper is not on these paths.</summary>
+    private DispoAuthHelper NewDispoAuthHelper()
+    {
+        var tasksHelper = new TasksHelper(dbFactory, mongo, null, null);
+        var tasksAttachments = new TasksAttachments(dbFactory, null, mongo, null, null, null, null, null, null, null, null, null, null, null, tasksHelper, new NoteTaskHelper(dbFactory));
+        var dataCache = new DataCache(dbFactory, mongo, new JsonConverter(dbFactory), new SingleServerMemoryCacheStrategy(), NullLogger<DataCache>.Instance);
+        return new DispoAuthHelper(dbFactory, mongo, tasksAttachments, outbox, new OfficeAutoDispositionReviewerHelper(dbFactory), null, tasksHelper, dataCache);
     }
 
     private static TaskAttachment At(TaskAttachmentType type, long id) => new() { EntityType = type, EntityId = id };
@@ -128,5 +160,74 @@ public class TasksTests : SqliteTests
         var notes = db.NoteTasks.Include(n => n.Histories).OrderBy(n => n.Id).ToList();
         Assert.Equal(new[] { "Approved for Disposition", "Rejected for Disposition" }, notes.Select(n => n.Text));
         Assert.All(notes, n => Assert.Equal((task, task, TskSource.System, n.Text), (n.TskId, n.EntityId, n.Source.Value, n.Histories.Single().Text)));
+    }
+
+    [Fact]
+    public async Task SubmitToSupervisor_AssignsTheSupervisorNotesItAndNotifies()
+    {
+        long sueId;
+        using (var db = dbFactory())
+        {
+            sueId = AddUser(db, "sue");
+            db.UserSupervisors.Add(new UserSupervisor { UserId = annId, SupervisorUserId = sueId, OrganizationId = orgId });
+            db.SaveChangesNoHistory();
+        }
+        var task = AddTask("T-1", TskStatus.New, orgId, dispoTemplateId, At(TaskAttachmentType.Item, 101));
+        AddItem(101, 5L);
+
+        Assert.Null(await NewDispoAuthHelper().SubmitTaskToSupervisor(task, orgId, officeId, annId));
+
+        using var check = dbFactory();
+        var saved = check.Tsks.Include(t => t.AssignedUsers).Include(t => t.DispositionAuthorizationTaskSupervisors).Include(t => t.Notes).Single(t => t.Id == task);
+        Assert.Equal((TskStatus.PendingApproval, sueId, 1), (saved.Status, saved.AssignedUsers.Single().User_Id, saved.DispositionAuthorizationTaskSupervisors.Count));
+        Assert.Equal(("Submitted for Disposition", TskSource.System), (saved.Notes.Single().Text, saved.Notes.Single().Source.Value));
+        Assert.Equal(("SendTaskNotificationToSupervisor", "T-1"), (outbox.Outbox.Single().Kind, outbox.Outbox.Single().TaskNumber));
+    }
+
+    [Fact]
+    public async Task SubmitToAuthReviewers_MailsTheDefaultOfficesGroupAndMarksTheTask()
+    {
+        long raeId, rexId;
+        using (var db = dbFactory())
+        {
+            (raeId, rexId) = (AddUser(db, "rae"), AddUser(db, "rex"));
+            var group = new UserGroup { Name = "Reviewers", OrganizationId = orgId, Users = new List<UserGroupUser> { new() { User_Id = raeId }, new() { User_Id = rexId } } };
+            db.UserGroups.Add(group);
+            db.SaveChangesNoHistory();
+            db.Offices.Add(new Office { Name = "HQ", OrganizationId = orgId, Active = true, IsDefaultTaskFrom = true, GeneralTaskFromUserGroupId = group.Id });
+            db.SaveChangesNoHistory();
+        }
+        var task = AddTask("T-1", TskStatus.Approved, orgId, dispoTemplateId, At(TaskAttachmentType.Item, 101));
+        AddItem(101, 5L);
+
+        Assert.Null(await NewDispoAuthHelper().SubmitTaskToAuthReviewer(task, orgId, officeId, true));
+
+        using var check = dbFactory();
+        Assert.True(check.Tsks.Find(task).IsSubmittedForAuthReview);
+        var mail = outbox.Outbox.Single();
+        Assert.Equal(("SendTaskApprovedForDispoNotificationToAuthReviewers", "T-1"), (mail.Kind, mail.TaskNumber));
+        Assert.Equal(new[] { "rae@example.org", "rex@example.org" }, mail.To.Order());
+    }
+
+    [Fact]
+    public async Task DispoAuth_StopsAtTheFirstFailingCheckAndSendsNothing()
+    {
+        var general = AddTask("T-1", TskStatus.Approved, orgId, generalTemplateId);
+        var unset = AddTask("T-2", TskStatus.New, orgId, dispoTemplateId, At(TaskAttachmentType.Item, 102));
+        var noSupervisor = AddTask("T-3", TskStatus.New, orgId, dispoTemplateId, At(TaskAttachmentType.Item, 101));
+        var approved = AddTask("T-4", TskStatus.Approved, orgId, dispoTemplateId, At(TaskAttachmentType.Item, 101));
+        AddItem(101, 5L);
+        AddItem(102, 5);
+        var helper = NewDispoAuthHelper();
+
+        Assert.Equal("Task not found", await helper.SubmitTaskToSupervisor(general, otherOrgId, officeId, annId));
+        Assert.Equal("Task does not use Disposition Authorization Actions", await helper.SubmitTaskToSupervisor(general, orgId, officeId, annId));
+        Assert.Equal("Please set Disposition Authorization Actions for all Items", await helper.SubmitTaskToSupervisor(unset, orgId, officeId, annId));
+        Assert.Equal("User does not have any supervisor assigned", await helper.SubmitTaskToSupervisor(noSupervisor, orgId, officeId, annId));
+        Assert.Equal("Unapproved/Submitted task cannot be sent for auth review", await helper.SubmitTaskToAuthReviewer(noSupervisor, orgId, officeId, true));
+        Assert.StartsWith("No reviewer found", await helper.SubmitTaskToAuthReviewer(approved, orgId, officeId, true));
+        Assert.Empty(outbox.Outbox);
+        using var check = dbFactory();
+        Assert.False(check.Tsks.Find(approved).IsSubmittedForAuthReview);
     }
 }
