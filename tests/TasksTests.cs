@@ -230,4 +230,15 @@ public class TasksTests : SqliteTests
         using var check = dbFactory();
         Assert.False(check.Tsks.Find(approved).IsSubmittedForAuthReview);
     }
+
+    [Fact]
+    public async Task TasksPermissions_MembersTheWebApiCalls()
+    {
+        var mine = AddTask("T-1", TskStatus.New, orgId, generalTemplateId);
+        var other = AddTask("T-2", TskStatus.New, otherOrgId, generalTemplateId);
+        var permissions = new TasksPermissions(dbFactory, mongo, null, null, null);
+
+        Assert.Equal((true, false), (await permissions.IsUserOwnerTask(mine, annId, orgId), await permissions.IsUserOwnerTask(mine, bobId, orgId)));
+        Assert.Equal((true, false), (await permissions.IsUserOwnerTask(new[] { mine, mine }, annId, orgId), await permissions.IsUserOwnerTask(new[] { mine, other }, annId, orgId)));
+    }
 }
