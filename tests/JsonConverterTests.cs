@@ -36,8 +36,8 @@ public class JsonConverterTests
         Assert.Equal(0, JsonSerializer.Deserialize<AutoDispositionSetting>("""{"DaysToFollowUp":null}""").DaysToFollowUp);
         var datum = JsonSerializer.Deserialize<FormDatumMongo>("""{"Id":42,"EntityId":"12"}""");
         Assert.Equal(("42", 12L), (datum.Id, datum.EntityId));
-        var caseVm = JsonSerializer.Deserialize<CaseViewModel>("""{"OffenseDate":"2026-03-04T05:06:07Z","NextItemId":17}""");
-        Assert.Equal((new DateTime(2026, 3, 4, 5, 6, 7, DateTimeKind.Utc), "17"), (caseVm.OffenseDate, caseVm.NextItemId));
+        var caseVm = JsonSerializer.Deserialize<CaseViewModel>("""{"OffenseDate":"2026-03-04T05:06:07Z","NextItemId":20.5}""");
+        Assert.Equal((new DateTime(2026, 3, 4, 5, 6, 7, DateTimeKind.Utc), "20.5"), (caseVm.OffenseDate, caseVm.NextItemId));
         Assert.Null(JsonSerializer.Deserialize<CaseViewModel>("""{"OffenseDate":" "}""").OffenseDate);
         var id = ObjectId.GenerateNewId();
         var history = JsonSerializer.Serialize(new ItemHistoryViewModel { HistoryId = id });

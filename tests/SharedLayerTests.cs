@@ -58,17 +58,17 @@ public class SharedLayerTests : SqliteTests
             db.SaveChangesNoHistory();
             var rows = new[]
             {
-                new OrganizationLanguageTemplate { OrganizationId = org.Id, LanguageTemplateId = templates[0].Id, IsActive = true },
-                new OrganizationLanguageTemplate { OrganizationId = org.Id, LanguageTemplateId = templates[1].Id, IsActive = true, IsDefault = true },
-                new OrganizationLanguageTemplate { OrganizationId = org.Id, LanguageTemplateId = templates[2].Id, IsActive = false }
+                new OrganizationLanguageTemplate { OrganizationId = org.Id, LanguageTemplateId = templates[2].Id, IsActive = true },
+                new OrganizationLanguageTemplate { OrganizationId = org.Id, LanguageTemplateId = templates[0].Id, IsActive = true, IsDefault = true },
+                new OrganizationLanguageTemplate { OrganizationId = org.Id, LanguageTemplateId = templates[1].Id, IsActive = false }
             };
             db.OrganizationLanguageTemplates.AddRange(rows);
             db.SaveChangesNoHistory();
             var user = TrackerContextTests.NewUser(org, office, "reader");
-            user.LanguageTemplateId = rows[0].Id;
+            user.LanguageTemplateId = templates[2].Id;
             db.Users.Add(user);
             db.SaveChangesNoHistory();
-            (userId, userTemplate, defaultTemplate) = (user.Id, rows[0].Id, rows[1].Id);
+            (userId, userTemplate, defaultTemplate) = (user.Id, templates[2].Id, templates[0].Id);
         }
 
         var helper = new LanguageTemplateHelper(dbFactory);

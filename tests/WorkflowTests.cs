@@ -62,6 +62,12 @@ public class WorkflowTests : SqliteTests
         Assert.Equal("At least one user or group must be selected", Check(w => w.UsersSelected.Clear()));
         Assert.Equal("Cannot add offices outside of the currently selected organziation", Check(w => w.OfficesSelected[0].OfficeId = office2.Id));
         Assert.Equal("User does not have access to office: Org office", Check(_ => { }, clerk.Id));
+        admin.OrgAdmins.Add(new OrgAdmin { OrganizationId = org.Id });
+        db.SaveChangesNoHistory();
+        Assert.Equal("User does not have access to office: Org office", Check(_ => { }, clerk.Id));
+        clerk.OrgAdmins.Add(new OrgAdmin { OrganizationId = org.Id });
+        db.SaveChangesNoHistory();
+        Assert.Equal("", Check(_ => { }, clerk.Id));
         Assert.Equal("Invalid task template configuration", Check(w => w.TaskTemplateId = null));
     }
 

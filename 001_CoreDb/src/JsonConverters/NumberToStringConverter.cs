@@ -1,3 +1,5 @@
+using System.Buffers;
+using System.Text;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 
@@ -9,7 +11,7 @@ public class NumberToStringConverter : JsonConverter<string>
     {
         // A number is kept as its decimal text; a string or null is read as it is.
         if (reader.TokenType == JsonTokenType.Number)
-            return reader.GetInt64().ToString();
+            return Encoding.UTF8.GetString(reader.HasValueSequence ? reader.ValueSequence.ToArray() : reader.ValueSpan);
 
         return reader.GetString();
     }

@@ -29,20 +29,20 @@ public class LanguageTemplateHelper : ILanguageTemplateHelper
         var templates = await query.ToListAsync();
         // A template assigned to the user but inactive or from another org is not in the list, so
         // it falls through.
-        var templateToReturn = templates.FirstOrDefault(t => t.Id == user?.LanguageTemplateId);
+        var templateToReturn = templates.FirstOrDefault(t => t.LanguageTemplateId == user?.LanguageTemplateId);
         if (templateToReturn != null)
         {
-            return templateToReturn.Id;
+            return templateToReturn.LanguageTemplateId;
         }
         templateToReturn = templates.FirstOrDefault(t => t.IsDefault);
         if (templateToReturn != null)
         {
-            return templateToReturn.Id;
+            return templateToReturn.LanguageTemplateId;
         }
         templateToReturn = templates.FirstOrDefault();
         if (templateToReturn != null)
         {
-            return templateToReturn.Id;
+            return templateToReturn.LanguageTemplateId;
         }
 
         // Reached only when the organization has no active templates at all.

@@ -122,7 +122,7 @@ public class WorkflowValidator : IWorkflowValidator
             
             var user = db.Users.Single(i => i.Id == userId);
             
-            var isUserOrgAdmin = db.OrgAdmins.Any(i => i.OrganizationId == selectedOrgId);
+            var isUserOrgAdmin = db.Users.Any(u => u.Id == userId && u.OrgAdmins.Any(i => i.OrganizationId == selectedOrgId));
             
             if (!user.IsAdmin && !isUserOrgAdmin)
             {
