@@ -6,5 +6,9 @@ namespace Core.Db.Models
     public class CaseLevelPermissionsEntity
     {
         public long Id { get; set; }
+        public long OrganizationId { get; set; }
+        public long EntityId { get; set; }
+        public PermissionsEntityType EntityType { get; set; }
+        public bool IsEntityRestricted { get; set; }
     }
 }

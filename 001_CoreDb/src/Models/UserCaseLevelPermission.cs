@@ -8,6 +8,10 @@ namespace Core.Db.Models;
 public class UserCaseLevelPermission
 {
     public long Id { get; set; }
+    public long UserId { get; set; }
+    public long CaseLevelPermissionsEntityId { get; set; }
+    [ForeignKey("CaseLevelPermissionsEntityId")]
+    public CaseLevelPermissionsEntity CaseLevelPermissionsEntity { get; set; }
     public long PermissionGroupId { get; set; }
     [ForeignKey("PermissionGroupId")]
     public Group PermissionGroup { get; set; }

@@ -1009,7 +1009,7 @@ namespace Core.Helpers.Transactions
 
             if (!string.IsNullOrWhiteSpace(strErr))
             {
-                return strErr;
+                return translationsHelperBase.GetTranslationOrEmpty(strErr, languageTemplateId);
             }
 
             using (var _db = dbFactory())

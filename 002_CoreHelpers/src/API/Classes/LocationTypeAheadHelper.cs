@@ -79,6 +79,7 @@ namespace API.Classes
 
                 //Current Office Locations
                 _officeLocations = db.Locations
+                                    .Include(i => i.Hierarchies)
                                     .Where(i => i.OfficeId == _officeId)
                                     .Where(i => i.Active == true)
                                     .OrderByDescending(k=>k.IsContainer);
