@@ -81,7 +81,8 @@ namespace Core.Helpers.Locations
             var lineages = (await db.LocationHierarchy.Where(h => locationIds.Contains(h.Id)).ToListAsync())
                            .Where(h => h.Lineage != null && h.Lineage.StartsWith("/"))
                            .GroupBy(h => h.Id).ToDictionary(g => g.Key, g => LineageIds(g.First()));
-            var groupLocations = await db.GroupLocations.Select(g => new { g.Location_Id, g.Group_Id }).ToListAsync();
+            var lineageIds = lineages.Values.SelectMany(ids => ids).Distinct().ToList();
+            var groupLocations = await db.GroupLocations.Where(g => lineageIds.Contains(g.Location_Id)).Select(g => new { g.Location_Id, g.Group_Id }).ToListAsync();
 
             foreach (var location in locations.Where(l => lineages.ContainsKey(l.Id)))
             {

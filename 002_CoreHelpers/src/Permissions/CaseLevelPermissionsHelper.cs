@@ -86,7 +86,8 @@ namespace Core.Helpers.Permissions
         {
             using var db = dbFactory();
             var entities = relatedEntities.Append(entity).ToList();
-            var clpEntities = db.CaseLevelPermissionsEntities.Where(e => e.OrganizationId == organizationId).ToList()
+            var entityIds = entities.Select(x => x.Id).ToList();
+            var clpEntities = db.CaseLevelPermissionsEntities.Where(e => e.OrganizationId == organizationId && entityIds.Contains(e.EntityId)).ToList()
                                 .Where(e => entities.Any(x => x.Id == e.EntityId && x.Type == e.EntityType)).ToList();
             var clpEntityIds = clpEntities.Select(e => e.Id).ToList();
 
