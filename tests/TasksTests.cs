@@ -1,11 +1,14 @@
 using Core.Db;
+using Core.Db.Helpers;
 using Core.Db.Models;
 using Core.Helpers.Auto_Disposition;
 using Core.Helpers.Automapper;
 using Core.Helpers.General;
 using Core.Helpers.GeneralViewModels;
 using Core.Helpers.Helpers;
+using Core.Helpers.Permissions;
 using Core.Helpers.Tasks;
+using Core.Helpers.Translations;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging.Abstractions;
 using MongoDB.Bson;
@@ -51,6 +54,27 @@ public class TasksTests : SqliteTests
         db.SaveChangesNoHistory();
         return user.Id;
     }
+
+    /// <summary>
+    /// Restricts the entities and gives ann a permission group on each that grants Tasks List and Create,
+    /// not Update.
+    /// </summary>
+    private void Restrict(params (long id, PermissionsEntityType type)[] entities)
+    {
+        using var db = dbFactory();
+        var group = new Group { OrganizationId = orgId };
+        db.AddRange(group, new ModelTypeModel { Id = (long)ModelType.Tasks }, new AccessTypeModel { Id = (long)AccessType.List }, new AccessTypeModel { Id = (long)AccessType.Create });
+        db.SaveChangesNoHistory();
+        db.AddRange(ACLOrganizations.Build(orgId, group.Id, (long)ModelType.Tasks, (long)AccessType.List, true), ACLOrganizations.Build(orgId, group.Id, (long)ModelType.Tasks, (long)AccessType.Create, true));
+        foreach (var (id, type) in entities)
+        {
+            var entity = new CaseLevelPermissionsEntity { OrganizationId = orgId, EntityId = id, EntityType = type, IsEntityRestricted = true };
+            db.AddRange(entity, new UserCaseLevelPermission { CaseLevelPermissionsEntity = entity, UserId = annId, PermissionGroupId = group.Id });
+        }
+        db.SaveChangesNoHistory();
+    }
+
+    private CaseLevelPermissionsHelper Clp() => new(dbFactory, new PermissionsHelper(dbFactory));
 
     private void AddItem(long id, BsonValue dispositionActionId) => mongo.GetCollection<BsonDocument>("items")
         .InsertOne(new BsonDocument { { "_id", id }, { "CreatingOrgId", orgId }, { "DispositionAuthorizationActionId", dispositionActionId } });
@@ -120,7 +144,8 @@ public class TasksTests : SqliteTests
             new BsonDocument { { "_id", 101L }, { "CreatingOrgId", orgId }, { "PrimaryCaseOfficerIds", new BsonArray { bobId, annId } }, { "DispositionAuthorizationActionId", 5L } },
             new BsonDocument { { "_id", 102L }, { "CreatingOrgId", orgId }, { "DispositionAuthorizationActionId", 5 } }
         });
-        var helper = new TasksHelper(dbFactory, mongo, null, null);
+        Restrict((t2, PermissionsEntityType.Task));
+        var helper = new TasksHelper(dbFactory, mongo, Clp(), null);
 
         Assert.Equal(new[] { "1" }, await helper.GetCustomFieldValues(new List<long> { 501, 502 }, TaskAttachmentType.Case, "color", orgId));
         Assert.Equal(new[] { "Red", "9" }, await helper.GetCustomFieldValuesNames(new List<string> { "1", "9" }, "color", orgId));
@@ -134,6 +159,8 @@ public class TasksTests : SqliteTests
         }
         var page = await helper.GetEntityTasksPage(101, TaskAttachmentType.Item, new TaskPaginationInfo { PageNumber = 2, PageSize = 1 }, orgId, annId, true);
         Assert.Equal("T-1", page.Single().TaskNumber);
+        var forbidden = await helper.GetEntityTasksPage(101, TaskAttachmentType.Item, new TaskPaginationInfo { PageNumber = 1, PageSize = 10 }, orgId, bobId, false);
+        Assert.Equal(new[] { ("T-2", true), ("T-1", false) }, forbidden.Select(t => (t.TaskNumber, t.IsForbidden)));
         Assert.Equal(("T-1", null), (await helper.GetTaskNumber(t1, orgId), await helper.GetTaskNumber(t1, otherOrgId)));
         Assert.Equal((true, false, false), (await helper.UpdateTaskStatus(t1, orgId), await helper.UpdateTaskStatus(t1, orgId), await helper.UpdateTaskStatus(t2, orgId)));
         Assert.Equal(new[] { "ann@example.org", "bob@example.org" }, (await helper.GetTaskOfficersEmails((int)t2)).Order());
@@ -236,9 +263,33 @@ public class TasksTests : SqliteTests
     {
         var mine = AddTask("T-1", TskStatus.New, orgId, generalTemplateId);
         var other = AddTask("T-2", TskStatus.New, otherOrgId, generalTemplateId);
-        var permissions = new TasksPermissions(dbFactory, mongo, null, null, null);
+        var open = AddTask("T-3", TskStatus.New, orgId, generalTemplateId);
+        Restrict((mine, PermissionsEntityType.Task), (101, PermissionsEntityType.Item));
+        var clp = Clp();
+        var permissions = new TasksPermissions(dbFactory, mongo, clp, new TasksHelper(dbFactory, mongo, clp, null), new TranslationsHelperBase(dbFactory));
+        var typeahead = new[] { mine, open }.Select(id => new TypeaheadResult<long> { Id = id }).ToList();
+        TaskAttachment[] Items(params long[] ids) => ids.Select(id => At(TaskAttachmentType.Item, id)).ToArray();
 
         Assert.Equal((true, false), (await permissions.IsUserOwnerTask(mine, annId, orgId), await permissions.IsUserOwnerTask(mine, bobId, orgId)));
         Assert.Equal((true, false), (await permissions.IsUserOwnerTask(new[] { mine, mine }, annId, orgId), await permissions.IsUserOwnerTask(new[] { mine, other }, annId, orgId)));
+        Assert.Equal(new[] { open }, (await permissions.RemoveRestrictedTypeaheadResults(typeahead, bobId, orgId)).Select(t => t.Id));
+        Assert.Equal(2, (await permissions.RemoveRestrictedTypeaheadResults(typeahead, annId, orgId)).Count);
+        Assert.Equal((false, true), (await permissions.CanMassUpdateTasks(annId, orgId, new[] { mine, open }), await permissions.CanMassUpdateTasks(annId, orgId, new[] { open })));
+        Assert.Equal("", await permissions.AttachmentsCanBeCreated(Items(101), annId, orgId, false, 0));
+        Assert.Equal("TASK.CLP.ERROR.NO_PERMISSION", await permissions.AttachmentsCanBeUpdated(Items(101), annId, orgId, false, 0));
+        Assert.Equal("", await permissions.AttachmentsCanBeUpdated(Items(101), annId, orgId, true, 0));
+        Assert.Equal("TASK.CLP.ERROR.MULTIPLE_ATTACHMENTS", await permissions.AttachmentsCanBeUpdated(Items(101, 202), annId, orgId, true, 0));
+        Assert.Equal("", await permissions.AttachmentsCanBeUpdated(Items(202, 203), annId, orgId, false, 0));
+    }
+
+    [Fact]
+    public void TasksLogHelper_NamesANewlyAssignedUser()
+    {
+        var helper = new TasksLogHelper(dbFactory, new TranslationsHelperBase(dbFactory), null);
+        var before = new EditedTaskBasicInfo { AssignedUserIds = new List<long> { annId } };
+        var after = new EditedTaskBasicInfo { AssignedUserIds = new List<long> { annId, bobId } };
+
+        Assert.Equal("Log. bob Tester added to Users List. ", helper.GetUserFormattedTaskLogMessage(bobId, "Log. ", before, after));
+        Assert.Equal("Log. ", helper.GetUserFormattedTaskLogMessage(annId, "Log. ", before, after));
     }
 }

@@ -143,7 +143,8 @@ namespace Core.Helpers.Tasks
         /// <summary>
         /// The rule the task create and update apply: restricted attachments allow only one
         /// attachment, and a user without admin access needs the Tasks right on it. Returns the
-        /// translated error, or "" when the attachments may be saved.
+        /// translated error (its key when it has no text, so it never reads as success), or ""
+        /// when the attachments may be saved.
         /// </summary>
         public async Task<string> AttachmentsCanBeUpdated(ICollection<TaskAttachment> attachments, long userId, long organizationId, bool hasAdminAccess, long languageTemplateId, bool isCreate = false)
         {
@@ -154,14 +155,14 @@ namespace Core.Helpers.Tasks
 
             if (attachments.Count > 1)
             {
-                return _translationsHelperBase.GetTranslationOrEmpty("TASK.CLP.ERROR.MULTIPLE_ATTACHMENTS", languageTemplateId);
+                return _translationsHelperBase.GetTranslationOrKey("TASK.CLP.ERROR.MULTIPLE_ATTACHMENTS", languageTemplateId);
             }
 
             var canSave = isCreate
                 ? CanCreateTask(attachments, hasAdminAccess, userId, organizationId)
                 : CanUpdateTask(attachments, hasAdminAccess, userId, organizationId);
 
-            return canSave ? string.Empty : _translationsHelperBase.GetTranslationOrEmpty("TASK.CLP.ERROR.NO_PERMISSION", languageTemplateId);
+            return canSave ? string.Empty : _translationsHelperBase.GetTranslationOrKey("TASK.CLP.ERROR.NO_PERMISSION", languageTemplateId);
         }
 
         public async Task<string> AttachmentsCanBeCreated(ICollection<TaskAttachment> attachments, long userId, long organizationId, bool hasAdminAccess, long languageTemplateId)
