@@ -14,14 +14,22 @@ namespace Backend.Tests;
 
 public class AutomapperTests
 {
+    /// <summary>
+    /// The mapper as the host builds it from the profile; service gives the converters and helpers
+    /// that need constructor arguments (null: a parameterless instance).
+    /// </summary>
+    internal static IMapper Mapper(Func<IMapper, Type, object> service = null)
+    {
+        IMapper mapper = null;
+        mapper = new MapperConfiguration(cfg => cfg.AddProfile<AutomapperProfile>())
+            .CreateMapper(t => service?.Invoke(mapper, t) ?? Activator.CreateInstance(t));
+        return mapper;
+    }
+
     [Fact]
     public void EntityTaskConverter_HidesMessageNotesAndLoginsOutsideTheDetailedView()
     {
-        var mapper = new MapperConfiguration(cfg =>
-        {
-            cfg.ShouldMapMethod = _ => false;
-            cfg.CreateMap<Tsk, EntityTaskViewModel>().ConvertUsing(new EntityTaskViewModelConverter());
-        }).CreateMapper();
+        var mapper = Mapper();
         var task = new Tsk
         {
             Id = 9, Title = "Review", Message = "Details",
@@ -44,12 +52,7 @@ public class AutomapperTests
     [Fact]
     public void ItemHistoryConverter_MapsTheItemThenSetsTheHistoryFields()
     {
-        IMapper mapper = null;
-        mapper = new MapperConfiguration(cfg =>
-        {
-            cfg.CreateMap<ItemHistory, ItemHistoryViewModel>();
-            cfg.CreateMap<ItemHistoryMongo, ItemHistoryViewModel>().ConvertUsing<ItemHistoryMongoToItemHistoryViewModelConverter>();
-        }).CreateMapper(_ => new ItemHistoryMongoToItemHistoryViewModelConverter(mapper));
+        var mapper = Mapper((m, t) => t == typeof(ItemHistoryMongoToItemHistoryViewModelConverter) ? new ItemHistoryMongoToItemHistoryViewModelConverter(m) : null);
         var at = new DateTime(2026, 2, 3, 4, 5, 6, DateTimeKind.Utc);
         var history = new ItemHistoryMongo
         {
@@ -72,14 +75,7 @@ public class AutomapperTests
         var dbFactory = SqliteTrackerContext.Factory(connection);
         var json = new JsonConverter(dbFactory);
         var forms = new FormListConverter(null, new DataCache(dbFactory, new InMemoryMongoFactory(), json, new SingleServerMemoryCacheStrategy(), NullLogger<DataCache>.Instance));
-        // Registered as the host does; AutoMapper 10.1.1 on .NET 10 needs method mapping off to take
-        // a map from BsonDocument.
-        IMapper mapper = null;
-        mapper = new MapperConfiguration(cfg =>
-        {
-            cfg.ShouldMapMethod = _ => false;
-            cfg.CreateMap<BsonDocument, ItemCaseViewModelList>().ConvertUsing<ItemCaseViewModelListConverter>();
-        }).CreateMapper(_ => new ItemCaseViewModelListConverter(dbFactory, mapper, new PropUtils(), forms));
+        var mapper = Mapper((m, t) => t == typeof(ItemCaseViewModelListConverter) ? new ItemCaseViewModelListConverter(dbFactory, m, new PropUtils(), forms) : null);
         var created = new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc);
         var doc = new BsonDocument
         {

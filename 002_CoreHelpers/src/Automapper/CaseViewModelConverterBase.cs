@@ -3,8 +3,6 @@ using Core.Db;
 using Core.Db.Mongo;
 using Core.Helpers.General;
 using MongoDB.Bson;
-using MongoDB.Bson.IO;
-using MongoDB.Bson.Serialization;
 
 namespace Core.Helpers.Automapper
 {
@@ -28,17 +26,7 @@ namespace Core.Helpers.Automapper
 
         public void Convert(BsonDocument source, CaseViewModelList destination)
         {
-            foreach (var property in typeof(CaseViewModel).GetProperties().Where(p => p.CanWrite && p.Name != nameof(CaseViewModel.Tags) && p.Name != nameof(CaseViewModel.FormData)))
-            {
-                var name = property.Name == nameof(CaseViewModel.Id) ? "_id" : property.Name;
-                // A missing field and a stored null both leave the property as it is.
-                if (!source.TryGetValue(name, out var value) || value.IsBsonNull)
-                    continue;
-                using var reader = new BsonDocumentReader(new BsonDocument("v", value));
-                reader.ReadStartDocument();
-                reader.ReadName();
-                property.SetValue(destination, BsonSerializer.Deserialize(reader, property.PropertyType));
-            }
+            AutomapperProfile.FromDocument<CaseViewModel>(source, destination, nameof(CaseViewModel.Tags), nameof(CaseViewModel.FormData));
             destination.Tags = source.GetTagViewModels(_mapper);
         }
     }
