@@ -18,7 +18,7 @@ public class InventoryTests : SqliteTests
 
     public InventoryTests()
     {
-        reports = new DiscReportMethods(dbFactory, null, mongo, null);
+        reports = new DiscReportMethods(dbFactory, AutomapperTests.Mapper(), mongo, null);
     }
 
     private static BsonDocument Item(long id, long creatingOrg, long custodyOrg, long locationId) =>
@@ -109,5 +109,45 @@ public class InventoryTests : SqliteTests
             .Select(e => new DiscrepancyReportResult("1", 1, e.Item1, e.Item2, 1, "B", null, null, null, "notScanned")).ToList();
         await reports.AddCaseNumbersToErrorsMissingThem(errors);
         Assert.Equal(new[] { "C-100", "", null, "kept" }, errors.Select(e => e.PrimaryCaseNumber));
+    }
+
+    [Fact]
+    public async Task DiscReport_DetailedSummariesAreProjectedWithTheirNames()
+    {
+        using var db = dbFactory();
+        var (org, office) = TrackerContextTests.AddOrganization(db);
+        var ann = new User { FirstName = "Ann", LastName = "Lee", UserName = "alee", Email = "a@example.org", OrganizationId = org.Id, OfficeId = office.Id, Active = true };
+        db.Users.Add(ann);
+        var shelf = new Location { Name = "Shelf", OfficeId = office.Id, Active = true };
+        db.Locations.Add(shelf);
+        db.SaveChangesNoHistory();
+        db.DiscrepancyReportSummaries.Add(new DiscrepancyReportSummary { Name = "Audit", AuditLocationId = shelf.Id, AllLocations = { shelf }, CreatedById = ann.Id,
+            OfficeId = office.Id, OrganizationId = org.Id, IsHidden = true });
+        db.SaveChangesNoHistory();
+
+        var summary = Assert.Single(await reports.ReturnDetailedSummaries(org.Id, office.Id, ann.Id, true));
+
+        Assert.Equal(("Shelf", "AnnLee", "Org office", "Org", true), (summary.AuditLocationName, summary.CreatedByName, summary.OfficeName, summary.OrganizationName, summary.isHidden));
+        Assert.Equal(new[] { shelf.Id }, summary.AllLocationIds);
+    }
+
+    [Fact]
+    public async Task DiscReport_ItemFoundInMongoCarriesItsLowerCasedBarcodesAndDottedCaseId()
+    {
+        var guid = Guid.NewGuid();
+        BsonDocument Doc(long id) => new() { { "_id", id }, { "CreatingOrgId", 4L }, { "StatusId", 2L }, { "CategoryId", BsonNull.Value }, { "PrimaryCaseId", 9L } };
+        var items = mongo.GetCollection<BsonDocument>("items");
+        items.InsertOne(Doc(1).AddRange(new BsonDocument { { "Barcodes", new BsonArray { new BsonDocument { { "Value", "AB" }, { "ValueLC", "ab" } } } },
+            { "SequentialCaseId", new BsonDocument { { "Section", 5 }, { "Nested", new BsonDocument("Section", 2) } } } }));
+        items.InsertOne(Doc(2).Add("Barcode", new BsonBinaryData(guid, GuidRepresentation.Standard)));
+
+        var found = await reports.GetItemFromDb(new List<ManualInventoryItem>(), "ab", 4);
+        var byGuid = await reports.GetItemFromDb(new List<ManualInventoryItem>(), guid.ToString(), 4);
+
+        Assert.Equal((1L, 2L, null, 9L, "5.2", null), (found.Id, found.StatusId, found.CategoryId, found.PrimaryCaseId, found.SequentialCaseId, found.PrimaryCaseNumber));
+        Assert.Equal(new[] { "ab" }, found.Barcodes);
+        Assert.Equal((2L, guid, ""), (byGuid.Id, byGuid.Barcode, byGuid.SequentialCaseId));
+        Assert.Empty(byGuid.Barcodes);
+        Assert.Null(await reports.GetItemFromDb(new List<ManualInventoryItem>(), "ab", 5));
     }
 }
