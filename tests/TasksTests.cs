@@ -1,11 +1,14 @@
+using AutoMapper;
 using Core.Db;
 using Core.Db.Helpers;
 using Core.Db.Models;
+using Core.Helpers.AutoDispo;
 using Core.Helpers.Auto_Disposition;
 using Core.Helpers.Automapper;
 using Core.Helpers.General;
 using Core.Helpers.GeneralViewModels;
 using Core.Helpers.Helpers;
+using Core.Helpers.People;
 using Core.Helpers.Permissions;
 using Core.Helpers.Tasks;
 using Core.Helpers.Translations;
@@ -79,14 +82,31 @@ public class TasksTests : SqliteTests
     private void AddItem(long id, BsonValue dispositionActionId) => mongo.GetCollection<BsonDocument>("items")
         .InsertOne(new BsonDocument { { "_id", id }, { "CreatingOrgId", orgId }, { "DispositionAuthorizationActionId", dispositionActionId } });
 
-    /// <summary>DispoAuthHelper as the host builds it; the item helper is not on these paths.</summary>
-    private DispoAuthHelper NewDispoAuthHelper()
+    private DataCache NewDataCache() => new(dbFactory, mongo, new JsonConverter(dbFactory), new SingleServerMemoryCacheStrategy(), NullLogger<DataCache>.Instance);
+
+    /// <summary>The host's mapper; items map through ItemViewModelConverterBase (people and item history are not on these paths).</summary>
+    private IMapper NewMapper() => AutomapperTests.Mapper((m, t) => t == typeof(ItemViewModelConverterBase) ? new ItemViewModelConverterBase(m, NewDataCache(), null, null, dbFactory) : null);
+
+    /// <summary>
+    /// The task classes as the host builds them; the collaborators these paths never reach (Elasticsearch, the case and
+    /// item Mongo handlers, the item helper, external users, supervisors) are null.
+    /// </summary>
+    private (CreateUpdateTaskHelper tasks, TasksAttachments attachments, DispoAuthHelper dispo) NewTaskHelpers(IFormHelper formHelper = null)
     {
-        var tasksHelper = new TasksHelper(dbFactory, mongo, null, null);
-        var tasksAttachments = new TasksAttachments(dbFactory, null, mongo, null, null, null, null, null, null, null, null, null, null, null, tasksHelper, new NoteTaskHelper(dbFactory));
-        var dataCache = new DataCache(dbFactory, mongo, new JsonConverter(dbFactory), new SingleServerMemoryCacheStrategy(), NullLogger<DataCache>.Instance);
-        return new DispoAuthHelper(dbFactory, mongo, tasksAttachments, outbox, new OfficeAutoDispositionReviewerHelper(dbFactory), null, tasksHelper, dataCache);
+        var translations = new TranslationsHelperBase(dbFactory);
+        var clp = Clp();
+        var tasksHelper = new TasksHelper(dbFactory, mongo, clp, formHelper);
+        var permissions = new TasksPermissions(dbFactory, mongo, clp, tasksHelper, translations);
+        var notes = new NoteTaskHelper(dbFactory);
+        var mapper = NewMapper();
+        var attachments = new TasksAttachments(dbFactory, mapper, mongo, clp, permissions, null, translations, null, NewDataCache(), null, null, new PersonHelper(mongo), null, null, tasksHelper, notes);
+        var tasks = new CreateUpdateTaskHelper(outbox, new PermissionsHelper(dbFactory), tasksHelper, attachments, translations, permissions,
+            new TasksLogHelper(dbFactory, translations, notes), formHelper, new FormTaskHelper(formHelper), null, new AutoDispoHelper(dbFactory, translations), mapper, null);
+        var dispo = new DispoAuthHelper(dbFactory, mongo, attachments, outbox, new OfficeAutoDispositionReviewerHelper(dbFactory), null, tasksHelper, NewDataCache());
+        return (tasks, attachments, dispo);
     }
+
+    private DispoAuthHelper NewDispoAuthHelper() => NewTaskHelpers().dispo;
 
     private static TaskAttachment At(TaskAttachmentType type, long id) => new() { EntityType = type, EntityId = id };
 
@@ -291,5 +311,47 @@ public class TasksTests : SqliteTests
 
         Assert.Equal("Log. bob Tester added to Users List. ", helper.GetUserFormattedTaskLogMessage(bobId, "Log. ", before, after));
         Assert.Equal("Log. ", helper.GetUserFormattedTaskLogMessage(annId, "Log. ", before, after));
+    }
+
+    [Fact]
+    public async Task Reassign_ReplacesTheAssigneesReopensTheTaskAndLogsWhy()
+    {
+        var task = AddTask("T-1", TskStatus.Escalated, orgId, generalTemplateId);
+        using (var db = dbFactory())
+        {
+            db.Add(new TskUser { Tsk_Id = task, User_Id = annId });
+            db.SaveChangesNoHistory();
+        }
+        var helper = NewTaskHelpers().tasks;
+
+        using (var db = dbFactory())
+        {
+            var taskFromDb = db.Tsks.Include(t => t.TaskTemplate).Include(t => t.AssignedUsers).Include(t => t.UserGroups).Single(t => t.Id == task);
+            var model = new ReassignTaskModel { Id = task, AssignedUserIds = new() { bobId }, UserGroupIds = new(), ReassignReason = "Out of office" };
+            Assert.Equal("", await helper.TaskReassign(db, model, taskFromDb, orgId, officeId, annId, 0));
+        }
+
+        using var check = dbFactory();
+        var saved = check.Tsks.Include(t => t.AssignedUsers).Include(t => t.Notes).Single(t => t.Id == task);
+        Assert.Equal((TskStatus.PendingApproval, bobId), (saved.Status, saved.AssignedUsers.Single().User_Id));
+        const string log = "Task was Reassigned and Opened. Users List: bob Tester. Reason for Reassignment: Out of office. ";
+        Assert.Equal((log, TskSource.System), (saved.Notes.Single().Text, saved.Notes.Single().Source.Value));
+        var mail = outbox.Outbox.Single();
+        Assert.Equal(("SendTaskEmailFormattedNotifications", log, annId, bobId), (mail.Kind, mail.NoteContext, mail.OldValues.AssignedUserIds.Single(), mail.NewValues.AssignedUserIds.Single()));
+    }
+
+    [Fact]
+    public async Task ItemTaskList_PagesTheItemsOpenTasksTenAtATime()
+    {
+        for (var i = 1; i <= 11; i++)
+            AddTask($"T-{i}", TskStatus.New, orgId, generalTemplateId, At(TaskAttachmentType.Item, 101));
+        AddTask("T-12", TskStatus.Closed, orgId, generalTemplateId, At(TaskAttachmentType.Item, 101));
+        var itemHelper = new ItemHelper(mongo, NewMapper(), null, null, null, dbFactory, null, new TasksHelper(dbFactory, mongo, null, null), null, null, null, null, null, null);
+
+        var list = await itemHelper.GetTasks(101, new TasksListRequest { IsClosed = false, PageNumber = 2 }, annId, orgId);
+
+        var page = list.PaginationInfo;
+        Assert.Equal((2, 10, 11, 2), (page.PageNumber, page.PageSize, page.TotalCount, page.TotalPages));
+        Assert.StartsWith("T-", list.Tasks.Single().TaskNumber);
     }
 }
