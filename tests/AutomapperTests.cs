@@ -8,6 +8,7 @@ using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.Logging.Abstractions;
 using MongoDB.Bson;
 using Stubs.Mongo;
+using Stubs.Sqlite;
 using Xunit;
 
 namespace Backend.Tests;

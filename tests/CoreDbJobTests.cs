@@ -9,6 +9,7 @@ using Microsoft.EntityFrameworkCore.Migrations;
 using Microsoft.EntityFrameworkCore.Migrations.Operations;
 using MongoDB.Bson;
 using Stubs.Elasticsearch;
+using Stubs.Sqlite;
 using Xunit;
 
 namespace Backend.Tests;

@@ -9,6 +9,7 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging.Abstractions;
 using MongoDB.Bson;
 using Stubs.Mongo;
+using Stubs.Sqlite;
 using Xunit;
 
 namespace Backend.Tests;

@@ -4,6 +4,7 @@ using Core.Db.Models;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
+using Stubs.Sqlite;
 using Xunit;
 
 namespace Backend.Tests;

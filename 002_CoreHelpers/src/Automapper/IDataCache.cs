@@ -22,6 +22,7 @@ namespace Core.Helpers.Automapper
         Office GetOfficeWithOrg(long id);
         string GetStatus(long id);
         string GetUser(long id, long orgId);
+        string GetUserGroupName(long id, long orgId);
         Task InvalidateItemViewModel(long itemId);
         Task InvalidateItemViewModels(IEnumerable<long> itemIds);
     }

@@ -153,7 +153,7 @@ namespace Core.Helpers.Tasks
 
                     if (taskAttachment.EntityType == TaskAttachmentType.Item && await tasksHelper.UseDispoAuthAction(taskFromDb.TaskTemplate.TaskTypeId, organizationId))
                     {
-                        var item = await mongoItemHandler.GetItemBson(taskAttachment.EntityId, organizationId, OrgFilterType.EqCreatingOrgId, true);
+                        var item = await mongoItemHandler.GetItemBson(taskAttachment.EntityId, organizationId, OrgFilterType.EqCreatingOrgId, false);
                         // Only items whose disposition authorization is Pending are moved to
                         // NotApproved. An item with no status field, or any other status, is
                         // attached without being changed.

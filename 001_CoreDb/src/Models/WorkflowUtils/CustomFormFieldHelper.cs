@@ -132,9 +132,19 @@ namespace Core.Db.Models.WorkflowUtils
 
         public List<CustomReportFieldViewModel> GetCustomFormFields(long modelTypeId, long orgId, string textHead, string typeAhead = null)
         {
+            using (var db = _dbFactory.Invoke())
+            {
+                return GetCustomFormFields(db, modelTypeId, orgId, textHead, typeAhead);
+            }
+        }
+
+        /// <summary>
+        /// The same lookup on a context the caller owns.
+        /// </summary>
+        public List<CustomReportFieldViewModel> GetCustomFormFields(TrackerContext db, long modelTypeId, long orgId, string textHead, string typeAhead = null)
+        {
             var fields = new List<CustomReportFieldViewModel>();
 
-            using (var db = _dbFactory.Invoke())
             {
                 // A form counts when it is owned by the organization or shared, and is also
                 // activated for that organization.

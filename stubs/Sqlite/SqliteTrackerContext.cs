@@ -1,10 +1,12 @@
+// Stand-in for SQL Server: TrackerContext on EF Core's SQLite provider, with the SQLite form of the
+// stored procedure a job needs (GetNextOrgItemHistoryIdWithIncrement behind GetNextOrgItemHistoryId).
 using Core.Db;
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata;
 using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
 
-namespace Backend.Tests;
+namespace Stubs.Sqlite;
 
 /// <summary>
 /// TrackerContext on an in-memory SQLite connection, the stand-in for SQL Server. SQL Server fills
@@ -37,6 +39,20 @@ public class SqliteTrackerContext : TrackerContext
     /// </summary>
     public static Func<TrackerContext> Factory(SqliteConnection connection) => () => Create(connection);
 
+    /// <summary>
+    /// The procedure GetNextOrgItemHistoryIdWithIncrement: reserves itemCount numbers of the
+    /// organization's item history counter and returns the first of them (the value before the
+    /// increment).
+    /// </summary>
+    public override async Task<long> GetNextOrgItemHistoryId(long orgId, long itemCount)
+    {
+        var organization = await Organizations.SingleAsync(o => o.Id == orgId);
+        var first = organization.NextOrgItemHistoryId;
+        organization.NextOrgItemHistoryId += itemCount;
+        await SaveChangesNoHistoryAsync();
+        return first;
+    }
+
     protected override void ConfigureConventions(ModelConfigurationBuilder configurationBuilder)
     {
         base.ConfigureConventions(configurationBuilder);
@@ -59,21 +75,4 @@ public class SqliteTrackerContext : TrackerContext
                 property.SetDefaultValueSql("0");
         }
     }
-}
-
-/// <summary>
-/// Base of the test classes that share one in-memory SQLite database per test.
-/// </summary>
-public abstract class SqliteTests : IDisposable
-{
-    protected readonly SqliteConnection connection = new("DataSource=:memory:");
-    protected readonly Func<TrackerContext> dbFactory;
-
-    protected SqliteTests()
-    {
-        connection.Open();
-        dbFactory = SqliteTrackerContext.Factory(connection);
-    }
-
-    public void Dispose() => connection.Dispose();
 }
