@@ -1,0 +1,205 @@
+using AutoMapper;
+using Core.Db.ElasticSearch;
+using Core.Db.Helpers;
+using Core.Db.Models;
+using Core.Db.Mongo;
+using Core.Helpers.Automapper;
+using Core.Helpers.Enums;
+using Core.Helpers.General;
+using Core.Helpers.Helpers;
+using Core.Helpers.Mongo;
+using Microsoft.Extensions.Logging.Abstractions;
+using MongoDB.Bson;
+using MongoDB.Driver;
+using Stubs.Elasticsearch;
+using Stubs.Mongo;
+using Xunit;
+
+namespace Backend.Tests;
+
+/// <summary>
+/// Organizations A (item history counter at 100) and B with an office each, user Ann Lee of A,
+/// locations Room 1 ⊃ Shelf A in A's office, case 7 of A, and the host's item map on a real DataCache.
+/// </summary>
+public abstract class ItemMongoFixture : SqliteTests
+{
+    protected readonly InMemoryMongoFactory mongo = new();
+    protected readonly DataCache dataCache;
+    protected readonly IMapper mapper;
+    protected readonly long orgA, orgB, officeA, officeB, userId, shelfA;
+
+    protected ItemMongoFixture()
+    {
+        using (var db = dbFactory())
+        {
+            var (a, oa) = TrackerContextTests.AddOrganization(db, "A");
+            var (b, ob) = TrackerContextTests.AddOrganization(db, "B");
+            a.NextOrgItemHistoryId = 100;
+            var user = TrackerContextTests.NewUser(a, oa, "ann");
+            (user.FirstName, user.LastName) = ("Ann", "Lee");
+            db.Users.Add(user);
+            var room = new Location { Name = "Room 1", OfficeId = oa.Id, Active = true };
+            var shelf = new Location { Name = "Shelf A", OfficeId = oa.Id, Active = true, Parent = room };
+            db.Locations.AddRange(room, shelf);
+            db.Statuses.AddRange(new ItemStatus { Name = "Checked In" }, new ItemStatus { Name = "Checked Out" }, new ItemStatus { Name = "Disposed" });
+            db.Categories.Add(new Category { Name = "Weapon" });
+            db.SaveChangesNoHistory();
+            (orgA, orgB, officeA, officeB, userId, shelfA) = (a.Id, b.Id, oa.Id, ob.Id, user.Id, shelf.Id);
+        }
+        mongo.GetCollection<BsonDocument>("cases").InsertOne(new BsonDocument
+        {
+            { "_id", 7L }, { "OrganizationId", orgA }, { "CaseNumber", "C-7" }, { "OffenseTypeId", 1L }, { "OffenseType", "Theft" }, { "ItemsNotesAmount", 0 }
+        });
+        dataCache = new DataCache(dbFactory, mongo, new JsonConverter(dbFactory), new SingleServerMemoryCacheStrategy(), NullLogger<DataCache>.Instance);
+        IMapper host = null;
+        host = new MapperConfiguration(cfg =>
+        {
+            cfg.ShouldMapMethod = _ => false;
+            cfg.CreateMap<BsonDocument, ItemViewModel>().ConvertUsing((s, d) =>
+                new ItemViewModelConverterBase(host, dataCache, new MongoPersonHandler(mongo, null), new ItemHistoryHelper(mongo), dbFactory).Convert(s, false, d));
+        }).CreateMapper();
+        mapper = host;
+    }
+
+    protected IMongoCollection<BsonDocument> Items => mongo.GetCollection<BsonDocument>("items");
+    protected IMongoCollection<BsonDocument> History => mongo.GetCollection<BsonDocument>("itemHistory");
+
+    protected BsonDocument NewItem(long id, long creatingOrgId, long? custodyOrgId = null, string sequentialCaseId = null) => new()
+    {
+        { "_id", id }, { "Barcode", new BsonBinaryData(Guid.NewGuid(), GuidRepresentation.Standard) }, { "Description", "Knife " + id },
+        { "CurrentOfficeId", creatingOrgId == orgA ? officeA : officeB }, { "CreatingOrgId", creatingOrgId }, { "CustodyOrgId", (BsonValue)custodyOrgId ?? BsonNull.Value },
+        { "DateCreated", DateTime.UtcNow }, { "SequentialOrgId", id }, { "Active", true }, { "LocationId", BsonNull.Value }, { "PrimaryCaseId", 7L },
+        { "SequentialCaseId", (sequentialCaseId ?? id.ToString()).ToNestedSection().ToBsonDocument() }, { "StatusId", 1L }, { "CategoryId", 1L },
+        { "CustodianId", BsonNull.Value }, { "SubmittedById", userId }, { "ParentItemId", BsonNull.Value }, { "ParentItemDescription", BsonNull.Value },
+        { "ParentSequentialOrgId", BsonNull.Value }, { "ChildItems", new BsonArray() }, { "ChildItemsAmount", 0 }, { "Cases", new BsonArray { 7L } },
+        { "Notes", new BsonArray() }, { "NotesAmount", 0 }, { "Version", "v1" }
+    };
+
+    /// <summary>
+    /// The Elasticsearch stand-in holding the item documents that the jobs update.
+    /// </summary>
+    protected async Task<ElasticsearchStandIn> StartEs(params long[] itemIds)
+    {
+        var es = new ElasticsearchStandIn().Start();
+        es.CreateIndex("people", TestElasticSearchConfig.PeopleIndexBody);
+        var items = new EsUpdateHelper<ItemViewModelES>(new TestElasticSearchConfig(es.Uri), mapper);
+        foreach (var id in itemIds)
+            await items.AddDocAsync(new ItemViewModelES { Id = id });
+        return es;
+    }
+
+    protected MongoItemHandler ItemHandler() => new(mongo, mapper, dbFactory, dataCache, null);
+
+    /// <summary>
+    /// ItemHelper as the host joins it; the collaborators these jobs do not reach are left out.
+    /// </summary>
+    protected ItemHelper NewItemHelper(ElasticsearchStandIn es = null)
+    {
+        var config = es == null ? null : new TestElasticSearchConfig(es.Uri);
+        var itemsEs = es == null ? null : new EsUpdateHelper<ItemViewModelES>(config, mapper);
+        return new ItemHelper(mongo, mapper, itemsEs, null, ItemHandler(), dbFactory, null, null, null, config, new ItemStatusList(dbFactory), null, null, dataCache);
+    }
+
+    protected long Counter(long orgId)
+    {
+        using var db = dbFactory();
+        return db.Organizations.Single(o => o.Id == orgId).NextOrgItemHistoryId;
+    }
+}
+
+public class ItemMongoTests : ItemMongoFixture
+{
+    [Fact]
+    public async Task UpdateItemWithHistoryMongo_ReplacesOnTheVersionAndWritesOneNumberedSnapshot()
+    {
+        var item = NewItem(1, orgA);
+        item["LocationId"] = shelfA;
+        Items.InsertOne(item.DeepClone().AsBsonDocument);
+        var helper = NewItemHelper();
+        item["Description"] = "Red knife";
+
+        Assert.Equal(1, await helper.UpdateItemWithHistoryMongo(item, orgA, userId, "v1"));
+        Assert.NotEqual("v1", Items.Find(FilterDefinition<BsonDocument>.Empty).Single()["Version"].AsString);
+        var history = History.Find(FilterDefinition<BsonDocument>.Empty).Single();
+        Assert.Equal((2, "Ann Lee", 100L), (history["HistoryType"].AsInt32, history["HistoryUserName"].AsString, history["SeqOrgItemHistoryId"].AsInt64));
+        Assert.Equal(("Red knife", "Room 1/Shelf A"), (history["Item"]["Description"].AsString, history["Item"]["LocationFullPath"].AsString));
+        Assert.Equal(101, Counter(orgA));
+
+        Assert.Equal(0, await helper.UpdateItemWithHistoryMongo(item, orgA, userId, "v1"));
+        Assert.Equal(1, History.CountDocuments(FilterDefinition<BsonDocument>.Empty));
+
+        // The history entry leads back to the item as it is stored now.
+        Assert.Equal((1L, "Red knife"), (await helper.GetItemByUpdateHistoryNumber(100, orgA, officeA, userId, true)) is { } vm ? (vm.Id, vm.Description) : default);
+        Assert.Null(await helper.GetItemByUpdateHistoryNumber(999, orgA, officeA, userId, true));
+    }
+
+    [Fact]
+    public async Task UpdateItemAndAddHistoryMongoNoVersionCheck_OnlyTheItemsOrganizationsReplaceIt()
+    {
+        var item = NewItem(2, orgB);
+        Items.InsertOne(item.DeepClone().AsBsonDocument);
+        var helper = NewItemHelper();
+
+        Assert.Equal(0, await helper.UpdateItemAndAddHistoryMongoNoVersionCheck(item, userId, orgA));
+        Assert.Equal(0, History.CountDocuments(FilterDefinition<BsonDocument>.Empty));
+        Assert.Equal(1, await helper.UpdateItemAndAddHistoryMongoNoVersionCheck(item, userId, orgB));
+        Assert.Equal(1, History.CountDocuments(FilterDefinition<BsonDocument>.Empty));
+    }
+
+    [Fact]
+    public async Task SetDispoAuthAction_RecordsTheActionOnTheFullDocumentAndItsSnapshot()
+    {
+        using var es = await StartEs(1);
+        long taskId;
+        using (var db = dbFactory())
+        {
+            db.DispositionAuthorizationActions.AddRange(Enumerable.Range(1, 3).Select(i => new DispositionAuthorizationAction { Name = "Action " + i, Active = true }));
+            var task = new Tsk { Title = "Review", OrganizationId = orgA, OfficeId = officeA, TaskType = new TaskType { Name = "Disposition", OrganizationId = orgA } };
+            db.Tsks.Add(task);
+            db.SaveChangesNoHistory();
+            taskId = task.Id;
+        }
+        var item = NewItem(1, orgA);
+        item["Make"] = "Acme";
+        Items.InsertOne(item);
+        var helper = NewItemHelper(es);
+        var notes = new List<long>();
+
+        var error = await helper.SetDispoAuthAction(new DispoAuthItemActionsView { ItemId = 1, ActionId = 3, TaskId = taskId }, orgA, officeA, userId, true,
+            (actions, _, _, _, found) => { notes.Add(found["_id"].AsInt64); return Task.CompletedTask; });
+
+        Assert.Null(error);
+        Assert.Equal(new List<long> { 1 }, notes);
+        var snapshot = History.Find(FilterDefinition<BsonDocument>.Empty).Single()["Item"];
+        Assert.Equal(("Acme", 3L), (snapshot["Make"].AsString, snapshot["DispositionAuthorizationActionId"].AsInt64));
+        Assert.Equal("Task not found", await helper.SetDispoAuthAction(new DispoAuthItemActionsView { ItemId = 1, ActionId = 3, TaskId = taskId + 1 }, orgA, officeA, userId, true, null));
+    }
+
+    [Fact]
+    public async Task SetPendingDispoAuthApproval_NamesMissingItemsElseMarksEveryItemPending()
+    {
+        using var es = await StartEs(5);
+        Items.InsertMany(new[] { NewItem(1, orgA), NewItem(5, orgB, custodyOrgId: orgA) });
+        var helper = NewItemHelper(es);
+        long? Status(long id) => Items.Find(Builders<BsonDocument>.Filter.Eq("_id", id)).Single().GetValue("DispositionAuthorizationStatusId", BsonNull.Value).AsNullableInt64;
+
+        Assert.Equal("Items with ids 9 not found", await helper.SetPendingDispoAuthApproval(new List<long> { 1, 9 }, orgA));
+        Assert.Null(Status(1));
+        Assert.Null(await helper.SetPendingDispoAuthApproval(new List<long> { 5 }, orgA));
+        Assert.Equal(8, Status(5));
+    }
+
+    [Fact]
+    public async Task UpdateChildParentRelationships_LinksTheChildToTheItemOneSectionUp()
+    {
+        using var es = await StartEs(1);
+        Items.InsertMany(new[] { NewItem(1, orgA, sequentialCaseId: "1"), NewItem(2, orgA, sequentialCaseId: "1.1") });
+        var helper = NewItemHelper(es);
+
+        await helper.UpdateChildParentRelationships(await ItemHandler().GetItemVm(2, orgA, false));
+
+        var byId = Items.Find(FilterDefinition<BsonDocument>.Empty).ToList().ToDictionary(i => i["_id"].AsInt64);
+        Assert.Equal(1L, byId[2]["ParentItemId"].AsInt64);
+        Assert.Equal((1, 2L), (byId[1]["ChildItemsAmount"].AsInt32, byId[1]["ChildItems"][0]["_id"].ToInt64()));
+    }
+}
