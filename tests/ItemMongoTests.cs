@@ -202,4 +202,30 @@ public class ItemMongoTests : ItemMongoFixture
         Assert.Equal(1L, byId[2]["ParentItemId"].AsInt64);
         Assert.Equal((1, 2L), (byId[1]["ChildItemsAmount"].AsInt32, byId[1]["ChildItems"][0]["_id"].ToInt64()));
     }
+
+    [Fact]
+    public void ItemHistoryConverter_NamesThePeopleInTheirOrderAndCountsTheHistory()
+    {
+        var guids = new[] { Guid.NewGuid(), Guid.NewGuid() };
+        mongo.GetCollection<BsonDocument>("people").InsertMany(new[]
+        {
+            new BsonDocument { { "_id", 11L }, { "Name", "Bo Stone" }, { "OrganizationId", orgB }, { "Guid", new BsonBinaryData(guids[1], GuidRepresentation.Standard) } },
+            new BsonDocument { { "_id", 12L }, { "BusinessName", "Acme Ltd" }, { "OrganizationId", orgA }, { "Guid", new BsonBinaryData(guids[0], GuidRepresentation.Standard) } }
+        });
+        var item = NewItem(1, orgA);
+        item["PeopleIds"] = new BsonArray { 12L, 11L };
+        History.InsertMany(new[] { new BsonDocument("Item", new BsonDocument("_id", 1L)), new BsonDocument("Item", new BsonDocument("_id", 1L)) });
+        IMapper host = null;
+        host = new MapperConfiguration(cfg =>
+        {
+            cfg.ShouldMapMethod = _ => false;
+            cfg.CreateMap<BsonDocument, ItemHistory>().ConvertUsing<ItemHistoryConverter>();
+        }).CreateMapper(_ => new ItemHistoryConverter(host, dataCache, new MongoPersonHandler(mongo, null), new ItemHistoryHelper(mongo), dbFactory));
+
+        var history = host.Map<ItemHistory>(item);
+
+        Assert.Equal(new List<string> { "Acme Ltd", "Bo Stone" }, history.PeopleNames);
+        Assert.Equal(guids, history.PeopleGuids);
+        Assert.Equal(2, history.HistoriesAmount);
+    }
 }
