@@ -5,6 +5,7 @@ using Core.Db.Models;
 using Core.Db.Mongo;
 using Core.Helpers.Automapper;
 using Core.Helpers.Enums;
+using Core.Helpers.FieldsSettings;
 using Core.Helpers.General;
 using Core.Helpers.Helpers;
 using Core.Helpers.Mongo;
@@ -26,6 +27,7 @@ public abstract class ItemMongoFixture : SqliteTests
     protected readonly InMemoryMongoFactory mongo = new();
     protected readonly DataCache dataCache;
     protected readonly IMapper mapper;
+    protected readonly OrganizationFieldsSettingsHelper fieldsSettings;
     protected readonly long orgA, orgB, officeA, officeB, userId, shelfA;
 
     protected ItemMongoFixture()
@@ -50,13 +52,14 @@ public abstract class ItemMongoFixture : SqliteTests
         {
             { "_id", 7L }, { "OrganizationId", orgA }, { "CaseNumber", "C-7" }, { "OffenseTypeId", 1L }, { "OffenseType", "Theft" }, { "ItemsNotesAmount", 0 }
         });
+        fieldsSettings = new OrganizationFieldsSettingsHelper(dbFactory);
         dataCache = new DataCache(dbFactory, mongo, new JsonConverter(dbFactory), new SingleServerMemoryCacheStrategy(), NullLogger<DataCache>.Instance);
         IMapper host = null;
         host = new MapperConfiguration(cfg =>
         {
             cfg.ShouldMapMethod = _ => false;
             cfg.CreateMap<BsonDocument, ItemViewModel>().ConvertUsing((s, d) =>
-                new ItemViewModelConverterBase(host, dataCache, new MongoPersonHandler(mongo, null), new ItemHistoryHelper(mongo), dbFactory).Convert(s, false, d));
+                new ItemViewModelConverterBase(host, dataCache, new MongoPersonHandler(mongo, fieldsSettings), new ItemHistoryHelper(mongo), dbFactory).Convert(s, false, d));
         }).CreateMapper();
         mapper = host;
     }
@@ -88,7 +91,17 @@ public abstract class ItemMongoFixture : SqliteTests
         return es;
     }
 
-    protected MongoItemHandler ItemHandler() => new(mongo, mapper, dbFactory, dataCache, null);
+    protected MongoItemHandler ItemHandler() => new(mongo, mapper, dbFactory, dataCache, fieldsSettings);
+
+    protected void Hide(long orgId, FieldEntityType entityType, string name)
+    {
+        using var db = dbFactory();
+        db.OrganizationFieldsMappings.Add(new OrganizationFieldsMapping
+        {
+            OrgId = orgId, RecordType = FieldRecordType.Hidden, OrganizationField = new OrganizationField { EntityType = entityType, Name = name }
+        });
+        db.SaveChangesNoHistory();
+    }
 
     /// <summary>
     /// ItemHelper as the host joins it; the collaborators these jobs do not reach are left out.
@@ -97,7 +110,7 @@ public abstract class ItemMongoFixture : SqliteTests
     {
         var config = es == null ? null : new TestElasticSearchConfig(es.Uri);
         var itemsEs = es == null ? null : new EsUpdateHelper<ItemViewModelES>(config, mapper);
-        return new ItemHelper(mongo, mapper, itemsEs, null, ItemHandler(), dbFactory, null, null, null, config, new ItemStatusList(dbFactory), null, null, dataCache);
+        return new ItemHelper(mongo, mapper, itemsEs, null, ItemHandler(), dbFactory, fieldsSettings, null, null, config, new ItemStatusList(dbFactory), null, null, dataCache);
     }
 
     protected long Counter(long orgId)
@@ -159,6 +172,7 @@ public class ItemMongoTests : ItemMongoFixture
             db.SaveChangesNoHistory();
             taskId = task.Id;
         }
+        Hide(orgA, FieldEntityType.Item, "Make");
         var item = NewItem(1, orgA);
         item["Make"] = "Acme";
         Items.InsertOne(item);
@@ -227,5 +241,58 @@ public class ItemMongoTests : ItemMongoFixture
         Assert.Equal(new List<string> { "Acme Ltd", "Bo Stone" }, history.PeopleNames);
         Assert.Equal(guids, history.PeopleGuids);
         Assert.Equal(2, history.HistoriesAmount);
+    }
+
+    [Fact]
+    public async Task AddNoteToItem_PushesTheNoteCountsItOnTheItemAndItsCasesAndWritesHistory()
+    {
+        Items.InsertOne(NewItem(1, orgA));
+        var (notes, cases) = (new List<(long, long)>(), new List<long>());
+
+        await NewItemHelper().AddNoteToItem(1, 55, orgA, userId, (i, n) => notes.Add((i, n)), cases.Add, null, doUpdateES: false, doAddHistory: true);
+
+        var item = Items.Find(FilterDefinition<BsonDocument>.Empty).Single();
+        Assert.Equal((new BsonArray { 55L }, 1), (item["Notes"].AsBsonArray, item["NotesAmount"].AsInt32));
+        Assert.Equal(new BsonArray { 55L }, History.Find(FilterDefinition<BsonDocument>.Empty).Single()["Item"]["Notes"]);
+        Assert.Equal(1, mongo.GetCollection<BsonDocument>("cases").Find(FilterDefinition<BsonDocument>.Empty).Single()["ItemsNotesAmount"].AsInt32);
+        Assert.Equal((1L, 55L), Assert.Single(notes));
+        Assert.Equal(7L, Assert.Single(cases));
+    }
+
+    [Fact]
+    public async Task GetItemBson_AdmitsCustodyOrganizationsAndLeavesOutTheirHiddenFields()
+    {
+        Hide(orgA, FieldEntityType.Item, "Make");
+        var item = NewItem(1, orgB, custodyOrgId: orgA);
+        item["Make"] = "Acme";
+        Items.InsertMany(new[] { item, NewItem(3, 999) });
+        var helper = NewItemHelper();
+
+        Assert.False((await helper.GetItemBson(1, orgA, officeA, userId, true)).Contains("Make"));
+        Assert.Equal("Acme", (await helper.GetItemBson(1, orgA, officeA, userId, true, applyFieldsSettingsRules: false))["Make"].AsString);
+        Assert.Null((await helper.GetItemViewModel(1, orgA, officeA, userId, true)).Make);
+        Assert.Null(await helper.GetItemBson(3, orgA, officeA, userId, true));
+    }
+
+    [Fact]
+    public async Task GetItemsStatusIdsList_GivesEachStatusOfTheOrganizationsOwnItemsOnce()
+    {
+        var items = new[] { NewItem(1, orgA), NewItem(2, orgA), NewItem(3, orgB), NewItem(4, orgA) };
+        (items[1]["StatusId"], items[2]["StatusId"]) = (2L, 3L);
+        Items.InsertMany(items);
+
+        Assert.Equal(new List<long> { 1, 2 }, (await NewItemHelper().GetItemsStatusIdsList(new long[] { 1, 2, 3, 4 }, orgA)).Order());
+    }
+
+    [Fact]
+    public async Task RejectDispoAuth_SetsNotApprovedOnTheStoredItemAndItsViewModel()
+    {
+        using var es = await StartEs(1);
+        Items.InsertOne(NewItem(1, orgA));
+        var helper = NewItemHelper(es);
+
+        Assert.Equal(10, (await helper.RejectDispoAuth(1, orgA)).DispositionAuthorizationStatusId);
+        Assert.Equal(10, Items.Find(FilterDefinition<BsonDocument>.Empty).Single()["DispositionAuthorizationStatusId"].AsInt64);
+        Assert.Null(await helper.RejectDispoAuth(99, orgA));
     }
 }
