@@ -9,6 +9,7 @@ using Core.Helpers.FieldsSettings;
 using Core.Helpers.General;
 using Core.Helpers.Helpers;
 using Core.Helpers.Mongo;
+using Core.Helpers.Transactions;
 using Microsoft.Extensions.Logging.Abstractions;
 using MongoDB.Bson;
 using MongoDB.Driver;
@@ -294,5 +295,36 @@ public class ItemMongoTests : ItemMongoFixture
         Assert.Equal(10, (await helper.RejectDispoAuth(1, orgA)).DispositionAuthorizationStatusId);
         Assert.Equal(10, Items.Find(FilterDefinition<BsonDocument>.Empty).Single()["DispositionAuthorizationStatusId"].AsInt64);
         Assert.Null(await helper.RejectDispoAuth(99, orgA));
+    }
+
+    [Fact]
+    public async Task SetItemHistory_WritesOneNumberedSnapshotPerItemWithoutTheFormsDeletedFields()
+    {
+        long formId;
+        using (var db = dbFactory())
+        {
+            db.ModelTypeModels.Add(new ModelTypeModel { Id = 1, Name = "Items" });
+            var form = new Form { Name = "f", OrganizationId = orgA, ModelTypeId = 1, Schema = """{"fields":[{"name":"a","type":"text"},{"name":"gone","type":"text","isDeleted":true}]}""" };
+            db.Forms.Add(form);
+            db.SaveChangesNoHistory();
+            formId = form.Id;
+        }
+        var data = new BsonDocument { { "a", "x" }, { "gone", "y" } };
+        var items = new[] { NewItem(1, orgA), NewItem(2, orgA), NewItem(4, orgB) };
+        items[0]["FormData"] = new BsonArray { new BsonDocument { { "FormId", formId }, { "Data", data.DeepClone() } } };
+        items[1]["FormData"] = new BsonArray { new BsonDocument { { "FormId", formId }, { "Data", data.ToJson() } } };
+        (items[2]["FormData"], items[2]["SharedOrgIds"]) = (new BsonArray(), new BsonArray { orgB, orgA });
+        Items.InsertMany(items);
+        var helper = new ItemTransactionUpdateHelper(() => NewItemHelper(), mapper, ItemHandler(), new FormHelper(dbFactory, new JsonConverter(dbFactory)));
+
+        Assert.Null(await helper.SetItemHistory(new List<long> { 1, 2, 4 }, orgA, officeA, userId, true, false, false));
+
+        var history = History.Find(FilterDefinition<BsonDocument>.Empty).ToList().OrderBy(h => h["SeqOrgItemHistoryId"].AsInt64).ToList();
+        Assert.Equal(new[] { 100L, 101L }, history.Select(h => h["SeqOrgItemHistoryId"].AsInt64));
+        var cleaned = history.Select(h => h["Item"]["FormData"][0]["Data"]).Select(d => d.IsString ? BsonDocument.Parse(d.AsString) : d.AsBsonDocument);
+        Assert.All(cleaned, d => Assert.Equal(new BsonDocument("a", "x"), d));
+        Assert.Equal(102, Counter(orgA));
+        await helper.SetItemHistory(new List<long> { 4 }, orgA, officeA, userId, true, includeSharedItems: true, returnItems: false);
+        Assert.Equal(3, History.CountDocuments(FilterDefinition<BsonDocument>.Empty));
     }
 }

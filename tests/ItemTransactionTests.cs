@@ -1,0 +1,98 @@
+using Core.Db.ElasticSearch;
+using Core.Db.Models;
+using Core.Db.Mongo;
+using Core.Helpers.Enums;
+using Core.Helpers.General;
+using Core.Helpers.GeneralViewModels;
+using Core.Helpers.Locations;
+using Core.Helpers.Media;
+using Core.Helpers.Mongo;
+using Core.Helpers.Notes;
+using Core.Helpers.Permissions;
+using Core.Helpers.Transactions;
+using Core.Helpers.Translations;
+using Core.Helpers.Users;
+using Microsoft.Extensions.Logging.Abstractions;
+using MongoDB.Bson;
+using MongoDB.Driver;
+using Stubs.Elasticsearch;
+using Stubs.Files;
+using Xunit;
+
+namespace Backend.Tests;
+
+/// <summary>
+/// Check-in, check-out and transfer by an admin of A, with person 11 (Bo Stone) of B and person
+/// 12 (Acme Ltd) of A, on the storage stand-in.
+/// </summary>
+public class ItemTransactionTests : ItemMongoFixture, IDisposable
+{
+    private readonly string root = Path.Combine(Path.GetTempPath(), "media-" + Guid.NewGuid().ToString("N"));
+    private readonly ItemStatusList statuses;
+
+    public ItemTransactionTests()
+    {
+        statuses = new ItemStatusList(dbFactory);
+        using (var db = dbFactory())
+        {
+            db.CustomStringNames.AddRange(new CustomStringName { Name = "ITEMS.CHECK_IN.RETURNED_BY", DefaultValue = "Returned by" },
+                new CustomStringName { Name = "ITEMS.TRANSFER.FROM", DefaultValue = "Transferred from" },
+                new CustomStringName { Name = "PEOPLE.PERSON_NOT_FOUND", DefaultValue = "person not found" });
+            db.SaveChangesNoHistory();
+        }
+        mongo.GetCollection<BsonDocument>("people").InsertMany(new[]
+        {
+            new BsonDocument { { "_id", 11L }, { "Name", "Bo Stone" }, { "OrganizationId", orgB } },
+            new BsonDocument { { "_id", 12L }, { "Name", "Acme Ltd" }, { "OrganizationId", orgA } }
+        });
+    }
+
+    public new void Dispose()
+    {
+        base.Dispose();
+        if (Directory.Exists(root))
+            Directory.Delete(root, true);
+    }
+
+    private ItemTransactionHelper Transactions(ElasticsearchStandIn es = null)
+    {
+        var permissions = new PermissionsHelper(dbFactory);
+        var storage = new LocalMediaStorageFileHelper(root);
+        var config = es == null ? null : new TestElasticSearchConfig(es.Uri);
+        return new ItemTransactionHelper(new MongoPersonHandler(mongo, fieldsSettings), new LocationHelper(dbFactory), ItemHandler(), storage, statuses, mongo,
+            es == null ? null : new EsUpdateHelper<ItemViewModelES>(config, mapper), config, dbFactory, new PropUtils(), dataCache, NewItemHelper(es),
+            new CaseLevelPermissionsHelper(dbFactory, permissions), permissions, new TranslationsHelperBase(dbFactory), mapper, new TransactionUpdateHelper(storage),
+            new UserHelper(dbFactory), NullLogger<IItemTransactionHelper>.Instance, new SharedMediaHelper(dbFactory), new SharedNotesUtilHelper(dbFactory));
+    }
+
+    private async Task<ItemViewModel> Stored(long id, long statusId, long creatingOrgId, long? custodyOrgId = null)
+    {
+        var item = NewItem(id, creatingOrgId, custodyOrgId);
+        item["StatusId"] = statusId;
+        Items.InsertOne(item);
+        return await ItemHandler().GetItemVm(id, creatingOrgId, false);
+    }
+
+    private static string Signature => Convert.ToBase64String("abc"u8.ToArray());
+
+    [Fact]
+    public async Task CreateCheckIn_OfAnItemOfTheOrganizationNeedsItsOwnPerson()
+    {
+        var item = await Stored(2, statuses.Out, orgA);
+        var tx = new TransactionViewModel<CheckIn> { Sigdata = Signature, Transaction = new CheckIn { ReturnedById = 11, LocationId = shelfA, Items = { item } } };
+
+        Assert.Equal("Returned by: person not found", await Transactions().CreateCheckIn(tx, userId, true, false, orgA, officeA, 0));
+        Assert.False(Directory.Exists(root) && Directory.EnumerateFiles(root).Any());
+        using var db = dbFactory();
+        Assert.Empty(db.CheckIns);
+    }
+
+    [Fact]
+    public async Task CreateTransfer_NeedsTheTransferringPersonInTheOrganization()
+    {
+        var item = await Stored(2, statuses.Out, orgA);
+        var tx = new TransactionViewModel<Transfer> { Sigdata = Signature, Transaction = new Transfer { TransferredFromId = 11, TransferredToId = 12, Items = { item } } };
+
+        Assert.Equal("Transferred from: person not found", await Transactions().CreateTransfer(tx, userId, true, false, orgA, officeA, 0));
+    }
+}
