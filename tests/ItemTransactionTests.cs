@@ -12,6 +12,7 @@ using Core.Helpers.Permissions;
 using Core.Helpers.Transactions;
 using Core.Helpers.Translations;
 using Core.Helpers.Users;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging.Abstractions;
 using MongoDB.Bson;
 using MongoDB.Driver;
@@ -94,5 +95,59 @@ public class ItemTransactionTests : ItemMongoFixture, IDisposable
         var tx = new TransactionViewModel<Transfer> { Sigdata = Signature, Transaction = new Transfer { TransferredFromId = 11, TransferredToId = 12, Items = { item } } };
 
         Assert.Equal("Transferred from: person not found", await Transactions().CreateTransfer(tx, userId, true, false, orgA, officeA, 0));
+    }
+
+    [Fact]
+    public async Task CreateCheckIn_OfASharedItemBackToItsCreatorMarksItsSharedMediaAndNotesReturned()
+    {
+        using var es = await StartEs(1);
+        var item = await Stored(1, statuses.Out, orgA, custodyOrgId: orgB);
+        Items.UpdateOne(Builders<BsonDocument>.Filter.Eq("_id", 1L), Builders<BsonDocument>.Update.Set("CurrentOfficeId", officeB));
+        item.CurrentOfficeId = officeB;
+        using (var db = dbFactory())
+        {
+            var medium = new Medium { Name = "m.jpg", OldName = "m.jpg", MediaType = MediaUploadType.Item, EntityId = 1, UploadUserId = userId, Active = true, OrganizationId = orgA, OfficeId = officeA };
+            var note = new NoteItem { Text = "n", EntityId = 1, UserId = userId, OfficeId = officeA };
+            db.MediumSharedItem.Add(new MediumSharedItem { Medium = medium, ItemCreatingOrgId = orgA });
+            db.NoteSharedItem.Add(new NoteSharedItem { NoteItem = note, ItemCreatingOrgId = orgA });
+            db.SaveChangesNoHistory();
+        }
+        var tx = new TransactionViewModel<CheckIn> { Sigdata = Signature, Transaction = new CheckIn { ReturnedById = 11, LocationId = shelfA, Items = { item } } };
+
+        Assert.Equal("", await Transactions(es).CreateCheckIn(tx, userId, true, false, orgA, officeA, 0));
+
+        using var check = dbFactory();
+        Assert.True(check.MediumSharedItem.Single().IsItemReturned);
+        Assert.True(check.NoteSharedItem.Single().IsItemReturned);
+        var stored = check.CheckIns.Include(c => c.MediumCheckIn).Single();
+        var signature = stored.MediumCheckIn;
+        Assert.Equal(("Bo Stone", "900150983cd24fb0d6963f7d28e17f72"), (stored.ReturnedByName, signature.Hash));
+        Assert.Equal("abc", File.ReadAllText(Path.Combine(root, signature.Name)));
+        Assert.True(Items.Find(FilterDefinition<BsonDocument>.Empty).Single().GetValue("CustodyOrgId", BsonNull.Value).IsBsonNull);
+    }
+
+    [Fact]
+    public async Task CreateCheckOut_SharingToAnotherOrganizationTakesItsPersonAndRecordsTheShare()
+    {
+        using var es = await StartEs(1);
+        var item = await Stored(1, statuses.In, orgA);
+        long reasonId;
+        using (var db = dbFactory())
+        {
+            var reason = new CheckOutReason { Name = "Court" };
+            db.CheckOutReasons.Add(reason);
+            db.SaveChangesNoHistory();
+            reasonId = reason.Id;
+        }
+        var tx = new TransactionViewModel<CheckOut>
+        {
+            Sigdata = Signature, ContainerIds = new List<long>(), Transaction = new CheckOut { TakenById = 11, ReasonId = reasonId, DestinationOrganizationId = orgB, Items = { item } }
+        };
+
+        Assert.Equal("", await Transactions(es).CreateCheckOut(tx, userId, true, false, orgA, officeA, 0));
+
+        Assert.Equal("Bo Stone", tx.Transaction.TakenByName);
+        var stored = Items.Find(FilterDefinition<BsonDocument>.Empty).Single();
+        Assert.Equal((new BsonArray { orgB }, orgB, officeA), (stored["SharedOrgIds"].AsBsonArray, stored["CustodyOrgId"].AsInt64, stored["LastHomeOfficeId"].AsInt64));
     }
 }
