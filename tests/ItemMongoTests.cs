@@ -9,6 +9,8 @@ using Core.Helpers.FieldsSettings;
 using Core.Helpers.General;
 using Core.Helpers.Helpers;
 using Core.Helpers.Mongo;
+using Core.Helpers.Permissions;
+using Core.Helpers.Reporting;
 using Core.Helpers.Transactions;
 using Microsoft.Extensions.Logging.Abstractions;
 using MongoDB.Bson;
@@ -21,7 +23,7 @@ namespace Backend.Tests;
 
 /// <summary>
 /// Organizations A (item history counter at 100) and B with an office each, user Ann Lee of A,
-/// locations Room 1 ⊃ Shelf A in A's office, case 7 of A, and the host's item map on a real DataCache.
+/// locations Room 1 ⊃ Shelf A in A's office, case 7 of A, and the host's AutoMapper profile on a real DataCache.
 /// </summary>
 public abstract class ItemMongoFixture : SqliteTests
 {
@@ -55,14 +57,12 @@ public abstract class ItemMongoFixture : SqliteTests
         });
         fieldsSettings = new OrganizationFieldsSettingsHelper(dbFactory);
         dataCache = new DataCache(dbFactory, mongo, new JsonConverter(dbFactory), new SingleServerMemoryCacheStrategy(), NullLogger<DataCache>.Instance);
-        IMapper host = null;
-        host = new MapperConfiguration(cfg =>
-        {
-            cfg.ShouldMapMethod = _ => false;
-            cfg.CreateMap<BsonDocument, ItemViewModel>().ConvertUsing((s, d) =>
-                new ItemViewModelConverterBase(host, dataCache, new MongoPersonHandler(mongo, fieldsSettings), new ItemHistoryHelper(mongo), dbFactory).Convert(s, false, d));
-        }).CreateMapper();
-        mapper = host;
+        var (people, histories) = (new MongoPersonHandler(mongo, fieldsSettings), new ItemHistoryHelper(mongo));
+        var forms = new FormListConverter(new ReportCustomFormFieldHelper(dataCache, new DateTimeHelper()), dataCache);
+        mapper = AutomapperTests.Mapper((host, type) =>
+            type == typeof(ItemViewModelConverterBase) ? new ItemViewModelConverterBase(host, dataCache, people, histories, dbFactory)
+            : type == typeof(ItemHistoryConverter) ? new ItemHistoryConverter(host, dataCache, people, histories, dbFactory)
+            : type == typeof(ItemCaseViewModelListConverter) ? new ItemCaseViewModelListConverter(dbFactory, host, new PropUtils(), forms) : null);
     }
 
     protected IMongoCollection<BsonDocument> Items => mongo.GetCollection<BsonDocument>("items");
@@ -230,14 +230,8 @@ public class ItemMongoTests : ItemMongoFixture
         var item = NewItem(1, orgA);
         item["PeopleIds"] = new BsonArray { 12L, 11L };
         History.InsertMany(new[] { new BsonDocument("Item", new BsonDocument("_id", 1L)), new BsonDocument("Item", new BsonDocument("_id", 1L)) });
-        IMapper host = null;
-        host = new MapperConfiguration(cfg =>
-        {
-            cfg.ShouldMapMethod = _ => false;
-            cfg.CreateMap<BsonDocument, ItemHistory>().ConvertUsing<ItemHistoryConverter>();
-        }).CreateMapper(_ => new ItemHistoryConverter(host, dataCache, new MongoPersonHandler(mongo, null), new ItemHistoryHelper(mongo), dbFactory));
 
-        var history = host.Map<ItemHistory>(item);
+        var history = mapper.Map<ItemHistory>(item);
 
         Assert.Equal(new List<string> { "Acme Ltd", "Bo Stone" }, history.PeopleNames);
         Assert.Equal(guids, history.PeopleGuids);
@@ -326,5 +320,36 @@ public class ItemMongoTests : ItemMongoFixture
         Assert.Equal(102, Counter(orgA));
         await helper.SetItemHistory(new List<long> { 4 }, orgA, officeA, userId, true, includeSharedItems: true, returnItems: false);
         Assert.Equal(3, History.CountDocuments(FilterDefinition<BsonDocument>.Empty));
+    }
+
+    [Fact]
+    public async Task GetItemsByBarcodeParam_ACheckedOutItemLastStoredInAnotherOfficeNamesThatPlace()
+    {
+        long vault;
+        using (var db = dbFactory())
+        {
+            var annex = new Location { Name = "Annex", Office = new Office { Name = "A2", OrganizationId = orgA, Active = true }, Active = true };
+            var location = new Location { Name = "Vault", Office = annex.Office, Parent = annex, Active = true };
+            db.Locations.AddRange(annex, location);
+            // The user may list the items of A's office.
+            var group = new Group { OrganizationId = orgA };
+            db.AddRange(new ModelTypeModel { Id = (long)ModelType.Items }, new AccessTypeModel { Id = (long)AccessType.List }, group);
+            db.SaveChangesNoHistory();
+            db.AddRange(new UserOfficePermission { UserId = userId, OfficeId = officeA, GroupId = group.Id },
+                ACLOrganizations.Build(orgA, group.Id, (long)ModelType.Items, (long)AccessType.List, true));
+            db.SaveChangesNoHistory();
+            vault = location.Id;
+        }
+        var item = NewItem(1, orgA);
+        (item["StatusId"], item["LastLocationId"]) = (2L, vault);
+        Items.InsertOne(item);
+        var permissions = new PermissionsHelper(dbFactory);
+        var helper = new ItemHelper(mongo, mapper, null, null, ItemHandler(), dbFactory, fieldsSettings, null, null, null, new ItemStatusList(dbFactory),
+            new CaseLevelPermissionsHelper(dbFactory, permissions), permissions, dataCache);
+
+        var result = await helper.GetItemsByBarcodeParam(null, orgA, officeA, userId, false);
+
+        Assert.False(result.Success);
+        Assert.Equal("Knife 1 - orgNumber 1 is checked out from Annex/Vault. Do you want to continue?", result.ErrorMessage);
     }
 }

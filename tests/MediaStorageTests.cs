@@ -1,6 +1,7 @@
 using Core.Db.Models;
 using Core.Helpers.Media;
 using Core.Helpers.Transactions;
+using Core.Helpers.Translations;
 using Stubs.Files;
 using Xunit;
 
@@ -24,7 +25,7 @@ public class MediaStorageTests : ItemMongoFixture, IDisposable
         Directory.Delete(root, true);
     }
 
-    private MediaHelper NewMediaHelper() => new(dbFactory, null, mongo, storage, null);
+    private MediaHelper NewMediaHelper() => new(dbFactory, new TranslationsHelperBase(dbFactory), mongo, storage, null);
 
     private static string Uri(params string[] path) => new Uri(Path.Combine(path)).AbsoluteUri;
 
@@ -72,7 +73,7 @@ public class MediaStorageTests : ItemMongoFixture, IDisposable
         var helper = NewMediaHelper();
         var medium = new Medium { Id = 5, Name = "m.jpg", ThumbnailName = "t.png", OldName = "a.pdf", Active = true, OrganizationId = orgA };
 
-        helper.SetThumbnailUrl(medium);
+        await helper.SetMediumDetails(medium, true, false, userId, orgA, null);
         Assert.Equal((Uri(root, "t.png"), true), (medium.TempUrl, medium.HasThumbnailAccess));
         Assert.True(medium.TempUrlExpires > DateTimeOffset.UtcNow);
 

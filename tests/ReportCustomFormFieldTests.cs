@@ -1,4 +1,3 @@
-using AutoMapper;
 using Core.Db.Models;
 using Core.Db.Mongo;
 using Core.Helpers.Automapper;
@@ -45,19 +44,13 @@ public class ReportCustomFormFieldTests : ItemMongoFixture
     [Fact]
     public void FormListConverter_ShowsEachFieldAsReportsDo()
     {
-        IMapper host = null;
-        host = new MapperConfiguration(cfg =>
-        {
-            cfg.ShouldMapMethod = _ => false;
-            cfg.CreateMap<BsonDocument, ItemCaseViewModelList>().ConvertUsing<ItemCaseViewModelListConverter>();
-        }).CreateMapper(_ => new ItemCaseViewModelListConverter(dbFactory, host, new PropUtils(), new FormListConverter(helper, dataCache)));
         var doc = new BsonDocument
         {
             { "_id", 7L }, { "CaseNumber", "C-7" }, { "CreatedDate", Seen }, { "FormDataAmount", 1 },
             { "FormData", new BsonArray { new BsonDocument { { "FormId", formId }, { "OrganizationId", orgA }, { "Data", data } } } }
         };
 
-        var parsed = host.Map<ItemCaseViewModelList>(doc).FormDataParsed;
+        var parsed = mapper.Map<ItemCaseViewModelList>(doc).FormDataParsed;
 
         Assert.Equal(new[] { "Two", "2026-03-04T05:06:07Z", "X", "Ann Lee", null, "", "False", null }, parsed.Select(f => f.Value));
     }
