@@ -23,37 +23,36 @@ namespace Backend.Tests;
 
 /// <summary>
 /// Organizations A (item history counter at 100) and B with an office each, user Ann Lee of A,
-/// locations Room 1 ⊃ Shelf A in A's office, case 7 of A, and the host's AutoMapper profile on a real DataCache.
+/// locations Room 1 ⊃ Shelf A in A's office and Annex ⊃ Vault in its second office, case 1307 of A,
+/// and the host's AutoMapper profile on a real DataCache. DataCache's memory cache is shared by the
+/// whole process, so the rows get ids no other test uses.
 /// </summary>
 public abstract class ItemMongoFixture : SqliteTests
 {
+    protected const long CaseId = 1307;
     protected readonly InMemoryMongoFactory mongo = new();
     protected readonly DataCache dataCache;
     protected readonly IMapper mapper;
     protected readonly OrganizationFieldsSettingsHelper fieldsSettings;
-    protected readonly long orgA, orgB, officeA, officeB, userId, shelfA;
+    protected readonly long orgA = 1301, orgB = 1302, officeA = 1311, officeB = 1312, userId = 1321, shelfA = 1332, vault = 1334;
 
     protected ItemMongoFixture()
     {
         using (var db = dbFactory())
         {
-            var (a, oa) = TrackerContextTests.AddOrganization(db, "A");
-            var (b, ob) = TrackerContextTests.AddOrganization(db, "B");
-            a.NextOrgItemHistoryId = 100;
-            var user = TrackerContextTests.NewUser(a, oa, "ann");
-            (user.FirstName, user.LastName) = ("Ann", "Lee");
-            db.Users.Add(user);
-            var room = new Location { Name = "Room 1", OfficeId = oa.Id, Active = true };
-            var shelf = new Location { Name = "Shelf A", OfficeId = oa.Id, Active = true, Parent = room };
-            db.Locations.AddRange(room, shelf);
+            db.Organizations.AddRange(new Organization { Id = orgA, Name = "A", Active = true, NextOrgItemHistoryId = 100 }, new Organization { Id = orgB, Name = "B", Active = true });
+            db.Offices.AddRange(new Office { Id = officeA, Name = "A office", OrganizationId = orgA, Active = true },
+                new Office { Id = officeB, Name = "B office", OrganizationId = orgB, Active = true }, new Office { Id = 1313, Name = "A2", OrganizationId = orgA, Active = true });
+            db.Users.Add(new User { Id = userId, FirstName = "Ann", LastName = "Lee", UserName = "ann", Email = "ann@example.org", OrganizationId = orgA, OfficeId = officeA, Active = true });
+            db.Locations.AddRange(new Location { Id = 1331, Name = "Room 1", OfficeId = officeA, Active = true }, new Location { Id = shelfA, Name = "Shelf A", OfficeId = officeA, Active = true, ParentId = 1331 },
+                new Location { Id = 1333, Name = "Annex", OfficeId = 1313, Active = true }, new Location { Id = vault, Name = "Vault", OfficeId = 1313, Active = true, ParentId = 1333 });
             db.Statuses.AddRange(new ItemStatus { Name = "Checked In" }, new ItemStatus { Name = "Checked Out" }, new ItemStatus { Name = "Disposed" });
             db.Categories.Add(new Category { Name = "Weapon" });
             db.SaveChangesNoHistory();
-            (orgA, orgB, officeA, officeB, userId, shelfA) = (a.Id, b.Id, oa.Id, ob.Id, user.Id, shelf.Id);
         }
         mongo.GetCollection<BsonDocument>("cases").InsertOne(new BsonDocument
         {
-            { "_id", 7L }, { "OrganizationId", orgA }, { "CaseNumber", "C-7" }, { "OffenseTypeId", 1L }, { "OffenseType", "Theft" }, { "ItemsNotesAmount", 0 }
+            { "_id", CaseId }, { "OrganizationId", orgA }, { "CaseNumber", "C-7" }, { "OffenseTypeId", 1L }, { "OffenseType", "Theft" }, { "ItemsNotesAmount", 0 }
         });
         fieldsSettings = new OrganizationFieldsSettingsHelper(dbFactory);
         dataCache = new DataCache(dbFactory, mongo, new JsonConverter(dbFactory), new SingleServerMemoryCacheStrategy(), NullLogger<DataCache>.Instance);
@@ -72,10 +71,10 @@ public abstract class ItemMongoFixture : SqliteTests
     {
         { "_id", id }, { "Barcode", new BsonBinaryData(Guid.NewGuid(), GuidRepresentation.Standard) }, { "Description", "Knife " + id },
         { "CurrentOfficeId", creatingOrgId == orgA ? officeA : officeB }, { "CreatingOrgId", creatingOrgId }, { "CustodyOrgId", (BsonValue)custodyOrgId ?? BsonNull.Value },
-        { "DateCreated", DateTime.UtcNow }, { "SequentialOrgId", id }, { "Active", true }, { "LocationId", BsonNull.Value }, { "PrimaryCaseId", 7L },
+        { "DateCreated", DateTime.UtcNow }, { "SequentialOrgId", id }, { "Active", true }, { "LocationId", BsonNull.Value }, { "PrimaryCaseId", CaseId },
         { "SequentialCaseId", (sequentialCaseId ?? id.ToString()).ToNestedSection().ToBsonDocument() }, { "StatusId", 1L }, { "CategoryId", 1L },
         { "CustodianId", BsonNull.Value }, { "SubmittedById", userId }, { "ParentItemId", BsonNull.Value }, { "ParentItemDescription", BsonNull.Value },
-        { "ParentSequentialOrgId", BsonNull.Value }, { "ChildItems", new BsonArray() }, { "ChildItemsAmount", 0 }, { "Cases", new BsonArray { 7L } },
+        { "ParentSequentialOrgId", BsonNull.Value }, { "ChildItems", new BsonArray() }, { "ChildItemsAmount", 0 }, { "Cases", new BsonArray { CaseId } },
         { "Notes", new BsonArray() }, { "NotesAmount", 0 }, { "Version", "v1" }
     };
 
@@ -251,7 +250,7 @@ public class ItemMongoTests : ItemMongoFixture
         Assert.Equal(new BsonArray { 55L }, History.Find(FilterDefinition<BsonDocument>.Empty).Single()["Item"]["Notes"]);
         Assert.Equal(1, mongo.GetCollection<BsonDocument>("cases").Find(FilterDefinition<BsonDocument>.Empty).Single()["ItemsNotesAmount"].AsInt32);
         Assert.Equal((1L, 55L), Assert.Single(notes));
-        Assert.Equal(7L, Assert.Single(cases));
+        Assert.Equal(CaseId, Assert.Single(cases));
     }
 
     [Fact]
@@ -325,12 +324,8 @@ public class ItemMongoTests : ItemMongoFixture
     [Fact]
     public async Task GetItemsByBarcodeParam_ACheckedOutItemLastStoredInAnotherOfficeNamesThatPlace()
     {
-        long vault;
         using (var db = dbFactory())
         {
-            var annex = new Location { Name = "Annex", Office = new Office { Name = "A2", OrganizationId = orgA, Active = true }, Active = true };
-            var location = new Location { Name = "Vault", Office = annex.Office, Parent = annex, Active = true };
-            db.Locations.AddRange(annex, location);
             // The user may list the items of A's office.
             var group = new Group { OrganizationId = orgA };
             db.AddRange(new ModelTypeModel { Id = (long)ModelType.Items }, new AccessTypeModel { Id = (long)AccessType.List }, group);
@@ -338,7 +333,6 @@ public class ItemMongoTests : ItemMongoFixture
             db.AddRange(new UserOfficePermission { UserId = userId, OfficeId = officeA, GroupId = group.Id },
                 ACLOrganizations.Build(orgA, group.Id, (long)ModelType.Items, (long)AccessType.List, true));
             db.SaveChangesNoHistory();
-            vault = location.Id;
         }
         var item = NewItem(1, orgA);
         (item["StatusId"], item["LastLocationId"]) = (2L, vault);

@@ -28,7 +28,7 @@ public class ReportCustomFormFieldTests : ItemMongoFixture
         using (var db = dbFactory())
         {
             db.ModelTypeModels.Add(new ModelTypeModel { Id = 1, Name = "Items" });
-            var form = new Form { Name = "Evidence", Schema = Schema, OrganizationId = orgA, ModelTypeId = 1 };
+            var form = new Form { Id = 1341, Name = "Evidence", Schema = Schema, OrganizationId = orgA, ModelTypeId = 1 };
             db.Forms.Add(form);
             var group = new UserGroup { Name = "Clerks", OrganizationId = orgA };
             db.UserGroups.Add(group);
