@@ -481,8 +481,8 @@ namespace Stubs.Mongo
             }
         }
 
-        // Aggregation expressions: field paths ("$a.b", "$$ROOT"), $literal, nested documents and arrays,
-        // and constants. Returns null for a missing field.
+        // Aggregation expressions: field paths ("$a.b", "$$ROOT"), the operators of Operator, nested documents
+        // and arrays, and constants. Returns null for a missing field.
         public static BsonValue Evaluate(BsonValue expression, BsonDocument root)
         {
             if (expression is BsonString s && s.Value.StartsWith('$'))
@@ -500,11 +500,7 @@ namespace Stubs.Mongo
             if (IsOperatorDocument(expression))
             {
                 var op = expression.AsBsonDocument.GetElement(0);
-                if (op.Name != "$literal")
-                {
-                    throw Unsupported("the expression operator " + op.Name);
-                }
-                return op.Value.DeepClone();
+                return Operator(op.Name, op.Value, root);
             }
             if (expression is BsonDocument fields)
             {
@@ -541,6 +537,98 @@ namespace Stubs.Mongo
                 return new BsonArray(a.Select(x => PathValue(x, parts, i)).Where(x => x != null));
             }
             return null;
+        }
+
+        // The expression operators: $literal, $eq, $ifNull, and $cond in its array and its if/then/else form.
+        private static BsonValue Operator(string name, BsonValue args, BsonDocument root)
+        {
+            switch (name)
+            {
+                case "$literal":
+                    return args.DeepClone();
+                case "$eq":
+                    return Compare(Evaluate(args[0], root), Evaluate(args[1], root)) == 0;
+                case "$ifNull":
+                    var values = args.AsBsonArray;
+                    return values.Take(values.Count - 1).Select(x => Evaluate(x, root)).FirstOrDefault(v => v != null && !v.IsBsonNull && !v.IsBsonUndefined)
+                        ?? Evaluate(values[values.Count - 1], root);
+                case "$cond":
+                    var (test, then, otherwise) = args is BsonArray a ? (a[0], a[1], a[2]) : (args["if"], args["then"], args["else"]);
+                    return Evaluate(IsTrue(Evaluate(test, root)) ? then : otherwise, root);
+                default:
+                    throw Unsupported("the expression operator " + name);
+            }
+        }
+
+        // False are null, missing, undefined, false and zero; every other value is true.
+        private static bool IsTrue(BsonValue v)
+        {
+            return v != null && !v.IsBsonNull && !v.IsBsonUndefined && (v.IsBoolean ? v.AsBoolean : !v.IsNumeric || v.ToDouble() != 0);
+        }
+
+        // ---- aggregation stages ($unwind, $addFields, $group; the others reuse the filters, sorts and projections) ----
+
+        // $unwind of a field path: a copy of the document for each element of the array there; a missing, null
+        // or empty array drops the document, any other value keeps it as it is.
+        public static IEnumerable<BsonDocument> Unwind(BsonDocument doc, BsonValue spec)
+        {
+            if (!(spec is BsonString s && s.Value.StartsWith('$')))
+            {
+                throw Unsupported("the $unwind " + spec);
+            }
+            var path = s.Value.Substring(1);
+            var value = Get(doc, path);
+            if (!(value is BsonArray array))
+            {
+                return value == null || value.IsBsonNull ? Enumerable.Empty<BsonDocument>() : new[] { doc };
+            }
+            return array.Select(element =>
+            {
+                var copy = (BsonDocument)doc.DeepClone();
+                Set(copy, path, element.DeepClone());
+                return copy;
+            });
+        }
+
+        // $addFields: every expression sees the incoming document; a missing result adds nothing.
+        public static BsonDocument AddFields(BsonDocument doc, BsonDocument fields)
+        {
+            var result = (BsonDocument)doc.DeepClone();
+            foreach (var f in fields)
+            {
+                var value = Evaluate(f.Value, doc);
+                if (value != null)
+                {
+                    Set(result, f.Name, value);
+                }
+            }
+            return result;
+        }
+
+        // $group: one document per distinct _id value, in the order the values first come; the only
+        // accumulator is $first.
+        public static List<BsonDocument> Group(List<BsonDocument> docs, BsonDocument spec)
+        {
+            var groups = new List<(BsonValue Key, BsonDocument First)>();
+            foreach (var doc in docs)
+            {
+                var key = Evaluate(spec["_id"], doc) ?? BsonNull.Value;
+                if (!groups.Any(g => Compare(g.Key, key) == 0))
+                {
+                    groups.Add((key, doc));
+                }
+            }
+            return groups.Select(g => new BsonDocument(spec.Select(f => new BsonElement(f.Name, f.Name == "_id" ? g.Key : First(f.Value, g.First))))).ToList();
+        }
+
+        private static BsonValue First(BsonValue accumulator, BsonDocument first)
+        {
+            var op = accumulator.AsBsonDocument.GetElement(0);
+            if (op.Name != "$first")
+            {
+                throw Unsupported("the accumulator " + op.Name);
+            }
+            return Evaluate(op.Value, first) ?? BsonNull.Value;
         }
     }
 
