@@ -12,6 +12,7 @@ using MongoDB.Bson;
 using MongoDB.Driver;
 using Stubs.Elasticsearch;
 using Stubs.Mongo;
+using Stubs.Sqlite;
 using Xunit;
 
 namespace Backend.Tests;
