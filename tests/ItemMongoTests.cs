@@ -1,0 +1,349 @@
+using AutoMapper;
+using Core.Db.ElasticSearch;
+using Core.Db.Helpers;
+using Core.Db.Models;
+using Core.Db.Mongo;
+using Core.Helpers.Automapper;
+using Core.Helpers.Enums;
+using Core.Helpers.FieldsSettings;
+using Core.Helpers.General;
+using Core.Helpers.Helpers;
+using Core.Helpers.Mongo;
+using Core.Helpers.Permissions;
+using Core.Helpers.Reporting;
+using Core.Helpers.Transactions;
+using Microsoft.Extensions.Logging.Abstractions;
+using MongoDB.Bson;
+using MongoDB.Driver;
+using Stubs.Elasticsearch;
+using Stubs.Mongo;
+using Xunit;
+
+namespace Backend.Tests;
+
+/// <summary>
+/// Organizations A (item history counter at 100) and B with an office each, user Ann Lee of A,
+/// locations Room 1 ⊃ Shelf A in A's office and Annex ⊃ Vault in its second office, case 1307 of A,
+/// and the host's AutoMapper profile on a real DataCache. DataCache's memory cache is shared by the
+/// whole process, so the rows get ids no other test uses.
+/// </summary>
+public abstract class ItemMongoFixture : SqliteTests
+{
+    protected const long CaseId = 1307;
+    protected readonly InMemoryMongoFactory mongo = new();
+    protected readonly DataCache dataCache;
+    protected readonly IMapper mapper;
+    protected readonly OrganizationFieldsSettingsHelper fieldsSettings;
+    protected readonly long orgA = 1301, orgB = 1302, officeA = 1311, officeB = 1312, userId = 1321, shelfA = 1332, vault = 1334;
+
+    protected ItemMongoFixture()
+    {
+        using (var db = dbFactory())
+        {
+            db.Organizations.AddRange(new Organization { Id = orgA, Name = "A", Active = true, NextOrgItemHistoryId = 100 }, new Organization { Id = orgB, Name = "B", Active = true });
+            db.Offices.AddRange(new Office { Id = officeA, Name = "A office", OrganizationId = orgA, Active = true },
+                new Office { Id = officeB, Name = "B office", OrganizationId = orgB, Active = true }, new Office { Id = 1313, Name = "A2", OrganizationId = orgA, Active = true });
+            db.Users.Add(new User { Id = userId, FirstName = "Ann", LastName = "Lee", UserName = "ann", Email = "ann@example.org", OrganizationId = orgA, OfficeId = officeA, Active = true });
+            db.Locations.AddRange(new Location { Id = 1331, Name = "Room 1", OfficeId = officeA, Active = true }, new Location { Id = shelfA, Name = "Shelf A", OfficeId = officeA, Active = true, ParentId = 1331 },
+                new Location { Id = 1333, Name = "Annex", OfficeId = 1313, Active = true }, new Location { Id = vault, Name = "Vault", OfficeId = 1313, Active = true, ParentId = 1333 });
+            db.Statuses.AddRange(new ItemStatus { Name = "Checked In" }, new ItemStatus { Name = "Checked Out" }, new ItemStatus { Name = "Disposed" });
+            db.Categories.Add(new Category { Name = "Weapon" });
+            db.SaveChangesNoHistory();
+        }
+        mongo.GetCollection<BsonDocument>("cases").InsertOne(new BsonDocument
+        {
+            { "_id", CaseId }, { "OrganizationId", orgA }, { "CaseNumber", "C-7" }, { "OffenseTypeId", 1L }, { "OffenseType", "Theft" }, { "ItemsNotesAmount", 0 }
+        });
+        fieldsSettings = new OrganizationFieldsSettingsHelper(dbFactory);
+        dataCache = new DataCache(dbFactory, mongo, new JsonConverter(dbFactory), new SingleServerMemoryCacheStrategy(), NullLogger<DataCache>.Instance);
+        var (people, histories) = (new MongoPersonHandler(mongo, fieldsSettings), new ItemHistoryHelper(mongo));
+        var forms = new FormListConverter(new ReportCustomFormFieldHelper(dataCache, new DateTimeHelper()), dataCache);
+        mapper = AutomapperTests.Mapper((host, type) =>
+            type == typeof(ItemViewModelConverterBase) ? new ItemViewModelConverterBase(host, dataCache, people, histories, dbFactory)
+            : type == typeof(ItemHistoryConverter) ? new ItemHistoryConverter(host, dataCache, people, histories, dbFactory)
+            : type == typeof(ItemCaseViewModelListConverter) ? new ItemCaseViewModelListConverter(dbFactory, host, new PropUtils(), forms) : null);
+    }
+
+    protected IMongoCollection<BsonDocument> Items => mongo.GetCollection<BsonDocument>("items");
+    protected IMongoCollection<BsonDocument> History => mongo.GetCollection<BsonDocument>("itemHistory");
+
+    protected BsonDocument NewItem(long id, long creatingOrgId, long? custodyOrgId = null, string sequentialCaseId = null) => new()
+    {
+        { "_id", id }, { "Barcode", new BsonBinaryData(Guid.NewGuid(), GuidRepresentation.Standard) }, { "Description", "Knife " + id },
+        { "CurrentOfficeId", creatingOrgId == orgA ? officeA : officeB }, { "CreatingOrgId", creatingOrgId }, { "CustodyOrgId", (BsonValue)custodyOrgId ?? BsonNull.Value },
+        { "DateCreated", DateTime.UtcNow }, { "SequentialOrgId", id }, { "Active", true }, { "LocationId", BsonNull.Value }, { "PrimaryCaseId", CaseId },
+        { "SequentialCaseId", (sequentialCaseId ?? id.ToString()).ToNestedSection().ToBsonDocument() }, { "StatusId", 1L }, { "CategoryId", 1L },
+        { "CustodianId", BsonNull.Value }, { "SubmittedById", userId }, { "ParentItemId", BsonNull.Value }, { "ParentItemDescription", BsonNull.Value },
+        { "ParentSequentialOrgId", BsonNull.Value }, { "ChildItems", new BsonArray() }, { "ChildItemsAmount", 0 }, { "Cases", new BsonArray { CaseId } },
+        { "Notes", new BsonArray() }, { "NotesAmount", 0 }, { "Version", "v1" }
+    };
+
+    /// <summary>
+    /// The Elasticsearch stand-in holding the item documents that the jobs update.
+    /// </summary>
+    protected async Task<ElasticsearchStandIn> StartEs(params long[] itemIds)
+    {
+        var es = new ElasticsearchStandIn().Start();
+        es.CreateIndex("people", TestElasticSearchConfig.PeopleIndexBody);
+        var items = new EsUpdateHelper<ItemViewModelES>(new TestElasticSearchConfig(es.Uri), mapper);
+        foreach (var id in itemIds)
+            await items.AddDocAsync(new ItemViewModelES { Id = id });
+        return es;
+    }
+
+    protected MongoItemHandler ItemHandler() => new(mongo, mapper, dbFactory, dataCache, fieldsSettings);
+
+    protected void Hide(long orgId, FieldEntityType entityType, string name)
+    {
+        using var db = dbFactory();
+        db.OrganizationFieldsMappings.Add(new OrganizationFieldsMapping
+        {
+            OrgId = orgId, RecordType = FieldRecordType.Hidden, OrganizationField = new OrganizationField { EntityType = entityType, Name = name }
+        });
+        db.SaveChangesNoHistory();
+    }
+
+    /// <summary>
+    /// ItemHelper as the host joins it; the collaborators these jobs do not reach are left out.
+    /// </summary>
+    protected ItemHelper NewItemHelper(ElasticsearchStandIn es = null)
+    {
+        var config = es == null ? null : new TestElasticSearchConfig(es.Uri);
+        var itemsEs = es == null ? null : new EsUpdateHelper<ItemViewModelES>(config, mapper);
+        return new ItemHelper(mongo, mapper, itemsEs, null, ItemHandler(), dbFactory, fieldsSettings, null, null, config, new ItemStatusList(dbFactory), null, null, dataCache);
+    }
+
+    protected long Counter(long orgId)
+    {
+        using var db = dbFactory();
+        return db.Organizations.Single(o => o.Id == orgId).NextOrgItemHistoryId;
+    }
+}
+
+public class ItemMongoTests : ItemMongoFixture
+{
+    [Fact]
+    public async Task UpdateItemWithHistoryMongo_ReplacesOnTheVersionAndWritesOneNumberedSnapshot()
+    {
+        var item = NewItem(1, orgA);
+        item["LocationId"] = shelfA;
+        Items.InsertOne(item.DeepClone().AsBsonDocument);
+        var helper = NewItemHelper();
+        item["Description"] = "Red knife";
+
+        Assert.Equal(1, await helper.UpdateItemWithHistoryMongo(item, orgA, userId, "v1"));
+        Assert.NotEqual("v1", Items.Find(FilterDefinition<BsonDocument>.Empty).Single()["Version"].AsString);
+        var history = History.Find(FilterDefinition<BsonDocument>.Empty).Single();
+        Assert.Equal((2, "Ann Lee", 100L), (history["HistoryType"].AsInt32, history["HistoryUserName"].AsString, history["SeqOrgItemHistoryId"].AsInt64));
+        Assert.Equal(("Red knife", "Room 1/Shelf A"), (history["Item"]["Description"].AsString, history["Item"]["LocationFullPath"].AsString));
+        Assert.Equal(101, Counter(orgA));
+
+        Assert.Equal(0, await helper.UpdateItemWithHistoryMongo(item, orgA, userId, "v1"));
+        Assert.Equal(1, History.CountDocuments(FilterDefinition<BsonDocument>.Empty));
+
+        // The history entry leads back to the item as it is stored now.
+        Assert.Equal((1L, "Red knife"), (await helper.GetItemByUpdateHistoryNumber(100, orgA, officeA, userId, true)) is { } vm ? (vm.Id, vm.Description) : default);
+        Assert.Null(await helper.GetItemByUpdateHistoryNumber(999, orgA, officeA, userId, true));
+    }
+
+    [Fact]
+    public async Task UpdateItemAndAddHistoryMongoNoVersionCheck_OnlyTheItemsOrganizationsReplaceIt()
+    {
+        var item = NewItem(2, orgB);
+        Items.InsertOne(item.DeepClone().AsBsonDocument);
+        var helper = NewItemHelper();
+
+        Assert.Equal(0, await helper.UpdateItemAndAddHistoryMongoNoVersionCheck(item, userId, orgA));
+        Assert.Equal(0, History.CountDocuments(FilterDefinition<BsonDocument>.Empty));
+        Assert.Equal(1, await helper.UpdateItemAndAddHistoryMongoNoVersionCheck(item, userId, orgB));
+        Assert.Equal(1, History.CountDocuments(FilterDefinition<BsonDocument>.Empty));
+    }
+
+    [Fact]
+    public async Task SetDispoAuthAction_RecordsTheActionOnTheFullDocumentAndItsSnapshot()
+    {
+        using var es = await StartEs(1);
+        long taskId;
+        using (var db = dbFactory())
+        {
+            db.DispositionAuthorizationActions.AddRange(Enumerable.Range(1, 3).Select(i => new DispositionAuthorizationAction { Name = "Action " + i, Active = true }));
+            var task = new Tsk { Title = "Review", OrganizationId = orgA, OfficeId = officeA, TaskType = new TaskType { Name = "Disposition", OrganizationId = orgA } };
+            db.Tsks.Add(task);
+            db.SaveChangesNoHistory();
+            taskId = task.Id;
+        }
+        Hide(orgA, FieldEntityType.Item, "Make");
+        var item = NewItem(1, orgA);
+        item["Make"] = "Acme";
+        Items.InsertOne(item);
+        var helper = NewItemHelper(es);
+        var notes = new List<long>();
+
+        var error = await helper.SetDispoAuthAction(new DispoAuthItemActionsView { ItemId = 1, ActionId = 3, TaskId = taskId }, orgA, officeA, userId, true,
+            (actions, _, _, _, found) => { notes.Add(found["_id"].AsInt64); return Task.CompletedTask; });
+
+        Assert.Null(error);
+        Assert.Equal(new List<long> { 1 }, notes);
+        var snapshot = History.Find(FilterDefinition<BsonDocument>.Empty).Single()["Item"];
+        Assert.Equal(("Acme", 3L), (snapshot["Make"].AsString, snapshot["DispositionAuthorizationActionId"].AsInt64));
+        Assert.Equal("Task not found", await helper.SetDispoAuthAction(new DispoAuthItemActionsView { ItemId = 1, ActionId = 3, TaskId = taskId + 1 }, orgA, officeA, userId, true, null));
+    }
+
+    [Fact]
+    public async Task SetPendingDispoAuthApproval_NamesMissingItemsElseMarksEveryItemPending()
+    {
+        using var es = await StartEs(5);
+        Items.InsertMany(new[] { NewItem(1, orgA), NewItem(5, orgB, custodyOrgId: orgA) });
+        var helper = NewItemHelper(es);
+        long? Status(long id) => Items.Find(Builders<BsonDocument>.Filter.Eq("_id", id)).Single().GetValue("DispositionAuthorizationStatusId", BsonNull.Value).AsNullableInt64;
+
+        Assert.Equal("Items with ids 9 not found", await helper.SetPendingDispoAuthApproval(new List<long> { 1, 9 }, orgA));
+        Assert.Null(Status(1));
+        Assert.Null(await helper.SetPendingDispoAuthApproval(new List<long> { 5 }, orgA));
+        Assert.Equal(8, Status(5));
+    }
+
+    [Fact]
+    public async Task UpdateChildParentRelationships_LinksTheChildToTheItemOneSectionUp()
+    {
+        using var es = await StartEs(1);
+        Items.InsertMany(new[] { NewItem(1, orgA, sequentialCaseId: "1"), NewItem(2, orgA, sequentialCaseId: "1.1") });
+        var helper = NewItemHelper(es);
+
+        await helper.UpdateChildParentRelationships(await ItemHandler().GetItemVm(2, orgA, false));
+
+        var byId = Items.Find(FilterDefinition<BsonDocument>.Empty).ToList().ToDictionary(i => i["_id"].AsInt64);
+        Assert.Equal(1L, byId[2]["ParentItemId"].AsInt64);
+        Assert.Equal((1, 2L), (byId[1]["ChildItemsAmount"].AsInt32, byId[1]["ChildItems"][0]["_id"].ToInt64()));
+    }
+
+    [Fact]
+    public void ItemHistoryConverter_NamesThePeopleInTheirOrderAndCountsTheHistory()
+    {
+        var guids = new[] { Guid.NewGuid(), Guid.NewGuid() };
+        mongo.GetCollection<BsonDocument>("people").InsertMany(new[]
+        {
+            new BsonDocument { { "_id", 11L }, { "Name", "Bo Stone" }, { "OrganizationId", orgB }, { "Guid", new BsonBinaryData(guids[1], GuidRepresentation.Standard) } },
+            new BsonDocument { { "_id", 12L }, { "BusinessName", "Acme Ltd" }, { "OrganizationId", orgA }, { "Guid", new BsonBinaryData(guids[0], GuidRepresentation.Standard) } }
+        });
+        var item = NewItem(1, orgA);
+        item["PeopleIds"] = new BsonArray { 12L, 11L };
+        History.InsertMany(new[] { new BsonDocument("Item", new BsonDocument("_id", 1L)), new BsonDocument("Item", new BsonDocument("_id", 1L)) });
+
+        var history = mapper.Map<ItemHistory>(item);
+
+        Assert.Equal(new List<string> { "Acme Ltd", "Bo Stone" }, history.PeopleNames);
+        Assert.Equal(guids, history.PeopleGuids);
+        Assert.Equal(2, history.HistoriesAmount);
+    }
+
+    [Fact]
+    public async Task AddNoteToItem_PushesTheNoteCountsItOnTheItemAndItsCasesAndWritesHistory()
+    {
+        Items.InsertOne(NewItem(1, orgA));
+        var (notes, cases) = (new List<(long, long)>(), new List<long>());
+
+        await NewItemHelper().AddNoteToItem(1, 55, orgA, userId, (i, n) => notes.Add((i, n)), cases.Add, null, doUpdateES: false, doAddHistory: true);
+
+        var item = Items.Find(FilterDefinition<BsonDocument>.Empty).Single();
+        Assert.Equal((new BsonArray { 55L }, 1), (item["Notes"].AsBsonArray, item["NotesAmount"].AsInt32));
+        Assert.Equal(new BsonArray { 55L }, History.Find(FilterDefinition<BsonDocument>.Empty).Single()["Item"]["Notes"]);
+        Assert.Equal(1, mongo.GetCollection<BsonDocument>("cases").Find(FilterDefinition<BsonDocument>.Empty).Single()["ItemsNotesAmount"].AsInt32);
+        Assert.Equal((1L, 55L), Assert.Single(notes));
+        Assert.Equal(CaseId, Assert.Single(cases));
+    }
+
+    [Fact]
+    public async Task GetItemBson_AdmitsCustodyOrganizationsAndLeavesOutTheirHiddenFields()
+    {
+        Hide(orgA, FieldEntityType.Item, "Make");
+        var item = NewItem(1, orgB, custodyOrgId: orgA);
+        item["Make"] = "Acme";
+        Items.InsertMany(new[] { item, NewItem(3, 999) });
+        var helper = NewItemHelper();
+
+        Assert.False((await helper.GetItemBson(1, orgA, officeA, userId, true)).Contains("Make"));
+        Assert.Equal("Acme", (await helper.GetItemBson(1, orgA, officeA, userId, true, applyFieldsSettingsRules: false))["Make"].AsString);
+        Assert.Null((await helper.GetItemViewModel(1, orgA, officeA, userId, true)).Make);
+        Assert.Null(await helper.GetItemBson(3, orgA, officeA, userId, true));
+    }
+
+    [Fact]
+    public async Task GetItemsStatusIdsList_GivesEachStatusOfTheOrganizationsOwnItemsOnce()
+    {
+        var items = new[] { NewItem(1, orgA), NewItem(2, orgA), NewItem(3, orgB), NewItem(4, orgA) };
+        (items[1]["StatusId"], items[2]["StatusId"]) = (2L, 3L);
+        Items.InsertMany(items);
+
+        Assert.Equal(new List<long> { 1, 2 }, (await NewItemHelper().GetItemsStatusIdsList(new long[] { 1, 2, 3, 4 }, orgA)).Order());
+    }
+
+    [Fact]
+    public async Task RejectDispoAuth_SetsNotApprovedOnTheStoredItemAndItsViewModel()
+    {
+        using var es = await StartEs(1);
+        Items.InsertOne(NewItem(1, orgA));
+        var helper = NewItemHelper(es);
+
+        Assert.Equal(10, (await helper.RejectDispoAuth(1, orgA)).DispositionAuthorizationStatusId);
+        Assert.Equal(10, Items.Find(FilterDefinition<BsonDocument>.Empty).Single()["DispositionAuthorizationStatusId"].AsInt64);
+        Assert.Null(await helper.RejectDispoAuth(99, orgA));
+    }
+
+    [Fact]
+    public async Task SetItemHistory_WritesOneNumberedSnapshotPerItemWithoutTheFormsDeletedFields()
+    {
+        long formId;
+        using (var db = dbFactory())
+        {
+            db.ModelTypeModels.Add(new ModelTypeModel { Id = 1, Name = "Items" });
+            var form = new Form { Name = "f", OrganizationId = orgA, ModelTypeId = 1, Schema = """{"fields":[{"name":"a","type":"text"},{"name":"gone","type":"text","isDeleted":true}]}""" };
+            db.Forms.Add(form);
+            db.SaveChangesNoHistory();
+            formId = form.Id;
+        }
+        var data = new BsonDocument { { "a", "x" }, { "gone", "y" } };
+        var items = new[] { NewItem(1, orgA), NewItem(2, orgA), NewItem(4, orgB) };
+        items[0]["FormData"] = new BsonArray { new BsonDocument { { "FormId", formId }, { "Data", data.DeepClone() } } };
+        items[1]["FormData"] = new BsonArray { new BsonDocument { { "FormId", formId }, { "Data", data.ToJson() } } };
+        (items[2]["FormData"], items[2]["SharedOrgIds"]) = (new BsonArray(), new BsonArray { orgB, orgA });
+        Items.InsertMany(items);
+        var helper = new ItemTransactionUpdateHelper(() => NewItemHelper(), mapper, ItemHandler(), new FormHelper(dbFactory, new JsonConverter(dbFactory)));
+
+        Assert.Null(await helper.SetItemHistory(new List<long> { 1, 2, 4 }, orgA, officeA, userId, true, false, false));
+
+        var history = History.Find(FilterDefinition<BsonDocument>.Empty).ToList().OrderBy(h => h["SeqOrgItemHistoryId"].AsInt64).ToList();
+        Assert.Equal(new[] { 100L, 101L }, history.Select(h => h["SeqOrgItemHistoryId"].AsInt64));
+        var cleaned = history.Select(h => h["Item"]["FormData"][0]["Data"]).Select(d => d.IsString ? BsonDocument.Parse(d.AsString) : d.AsBsonDocument);
+        Assert.All(cleaned, d => Assert.Equal(new BsonDocument("a", "x"), d));
+        Assert.Equal(102, Counter(orgA));
+        await helper.SetItemHistory(new List<long> { 4 }, orgA, officeA, userId, true, includeSharedItems: true, returnItems: false);
+        Assert.Equal(3, History.CountDocuments(FilterDefinition<BsonDocument>.Empty));
+    }
+
+    [Fact]
+    public async Task GetItemsByBarcodeParam_ACheckedOutItemLastStoredInAnotherOfficeNamesThatPlace()
+    {
+        using (var db = dbFactory())
+        {
+            // The user may list the items of A's office.
+            var group = new Group { OrganizationId = orgA };
+            db.AddRange(new ModelTypeModel { Id = (long)ModelType.Items }, new AccessTypeModel { Id = (long)AccessType.List }, group);
+            db.SaveChangesNoHistory();
+            db.AddRange(new UserOfficePermission { UserId = userId, OfficeId = officeA, GroupId = group.Id },
+                ACLOrganizations.Build(orgA, group.Id, (long)ModelType.Items, (long)AccessType.List, true));
+            db.SaveChangesNoHistory();
+        }
+        var item = NewItem(1, orgA);
+        (item["StatusId"], item["LastLocationId"]) = (2L, vault);
+        Items.InsertOne(item);
+        var permissions = new PermissionsHelper(dbFactory);
+        var helper = new ItemHelper(mongo, mapper, null, null, ItemHandler(), dbFactory, fieldsSettings, null, null, null, new ItemStatusList(dbFactory),
+            new CaseLevelPermissionsHelper(dbFactory, permissions), permissions, dataCache);
+
+        var result = await helper.GetItemsByBarcodeParam(null, orgA, officeA, userId, false);
+
+        Assert.False(result.Success);
+        Assert.Equal("Knife 1 - orgNumber 1 is checked out from Annex/Vault. Do you want to continue?", result.ErrorMessage);
+    }
+}
