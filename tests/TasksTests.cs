@@ -1,13 +1,16 @@
+using System.Globalization;
 using AutoMapper;
 using Core.Db;
 using Core.Db.Helpers;
 using Core.Db.Models;
+using Core.Db.Models.Enums;
 using Core.Helpers.AutoDispo;
 using Core.Helpers.Auto_Disposition;
 using Core.Helpers.Automapper;
 using Core.Helpers.General;
 using Core.Helpers.GeneralViewModels;
 using Core.Helpers.Helpers;
+using Core.Helpers.Mongo;
 using Core.Helpers.People;
 using Core.Helpers.Permissions;
 using Core.Helpers.Tasks;
@@ -20,6 +23,29 @@ using Stubs.Mongo;
 using Xunit;
 
 namespace Backend.Tests;
+
+/// <summary>
+/// The task classes as the host builds them; the collaborators these paths never reach (Elasticsearch, the case
+/// Mongo handler, the item helper, external users, supervisors) are null.
+/// </summary>
+internal record TaskHelpers(CreateUpdateTaskHelper Tasks, TasksAttachments Attachments, DispoAuthHelper Dispo)
+{
+    internal static TaskHelpers Build(Func<TrackerContext> dbFactory, InMemoryMongoFactory mongo, IMapper mapper, DataCache dataCache, OutboxEmailService outbox,
+        IFormHelper formHelper = null, IMongoItemHandler itemHandler = null)
+    {
+        var translations = new TranslationsHelperBase(dbFactory);
+        var clp = new CaseLevelPermissionsHelper(dbFactory, new PermissionsHelper(dbFactory));
+        var tasksHelper = new TasksHelper(dbFactory, mongo, clp, formHelper);
+        var permissions = new TasksPermissions(dbFactory, mongo, clp, tasksHelper, translations);
+        var notes = new NoteTaskHelper(dbFactory);
+        var attachments = new TasksAttachments(dbFactory, mapper, mongo, clp, permissions, null, translations, null, dataCache, null, null, new PersonHelper(mongo),
+            itemHandler, null, tasksHelper, notes);
+        var tasks = new CreateUpdateTaskHelper(outbox, new PermissionsHelper(dbFactory), tasksHelper, attachments, translations, permissions,
+            new TasksLogHelper(dbFactory, translations, notes), formHelper, new FormTaskHelper(formHelper), null, new AutoDispoHelper(dbFactory, translations), mapper, null);
+        var dispo = new DispoAuthHelper(dbFactory, mongo, attachments, outbox, new OfficeAutoDispositionReviewerHelper(dbFactory), null, tasksHelper, dataCache);
+        return new TaskHelpers(tasks, attachments, dispo);
+    }
+}
 
 public class TasksTests : SqliteTests
 {
@@ -84,29 +110,9 @@ public class TasksTests : SqliteTests
 
     private DataCache NewDataCache() => new(dbFactory, mongo, new JsonConverter(dbFactory), new SingleServerMemoryCacheStrategy(), NullLogger<DataCache>.Instance);
 
-    /// <summary>The host's mapper; items map through ItemViewModelConverterBase (people and item history are not on these paths).</summary>
-    private IMapper NewMapper() => AutomapperTests.Mapper((m, t) => t == typeof(ItemViewModelConverterBase) ? new ItemViewModelConverterBase(m, NewDataCache(), null, null, dbFactory) : null);
+    private TaskHelpers NewTaskHelpers(IFormHelper formHelper = null) => TaskHelpers.Build(dbFactory, mongo, AutomapperTests.Mapper(), NewDataCache(), outbox, formHelper);
 
-    /// <summary>
-    /// The task classes as the host builds them; the collaborators these paths never reach (Elasticsearch, the case and
-    /// item Mongo handlers, the item helper, external users, supervisors) are null.
-    /// </summary>
-    private (CreateUpdateTaskHelper tasks, TasksAttachments attachments, DispoAuthHelper dispo) NewTaskHelpers(IFormHelper formHelper = null)
-    {
-        var translations = new TranslationsHelperBase(dbFactory);
-        var clp = Clp();
-        var tasksHelper = new TasksHelper(dbFactory, mongo, clp, formHelper);
-        var permissions = new TasksPermissions(dbFactory, mongo, clp, tasksHelper, translations);
-        var notes = new NoteTaskHelper(dbFactory);
-        var mapper = NewMapper();
-        var attachments = new TasksAttachments(dbFactory, mapper, mongo, clp, permissions, null, translations, null, NewDataCache(), null, null, new PersonHelper(mongo), null, null, tasksHelper, notes);
-        var tasks = new CreateUpdateTaskHelper(outbox, new PermissionsHelper(dbFactory), tasksHelper, attachments, translations, permissions,
-            new TasksLogHelper(dbFactory, translations, notes), formHelper, new FormTaskHelper(formHelper), null, new AutoDispoHelper(dbFactory, translations), mapper, null);
-        var dispo = new DispoAuthHelper(dbFactory, mongo, attachments, outbox, new OfficeAutoDispositionReviewerHelper(dbFactory), null, tasksHelper, NewDataCache());
-        return (tasks, attachments, dispo);
-    }
-
-    private DispoAuthHelper NewDispoAuthHelper() => NewTaskHelpers().dispo;
+    private DispoAuthHelper NewDispoAuthHelper() => NewTaskHelpers().Dispo;
 
     private static TaskAttachment At(TaskAttachmentType type, long id) => new() { EntityType = type, EntityId = id };
 
@@ -149,8 +155,12 @@ public class TasksTests : SqliteTests
         {
             db.Add(new TskUser { Tsk_Id = t1, User_Id = bobId });
             db.Add(new ModelTypeModel { Id = 1, Name = "Cases" });
-            db.Forms.Add(new Form { Name = "Case", OrganizationId = orgId, ModelTypeId = 1,
-                Schema = """{"fields":[{"name":"color","type":"selectlist","options":[{"value":"1","text":"Red"}]}]}""" });
+            var form = new Form { Name = "Case", OrganizationId = orgId, ModelTypeId = 1,
+                Schema = """{"fields":[{"name":"color","type":"selectlist","options":[{"value":"1","text":"Red"}]}]}""" };
+            db.Add(new TskForm { TskId = t1, Form = form, FormValues = new List<TskFormValue>
+            {
+                new() { FieldName = "color", FieldType = FormFieldType.SelectList, StringField = "1" }, new() { FieldName = "size", FieldType = FormFieldType.Number, NumberField = 2 }
+            } });
             db.SaveChangesNoHistory();
         }
         mongo.GetCollection<BsonDocument>("cases").InsertMany(new[]
@@ -165,8 +175,9 @@ public class TasksTests : SqliteTests
             new BsonDocument { { "_id", 102L }, { "CreatingOrgId", orgId }, { "DispositionAuthorizationActionId", 5 } }
         });
         Restrict((t2, PermissionsEntityType.Task));
-        var helper = new TasksHelper(dbFactory, mongo, Clp(), null);
+        var helper = new TasksHelper(dbFactory, mongo, Clp(), new FormHelper(dbFactory, new JsonConverter(dbFactory)));
 
+        Assert.Equal(new[] { "1" }, await helper.GetCustomFieldValues(new Tsk { Id = t1 }, "color"));
         Assert.Equal(new[] { "1" }, await helper.GetCustomFieldValues(new List<long> { 501, 502 }, TaskAttachmentType.Case, "color", orgId));
         Assert.Equal(new[] { "Red", "9" }, await helper.GetCustomFieldValuesNames(new List<string> { "1", "9" }, "color", orgId));
         Assert.Equal(1, await helper.GetEntityTasksCount(101, TaskAttachmentType.Item, false, "bob", null, null, orgId));
@@ -322,7 +333,7 @@ public class TasksTests : SqliteTests
             db.Add(new TskUser { Tsk_Id = task, User_Id = annId });
             db.SaveChangesNoHistory();
         }
-        var helper = NewTaskHelpers().tasks;
+        var helper = NewTaskHelpers().Tasks;
 
         using (var db = dbFactory())
         {
@@ -346,12 +357,120 @@ public class TasksTests : SqliteTests
         for (var i = 1; i <= 11; i++)
             AddTask($"T-{i}", TskStatus.New, orgId, generalTemplateId, At(TaskAttachmentType.Item, 101));
         AddTask("T-12", TskStatus.Closed, orgId, generalTemplateId, At(TaskAttachmentType.Item, 101));
-        var itemHelper = new ItemHelper(mongo, NewMapper(), null, null, null, dbFactory, null, new TasksHelper(dbFactory, mongo, null, null), null, null, null, null, null, null);
+        var itemHelper = new ItemHelper(mongo, AutomapperTests.Mapper(), null, null, null, dbFactory, null, new TasksHelper(dbFactory, mongo, null, null), null, null, null, null, null, null);
 
         var list = await itemHelper.GetTasks(101, new TasksListRequest { IsClosed = false, PageNumber = 2 }, annId, orgId);
 
         var page = list.PaginationInfo;
         Assert.Equal((2, 10, 11, 2), (page.PageNumber, page.PageSize, page.TotalCount, page.TotalPages));
         Assert.StartsWith("T-", list.Tasks.Single().TaskNumber);
+    }
+
+    [Fact]
+    public async Task UpdateTask_SavesTheDueDateAndFormValueLogsTheChangesAndMailsThem()
+    {
+        long formId;
+        using (var db = dbFactory())
+        {
+            db.Organizations.Find(orgId).IsAutoDispositionOn = true;
+            db.Add(new ModelTypeModel { Id = 1, Name = "Tasks" });
+            var form = new Form { Name = "F", OrganizationId = orgId, ModelTypeId = 1, Schema = """{"fields":[{"name":"notes","type":"text","displayName":"Notes"}]}""" };
+            db.Forms.Add(form);
+            db.SaveChangesNoHistory();
+            formId = form.Id;
+        }
+        var task = AddTask("T-1", TskStatus.New, orgId, generalTemplateId, At(TaskAttachmentType.Case, 501));
+        mongo.GetCollection<BsonDocument>("cases").InsertOne(new BsonDocument { { "_id", 501L }, { "OrganizationId", orgId }, { "CaseNumber", "C-1" } });
+        var reviewDate = DateTime.UtcNow.Date.AddDays(10);
+        var update = new EditedTaskBasicInfo
+        {
+            Id = task, Title = "Check", TaskTemplateId = generalTemplateId, AssignedUserIds = new() { bobId }, DueDate = new DateTimeOffset(2026, 4, 1, 0, 0, 0, TimeSpan.Zero),
+            ReviewDate = reviewDate, TaskAttachments = new List<TaskAttachment> { new() { TaskId = task, EntityId = 501, EntityType = TaskAttachmentType.Case } },
+            FormData = new List<FormDatumTask> { new() { FormId = formId, Data = new Dictionary<string, object> { { "notes", "abc" } } } }
+        };
+        var helper = NewTaskHelpers(new FormHelper(dbFactory, new JsonConverter(dbFactory))).Tasks;
+
+        using (var db = dbFactory())
+        {
+            var taskFromDb = db.Tsks.Include(t => t.AssignedUsers).Include(t => t.UserGroups).Include(t => t.Forms).ThenInclude(f => f.FormValues).Single(t => t.Id == task);
+            Assert.Equal("", await helper.PerformUpdateTask(db, update, taskFromDb, false, false, orgId, officeId, annId, false, false, 0));
+        }
+
+        using var check = dbFactory();
+        var saved = check.Tsks.Include(t => t.Notes).Include(t => t.Forms).ThenInclude(f => f.FormValues).Single(t => t.Id == task);
+        Assert.Equal(new DateTimeOffset(2026, 4, 1, 0, 0, 0, TimeSpan.Zero), saved.DueDate);
+        Assert.Equal((formId, "notes", "abc"), (saved.Forms.Single().FormId, saved.Forms.Single().FormValues.Single().FieldName, saved.Forms.Single().FormValues.Single().StringField));
+        var log = $"Task Due Date was changed from \"\" to \"04/01/2026\"<br>Case Review Date was changed from \"\" to \"{reviewDate.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture)}\"<br>";
+        Assert.Equal((log, TskSource.System), (saved.Notes.Single().Text, saved.Notes.Single().Source.Value));
+        Assert.Equal(log + "Notes was changed from \"\" to \"abc\"<br>", outbox.Outbox.Single().NoteContext);
+    }
+}
+
+/// <summary>
+/// The task jobs that show items in their notes, on the item fixture (its item map, data cache and case 1307)
+/// with a General template of org A and a second user, Bob.
+/// </summary>
+public class TaskItemTests : ItemMongoFixture
+{
+    private const long BobId = 1441;
+    private readonly OutboxEmailService outbox = new();
+    private readonly long templateId;
+
+    public TaskItemTests()
+    {
+        using var db = dbFactory();
+        db.Users.Add(new User { Id = BobId, FirstName = "Bob", LastName = "Ray", UserName = "bob", Email = "bob@example.org", OrganizationId = orgA, OfficeId = officeA, Active = true });
+        var template = new TaskTemplate { Title = "General", OrganizationId = orgA, EmailUser = true, TaskType = new TaskType { Name = "General", OrganizationId = orgA } };
+        db.TaskTemplates.Add(template);
+        db.SaveChangesNoHistory();
+        templateId = template.Id;
+    }
+
+    private TaskHelpers NewTaskHelpers() => TaskHelpers.Build(dbFactory, mongo, mapper, dataCache, outbox, null, ItemHandler());
+
+    [Fact]
+    public async Task CreateTask_SavesANewTaskNotesTheAttachedItemAndMailsTheAssignee()
+    {
+        Items.InsertOne(NewItem(1401, orgA));
+        var helper = NewTaskHelpers().Tasks;
+        var newTask = new NewTaskBasicInfo { Title = "Check", TaskTemplateId = templateId, AssignedUserIds = new() { BobId }, UserGroupIds = new(),
+            TaskAttachments = new List<TaskAttachment> { new() { EntityId = 1401, EntityType = TaskAttachmentType.Item } } };
+
+        using var context = dbFactory();
+        var (error, users, groups) = await helper.PrecheckNewTask(newTask, context, userId, orgA, officeA, true, 0);
+        Assert.Equal(("", BobId), (error, users.Single().Id));
+        var id = await helper.SaveNewTask(newTask, context, userId, orgA, officeA, 0, users, groups);
+
+        using var check = dbFactory();
+        var task = check.Tsks.Include(t => t.TaskAttachments).Include(t => t.Notes).Single(t => t.Id == id);
+        Assert.Equal(TskStatus.New, task.Status);
+        Assert.Matches($"^{orgA}-{officeA}-{userId}-\\d{{17}}$", task.TaskNumber);
+        Assert.Equal((1401L, TaskAttachmentType.Item), (task.TaskAttachments.Single().EntityId, task.TaskAttachments.Single().EntityType));
+        var note = task.Notes.Single();
+        Assert.Equal(("1 Entities Attached<br>Attach Item Knife 1401  - orgNumber 1401 (Weapon) Task", TskSource.System), (note.Text, note.Source.Value));
+        var mail = outbox.Outbox.Single();
+        Assert.Equal(("SendTaskEmailNotifications", "bob@example.org", note.Text), (mail.Kind, mail.To.Single(), mail.AttachmentsContext));
+    }
+
+    [Fact]
+    public async Task DispoActionNote_NamesTheItemAndItsNewAction()
+    {
+        Items.InsertOne(NewItem(1402, orgA));
+        long taskId, actionId;
+        using (var db = dbFactory())
+        {
+            var action = new DispositionAuthorizationAction { Name = "Destroy", Active = true };
+            var task = new Tsk { TaskNumber = "T-1", OrganizationId = orgA, OfficeId = officeA, TaskTypeId = db.TaskTemplates.Find(templateId).TaskTypeId, DateCreated = DateTimeOffset.UtcNow };
+            db.AddRange(action, task);
+            db.SaveChangesNoHistory();
+            (taskId, actionId) = (task.Id, action.Id);
+        }
+
+        await NewTaskHelpers().Attachments.AddDispoAuthActionNote(new DispoAuthItemActionsView { ItemId = 1402, TaskId = taskId, ActionId = actionId }, orgA, officeA, userId,
+            new BsonDocument("_id", 1402L));
+
+        using var check = dbFactory();
+        var note = check.NoteTasks.Single(n => n.TskId == taskId);
+        Assert.Equal(("Item Knife 1402  - orgNumber 1402 (Weapon) - Disposition Authorization Action set to Destroy", TskSource.System), (note.Text, note.Source.Value));
     }
 }
