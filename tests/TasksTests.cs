@@ -366,35 +366,49 @@ public class TasksTests : SqliteTests
         Assert.StartsWith("T-", list.Tasks.Single().TaskNumber);
     }
 
-    [Fact]
-    public async Task UpdateTask_SavesTheDueDateAndFormValueLogsTheChangesAndMailsThem()
+    /// <summary>
+    /// Auto-disposition on, a task by ann with case 501 attached, form F (text "notes", number "count"), and an update
+    /// by ann that keeps the case and assigns bob.
+    /// </summary>
+    private (long task, long formId, EditedTaskBasicInfo update) SeedUpdate(DateTime reviewDate, string field, object value)
     {
         long formId;
         using (var db = dbFactory())
         {
             db.Organizations.Find(orgId).IsAutoDispositionOn = true;
             db.Add(new ModelTypeModel { Id = 1, Name = "Tasks" });
-            var form = new Form { Name = "F", OrganizationId = orgId, ModelTypeId = 1, Schema = """{"fields":[{"name":"notes","type":"text","displayName":"Notes"}]}""" };
+            var form = new Form { Name = "F", OrganizationId = orgId, ModelTypeId = 1,
+                Schema = """{"fields":[{"name":"notes","type":"text","displayName":"Notes"},{"name":"count","type":"number","displayName":"Count"}]}""" };
             db.Forms.Add(form);
             db.SaveChangesNoHistory();
             formId = form.Id;
         }
         var task = AddTask("T-1", TskStatus.New, orgId, generalTemplateId, At(TaskAttachmentType.Case, 501));
         mongo.GetCollection<BsonDocument>("cases").InsertOne(new BsonDocument { { "_id", 501L }, { "OrganizationId", orgId }, { "CaseNumber", "C-1" } });
-        var reviewDate = DateTime.UtcNow.Date.AddDays(10);
         var update = new EditedTaskBasicInfo
         {
             Id = task, Title = "Check", TaskTemplateId = generalTemplateId, AssignedUserIds = new() { bobId }, DueDate = new DateTimeOffset(2026, 4, 1, 0, 0, 0, TimeSpan.Zero),
             ReviewDate = reviewDate, TaskAttachments = new List<TaskAttachment> { new() { TaskId = task, EntityId = 501, EntityType = TaskAttachmentType.Case } },
-            FormData = new List<FormDatumTask> { new() { FormId = formId, Data = new Dictionary<string, object> { { "notes", "abc" } } } }
+            FormData = new List<FormDatumTask> { new() { FormId = formId, Data = new Dictionary<string, object> { { field, value } } } }
         };
-        var helper = NewTaskHelpers(new FormHelper(dbFactory, new JsonConverter(dbFactory))).Tasks;
+        return (task, formId, update);
+    }
 
-        using (var db = dbFactory())
-        {
-            var taskFromDb = db.Tsks.Include(t => t.AssignedUsers).Include(t => t.UserGroups).Include(t => t.Forms).ThenInclude(f => f.FormValues).Single(t => t.Id == task);
-            Assert.Equal("", await helper.PerformUpdateTask(db, update, taskFromDb, false, false, orgId, officeId, annId, false, false, 0));
-        }
+    private async Task<string> PerformUpdate(long task, EditedTaskBasicInfo update)
+    {
+        var helper = NewTaskHelpers(new FormHelper(dbFactory, new JsonConverter(dbFactory))).Tasks;
+        using var db = dbFactory();
+        var taskFromDb = db.Tsks.Include(t => t.AssignedUsers).Include(t => t.UserGroups).Include(t => t.Forms).ThenInclude(f => f.FormValues).Single(t => t.Id == task);
+        return await helper.PerformUpdateTask(db, update, taskFromDb, false, false, orgId, officeId, annId, false, false, 0);
+    }
+
+    [Fact]
+    public async Task UpdateTask_SavesTheDueDateAndFormValueLogsTheChangesAndMailsThem()
+    {
+        var reviewDate = DateTime.UtcNow.Date.AddDays(10);
+        var (task, formId, update) = SeedUpdate(reviewDate, "notes", "abc");
+
+        Assert.Equal("", await PerformUpdate(task, update));
 
         using var check = dbFactory();
         var saved = check.Tsks.Include(t => t.Notes).Include(t => t.Forms).ThenInclude(f => f.FormValues).Single(t => t.Id == task);
@@ -403,6 +417,18 @@ public class TasksTests : SqliteTests
         var log = $"Task Due Date was changed from \"\" to \"04/01/2026\"<br>Case Review Date was changed from \"\" to \"{reviewDate.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture)}\"<br>";
         Assert.Equal((log, TskSource.System), (saved.Notes.Single().Text, saved.Notes.Single().Source.Value));
         Assert.Equal(log + "Notes was changed from \"\" to \"abc\"<br>", outbox.Outbox.Single().NoteContext);
+    }
+
+    [Theory]
+    [InlineData(-1, "notes", "abc", "Review Date cannot be in the past")]
+    [InlineData(1, "colour", "red", "Field colour not found in form F")]
+    [InlineData(1, "count", "many", "Value \"many\" of field count in form F is not valid")]
+    public async Task UpdateTask_ReturnsTheFirstReviewDateOrFormDataError(int reviewInDays, string field, string value, string error)
+    {
+        var (task, _, update) = SeedUpdate(DateTime.UtcNow.Date.AddDays(reviewInDays), field, value);
+
+        Assert.Equal(error, await PerformUpdate(task, update));
+        Assert.Empty(outbox.Outbox);
     }
 }
 
