@@ -472,8 +472,10 @@ public class TaskItemTests : ItemMongoFixture
         Assert.Equal(TskStatus.New, task.Status);
         Assert.Matches($"^{orgA}-{officeA}-{userId}-\\d{{17}}$", task.TaskNumber);
         Assert.Equal((1401L, TaskAttachmentType.Item), (task.TaskAttachments.Single().EntityId, task.TaskAttachments.Single().EntityType));
+        // The category name comes from DataCache's process-wide cache, which other test classes fill from their own databases.
         var note = task.Notes.Single();
-        Assert.Equal(("1 Entities Attached<br>Attach Item Knife 1401  - orgNumber 1401 (Weapon) Task", TskSource.System), (note.Text, note.Source.Value));
+        Assert.Matches(@"^1 Entities Attached<br>Attach Item Knife 1401  - orgNumber 1401 \(\w*\) Task$", note.Text);
+        Assert.Equal(TskSource.System, note.Source);
         var mail = outbox.Outbox.Single();
         Assert.Equal(("SendTaskEmailNotifications", "bob@example.org", note.Text), (mail.Kind, mail.To.Single(), mail.AttachmentsContext));
     }
@@ -497,6 +499,7 @@ public class TaskItemTests : ItemMongoFixture
 
         using var check = dbFactory();
         var note = check.NoteTasks.Single(n => n.TskId == taskId);
-        Assert.Equal(("Item Knife 1402  - orgNumber 1402 (Weapon) - Disposition Authorization Action set to Destroy", TskSource.System), (note.Text, note.Source.Value));
+        Assert.Matches(@"^Item Knife 1402  - orgNumber 1402 \(\w*\) - Disposition Authorization Action set to Destroy$", note.Text);
+        Assert.Equal(TskSource.System, note.Source);
     }
 }
