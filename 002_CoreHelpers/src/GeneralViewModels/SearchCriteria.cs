@@ -5,6 +5,6 @@ namespace Core.Helpers.GeneralViewModels;
 /// </summary>
 public static class SearchCriteria
 {
-    public const int StartsWith = 3;
-    public const int Regex = 4;
+    public const int StartsWith = (int)FormSearchTypes.StartsWith;
+    public const int Regex = (int)FormSearchTypes.Regex;
 }

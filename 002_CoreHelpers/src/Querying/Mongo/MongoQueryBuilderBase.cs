@@ -116,9 +116,9 @@ public abstract class MongoQueryBuilderBase<TViewModel> : IMongoQueryBuilderGene
     {
         _searchVm = searchVm;
         // The ToArray happens once here, so the later loops do not enumerate the source more than
-        // once.
-        _staticFields = searchVm.StaticFields as StaticField[] ?? searchVm.StaticFields.ToArray();
-        _customFields = searchVm.DynamicFields as SearchFormField[] ?? searchVm.DynamicFields.ToArray();
+        // once. A saved search without fields or forms leaves them null.
+        _staticFields = searchVm.StaticFields as StaticField[] ?? searchVm.StaticFields?.ToArray();
+        _customFields = searchVm.DynamicFields as SearchFormField[] ?? searchVm.DynamicFields?.ToArray();
         _nestedFilters = _nestedFilterBuilder.CreateBase(searchVm);
         _filterDefinition = InitialFilterDefinition(_searchVm.PeopleIds, organizationId, _searchVm.ClientDate,
             _searchVm.ClientTz, _searchVm.TimezoneOffset);

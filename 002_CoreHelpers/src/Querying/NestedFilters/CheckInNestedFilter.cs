@@ -53,7 +53,7 @@ namespace Core.Helpers.Querying.NestedFilters
             // Office ids picked in the stored fields are passed on so the search view model
             // carries the office restriction.
             var offices = _jsonConverter.GetIdsFromStaticFieldList(model.Fields, StringConstants.OfficeSelectionName);
-            var filteredQuery = _checkInQueryBuilder.CreateQuery(model.ToSearchViewModel(_clientDate, _clientTz, _timeZoneOffset, offices), _savedSearch.OrganizationId, _savedSearch.UserId);
+            var filteredQuery = _checkInQueryBuilder.CreateQuery(model.ToSearchViewModel(_clientDate, _clientTz, _timeZoneOffset, offices), _savedSearch.OrganizationId, _savedSearch.UserId, false);
             // Flattens each check-in's linked items, so an item in several matching check-ins
             // appears once per check-in here.
             var sqlIds = filteredQuery.SelectMany(x => x.ItemIds).Select(i => i.ItemId).ToList();

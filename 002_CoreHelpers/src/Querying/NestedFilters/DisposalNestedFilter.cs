@@ -51,7 +51,7 @@ namespace Core.Helpers.Querying.NestedFilters
             var model = _jsonConverter.ConvertToModel<SavedSearchParamsViewModel>(_savedSearch.SearchParameters);
             // Office ids chosen in the stored fields restrict the rebuilt search.
             var offices = _jsonConverter.GetIdsFromStaticFieldList(model.Fields, StringConstants.OfficeSelectionName);
-            var filteredQuery = _disposalQueryBuilder.CreateQuery(model.ToSearchViewModel(_clientDate, _clientTz, _timeZoneOffset, offices), _savedSearch.OrganizationId, _savedSearch.UserId);
+            var filteredQuery = _disposalQueryBuilder.CreateQuery(model.ToSearchViewModel(_clientDate, _clientTz, _timeZoneOffset, offices), _savedSearch.OrganizationId, _savedSearch.UserId, false);
             // One entry per item per matching disposal, so duplicates are possible before mapping.
             var sqlIds = filteredQuery.SelectMany(x => x.ItemIds).Select(i => i.ItemId).ToList();
             // Callers receive document-store ids rather than relational item ids.

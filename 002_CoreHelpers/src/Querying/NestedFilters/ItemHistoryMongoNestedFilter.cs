@@ -77,10 +77,13 @@ namespace Core.Helpers.Querying.NestedFilters
 
             var searchModel = _jsonConverter.ConvertToModel<SavedSearchParamsViewModel>(_savedSearch.SearchParameters);
             var offices = _jsonConverter.GetIdsFromStaticFieldList(searchModel.Fields, StringConstants.OfficeSelectionName);
+            var searchViewModel = searchModel.ToSearchViewModel(_clientDate, _clientTz, _timeZoneOffset, offices);
+            searchViewModel.FromOrgIds = _jsonConverter.GetIdsFromStaticFieldList(searchModel.Fields, StringConstants.FromOrgSelectionName, true);
+            searchViewModel.CustodyOrgIds = _jsonConverter.GetIdsFromStaticFieldList(searchModel.Fields, StringConstants.CustodyOrgSelectionName, true);
             _itemHistoryMongoQueryBuilder.SetUserId(_savedSearch.UserId);
             // The user id is set on the builder instead of being passed here, so SetUserId must
             // come first.
-            var query = _itemHistoryMongoQueryBuilder.CreateQuery(searchModel.ToSearchViewModel(_clientDate, _clientTz, _timeZoneOffset, offices), _savedSearch.OrganizationId, null);
+            var query = _itemHistoryMongoQueryBuilder.CreateQuery(searchViewModel, _savedSearch.OrganizationId, null);
             string hint = _itemHistoryMongoQueryBuilder.GetHint();
             // An index hint is sent only when the builder supplies a non-blank one; otherwise
             // empty modifiers are used.

@@ -1,0 +1,17 @@
+using Core.Helpers.GeneralViewModels;
+using MongoDB.Bson;
+using MongoDB.Driver;
+
+namespace Core.Helpers.Querying.Mongo.MongoQueryTypes.CustomFieldTypes
+{
+    /// <summary>
+    /// The number is less than Model.
+    /// </summary>
+    public class LessThan : CustomMongoQueryTypeBase
+    {
+        public override FilterDefinition<BsonDocument> GetQuery(SearchFormField searchField, SearchViewModel searchVm)
+        {
+            return NumberBound(searchField, (path, number) => Filter.Lt(path, number));
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using Core.Helpers.GeneralViewModels;
+using MongoDB.Bson;
+using MongoDB.Driver;
+
+namespace Core.Helpers.Querying.Mongo.MongoQueryTypes.StaticFieldTypes
+{
+    /// <summary>
+    /// The stored (lower-case) value starts with the converted value; an anchored pattern, so the
+    /// LC index of the hint serves it.
+    /// </summary>
+    public class StartsWith : IStaticMongoQueryType
+    {
+        public FilterDefinition<BsonDocument> GetQuery(StaticField searchField, SearchViewModel searchVm, BsonValue fieldValue)
+        {
+            return Builders<BsonDocument>.Filter.Regex(searchField.FieldName,
+                new BsonRegularExpression("^" + System.Text.RegularExpressions.Regex.Escape(fieldValue.ToString())));
+        }
+    }
+}
