@@ -9,7 +9,7 @@ public class TestElasticSearchConfig : IElasticSearchConfig
 {
     public TestElasticSearchConfig(string uri) => ElasticSearchUri = new[] { uri };
 
-    public bool UseElasticSearch => true;
+    public bool UseElasticSearch { get; init; } = true;
     public string[] ElasticSearchUri { get; }
     public string ItemsIndex => "items";
     public string CasesIndex => "cases";

@@ -1,0 +1,274 @@
+using AutoMapper;
+using Core.Db;
+using Core.Db.ElasticSearch;
+using Core.Db.Models;
+using Core.Db.Mongo;
+using Core.Helpers.Automapper;
+using Core.Helpers.FieldsSettings;
+using Core.Helpers.General;
+using Core.Helpers.GeneralViewModels;
+using Core.Helpers.Permissions;
+using Core.Helpers.Extensions;
+using Core.Helpers.Querying.EF;
+using Core.Helpers.Querying.ES;
+using Core.Helpers.Querying.ES.ESQueryTypes;
+using Core.Helpers.Querying.ES.V2;
+using Core.Helpers.Querying.ES.V2.ESQueryTypes;
+using Core.Helpers.Querying.Mongo;
+using Core.Helpers.Querying.Mongo.MongoQueryTypes;
+using Core.Helpers.Querying.NestedFilters;
+using Core.Helpers.Relationships;
+using Microsoft.Extensions.Caching.Distributed;
+using Microsoft.Extensions.Caching.Memory;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
+using Microsoft.Extensions.Options;
+using MongoDB.Bson;
+using MongoDB.Driver;
+using Stubs.Elasticsearch;
+using Stubs.Mongo;
+using Xunit;
+
+namespace Backend.Tests;
+
+/// <summary>
+/// Searches through the query-type tables: Elasticsearch V1 and V2, MongoDB, saved searches as nested filters.
+/// </summary>
+public class QueryTypesTests : SqliteTests
+{
+    private const string Schema = """
+        {"fields":[{"name":"colour","type":"text"},{"name":"n","type":"number"},{"name":"seen","type":"date"},
+        {"name":"s","type":"selectlist","options":[{"value":"1","text":"One"},{"value":"2","text":"Two"}]}]}
+        """;
+
+    private readonly InMemoryMongoFactory mongo = new();
+    private readonly JsonConverter json;
+    private readonly DataCache dataCache;
+    private readonly long org, office, form, user;
+
+    public QueryTypesTests()
+    {
+        json = new JsonConverter(dbFactory);
+        // A cache of its own: the static memory cache would share form ids with other test classes' databases.
+        var cache = new DistributedDataCacheStrategy(new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions())), json,
+            NullLogger<DistributedDataCacheStrategy>.Instance);
+        dataCache = new DataCache(dbFactory, mongo, json, cache, NullLogger<DataCache>.Instance);
+        using var db = dbFactory();
+        var (o, f) = TrackerContextTests.AddOrganization(db);
+        var u = TrackerContextTests.NewUser(o, f, "searcher");
+        db.Users.Add(u);
+        db.Add(new ModelTypeModel { Id = 1, Name = "Items" });
+        var maps = new[] { ("colour", "String1"), ("n", "Double1"), ("seen", "Date1"), ("s", "SelectList1") };
+        var entity = new Form { Name = "F", Schema = Schema, OrganizationId = o.Id, ModelTypeId = 1,
+            FormEsMaps = maps.Select(m => new FormEsMap { FieldNameMongo = m.Item1, FieldNameES = m.Item2 }).ToList() };
+        db.Forms.Add(entity);
+        db.SaveChangesNoHistory();
+        (org, office, form, user) = (o.Id, f.Id, entity.Id, u.Id);
+    }
+
+    private SearchViewModel Search(IEnumerable<StaticField> fields, params SearchFormField[] forms) => new()
+    {
+        StaticFields = fields.Prepend(new StaticField { FieldName = "OfficeSelection", Model = $"[{{\"Id\":{office},\"Selected\":true}}]" }).ToList(),
+        OfficeIds = new() { office }, CustodyOrgIds = new(), FromOrgIds = new(), DynamicFields = forms.ToList(),
+        PageNumber = 1, PageSize = 10, OrderBy = "Id", OrderByAsc = true, ScrollId = ""
+    };
+
+    private static StaticField Field(string name, object model, FormSearchTypes criteria) => new() { FieldName = name, Model = model, SearchCriteria = (int)criteria };
+
+    private SearchFormField Custom(string name, string model, FormSearchTypes criteria) => new() { FormId = form, Name = name, Model = model, SearchCriteria = (int)criteria };
+
+    private static IMapper Mapper() => new MapperConfiguration(_ => { }).CreateMapper();
+
+    private ServiceProvider Services(IElasticSearchConfig config) => new ServiceCollection()
+        .AddSingleton(dbFactory).AddSingleton(config).AddSingleton<IMongoFactory>(mongo).AddSingleton<IJsonConverter>(json)
+        .AddSingleton<IDataCache>(dataCache).AddSingleton<IDateTimeHelper, DateTimeHelper>().AddSingleton<IPropUtils, PropUtils>()
+        .AddSingleton<IPermissionsHelper, PermissionsHelper>().AddSingleton<IMongoQueryTypesBuilder, MongoQueryTypesBuilder>()
+        .AddSingleton<IDependencyInjectionFactory, DependencyInjectionFactory>().AddSingleton<INestedFilterBuilder, NestedFilterBuilder>()
+        .AddTransient<ItemMongoQueryBuilder>().AddTransient<ItemMongoNestedFilter>().AddTransient<CaseMongoQueryBuilder>()
+        .AddTransient<CaseHistoryMongoQueryBuilder>()
+        .BuildServiceProvider();
+
+    private static ElasticsearchStandIn StartEs()
+    {
+        var es = new ElasticsearchStandIn().Start();
+        es.CreateIndex("people", TestElasticSearchConfig.PeopleIndexBody);
+        return es;
+    }
+
+    private ItemEsQueryBuilder ItemBuilder(ElasticsearchStandIn es)
+    {
+        var config = new TestElasticSearchConfig(es.Uri);
+        var mapper = Mapper();
+        return new ItemEsQueryBuilder(config, dataCache, new OrganizationFieldsSettingsHelper(dbFactory), new OrganizationItemSharingHelper(dbFactory),
+            new PropUtils(), json, mapper, Services(config).GetService<INestedFilterBuilder>(), new ESQueryTypesBuilder(new DateTimeHelper()),
+            new PermissionsHelper(dbFactory), new EsUpdateHelper<ItemViewModelES>(config, mapper), new ItemGetSortFieldHandler(), NullLogger<ItemEsQueryBuilder>.Instance);
+    }
+
+    private async Task AddItems(ElasticsearchStandIn es, params ItemViewModelES[] items)
+    {
+        var helper = new EsUpdateHelper<ItemViewModelES>(new TestElasticSearchConfig(es.Uri), Mapper());
+        foreach (var item in items)
+        {
+            item.CreatingOrgId = org;
+            item.CurrentOfficeId = office;
+            item.FormData.ForEach(f => f.FormId = form);
+            await helper.AddDocAsync(item);
+        }
+    }
+
+    private static ItemViewModelES Item(long id, long status, long? custody = null, string colour = null, double? n = null) =>
+        new() { Id = id, StatusId = status, CustodyOrgId = custody, FormData = new() { new FormDataES { String1 = colour, Double1 = n } } };
+
+    [Fact]
+    public async Task EsStatistics_SumsTheFormFieldOverItemsMatchingTheCustomBound()
+    {
+        using var es = StartEs();
+        await AddItems(es, Item(1, 1, n: 5), Item(2, 1, n: 7), Item(3, 1, n: 3));
+
+        var sum = await ItemBuilder(es).PerformESCalculation(Search(Array.Empty<StaticField>(), Custom("n", "4", FormSearchTypes.GreaterThan)),
+            org, StatisticsAggregateFunctionsEnum.Sum, form, "n");
+
+        Assert.Equal(12, sum);
+    }
+
+    private List<long> FindIds(string collection, FilterDefinition<BsonDocument> filter) =>
+        mongo.GetCollection<BsonDocument>(collection).Find(filter).ToList().Select(d => d["_id"].ToInt64()).ToList();
+
+    private void AddCases(params (long id, string number, string s)[] cases) => mongo.GetCollection<BsonDocument>("cases").InsertMany(cases.Select(c =>
+        new BsonDocument { { "_id", c.id }, { "OrganizationId", org }, { "OfficeId", office }, { "CaseNumberLC", c.number },
+            { "FormData", new BsonArray { new BsonDocument { { "FormId", form }, { "Data", new BsonDocument("s", c.s) } } } } }));
+
+    [Fact]
+    public void MongoCaseSearch_PrefixOnTheLowerCaseNumberAndSelectListValue_WithTheNumberIndexHint()
+    {
+        AddCases((1, "ab-100", "2"), (2, "ab-200", "1"), (3, "xy-100", "2"));
+        var builder = Services(new TestElasticSearchConfig("http://unused")).GetService<CaseMongoQueryBuilder>();
+
+        var filter = builder.CreateQuery(Search(new[] { Field("CaseNumber", "AB-", FormSearchTypes.StartsWith) }, Custom("s", "2", FormSearchTypes.Equal)), org);
+
+        Assert.Equal(new List<long> { 1 }, FindIds("cases", filter));
+        Assert.Equal("OfficeId_1_CaseNumberLC_1", builder.GetHint());
+    }
+
+    [Fact]
+    public void MongoCaseHistorySearch_RegexMatchesAnywhereInTheLowerCaseDescription()
+    {
+        mongo.GetCollection<BsonDocument>("caseHistory").InsertMany(new[] { (1L, "theft from vehicle"), (2L, "assault") }.Select(c => new BsonDocument
+        {
+            { "_id", c.Item1 + 100 }, { "HistoryUserId", 5L },
+            { "Case", new BsonDocument { { "_id", c.Item1 }, { "OrganizationId", org }, { "OfficeId", office }, { "OffenseDescriptionLC", c.Item2 } } }
+        }));
+        var builder = Services(new TestElasticSearchConfig("http://unused")).GetService<CaseHistoryMongoQueryBuilder>();
+
+        var filter = builder.CreateQuery(Search(new[] { Field("OffenseDescription", "Vehicle", FormSearchTypes.Regex) }), org);
+
+        Assert.Equal(new List<long> { 101 }, FindIds("caseHistory", filter));
+    }
+
+    [Fact]
+    public void MongoCaseSearch_NestedSavedItemSearchKeepsTheCasesOfMatchingItems()
+    {
+        AddCases((1, "a", "1"), (2, "b", "1"), (3, "c", "1"));
+        mongo.GetCollection<BsonDocument>("items").InsertMany(new[] { (11L, 1L, 1L, 5), (12L, 3L, 2L, 9), (13L, 1L, 3L, 2) }.Select(i => new BsonDocument
+        {
+            { "_id", i.Item1 }, { "StatusId", i.Item2 }, { "CreatingOrgId", org }, { "Cases", new BsonArray { i.Item3 } },
+            { "FormData", new BsonArray { new BsonDocument { { "FormId", form }, { "Data", new BsonDocument("n", i.Item4) } } } }
+        }));
+        long saved;
+        using (var db = dbFactory())
+        {
+            var search = new SavedSearch { Name = "S", Model = "items", OrganizationId = org, UserId = user, SearchParameters =
+                $$"""{"Fields":[{"FieldName":"StatusId","Model":3,"SearchCriteria":1}],"Forms":[{"FormId":{{form}},"Name":"n","Model":"4","SearchCriteria":{{(int)FormSearchTypes.GreaterThan}}}]}""" };
+            db.SavedSearches.Add(search);
+            db.SaveChangesNoHistory();
+            saved = search.Id;
+        }
+        var builder = Services(new TestElasticSearchConfig("http://unused") { UseElasticSearch = false }).GetService<CaseMongoQueryBuilder>();
+        var model = Search(Array.Empty<StaticField>());
+        model.SavedSearchEntities = new[] { new SavedSearchEntity { Model = saved } };
+
+        Assert.Equal(new List<long> { 1 }, FindIds("cases", builder.CreateQuery(model, org)));
+    }
+
+    [Theory]
+    [InlineData(FormSearchTypes.Is, "Blue car", 1)]
+    [InlineData(FormSearchTypes.IsNot, "blue car", 2)]
+    [InlineData(FormSearchTypes.StartsWith, "Red", 2)]
+    [InlineData(FormSearchTypes.Regex, "ycl", 1)]
+    public async Task EsStaticCriteria_CountTheMatchingDescriptions(FormSearchTypes criteria, string value, double expected)
+    {
+        using var es = StartEs();
+        var items = new[] { Item(1, 1), Item(2, 1), Item(3, 1) };
+        (items[0].Description, items[1].Description, items[2].Description) = ("Red bicycle", "Blue car", "red car");
+        await AddItems(es, items);
+
+        var count = await ItemBuilder(es).PerformESCalculation(Search(new[] { Field("Description", value, criteria) }),
+            org, StatisticsAggregateFunctionsEnum.Count, 0, string.Empty);
+
+        Assert.Equal(expected, count);
+    }
+
+    [Theory]
+    [InlineData("colour", "RED", FormSearchTypes.NotEqual, "2 3")]
+    [InlineData("colour", "ar", FormSearchTypes.DoesNotContain, "1")]
+    [InlineData("colour", "", FormSearchTypes.Equal, "1 2 3")]
+    [InlineData("n", "5", FormSearchTypes.LessThanOrEqualTo, "1 2")]
+    [InlineData("seen", "2026-03-02", FormSearchTypes.Exactly, "2")]
+    [InlineData("seen", "5", FormSearchTypes.OlderThanX, "1 2")]
+    [InlineData("seen", "10", FormSearchTypes.NewerThanX, "2 3")]
+    [InlineData("seen", "any", FormSearchTypes.LastMonth, "1")]
+    public void MongoCustomCriteria_MatchInsideTheFormEntry(string name, string value, FormSearchTypes criteria, string expected)
+    {
+        var rows = new[] { ("red", 3, new DateTime(2026, 2, 10)), ("dark car", 5, new DateTime(2026, 3, 2)), ("Scarlet", 7, new DateTime(2026, 3, 9)) };
+        mongo.GetCollection<BsonDocument>("cases").InsertMany(rows.Select((r, i) => new BsonDocument
+        {
+            { "_id", i + 1L }, { "OrganizationId", org }, { "OfficeId", office }, { "FormData", new BsonArray { new BsonDocument
+                { { "FormId", form }, { "Data", new BsonDocument { { "colour", r.Item1 }, { "n", r.Item2 }, { "seen", DateTime.SpecifyKind(r.Item3, DateTimeKind.Utc) } } } } } }
+        }));
+        var field = Custom(name, value, criteria);
+        field.ToModel = "2026-03-12";
+        var model = Search(Array.Empty<StaticField>(), field);
+        (model.ClientDate, model.ClientTz) = ("2026-03-15T12:00:00Z", "UTC");
+
+        var filter = Services(new TestElasticSearchConfig("http://unused")).GetService<CaseMongoQueryBuilder>().CreateQuery(model, org);
+
+        Assert.Equal(expected, string.Join(" ", FindIds("cases", filter)));
+    }
+
+    /// <summary>
+    /// Check-ins of org 1 in its office at location 5 (Ann, item 11) and in a second office at
+    /// location 6 (Bob, item 12), and one of another organization at location 5 (item 13).
+    /// </summary>
+    private (long officeB, long location5, long[] ids) AddCheckIns()
+    {
+        using var db = dbFactory();
+        var (org2, office2) = TrackerContextTests.AddOrganization(db, "Other");
+        var officeB = new Office { Name = "B", OrganizationId = org, Active = true };
+        db.Offices.Add(officeB);
+        db.SaveChangesNoHistory();
+        var locations = new[] { office, officeB.Id }.Select(o => new Location { Name = "L", OfficeId = o, Active = true }).ToArray();
+        db.Locations.AddRange(locations);
+        var rows = new[] { (org, office, locations[0], "Ann"), (org, officeB.Id, locations[1], "Bob"), (org2.Id, office2.Id, locations[0], "Cy") };
+        var checkIns = rows.Select((r, i) => new CheckIn { OrganizationId = r.Item1, OfficeId = r.Item2, Location = r.Item3, ReturnedByName = r.Item4,
+            CheckedInById = user, Date = new DateTimeOffset(2026, 1, 1 + i, 0, 0, 0, TimeSpan.Zero),
+            ItemIds = new List<CheckInItem> { new() { ItemIdModel = new ItemId { Item_Id = 11 + i } } } }).ToArray();
+        db.CheckIns.AddRange(checkIns);
+        db.SaveChangesNoHistory();
+        return (officeB.Id, locations[0].Id, checkIns.Select(c => c.Id).ToArray());
+    }
+
+    [Fact]
+    public void EfCheckInQuery_OfficeExclusionLowerCaseTextCriteriaAndPaging()
+    {
+        var (_, location5, ids) = AddCheckIns();
+        var builder = new EfQueryBuilder<CheckIn>(dbFactory, QueryableEx.Sort);
+        List<long> Ids(bool page, params StaticField[] fields) => builder.CreateQuery(Search(fields), org, user, page).Select(c => c.Id).ToList();
+        var notOffice = Search(Array.Empty<StaticField>());
+        notOffice.StaticFields.Single().SearchCriteria = (int)FormSearchTypes.NotEqual;
+
+        Assert.Equal(new[] { ids[1] }, builder.CreateQuery(notOffice, org, user, false).Select(c => c.Id));
+        Assert.Equal(new[] { ids[0] }, Ids(false, Field("ReturnedByName", "AN", FormSearchTypes.StartsWith)));
+        Assert.Empty(Ids(false, Field("LocationId", location5, FormSearchTypes.IsNot)));
+        Assert.Equal(new[] { ids[0] }, Ids(true, Field("ReturnedByName", "ann", FormSearchTypes.Is)));
+    }
+}
