@@ -1,4 +1,3 @@
-using AutoMapper;
 using Core.Db;
 using Core.Db.ElasticSearch;
 using Core.Db.Models;
@@ -77,8 +76,6 @@ public class QueryTypesTests : SqliteTests
 
     private SearchFormField Custom(string name, string model, FormSearchTypes criteria) => new() { FormId = form, Name = name, Model = model, SearchCriteria = (int)criteria };
 
-    private static IMapper Mapper() => new MapperConfiguration(_ => { }).CreateMapper();
-
     private ServiceProvider Services(IElasticSearchConfig config) => new ServiceCollection()
         .AddSingleton(dbFactory).AddSingleton(config).AddSingleton<IMongoFactory>(mongo).AddSingleton<IJsonConverter>(json)
         .AddSingleton<IDataCache>(dataCache).AddSingleton<IDateTimeHelper, DateTimeHelper>().AddSingleton<IPropUtils, PropUtils>()
@@ -98,7 +95,7 @@ public class QueryTypesTests : SqliteTests
     private ItemEsQueryBuilder ItemBuilder(ElasticsearchStandIn es)
     {
         var config = new TestElasticSearchConfig(es.Uri);
-        var mapper = Mapper();
+        var mapper = AutomapperTests.Mapper();
         return new ItemEsQueryBuilder(config, dataCache, new OrganizationFieldsSettingsHelper(dbFactory), new OrganizationItemSharingHelper(dbFactory),
             new PropUtils(), json, mapper, Services(config).GetService<INestedFilterBuilder>(), new ESQueryTypesBuilder(new DateTimeHelper()),
             new PermissionsHelper(dbFactory), new EsUpdateHelper<ItemViewModelES>(config, mapper), new ItemGetSortFieldHandler(), NullLogger<ItemEsQueryBuilder>.Instance);
@@ -106,7 +103,7 @@ public class QueryTypesTests : SqliteTests
 
     private async Task AddItems(ElasticsearchStandIn es, params ItemViewModelES[] items)
     {
-        var helper = new EsUpdateHelper<ItemViewModelES>(new TestElasticSearchConfig(es.Uri), Mapper());
+        var helper = new EsUpdateHelper<ItemViewModelES>(new TestElasticSearchConfig(es.Uri), AutomapperTests.Mapper());
         foreach (var item in items)
         {
             item.CreatingOrgId = org;
@@ -118,6 +115,53 @@ public class QueryTypesTests : SqliteTests
 
     private static ItemViewModelES Item(long id, long status, long? custody = null, string colour = null, double? n = null) =>
         new() { Id = id, StatusId = status, CustodyOrgId = custody, FormData = new() { new FormDataES { String1 = colour, Double1 = n } } };
+
+    [Fact]
+    public async Task EsItemSearch_StaticIsAndCustomContainsMeetOnOneItem()
+    {
+        using var es = StartEs();
+        await AddItems(es, Item(1, 1, colour: "Dark Blue"), Item(2, 1, colour: "red"), Item(3, 2, colour: "blue"));
+
+        var result = await ItemBuilder(es).PerformSearchAsync(
+            Search(new[] { Field("StatusId", 1, FormSearchTypes.Is) }, Custom("colour", "Blue", FormSearchTypes.Contains)), org);
+
+        Assert.Equal((1L, 1L), (result.Item2, result.Item1.Single().Id));
+    }
+
+    [Fact]
+    public async Task EsTransactionByQuery_CountsItemsInOtherCustodyAndLeavesThemOutOfTheList()
+    {
+        using var es = StartEs();
+        await AddItems(es, Item(1, 1), Item(2, 1, custody: 2), Item(3, 2, custody: 2));
+        var builder = ItemBuilder(es);
+        SearchViewModel Query() => Search(new[] { Field("StatusId", 1, FormSearchTypes.Is) });
+
+        Assert.Equal(1, await builder.CountUnsuitableTransactionItems(Query(), org));
+        var query = Query();
+        builder.ExcludeUnsuitableTransactionItems(query);
+        Assert.Equal(1L, (await builder.PerformSearchAsync(query, org)).Item1.Single().Id);
+    }
+
+    [Fact]
+    public async Task EsV2ItemSearch_StaticIsAndTagIsNotBothRequired()
+    {
+        using var es = StartEs();
+        var tagged = new[] { Item(1, 1), Item(2, 1), Item(3, 2) };
+        tagged[0].Tags.Add(new TagViewModel { tagModelId = 7 });
+        tagged[1].Tags.Add(new TagViewModel { tagModelId = 8 });
+        await AddItems(es, tagged);
+        var config = new TestElasticSearchConfig(es.Uri);
+        var builder = new ItemEsQueryBuilderV2(config, new OrganizationFieldsSettingsHelper(dbFactory), dataCache,
+            NullLogger<IEsQueryBuilderV2<ItemViewModelList>>.Instance, new ESQueryTypesBuilderV2(), AutomapperTests.Mapper(), new ItemGetSortFieldHandler());
+        var model = new SearchViewModelV2
+        {
+            StaticFields = new() { new() { FieldName = "StatusId", Model = 1, SearchCriteria = (int)FormSearchTypes.Is },
+                new() { FieldName = "Tags", Model = new List<object> { 7L }, SearchCriteria = (int)FormSearchTypes.IsNot } },
+            OfficeIds = new() { office }, PageNumber = 1, PageSize = 10, OrderBy = "Id", OrderByAsc = true
+        };
+
+        Assert.Equal(2L, (await builder.PerformSearchAsync(model, org)).Item1.Single().Id);
+    }
 
     [Fact]
     public async Task EsStatistics_SumsTheFormFieldOverItemsMatchingTheCustomBound()
