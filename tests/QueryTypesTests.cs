@@ -175,6 +175,15 @@ public class QueryTypesTests : SqliteTests
         Assert.Equal(12, sum);
     }
 
+    private long AddSavedSearch(string model, SavedSearchParamsViewModel parameters)
+    {
+        using var db = dbFactory();
+        var search = new SavedSearch { Name = model, Model = model, OrganizationId = org, UserId = user, SearchParameters = json.SerializeObject(parameters) };
+        db.SavedSearches.Add(search);
+        db.SaveChangesNoHistory();
+        return search.Id;
+    }
+
     private List<long> FindIds(string collection, FilterDefinition<BsonDocument> filter) =>
         mongo.GetCollection<BsonDocument>(collection).Find(filter).ToList().Select(d => d["_id"].ToInt64()).ToList();
 
@@ -218,15 +227,8 @@ public class QueryTypesTests : SqliteTests
             { "_id", i.Item1 }, { "StatusId", i.Item2 }, { "CreatingOrgId", org }, { "Cases", new BsonArray { i.Item3 } },
             { "FormData", new BsonArray { new BsonDocument { { "FormId", form }, { "Data", new BsonDocument("n", i.Item4) } } } }
         }));
-        long saved;
-        using (var db = dbFactory())
-        {
-            var search = new SavedSearch { Name = "S", Model = "items", OrganizationId = org, UserId = user, SearchParameters =
-                $$"""{"Fields":[{"FieldName":"StatusId","Model":3,"SearchCriteria":1}],"Forms":[{"FormId":{{form}},"Name":"n","Model":"4","SearchCriteria":{{(int)FormSearchTypes.GreaterThan}}}]}""" };
-            db.SavedSearches.Add(search);
-            db.SaveChangesNoHistory();
-            saved = search.Id;
-        }
+        var saved = AddSavedSearch("items", new SavedSearchParamsViewModel { Fields = new() { Field("StatusId", 3, FormSearchTypes.IsNot) },
+            Forms = new() { Custom("n", "4", FormSearchTypes.GreaterThan) } });
         var builder = Services(new TestElasticSearchConfig("http://unused") { UseElasticSearch = false }).GetService<CaseMongoQueryBuilder>();
         var model = Search(Array.Empty<StaticField>());
         model.SavedSearchEntities = new[] { new SavedSearchEntity { Model = saved } };
