@@ -82,7 +82,7 @@ public class QueryTypesTests : SqliteTests
         .AddSingleton<IPermissionsHelper, PermissionsHelper>().AddSingleton<IMongoQueryTypesBuilder, MongoQueryTypesBuilder>()
         .AddSingleton<IDependencyInjectionFactory, DependencyInjectionFactory>().AddSingleton<INestedFilterBuilder, NestedFilterBuilder>()
         .AddTransient<ItemMongoQueryBuilder>().AddTransient<ItemMongoNestedFilter>().AddTransient<CaseMongoQueryBuilder>()
-        .AddTransient<CaseHistoryMongoQueryBuilder>()
+        .AddTransient<CaseHistoryMongoQueryBuilder>().AddTransient<ItemHistoryMongoQueryBuilder>().AddTransient<ItemHistoryMongoNestedFilter>()
         .BuildServiceProvider();
 
     private static ElasticsearchStandIn StartEs()
@@ -279,6 +279,30 @@ public class QueryTypesTests : SqliteTests
         var filter = Services(new TestElasticSearchConfig("http://unused")).GetService<CaseMongoQueryBuilder>().CreateQuery(model, org);
 
         Assert.Equal(expected, string.Join(" ", FindIds("cases", filter)));
+    }
+
+    [Fact]
+    public void MongoCaseSearch_NestedSavedItemHistorySearchWithoutFormsKeepsItsCustodySelection()
+    {
+        AddCases((1, "a", "1"), (2, "b", "1"));
+        mongo.GetCollection<BsonDocument>("itemHistory").InsertMany(new[] { (1L, 2L), (2L, 3L) }.Select(h => new BsonDocument
+        {
+            { "_id", h.Item1 + 20 }, { "HistoryUserId", user },
+            { "Item", new BsonDocument { { "CreatingOrgId", org }, { "CustodyOrgId", h.Item2 }, { "Cases", new BsonArray { h.Item1 } } } }
+        }));
+        var custody = Field("CustodyOrgSelection", "[{\"Id\":2,\"Selected\":true}]", FormSearchTypes.Is);
+        var saved = AddSavedSearch("items", new SavedSearchParamsViewModel { Fields = new() { custody } });
+        using (var db = dbFactory())
+        {
+            db.SavedSearches.Find(saved).IsHistorySearch = true;
+            db.SaveChangesNoHistory();
+        }
+        var model = Search(Array.Empty<StaticField>());
+        model.SavedSearchEntities = new[] { new SavedSearchEntity { Model = saved } };
+
+        var builder = Services(new TestElasticSearchConfig("http://unused") { UseElasticSearch = false }).GetService<CaseMongoQueryBuilder>();
+
+        Assert.Equal(new List<long> { 1 }, FindIds("cases", builder.CreateQuery(model, org)));
     }
 
     /// <summary>
