@@ -1,22 +1,27 @@
-using Core.Db;
 using Core.Db.ElasticSearch;
 using Core.Db.Models;
 using Core.Db.Mongo;
+using Core.Db;
 using Core.Helpers.Automapper;
+using Core.Helpers.Enums;
+using Core.Helpers.Extensions;
 using Core.Helpers.FieldsSettings;
 using Core.Helpers.General;
 using Core.Helpers.GeneralViewModels;
+using Core.Helpers.Helpers;
+using Core.Helpers.Mongo;
 using Core.Helpers.Permissions;
-using Core.Helpers.Extensions;
 using Core.Helpers.Querying.EF;
-using Core.Helpers.Querying.ES;
 using Core.Helpers.Querying.ES.ESQueryTypes;
-using Core.Helpers.Querying.ES.V2;
 using Core.Helpers.Querying.ES.V2.ESQueryTypes;
-using Core.Helpers.Querying.Mongo;
+using Core.Helpers.Querying.ES.V2;
+using Core.Helpers.Querying.ES;
 using Core.Helpers.Querying.Mongo.MongoQueryTypes;
+using Core.Helpers.Querying.Mongo;
 using Core.Helpers.Querying.NestedFilters;
 using Core.Helpers.Relationships;
+using Core.Helpers.Tasks;
+using Core.Helpers.Translations;
 using Microsoft.Extensions.Caching.Distributed;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
@@ -76,7 +81,7 @@ public class QueryTypesTests : SqliteTests
 
     private SearchFormField Custom(string name, string model, FormSearchTypes criteria) => new() { FormId = form, Name = name, Model = model, SearchCriteria = (int)criteria };
 
-    private ServiceProvider Services(IElasticSearchConfig config) => new ServiceCollection()
+    private ServiceProvider Services(IElasticSearchConfig config, Func<IServiceCollection, IServiceCollection> more = null) => (more ?? (s => s))(new ServiceCollection())
         .AddSingleton(dbFactory).AddSingleton(config).AddSingleton<IMongoFactory>(mongo).AddSingleton<IJsonConverter>(json)
         .AddSingleton<IDataCache>(dataCache).AddSingleton<IDateTimeHelper, DateTimeHelper>().AddSingleton<IPropUtils, PropUtils>()
         .AddSingleton<IPermissionsHelper, PermissionsHelper>().AddSingleton<IMongoQueryTypesBuilder, MongoQueryTypesBuilder>()
@@ -340,5 +345,28 @@ public class QueryTypesTests : SqliteTests
         Assert.Equal(new[] { ids[0] }, Ids(false, Field("ReturnedByName", "AN", FormSearchTypes.StartsWith)));
         Assert.Empty(Ids(false, Field("LocationId", location5, FormSearchTypes.IsNot)));
         Assert.Equal(new[] { ids[0] }, Ids(true, Field("ReturnedByName", "ann", FormSearchTypes.Is)));
+    }
+
+    [Fact]
+    public void SavedCheckInSearch_AsNestedFilterGivesTheItemsCheckedInAtTheLocationInTheOrganizationsOffice()
+    {
+        using var es = StartEs();
+        var (_, location5, _) = AddCheckIns();
+        using (var db = dbFactory())
+        {
+            db.Statuses.AddRange(new[] { "Checked In", "Checked Out", "Disposed" }.Select(n => new ItemStatus { Name = n }));
+            db.SaveChangesNoHistory();
+        }
+        var saved = AddSavedSearch("checkins", new SavedSearchParamsViewModel { Fields = Search(new[] { Field("LocationId", location5, FormSearchTypes.Is) }).StaticFields.ToList() });
+        var services = Services(new TestElasticSearchConfig(es.Uri), s => s.AddSingleton(AutomapperTests.Mapper())
+            .AddSingleton(typeof(IEsUpdateHelper<>), typeof(EsUpdateHelper<>)).AddSingleton<IMongoItemHandler, MongoItemHandler>()
+            .AddSingleton<ITasksHelper, TasksHelper>().AddSingleton<IFormHelper, FormHelper>().AddSingleton<ITranslationsHelperBase, TranslationsHelperBase>()
+            .AddSingleton<IOrganizationFieldsSettingsHelper, OrganizationFieldsSettingsHelper>().AddSingleton<IItemStatusList, ItemStatusList>()
+            .AddSingleton<ICaseLevelPermissionsHelper, CaseLevelPermissionsHelper>().AddSingleton<IItemHelper, ItemHelper>()
+            .AddSingleton<IEfQueryBuilder<CheckIn>>(new EfQueryBuilder<CheckIn>(dbFactory, QueryableEx.Sort)).AddTransient<CheckInNestedFilter>());
+
+        var filter = Assert.Single(services.GetService<INestedFilterBuilder>().CreateBase(new SearchViewModel { SavedSearchEntities = new[] { new SavedSearchEntity { Model = saved } } }));
+
+        Assert.Equal(new[] { 11L }, filter.GetNestedSearchIds());
     }
 }
