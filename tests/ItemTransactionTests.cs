@@ -150,4 +150,53 @@ public class ItemTransactionTests : ItemMongoFixture, IDisposable
         var stored = Items.Find(FilterDefinition<BsonDocument>.Empty).Single();
         Assert.Equal((new BsonArray { orgB }, orgB, officeA), (stored["SharedOrgIds"].AsBsonArray, stored["CustodyOrgId"].AsInt64, stored["LastHomeOfficeId"].AsInt64));
     }
+
+    [Fact]
+    public async Task CreateMove_RefusesAnInactiveTargetInWordsElseMovesTheItem()
+    {
+        using var es = await StartEs(1);
+        var item = await Stored(1, statuses.In, orgA);
+        Items.UpdateOne(Builders<BsonDocument>.Filter.Eq("_id", 1L), Builders<BsonDocument>.Update.Set("LocationId", shelfA));
+        using (var db = dbFactory())
+        {
+            db.CustomStringNames.Add(new CustomStringName { Name = "LOCATION.INACTIVE_MSG", DefaultValue = "Location is inactive" });
+            db.Locations.Add(new Location { Id = 1335, Name = "Old bin", OfficeId = officeA, Active = false });
+            db.ItemIds.Add(new ItemId { Item_Id = 1 });
+            db.SaveChangesNoHistory();
+        }
+        TransactionViewModel<Move> Tx(long locationId) => new() { Sigdata = Signature, Transaction = new Move { MovedById = userId, LocationId = locationId, Items = { item } } };
+
+        Assert.Equal("Location is inactive", await Transactions(es).CreateMove(Tx(1335), userId, true, false, orgA, officeA, 0));
+        Assert.Equal("", await Transactions(es).CreateMove(Tx(1331), userId, true, false, orgA, officeA, 0));
+
+        Assert.Equal(1331L, Items.Find(FilterDefinition<BsonDocument>.Empty).Single()["LocationId"].AsInt64);
+        using var check = dbFactory();
+        var move = check.Moves.Include(m => m.ItemIds).Single();
+        Assert.Equal((1331L, "Room 1"), (move.LocationId, move.LocationFullPath));
+        Assert.Single(move.ItemIds);
+    }
+
+    [Fact]
+    public async Task CreateDisposal_RefusesAnItemInCustodyElseDisposesIt()
+    {
+        using var es = await StartEs(1);
+        var item = await Stored(1, statuses.In, orgA);
+        var shared = await Stored(2, statuses.In, orgA, custodyOrgId: orgA);
+        using (var db = dbFactory())
+        {
+            db.AddRange(new ItemId { Item_Id = 1 }, new DisposalMethod { Id = 1341, Name = "Destroyed" });
+            db.SaveChangesNoHistory();
+        }
+        TransactionViewModel<Disposal> Tx(ItemViewModel disposed) => new()
+        {
+            Sigdata = Signature, ContainerIds = new List<long>(), Transaction = new Disposal { DisposedById = userId, MethodId = 1341, Items = { disposed } }
+        };
+
+        Assert.Equal("Shared Item can not be disposed.", await Transactions(es).CreateDisposal(Tx(shared), userId, true, false, orgA, officeA, 0));
+        Assert.Equal("", await Transactions(es).CreateDisposal(Tx(item), userId, true, false, orgA, officeA, 0));
+
+        Assert.Equal(statuses.Disposed, Items.Find(Builders<BsonDocument>.Filter.Eq("_id", 1L)).Single()["StatusId"].AsInt64);
+        using var check = dbFactory();
+        Assert.Equal(((long?)userId, 1), check.Disposals.Include(d => d.ItemIds).Single() is var d ? (d.DisposalUserId, d.ItemIds.Count) : default);
+    }
 }
