@@ -321,12 +321,13 @@ public class ItemMongoTests : ItemMongoFixture
         Assert.Equal(3, History.CountDocuments(FilterDefinition<BsonDocument>.Empty));
     }
 
-    [Fact]
-    public async Task GetItemsByBarcodeParam_ACheckedOutItemLastStoredInAnotherOfficeNamesThatPlace()
+    /// <summary>
+    /// ItemHelper with the permission helpers of a scan, Ann holding List access to the items of A's office only.
+    /// </summary>
+    private ItemHelper ScanningHelper()
     {
         using (var db = dbFactory())
         {
-            // The user may list the items of A's office.
             var group = new Group { OrganizationId = orgA };
             db.AddRange(new ModelTypeModel { Id = (long)ModelType.Items }, new AccessTypeModel { Id = (long)AccessType.List }, group);
             db.SaveChangesNoHistory();
@@ -334,16 +335,35 @@ public class ItemMongoTests : ItemMongoFixture
                 ACLOrganizations.Build(orgA, group.Id, (long)ModelType.Items, (long)AccessType.List, true));
             db.SaveChangesNoHistory();
         }
+        var permissions = new PermissionsHelper(dbFactory);
+        return new ItemHelper(mongo, mapper, null, null, ItemHandler(), dbFactory, fieldsSettings, null, null, null, new ItemStatusList(dbFactory),
+            new CaseLevelPermissionsHelper(dbFactory, permissions), permissions, dataCache);
+    }
+
+    [Fact]
+    public async Task GetItemsByBarcodeParam_ACheckedOutItemLastStoredInAnotherOfficeNamesThatPlace()
+    {
+        var helper = ScanningHelper();
         var item = NewItem(1, orgA);
         (item["StatusId"], item["LastLocationId"]) = (2L, vault);
         Items.InsertOne(item);
-        var permissions = new PermissionsHelper(dbFactory);
-        var helper = new ItemHelper(mongo, mapper, null, null, ItemHandler(), dbFactory, fieldsSettings, null, null, null, new ItemStatusList(dbFactory),
-            new CaseLevelPermissionsHelper(dbFactory, permissions), permissions, dataCache);
 
         var result = await helper.GetItemsByBarcodeParam(null, orgA, officeA, userId, false);
 
         Assert.False(result.Success);
         Assert.Equal("Knife 1 - orgNumber 1 is checked out from Annex/Vault. Do you want to continue?", result.ErrorMessage);
+    }
+
+    [Fact]
+    public async Task GetItemsByBarcodeParam_AnItemOnlyInAnOfficeTheUserCannotListIsNamedWithThatOffice()
+    {
+        var helper = ScanningHelper();
+        var item = NewItem(1, orgA);
+        item["CurrentOfficeId"] = 1313L;
+        Items.InsertOne(item);
+
+        var result = await helper.GetItemsByBarcodeParam(null, orgA, officeA, userId, false);
+
+        Assert.Equal((false, "Knife 1 is available in A2.", 0), (result.Success, result.ErrorMessage, result.Items.Count));
     }
 }
