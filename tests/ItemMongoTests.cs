@@ -366,4 +366,27 @@ public class ItemMongoTests : ItemMongoFixture
 
         Assert.Equal((false, "Knife 1 is available in A2.", 0), (result.Success, result.ErrorMessage, result.Items.Count));
     }
+
+    [Fact]
+    public async Task GetOneItemsTypeAhead_MapsTheOwnersExactMatchInFull()
+    {
+        var item = NewItem(1, orgA);
+        var tag = new BsonDocument { { "tagModelId", 4L }, { "Name", "Urgent" } };
+        (item["DescriptionLC"], item["PeopleIds"], item["Tags"]) = ("knife 1", new BsonArray { 1351L }, new BsonArray { tag, tag.DeepClone() });
+        (item["Barcodes"], item["ChildItems"]) = (new BsonArray { new BsonDocument { { "Value", "B1" }, { "ValueLC", "b1" } } },
+            new BsonArray { new BsonDocument { { "_id", 2L }, { "Description", "Blade" } } });
+        Items.InsertOne(item);
+        mongo.GetCollection<BsonDocument>("people").InsertOne(new BsonDocument
+        {
+            { "_id", 1351L }, { "Name", "Bo" }, { "BusinessName", "Acme Ltd" }, { "OrganizationId", orgA }, { "Guid", new BsonBinaryData(Guid.NewGuid(), GuidRepresentation.Standard) }
+        });
+        History.InsertOne(new BsonDocument("Item", new BsonDocument("_id", 1L)));
+
+        var found = await NewItemHelper().GetOneItemsTypeAhead("KNIFE 1", officeA, userId, true);
+
+        Assert.Equal((1L, "Weapon", "B1", 2L, "Urgent"), (found.Id, found.Category, Assert.Single(found.Barcodes).Value, Assert.Single(found.ChildItems).Id, Assert.Single(found.Tags).Name));
+        Assert.Equal(("Acme Ltd", 1), (Assert.Single(found.PeopleNames), found.HistoriesAmount));
+        Assert.Equal(0, (await NewItemHelper().GetOneItemsTypeAhead("knife", officeA, userId, false)).Id);
+        Assert.Equal(0, (await NewItemHelper().GetOneItemsTypeAhead("knife 1", officeA, userId + 1, true)).Id);
+    }
 }

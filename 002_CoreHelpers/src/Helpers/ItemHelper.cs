@@ -1974,7 +1974,7 @@ namespace Core.Helpers.Helpers
 
             if (restrictItemsToOwner)
             {
-                var ownerFilter = filter.Eq("CreatorId", userId);
+                var ownerFilter = filter.Eq("SubmittedById", userId);
                 filterDefinition &= ownerFilter;
             }
 
