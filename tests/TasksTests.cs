@@ -1,6 +1,7 @@
 using System.Globalization;
 using AutoMapper;
 using Core.Db;
+using Core.Db.ElasticSearch;
 using Core.Db.Helpers;
 using Core.Db.Models;
 using Core.Db.Models.Enums;
@@ -15,9 +16,11 @@ using Core.Helpers.People;
 using Core.Helpers.Permissions;
 using Core.Helpers.Tasks;
 using Core.Helpers.Translations;
+using Core.Helpers.Users;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging.Abstractions;
 using MongoDB.Bson;
+using MongoDB.Driver;
 using Stubs.Email;
 using Stubs.Mongo;
 using Xunit;
@@ -25,13 +28,13 @@ using Xunit;
 namespace Backend.Tests;
 
 /// <summary>
-/// The task classes as the host builds them; the collaborators these paths never reach (Elasticsearch, the case
-/// Mongo handler, the item helper, external users, supervisors) are null.
+/// The task classes as the host builds them; the collaborators these paths never reach (the case Elasticsearch index and
+/// Mongo handler, the item helper, supervisors; the item index unless given) are null.
 /// </summary>
 internal record TaskHelpers(CreateUpdateTaskHelper Tasks, TasksAttachments Attachments, DispoAuthHelper Dispo)
 {
     internal static TaskHelpers Build(Func<TrackerContext> dbFactory, InMemoryMongoFactory mongo, IMapper mapper, DataCache dataCache, OutboxEmailService outbox,
-        IFormHelper formHelper = null, IMongoItemHandler itemHandler = null)
+        IFormHelper formHelper = null, IMongoItemHandler itemHandler = null, IEsUpdateHelper<ItemViewModelES> itemsEs = null)
     {
         var translations = new TranslationsHelperBase(dbFactory);
         var clp = new CaseLevelPermissionsHelper(dbFactory, new PermissionsHelper(dbFactory));
@@ -39,9 +42,9 @@ internal record TaskHelpers(CreateUpdateTaskHelper Tasks, TasksAttachments Attac
         var permissions = new TasksPermissions(dbFactory, mongo, clp, tasksHelper, translations);
         var notes = new NoteTaskHelper(dbFactory);
         var attachments = new TasksAttachments(dbFactory, mapper, mongo, clp, permissions, null, translations, null, dataCache, null, null, new PersonHelper(mongo),
-            itemHandler, null, tasksHelper, notes);
+            itemHandler, itemsEs, tasksHelper, notes);
         var tasks = new CreateUpdateTaskHelper(outbox, new PermissionsHelper(dbFactory), tasksHelper, attachments, translations, permissions,
-            new TasksLogHelper(dbFactory, translations, notes), formHelper, new FormTaskHelper(formHelper), null, new AutoDispoHelper(dbFactory, translations), mapper, null);
+            new TasksLogHelper(dbFactory, translations, notes), formHelper, new FormTaskHelper(formHelper), new UserHelper(dbFactory), new AutoDispoHelper(dbFactory, translations), mapper, null);
         var dispo = new DispoAuthHelper(dbFactory, mongo, attachments, outbox, new OfficeAutoDispositionReviewerHelper(dbFactory), null, tasksHelper, dataCache);
         return new TaskHelpers(tasks, attachments, dispo);
     }
@@ -501,5 +504,60 @@ public class TaskItemTests : ItemMongoFixture
         var note = check.NoteTasks.Single(n => n.TskId == taskId);
         Assert.Matches(@"^Item Knife 1402  - orgNumber 1402 \(\w*\) - Disposition Authorization Action set to Destroy$", note.Text);
         Assert.Equal(TskSource.System, note.Source);
+    }
+
+    [Fact]
+    public async Task CreateTask_OnADispoAuthTemplateMarksTheAttachedPendingItemNotApprovedAndKeepsItsHiddenFields()
+    {
+        using var es = await StartEs(1403);
+        Hide(orgA, FieldEntityType.Item, "Make");
+        var item = NewItem(1403, orgA);
+        (item["DispositionAuthorizationStatusId"], item["Make"]) = (8L, "Acme");
+        Items.InsertOne(item);
+        var template = new TaskTemplate { Title = "Dispo", OrganizationId = orgA, UseDispositionAuthorizationActions = true,
+            TaskType = new TaskType { Name = "Disposition Authorization", OrganizationId = orgA } };
+        using var context = dbFactory();
+        context.TaskTemplates.Add(template);
+        context.SaveChangesNoHistory();
+        var helper = TaskHelpers.Build(dbFactory, mongo, mapper, dataCache, outbox, null, ItemHandler(), new EsUpdateHelper<ItemViewModelES>(new TestElasticSearchConfig(es.Uri), mapper)).Tasks;
+        var newTask = new NewTaskBasicInfo { Title = "Review", TaskTemplateId = template.Id, AssignedUserIds = new(), UserGroupIds = new(),
+            TaskAttachments = new List<TaskAttachment> { new() { EntityId = 1403, EntityType = TaskAttachmentType.Item } } };
+
+        var (error, users, groups) = await helper.PrecheckNewTask(newTask, context, userId, orgA, officeA, true, 0);
+        await helper.SaveNewTask(newTask, context, userId, orgA, officeA, 0, users, groups, sendTaskCreationEmail: false);
+
+        var stored = Items.Find(FilterDefinition<BsonDocument>.Empty).Single();
+        Assert.Equal(("", 10L, "Acme"), (error, stored["DispositionAuthorizationStatusId"].AsInt64, stored["Make"].AsString));
+        Assert.Equal("Acme", History.Find(FilterDefinition<BsonDocument>.Empty).Single()["Item"]["Make"].AsString);
+    }
+
+    [Fact]
+    public async Task PrecheckNewTask_TakesAnAssigneeOfAnotherOrganizationOnlyWhileItIsLinkedAndNotPrivate()
+    {
+        using (var db = dbFactory())
+        {
+            var group = new Group { OrganizationId = orgA };
+            db.AddRange(group, new CustomStringName { Name = "TASK.USER_NOT_FOUND", DefaultValue = "User {0} not found" },
+                new User { Id = 1442, FirstName = "Eve", LastName = "Orr", UserName = "eve", Email = "eve@example.org", OrganizationId = orgB, OfficeId = officeB, Active = true });
+            db.SaveChangesNoHistory();
+            db.UserOfficePermissions.Add(new UserOfficePermission { UserId = 1442, OfficeId = officeA, GroupId = group.Id });
+            db.SaveChangesNoHistory();
+        }
+        var newTask = new NewTaskBasicInfo { Title = "Check", TaskTemplateId = templateId, AssignedUserIds = new() { 1442 }, UserGroupIds = new(), TaskAttachments = new List<TaskAttachment>() };
+        async Task<(string, List<User>)> Precheck()
+        {
+            using var context = dbFactory();
+            var (error, users, _) = await NewTaskHelpers().Tasks.PrecheckNewTask(newTask, context, userId, orgA, officeA, true, 0);
+            return (error, users);
+        }
+
+        var (error, users) = await Precheck();
+        Assert.Equal(("", 1442L), (error, users.Single().Id));
+        using (var db = dbFactory())
+        {
+            db.Organizations.Find(orgB).Private = true;
+            db.SaveChangesNoHistory();
+        }
+        Assert.Equal("User 1442 not found", (await Precheck()).Item1);
     }
 }
