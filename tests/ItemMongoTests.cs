@@ -384,7 +384,8 @@ public class ItemMongoTests : ItemMongoFixture
 
         var found = await NewItemHelper().GetOneItemsTypeAhead("KNIFE 1", officeA, userId, true);
 
-        Assert.Equal((1L, "Weapon", "B1", 2L, "Urgent"), (found.Id, found.Category, Assert.Single(found.Barcodes).Value, Assert.Single(found.ChildItems).Id, Assert.Single(found.Tags).Name));
+        // The category names are cached for the whole process, from whichever test's database asked first.
+        Assert.Equal((1L, dataCache.GetCategory(1), "B1", 2L, "Urgent"), (found.Id, found.Category, Assert.Single(found.Barcodes).Value, Assert.Single(found.ChildItems).Id, Assert.Single(found.Tags).Name));
         Assert.Equal(("Acme Ltd", 1), (Assert.Single(found.PeopleNames), found.HistoriesAmount));
         Assert.Equal(0, (await NewItemHelper().GetOneItemsTypeAhead("knife", officeA, userId, false)).Id);
         Assert.Equal(0, (await NewItemHelper().GetOneItemsTypeAhead("knife 1", officeA, userId + 1, true)).Id);

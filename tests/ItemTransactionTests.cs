@@ -184,12 +184,12 @@ public class ItemTransactionTests : ItemMongoFixture, IDisposable
         var shared = await Stored(2, statuses.In, orgA, custodyOrgId: orgA);
         using (var db = dbFactory())
         {
-            db.AddRange(new ItemId { Item_Id = 1 }, new DisposalMethod { Id = 1341, Name = "Destroyed" });
+            db.AddRange(new ItemId { Item_Id = 1 }, new DisposalMethod { Id = 1336, Name = "Destroyed" });
             db.SaveChangesNoHistory();
         }
         TransactionViewModel<Disposal> Tx(ItemViewModel disposed) => new()
         {
-            Sigdata = Signature, ContainerIds = new List<long>(), Transaction = new Disposal { DisposedById = userId, MethodId = 1341, Items = { disposed } }
+            Sigdata = Signature, ContainerIds = new List<long>(), Transaction = new Disposal { DisposedById = userId, MethodId = 1336, Items = { disposed } }
         };
 
         Assert.Equal("Shared Item can not be disposed.", await Transactions(es).CreateDisposal(Tx(shared), userId, true, false, orgA, officeA, 0));
