@@ -321,12 +321,13 @@ public class ItemMongoTests : ItemMongoFixture
         Assert.Equal(3, History.CountDocuments(FilterDefinition<BsonDocument>.Empty));
     }
 
-    [Fact]
-    public async Task GetItemsByBarcodeParam_ACheckedOutItemLastStoredInAnotherOfficeNamesThatPlace()
+    /// <summary>
+    /// ItemHelper with the permission helpers of a scan, Ann holding List access to the items of A's office only.
+    /// </summary>
+    private ItemHelper ScanningHelper()
     {
         using (var db = dbFactory())
         {
-            // The user may list the items of A's office.
             var group = new Group { OrganizationId = orgA };
             db.AddRange(new ModelTypeModel { Id = (long)ModelType.Items }, new AccessTypeModel { Id = (long)AccessType.List }, group);
             db.SaveChangesNoHistory();
@@ -334,16 +335,59 @@ public class ItemMongoTests : ItemMongoFixture
                 ACLOrganizations.Build(orgA, group.Id, (long)ModelType.Items, (long)AccessType.List, true));
             db.SaveChangesNoHistory();
         }
+        var permissions = new PermissionsHelper(dbFactory);
+        return new ItemHelper(mongo, mapper, null, null, ItemHandler(), dbFactory, fieldsSettings, null, null, null, new ItemStatusList(dbFactory),
+            new CaseLevelPermissionsHelper(dbFactory, permissions), permissions, dataCache);
+    }
+
+    [Fact]
+    public async Task GetItemsByBarcodeParam_ACheckedOutItemLastStoredInAnotherOfficeNamesThatPlace()
+    {
+        var helper = ScanningHelper();
         var item = NewItem(1, orgA);
         (item["StatusId"], item["LastLocationId"]) = (2L, vault);
         Items.InsertOne(item);
-        var permissions = new PermissionsHelper(dbFactory);
-        var helper = new ItemHelper(mongo, mapper, null, null, ItemHandler(), dbFactory, fieldsSettings, null, null, null, new ItemStatusList(dbFactory),
-            new CaseLevelPermissionsHelper(dbFactory, permissions), permissions, dataCache);
 
         var result = await helper.GetItemsByBarcodeParam(null, orgA, officeA, userId, false);
 
         Assert.False(result.Success);
         Assert.Equal("Knife 1 - orgNumber 1 is checked out from Annex/Vault. Do you want to continue?", result.ErrorMessage);
+    }
+
+    [Fact]
+    public async Task GetItemsByBarcodeParam_AnItemOnlyInAnOfficeTheUserCannotListIsNamedWithThatOffice()
+    {
+        var helper = ScanningHelper();
+        var item = NewItem(1, orgA);
+        item["CurrentOfficeId"] = 1313L;
+        Items.InsertOne(item);
+
+        var result = await helper.GetItemsByBarcodeParam(null, orgA, officeA, userId, false);
+
+        Assert.Equal((false, "Knife 1 is available in A2.", 0), (result.Success, result.ErrorMessage, result.Items.Count));
+    }
+
+    [Fact]
+    public async Task GetOneItemsTypeAhead_MapsTheOwnersExactMatchInFull()
+    {
+        var item = NewItem(1, orgA);
+        var tag = new BsonDocument { { "tagModelId", 4L }, { "Name", "Urgent" } };
+        (item["DescriptionLC"], item["PeopleIds"], item["Tags"]) = ("knife 1", new BsonArray { 1351L }, new BsonArray { tag, tag.DeepClone() });
+        (item["Barcodes"], item["ChildItems"]) = (new BsonArray { new BsonDocument { { "Value", "B1" }, { "ValueLC", "b1" } } },
+            new BsonArray { new BsonDocument { { "_id", 2L }, { "Description", "Blade" } } });
+        Items.InsertOne(item);
+        mongo.GetCollection<BsonDocument>("people").InsertOne(new BsonDocument
+        {
+            { "_id", 1351L }, { "Name", "Bo" }, { "BusinessName", "Acme Ltd" }, { "OrganizationId", orgA }, { "Guid", new BsonBinaryData(Guid.NewGuid(), GuidRepresentation.Standard) }
+        });
+        History.InsertOne(new BsonDocument("Item", new BsonDocument("_id", 1L)));
+
+        var found = await NewItemHelper().GetOneItemsTypeAhead("KNIFE 1", officeA, userId, true);
+
+        // The category names are cached for the whole process, from whichever test's database asked first.
+        Assert.Equal((1L, dataCache.GetCategory(1), "B1", 2L, "Urgent"), (found.Id, found.Category, Assert.Single(found.Barcodes).Value, Assert.Single(found.ChildItems).Id, Assert.Single(found.Tags).Name));
+        Assert.Equal(("Acme Ltd", 1), (Assert.Single(found.PeopleNames), found.HistoriesAmount));
+        Assert.Equal(0, (await NewItemHelper().GetOneItemsTypeAhead("knife", officeA, userId, false)).Id);
+        Assert.Equal(0, (await NewItemHelper().GetOneItemsTypeAhead("knife 1", officeA, userId + 1, true)).Id);
     }
 }
