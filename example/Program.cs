@@ -36,9 +36,9 @@ connection.Open();
 var dbFactory = SqliteTrackerContext.Factory(connection);
 var mongo = new InMemoryMongoFactory();
 using var es = new ElasticsearchStandIn().Start();
-var esConfig = new ExampleElasticSearchConfig(es.Uri);
+var esConfig = new StandInElasticSearchConfig(es.Uri);
 // Operations create the people index with its soundex analyzer before the helpers start.
-es.CreateIndex("people", """{"settings":{"analysis":{"analyzer":{"tp_soundex":{"type":"custom","tokenizer":"standard"}}}},"mappings":{"properties":{"AliasSoundexV2":{"type":"text","analyzer":"tp_soundex"}}}}""");
+es.CreateIndex("people", StandInElasticSearchConfig.PeopleIndexBody);
 var storage = new LocalMediaStorageFileHelper(Path.Combine(Path.GetTempPath(), "backend-example-media"));
 
 // Seed: one organization, office, admin user, Room 1 > Shelf A and Room 2, a person, a case, two items.
@@ -132,16 +132,3 @@ foreach (var id in new[] { 1L, 2L })
 Print("Check-in to location 99", lostResult);
 
 static void Print(string what, string result) => Console.WriteLine($"{what}: {(result == "" ? "done" : result)}");
-
-/// <summary>Points the Elasticsearch clients at the stand-in.</summary>
-class ExampleElasticSearchConfig : IElasticSearchConfig
-{
-    public ExampleElasticSearchConfig(string uri) => ElasticSearchUri = new[] { uri };
-
-    public bool UseElasticSearch => true;
-    public string[] ElasticSearchUri { get; }
-    public string ItemsIndex => "items";
-    public string CasesIndex => "cases";
-    public string PeopleIndex => "people";
-    public string NotesIndex => "notes";
-}

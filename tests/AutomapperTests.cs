@@ -102,9 +102,9 @@ public class AutomapperTests
     public async Task ItemTags_UpdateGoesToMongoAndTheElasticsearchIndex()
     {
         using var es = new ElasticsearchStandIn().Start();
-        es.CreateIndex("people", TestElasticSearchConfig.PeopleIndexBody);
+        es.CreateIndex("people", StandInElasticSearchConfig.PeopleIndexBody);
         var mapper = Mapper();
-        var config = new TestElasticSearchConfig(es.Uri);
+        var config = new StandInElasticSearchConfig(es.Uri);
         var index = new EsUpdateHelper<ItemViewModelES>(config, mapper);
         var mongo = new InMemoryMongoFactory();
         var items = mongo.GetCollection<BsonDocument>("items");
@@ -125,8 +125,8 @@ public class AutomapperTests
     public async Task ItemDocument_PartialIndexUpdateKeepsTheIndexedFieldsTheDocumentLacks()
     {
         using var es = new ElasticsearchStandIn().Start();
-        es.CreateIndex("people", TestElasticSearchConfig.PeopleIndexBody);
-        var index = new EsUpdateHelper<ItemViewModelES>(new TestElasticSearchConfig(es.Uri), Mapper());
+        es.CreateIndex("people", StandInElasticSearchConfig.PeopleIndexBody);
+        var index = new EsUpdateHelper<ItemViewModelES>(new StandInElasticSearchConfig(es.Uri), Mapper());
         await index.AddDocAsync(new ItemViewModelES { Id = 8, Description = "Knife", Media = { 1, 2 }, DispositionAuthorizationStatusId = 1 });
 
         await index.UpdateDocAsync(new BsonDocument { { "_id", 8L }, { "DispositionAuthorizationStatusId", 3 }, { "SequentialCaseId", new BsonDocument("Section", 4) } });

@@ -68,8 +68,8 @@ public class CoreDbJobTests
     public async Task NoteEsUpdateHelper_IndexesNotesByTheirIdAndMovesThemByQueryOnTheNotesIndex()
     {
         using var es = new ElasticsearchStandIn().Start();
-        es.CreateIndex("people", TestElasticSearchConfig.PeopleIndexBody);
-        var helper = new NoteEsUpdateHelper(new TestElasticSearchConfig(es.Uri), new MapperConfiguration(_ => { }).CreateMapper());
+        es.CreateIndex("people", StandInElasticSearchConfig.PeopleIndexBody);
+        var helper = new NoteEsUpdateHelper(new StandInElasticSearchConfig(es.Uri), new MapperConfiguration(_ => { }).CreateMapper());
 
         await helper.AddDocAsync(new NoteViewModelES { Id = "item-note-3", EntityId = 5, NoteType = NoteTypeEnum.Items });
         await helper.UpdateEntityId(5, 6, NoteTypeEnum.Items);

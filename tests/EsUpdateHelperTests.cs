@@ -11,9 +11,9 @@ public class EsUpdateHelperTests
     public async Task ItemIndex_AddThenPartialUpdateMergesFieldsAndAMissingIdIsNotFound()
     {
         using var es = new ElasticsearchStandIn().Start();
-        es.CreateIndex("people", TestElasticSearchConfig.PeopleIndexBody);
+        es.CreateIndex("people", StandInElasticSearchConfig.PeopleIndexBody);
         var mapper = new MapperConfiguration(_ => { }).CreateMapper();
-        var helper = new EsUpdateHelper<ItemViewModelES>(new TestElasticSearchConfig(es.Uri), mapper);
+        var helper = new EsUpdateHelper<ItemViewModelES>(new StandInElasticSearchConfig(es.Uri), mapper);
 
         await helper.AddDocAsync(new ItemViewModelES { Id = 41, Description = "Red bicycle", Make = "Acme" });
         await helper.UpdatePartialDocAsync(41, new { Description = "Blue bicycle" });

@@ -84,8 +84,8 @@ public abstract class ItemMongoFixture : SqliteTests
     protected async Task<ElasticsearchStandIn> StartEs(params long[] itemIds)
     {
         var es = new ElasticsearchStandIn().Start();
-        es.CreateIndex("people", TestElasticSearchConfig.PeopleIndexBody);
-        var items = new EsUpdateHelper<ItemViewModelES>(new TestElasticSearchConfig(es.Uri), mapper);
+        es.CreateIndex("people", StandInElasticSearchConfig.PeopleIndexBody);
+        var items = new EsUpdateHelper<ItemViewModelES>(new StandInElasticSearchConfig(es.Uri), mapper);
         foreach (var id in itemIds)
             await items.AddDocAsync(new ItemViewModelES { Id = id });
         return es;
@@ -108,7 +108,7 @@ public abstract class ItemMongoFixture : SqliteTests
     /// </summary>
     protected ItemHelper NewItemHelper(ElasticsearchStandIn es = null)
     {
-        var config = es == null ? null : new TestElasticSearchConfig(es.Uri);
+        var config = es == null ? null : new StandInElasticSearchConfig(es.Uri);
         var itemsEs = es == null ? null : new EsUpdateHelper<ItemViewModelES>(config, mapper);
         return new ItemHelper(mongo, mapper, itemsEs, null, ItemHandler(), dbFactory, fieldsSettings, null, null, config, new ItemStatusList(dbFactory), null, null, dataCache);
     }

@@ -59,7 +59,7 @@ public class ItemTransactionTests : ItemMongoFixture, IDisposable
     {
         var permissions = new PermissionsHelper(dbFactory);
         var storage = new LocalMediaStorageFileHelper(root);
-        var config = es == null ? null : new TestElasticSearchConfig(es.Uri);
+        var config = es == null ? null : new StandInElasticSearchConfig(es.Uri);
         return new ItemTransactionHelper(new MongoPersonHandler(mongo, fieldsSettings), new LocationHelper(dbFactory), ItemHandler(), storage, statuses, mongo,
             es == null ? null : new EsUpdateHelper<ItemViewModelES>(config, mapper), config, dbFactory, new PropUtils(), dataCache, NewItemHelper(es),
             new CaseLevelPermissionsHelper(dbFactory, permissions), permissions, new TranslationsHelperBase(dbFactory), mapper, new TransactionUpdateHelper(storage),

@@ -93,13 +93,13 @@ public class QueryTypesTests : SqliteTests
     private static ElasticsearchStandIn StartEs()
     {
         var es = new ElasticsearchStandIn().Start();
-        es.CreateIndex("people", TestElasticSearchConfig.PeopleIndexBody);
+        es.CreateIndex("people", StandInElasticSearchConfig.PeopleIndexBody);
         return es;
     }
 
     private ItemEsQueryBuilder ItemBuilder(ElasticsearchStandIn es)
     {
-        var config = new TestElasticSearchConfig(es.Uri);
+        var config = new StandInElasticSearchConfig(es.Uri);
         var mapper = AutomapperTests.Mapper();
         return new ItemEsQueryBuilder(config, dataCache, new OrganizationFieldsSettingsHelper(dbFactory), new OrganizationItemSharingHelper(dbFactory),
             new PropUtils(), json, mapper, Services(config).GetService<INestedFilterBuilder>(), new ESQueryTypesBuilder(new DateTimeHelper()),
@@ -108,7 +108,7 @@ public class QueryTypesTests : SqliteTests
 
     private async Task AddItems(ElasticsearchStandIn es, params ItemViewModelES[] items)
     {
-        var helper = new EsUpdateHelper<ItemViewModelES>(new TestElasticSearchConfig(es.Uri), AutomapperTests.Mapper());
+        var helper = new EsUpdateHelper<ItemViewModelES>(new StandInElasticSearchConfig(es.Uri), AutomapperTests.Mapper());
         foreach (var item in items)
         {
             item.CreatingOrgId = org;
@@ -155,7 +155,7 @@ public class QueryTypesTests : SqliteTests
         tagged[0].Tags.Add(new TagViewModel { tagModelId = 7 });
         tagged[1].Tags.Add(new TagViewModel { tagModelId = 8 });
         await AddItems(es, tagged);
-        var config = new TestElasticSearchConfig(es.Uri);
+        var config = new StandInElasticSearchConfig(es.Uri);
         var builder = new ItemEsQueryBuilderV2(config, new OrganizationFieldsSettingsHelper(dbFactory), dataCache,
             NullLogger<IEsQueryBuilderV2<ItemViewModelList>>.Instance, new ESQueryTypesBuilderV2(), AutomapperTests.Mapper(), new ItemGetSortFieldHandler());
         var model = new SearchViewModelV2
@@ -200,7 +200,7 @@ public class QueryTypesTests : SqliteTests
     public void MongoCaseSearch_PrefixOnTheLowerCaseNumberAndSelectListValue_WithTheNumberIndexHint()
     {
         AddCases((1, "ab-100", "2"), (2, "ab-200", "1"), (3, "xy-100", "2"));
-        var builder = Services(new TestElasticSearchConfig("http://unused")).GetService<CaseMongoQueryBuilder>();
+        var builder = Services(new StandInElasticSearchConfig("http://unused")).GetService<CaseMongoQueryBuilder>();
 
         var filter = builder.CreateQuery(Search(new[] { Field("CaseNumber", "AB-", FormSearchTypes.StartsWith) }, Custom("s", "2", FormSearchTypes.Equal)), org);
 
@@ -216,7 +216,7 @@ public class QueryTypesTests : SqliteTests
             { "_id", c.Item1 + 100 }, { "HistoryUserId", 5L },
             { "Case", new BsonDocument { { "_id", c.Item1 }, { "OrganizationId", org }, { "OfficeId", office }, { "OffenseDescriptionLC", c.Item2 } } }
         }));
-        var builder = Services(new TestElasticSearchConfig("http://unused")).GetService<CaseHistoryMongoQueryBuilder>();
+        var builder = Services(new StandInElasticSearchConfig("http://unused")).GetService<CaseHistoryMongoQueryBuilder>();
 
         var filter = builder.CreateQuery(Search(new[] { Field("OffenseDescription", "Vehicle", FormSearchTypes.Regex) }), org);
 
@@ -234,7 +234,7 @@ public class QueryTypesTests : SqliteTests
         }));
         var saved = AddSavedSearch("items", new SavedSearchParamsViewModel { Fields = new() { Field("StatusId", 3, FormSearchTypes.IsNot) },
             Forms = new() { Custom("n", "4", FormSearchTypes.GreaterThan) } });
-        var builder = Services(new TestElasticSearchConfig("http://unused") { UseElasticSearch = false }).GetService<CaseMongoQueryBuilder>();
+        var builder = Services(new StandInElasticSearchConfig("http://unused") { UseElasticSearch = false }).GetService<CaseMongoQueryBuilder>();
         var model = Search(Array.Empty<StaticField>());
         model.SavedSearchEntities = new[] { new SavedSearchEntity { Model = saved } };
 
@@ -281,7 +281,7 @@ public class QueryTypesTests : SqliteTests
         var model = Search(Array.Empty<StaticField>(), field);
         (model.ClientDate, model.ClientTz) = ("2026-03-15T12:00:00Z", "UTC");
 
-        var filter = Services(new TestElasticSearchConfig("http://unused")).GetService<CaseMongoQueryBuilder>().CreateQuery(model, org);
+        var filter = Services(new StandInElasticSearchConfig("http://unused")).GetService<CaseMongoQueryBuilder>().CreateQuery(model, org);
 
         Assert.Equal(expected, string.Join(" ", FindIds("cases", filter)));
     }
@@ -305,7 +305,7 @@ public class QueryTypesTests : SqliteTests
         var model = Search(Array.Empty<StaticField>());
         model.SavedSearchEntities = new[] { new SavedSearchEntity { Model = saved } };
 
-        var builder = Services(new TestElasticSearchConfig("http://unused") { UseElasticSearch = false }).GetService<CaseMongoQueryBuilder>();
+        var builder = Services(new StandInElasticSearchConfig("http://unused") { UseElasticSearch = false }).GetService<CaseMongoQueryBuilder>();
 
         Assert.Equal(new List<long> { 1 }, FindIds("cases", builder.CreateQuery(model, org)));
     }
@@ -358,7 +358,7 @@ public class QueryTypesTests : SqliteTests
             db.SaveChangesNoHistory();
         }
         var saved = AddSavedSearch("checkins", new SavedSearchParamsViewModel { Fields = Search(new[] { Field("LocationId", location5, FormSearchTypes.Is) }).StaticFields.ToList() });
-        var services = Services(new TestElasticSearchConfig(es.Uri), s => s.AddSingleton(AutomapperTests.Mapper())
+        var services = Services(new StandInElasticSearchConfig(es.Uri), s => s.AddSingleton(AutomapperTests.Mapper())
             .AddSingleton(typeof(IEsUpdateHelper<>), typeof(EsUpdateHelper<>)).AddSingleton<IMongoItemHandler, MongoItemHandler>()
             .AddSingleton<ITasksHelper, TasksHelper>().AddSingleton<IFormHelper, FormHelper>().AddSingleton<ITranslationsHelperBase, TranslationsHelperBase>()
             .AddSingleton<IOrganizationFieldsSettingsHelper, OrganizationFieldsSettingsHelper>().AddSingleton<IItemStatusList, ItemStatusList>()

@@ -21,6 +21,7 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging.Abstractions;
 using MongoDB.Bson;
 using MongoDB.Driver;
+using Stubs.Elasticsearch;
 using Stubs.Email;
 using Stubs.Mongo;
 using Xunit;
@@ -519,7 +520,7 @@ public class TaskItemTests : ItemMongoFixture
         using var context = dbFactory();
         context.TaskTemplates.Add(template);
         context.SaveChangesNoHistory();
-        var helper = TaskHelpers.Build(dbFactory, mongo, mapper, dataCache, outbox, null, ItemHandler(), new EsUpdateHelper<ItemViewModelES>(new TestElasticSearchConfig(es.Uri), mapper)).Tasks;
+        var helper = TaskHelpers.Build(dbFactory, mongo, mapper, dataCache, outbox, null, ItemHandler(), new EsUpdateHelper<ItemViewModelES>(new StandInElasticSearchConfig(es.Uri), mapper)).Tasks;
         var newTask = new NewTaskBasicInfo { Title = "Review", TaskTemplateId = template.Id, AssignedUserIds = new(), UserGroupIds = new(),
             TaskAttachments = new List<TaskAttachment> { new() { EntityId = 1403, EntityType = TaskAttachmentType.Item } } };
 

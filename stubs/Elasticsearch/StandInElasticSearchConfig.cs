@@ -1,13 +1,15 @@
+// Stand-in settings: the IElasticSearchConfig that the host would read from its configuration,
+// pointing the project's Elasticsearch clients at a running ElasticsearchStandIn.
 using Core.Db.ElasticSearch;
 
-namespace Backend.Tests;
+namespace Stubs.Elasticsearch;
 
 /// <summary>
 /// Settings that point the project's Elasticsearch clients at a running ElasticsearchStandIn.
 /// </summary>
-public class TestElasticSearchConfig : IElasticSearchConfig
+public class StandInElasticSearchConfig : IElasticSearchConfig
 {
-    public TestElasticSearchConfig(string uri) => ElasticSearchUri = new[] { uri };
+    public StandInElasticSearchConfig(string uri) => ElasticSearchUri = new[] { uri };
 
     public bool UseElasticSearch { get; init; } = true;
     public string[] ElasticSearchUri { get; }
