@@ -180,6 +180,68 @@ public class QueryTypesTests : SqliteTests
         Assert.Equal(12, sum);
     }
 
+    private async Task AddDocs<T>(ElasticsearchStandIn es, params T[] docs) where T : class
+    {
+        var helper = new EsUpdateHelper<T>(new TestElasticSearchConfig(es.Uri), AutomapperTests.Mapper());
+        foreach (var doc in docs) await helper.AddDocAsync(doc);
+    }
+
+    private PersonViewModelES Person(long id, string lastName, string soundex = null, long gender = 1, string seen = null) => new()
+    {
+        Id = id, OrganizationId = org, LastName = lastName, LastNameLC = lastName.ToLower(), LastNameSoundexV2 = soundex, GenderId = gender,
+        FormData = new() { new FormDataES { FormId = form, Date1 = seen == null ? null : DateTime.Parse(seen) } }
+    };
+
+    private SearchViewModelV2 SearchV2(string orderBy, params StaticFieldV2[] fields) =>
+        new() { StaticFields = fields.ToList(), OfficeIds = new() { office }, PageNumber = 1, PageSize = 10, OrderBy = orderBy, OrderByAsc = true };
+
+    [Fact]
+    public async Task EsPersonSearch_CustomLastMonthDate_OrderedOnTheLowerCaseLastName()
+    {
+        using var es = StartEs();
+        await AddDocs(es, Person(1, "Baker", seen: "2026-02-20"), Person(2, "adams", seen: "2026-02-10"), Person(3, "carter", seen: "2026-03-02"));
+        var config = new TestElasticSearchConfig(es.Uri);
+        var builder = new PersonEsQueryBuilder(config, dataCache, new OrganizationFieldsSettingsHelper(dbFactory), new PropUtils(), json, AutomapperTests.Mapper(),
+            Services(config).GetService<INestedFilterBuilder>(), new ESQueryTypesBuilder(new DateTimeHelper()), new PersonGetSortFieldHandler());
+        var model = Search(Array.Empty<StaticField>(), Custom("seen", "any", FormSearchTypes.LastMonth));
+        (model.StaticFields, model.OrderBy, model.ClientDate, model.ClientTz) = (new List<StaticField>(), "LastName", "2026-03-15T12:00:00Z", "UTC");
+
+        var result = await builder.PerformSearchAsync(model, org);
+
+        Assert.Equal(new[] { 2L, 1L }, result.Item1.Select(p => p.Id));
+        Assert.Equal(2L, result.Item2);
+    }
+
+    [Fact]
+    public async Task EsV2PersonSearch_SoundsLikeAndGender_OrderedOnTheLowerCaseLastName()
+    {
+        using var es = StartEs();
+        await AddDocs(es, Person(1, "Smyth", "Smith"), Person(2, "Jones", "Jones"), Person(3, "Smith", "Smith", 2), Person(4, "smith", "Smith"));
+        var builder = new PersonEsQueryBuilderV2(new TestElasticSearchConfig(es.Uri), dataCache, NullLogger<IEsQueryBuilderV2<PersonViewModelList>>.Instance,
+            new ESQueryTypesBuilderV2(), new PersonGetSortFieldHandler(), AutomapperTests.Mapper(), new OrganizationFieldsSettingsHelper(dbFactory));
+        var model = SearchV2("LastName", new() { FieldName = "LastName", Model = "Smith", SearchCriteria = (int)FormSearchTypes.SoundsLike },
+            new() { FieldName = "GenderId", Model = 1, SearchCriteria = (int)FormSearchTypes.Is });
+
+        var result = await builder.PerformSearchAsync(model, org);
+
+        Assert.Equal(new[] { 4L, 1L }, result.Item1.Select(p => p.Id));
+    }
+
+    [Fact]
+    public async Task EsV2NoteSearch_OrganizationAndOfficeNotes_OrderedOnTheLowerCaseCategory()
+    {
+        using var es = StartEs();
+        await AddDocs(es, new[] { ("item-note-3", 3L, "Cat", office), ("item-note-4", 4L, "bin", office), ("item-note-5", 5L, "ash", office + 1) }
+            .Select(n => new NoteViewModelES { Id = n.Item1, OriginalNoteId = n.Item2, NoteCategoryName = n.Item3, NoteCategoryNameLC = n.Item3.ToLower(),
+                OrganizationId = org, OfficeId = n.Item4 }).ToArray());
+        var builder = new NoteEsQueryBuilderV2(new TestElasticSearchConfig(es.Uri), dataCache, NullLogger<IEsQueryBuilderV2<NoteViewModel>>.Instance,
+            new ESQueryTypesBuilderV2(), AutomapperTests.Mapper(), new NoteGetSortFieldHandler());
+
+        var result = await builder.PerformSearchAsync(SearchV2("NoteCategoryName", new StaticFieldV2 { FieldName = "Active", Model = true }), org);
+
+        Assert.Equal(new[] { (4L, "bin"), (3L, "Cat") }, result.Item1.Select(n => (n.Id, n.NoteCategory)));
+    }
+
     private long AddSavedSearch(string model, SavedSearchParamsViewModel parameters)
     {
         using var db = dbFactory();
