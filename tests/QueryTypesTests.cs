@@ -182,7 +182,7 @@ public class QueryTypesTests : SqliteTests
 
     private async Task AddDocs<T>(ElasticsearchStandIn es, params T[] docs) where T : class
     {
-        var helper = new EsUpdateHelper<T>(new TestElasticSearchConfig(es.Uri), AutomapperTests.Mapper());
+        var helper = new EsUpdateHelper<T>(new StandInElasticSearchConfig(es.Uri), AutomapperTests.Mapper());
         foreach (var doc in docs) await helper.AddDocAsync(doc);
     }
 
@@ -200,7 +200,7 @@ public class QueryTypesTests : SqliteTests
     {
         using var es = StartEs();
         await AddDocs(es, Person(1, "Baker", seen: "2026-02-20"), Person(2, "adams", seen: "2026-02-10"), Person(3, "carter", seen: "2026-03-02"));
-        var config = new TestElasticSearchConfig(es.Uri);
+        var config = new StandInElasticSearchConfig(es.Uri);
         var builder = new PersonEsQueryBuilder(config, dataCache, new OrganizationFieldsSettingsHelper(dbFactory), new PropUtils(), json, AutomapperTests.Mapper(),
             Services(config).GetService<INestedFilterBuilder>(), new ESQueryTypesBuilder(new DateTimeHelper()), new PersonGetSortFieldHandler());
         var model = Search(Array.Empty<StaticField>(), Custom("seen", "any", FormSearchTypes.LastMonth));
@@ -217,7 +217,7 @@ public class QueryTypesTests : SqliteTests
     {
         using var es = StartEs();
         await AddDocs(es, Person(1, "Smyth", "Smith"), Person(2, "Jones", "Jones"), Person(3, "Smith", "Smith", 2), Person(4, "smith", "Smith"));
-        var builder = new PersonEsQueryBuilderV2(new TestElasticSearchConfig(es.Uri), dataCache, NullLogger<IEsQueryBuilderV2<PersonViewModelList>>.Instance,
+        var builder = new PersonEsQueryBuilderV2(new StandInElasticSearchConfig(es.Uri), dataCache, NullLogger<IEsQueryBuilderV2<PersonViewModelList>>.Instance,
             new ESQueryTypesBuilderV2(), new PersonGetSortFieldHandler(), AutomapperTests.Mapper(), new OrganizationFieldsSettingsHelper(dbFactory));
         var model = SearchV2("LastName", new() { FieldName = "LastName", Model = "Smith", SearchCriteria = (int)FormSearchTypes.SoundsLike },
             new() { FieldName = "GenderId", Model = 1, SearchCriteria = (int)FormSearchTypes.Is });
@@ -234,7 +234,7 @@ public class QueryTypesTests : SqliteTests
         await AddDocs(es, new[] { ("item-note-3", 3L, "Cat", office), ("item-note-4", 4L, "bin", office), ("item-note-5", 5L, "ash", office + 1) }
             .Select(n => new NoteViewModelES { Id = n.Item1, OriginalNoteId = n.Item2, NoteCategoryName = n.Item3, NoteCategoryNameLC = n.Item3.ToLower(),
                 OrganizationId = org, OfficeId = n.Item4 }).ToArray());
-        var builder = new NoteEsQueryBuilderV2(new TestElasticSearchConfig(es.Uri), dataCache, NullLogger<IEsQueryBuilderV2<NoteViewModel>>.Instance,
+        var builder = new NoteEsQueryBuilderV2(new StandInElasticSearchConfig(es.Uri), dataCache, NullLogger<IEsQueryBuilderV2<NoteViewModel>>.Instance,
             new ESQueryTypesBuilderV2(), AutomapperTests.Mapper(), new NoteGetSortFieldHandler());
 
         var result = await builder.PerformSearchAsync(SearchV2("NoteCategoryName", new StaticFieldV2 { FieldName = "Active", Model = true }), org);
