@@ -3,13 +3,9 @@ using Core.Db.ElasticSearch;
 using Core.Db.Models;
 using Core.Db.Mongo;
 using Core.Helpers.Automapper;
-using Core.Helpers.General;
 using Core.Helpers.GeneralViewModels;
-using Core.Helpers.Helpers;
 using Microsoft.Data.Sqlite;
-using Microsoft.Extensions.Logging.Abstractions;
 using MongoDB.Bson;
-using MongoDB.Driver;
 using Stubs.Elasticsearch;
 using Stubs.Mongo;
 using Stubs.Sqlite;
@@ -78,9 +74,8 @@ public class AutomapperTests
         using var connection = new SqliteConnection("DataSource=:memory:");
         connection.Open();
         var dbFactory = SqliteTrackerContext.Factory(connection);
-        var json = new JsonConverter(dbFactory);
-        var forms = new FormListConverter(null, new DataCache(dbFactory, new InMemoryMongoFactory(), json, new SingleServerMemoryCacheStrategy(), NullLogger<DataCache>.Instance));
-        var mapper = Mapper((m, t) => t == typeof(ItemCaseViewModelListConverter) ? new ItemCaseViewModelListConverter(dbFactory, m, new PropUtils(), forms) : null);
+        var mongo = new InMemoryMongoFactory();
+        var mapper = ItemMongoFixture.HostMapper(dbFactory, mongo, ItemMongoFixture.HostDataCache(dbFactory, mongo));
         var created = new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc);
         var doc = new BsonDocument
         {
@@ -96,29 +91,6 @@ public class AutomapperTests
         Assert.Equal((8L, "C-8", created, 2), (vm.Id, vm.CaseNumber, vm.CreatedDate, vm.FormDataAmount));
         Assert.Equal(new long[] { 3 }, vm.CaseOfficerIds);
         Assert.Equal((null, "", 0, 0), (vm.OffenseDate, vm.ReviewDateNotes, vm.Tags.Count, vm.FormDataParsed.Count));
-    }
-
-    [Fact]
-    public async Task ItemTags_UpdateGoesToMongoAndTheElasticsearchIndex()
-    {
-        using var es = new ElasticsearchStandIn().Start();
-        es.CreateIndex("people", StandInElasticSearchConfig.PeopleIndexBody);
-        var mapper = Mapper();
-        var config = new StandInElasticSearchConfig(es.Uri);
-        var index = new EsUpdateHelper<ItemViewModelES>(config, mapper);
-        var mongo = new InMemoryMongoFactory();
-        var items = mongo.GetCollection<BsonDocument>("items");
-        items.InsertOne(new BsonDocument { { "_id", 7L }, { "TagsAmount", 0 } });
-        await index.AddDocAsync(new ItemViewModelES { Id = 7, Description = "Knife" });
-        var helper = new ItemHelper(mongo, mapper, index, null, null, null, null, null, null, config, null, null, null, null);
-        var tag = new BsonDocument { { "tagModelId", 3L }, { "Name", "Urgent" }, { "Color", "red" }, { "TagUsedBy", 1 }, { "Active", true } };
-
-        await helper.UpdateItemTagsForESandMongo(new BsonDocument { { "_id", 7L }, { "Tags", new BsonArray { tag } }, { "TagsAmount", 1 } });
-
-        var stored = (await index.GetESClient().GetAsync<ItemViewModelES>(7)).Source;
-        Assert.Equal((3L, "Urgent", "red", TagUsedBy.Organization, true, 1, "Knife"),
-            (stored.Tags.Single().tagModelId, stored.Tags[0].Name, stored.Tags[0].Color, stored.Tags[0].TagUsedBy, stored.Tags[0].Active, stored.TagsAmount, stored.Description));
-        Assert.Equal(1, items.Find(Builders<BsonDocument>.Filter.Eq("_id", 7L)).Single()["TagsAmount"].AsInt32);
     }
 
     [Fact]

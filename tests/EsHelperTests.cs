@@ -1,7 +1,6 @@
 using Core.Db;
 using Core.Db.ElasticSearch;
 using Core.Db.Models;
-using Core.Helpers.Automapper;
 using Core.Helpers.ElasticSearch;
 using Core.Helpers.General;
 using Microsoft.Data.Sqlite;
@@ -31,7 +30,7 @@ public class EsHelperTests
         connection.Open();
         var dbFactory = SqliteTrackerContext.Factory(connection);
         var json = new JsonConverter(dbFactory);
-        var helper = new EsHelper(new DataCache(dbFactory, new InMemoryMongoFactory(), json, new SingleServerMemoryCacheStrategy(), NullLogger<DataCache>.Instance), json, NullLogger<EsHelper>.Instance);
+        var helper = new EsHelper(ItemMongoFixture.HostDataCache(dbFactory, new InMemoryMongoFactory()), json, NullLogger<EsHelper>.Instance);
         long formId;
         using (var db = dbFactory())
         {

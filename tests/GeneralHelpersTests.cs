@@ -3,14 +3,18 @@ using Core.Db.Models;
 using Core.Db.Mongo;
 using Core.Helpers.General;
 using Core.Helpers.GeneralViewModels;
+using Core.Helpers.Permissions;
 using Core.Helpers.Querying;
+using Core.Helpers.Translations;
 using Xunit;
 
 namespace Backend.Tests;
 
-public class GeneralHelpersTests
+public class GeneralHelpersTests : SqliteTests
 {
-    private readonly JsonConverter json = new(null);
+    private readonly JsonConverter json;
+
+    public GeneralHelpersTests() => json = new(dbFactory);
 
     [Fact]
     public void JsonConverter_ReadsSelectedIdsAndCaseOfficersFromSearchStaticFields()
@@ -61,7 +65,7 @@ public class GeneralHelpersTests
     [Fact]
     public async Task SearchModelValidation_RejectsBadModelsAndPagingBeforeOfficeChecks()
     {
-        var validation = new SearchModelValidation(null, null);
+        var validation = new SearchModelValidation(new TranslationsHelperBase(dbFactory), new PermissionsHelper(dbFactory));
         string Paging(int size, int number = 1, bool items = false, int max = 0) =>
             validation.Validate(new CustomPageSizeSearchViewModel { PageSize = size, PageNumber = number, MaxPageSize = max }, items);
 

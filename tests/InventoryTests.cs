@@ -3,6 +3,7 @@ using Core.Db.Models;
 using Core.Helpers.DiscrepancyReports;
 using Core.Helpers.GeneralViewModels;
 using Core.Helpers.Inventory;
+using Core.Helpers.Locations;
 using Microsoft.Data.Sqlite;
 using MongoDB.Bson;
 using MongoDB.Driver;
@@ -18,7 +19,7 @@ public class InventoryTests : SqliteTests
 
     public InventoryTests()
     {
-        reports = new DiscReportMethods(dbFactory, AutomapperTests.Mapper(), mongo, null);
+        reports = new DiscReportMethods(dbFactory, AutomapperTests.Mapper(), mongo, new LocationHelper(dbFactory));
     }
 
     private static BsonDocument Item(long id, long creatingOrg, long custodyOrg, long locationId) =>

@@ -1,4 +1,5 @@
 using AutoMapper;
+using Core.Db;
 using Core.Db.ElasticSearch;
 using Core.Db.Helpers;
 using Core.Db.Models;
@@ -9,7 +10,6 @@ using Core.Helpers.FieldsSettings;
 using Core.Helpers.General;
 using Core.Helpers.Helpers;
 using Core.Helpers.Mongo;
-using Core.Helpers.Permissions;
 using Core.Helpers.Reporting;
 using Core.Helpers.Transactions;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -55,10 +55,19 @@ public abstract class ItemMongoFixture : SqliteTests
             { "_id", CaseId }, { "OrganizationId", orgA }, { "CaseNumber", "C-7" }, { "OffenseTypeId", 1L }, { "OffenseType", "Theft" }, { "ItemsNotesAmount", 0 }
         });
         fieldsSettings = new OrganizationFieldsSettingsHelper(dbFactory);
-        dataCache = new DataCache(dbFactory, mongo, new JsonConverter(dbFactory), new SingleServerMemoryCacheStrategy(), NullLogger<DataCache>.Instance);
-        var (people, histories) = (new MongoPersonHandler(mongo, fieldsSettings), new ItemHistoryHelper(mongo));
+        dataCache = HostDataCache(dbFactory, mongo);
+        mapper = HostMapper(dbFactory, mongo, dataCache);
+    }
+
+    internal static DataCache HostDataCache(Func<TrackerContext> dbFactory, IMongoFactory mongo) =>
+        new(dbFactory, mongo, new JsonConverter(dbFactory), new SingleServerMemoryCacheStrategy(), NullLogger<DataCache>.Instance);
+
+    /// <summary>The host's AutoMapper: the profile, with the item converters joined to the given database, Mongo and data cache.</summary>
+    internal static IMapper HostMapper(Func<TrackerContext> dbFactory, IMongoFactory mongo, IDataCache dataCache)
+    {
+        var (people, histories) = (new MongoPersonHandler(mongo, new OrganizationFieldsSettingsHelper(dbFactory)), new ItemHistoryHelper(mongo));
         var forms = new FormListConverter(new ReportCustomFormFieldHelper(dataCache, new DateTimeHelper()), dataCache);
-        mapper = AutomapperTests.Mapper((host, type) =>
+        return AutomapperTests.Mapper((host, type) =>
             type == typeof(ItemViewModelConverterBase) ? new ItemViewModelConverterBase(host, dataCache, people, histories, dbFactory)
             : type == typeof(ItemHistoryConverter) ? new ItemHistoryConverter(host, dataCache, people, histories, dbFactory)
             : type == typeof(ItemCaseViewModelListConverter) ? new ItemCaseViewModelListConverter(dbFactory, host, new PropUtils(), forms) : null);
@@ -103,15 +112,7 @@ public abstract class ItemMongoFixture : SqliteTests
         db.SaveChangesNoHistory();
     }
 
-    /// <summary>
-    /// ItemHelper as the host joins it; the collaborators these jobs do not reach are left out.
-    /// </summary>
-    protected ItemHelper NewItemHelper(ElasticsearchStandIn es = null)
-    {
-        var config = es == null ? null : new StandInElasticSearchConfig(es.Uri);
-        var itemsEs = es == null ? null : new EsUpdateHelper<ItemViewModelES>(config, mapper);
-        return new ItemHelper(mongo, mapper, itemsEs, null, ItemHandler(), dbFactory, fieldsSettings, null, null, config, new ItemStatusList(dbFactory), null, null, dataCache);
-    }
+    protected ItemHelper NewItemHelper(ElasticsearchStandIn es = null) => TaskHelpers.Items(dbFactory, mongo, mapper, dataCache, es);
 
     protected long Counter(long orgId)
     {
@@ -122,6 +123,23 @@ public abstract class ItemMongoFixture : SqliteTests
 
 public class ItemMongoTests : ItemMongoFixture
 {
+    [Fact]
+    public async Task ItemTags_UpdateGoesToMongoAndTheElasticsearchIndex()
+    {
+        using var es = await StartEs();
+        var index = new EsUpdateHelper<ItemViewModelES>(new StandInElasticSearchConfig(es.Uri), mapper);
+        Items.InsertOne(new BsonDocument { { "_id", 7L }, { "TagsAmount", 0 } });
+        await index.AddDocAsync(new ItemViewModelES { Id = 7, Description = "Knife" });
+        var tag = new BsonDocument { { "tagModelId", 3L }, { "Name", "Urgent" }, { "Color", "red" }, { "TagUsedBy", 1 }, { "Active", true } };
+
+        await NewItemHelper(es).UpdateItemTagsForESandMongo(new BsonDocument { { "_id", 7L }, { "Tags", new BsonArray { tag } }, { "TagsAmount", 1 } });
+
+        var stored = (await index.GetESClient().GetAsync<ItemViewModelES>(7)).Source;
+        Assert.Equal((3L, "Urgent", "red", TagUsedBy.Organization, true, 1, "Knife"),
+            (stored.Tags.Single().tagModelId, stored.Tags[0].Name, stored.Tags[0].Color, stored.Tags[0].TagUsedBy, stored.Tags[0].Active, stored.TagsAmount, stored.Description));
+        Assert.Equal(1, Items.Find(Builders<BsonDocument>.Filter.Eq("_id", 7L)).Single()["TagsAmount"].AsInt32);
+    }
+
     [Fact]
     public async Task UpdateItemWithHistoryMongo_ReplacesOnTheVersionAndWritesOneNumberedSnapshot()
     {
@@ -322,7 +340,7 @@ public class ItemMongoTests : ItemMongoFixture
     }
 
     /// <summary>
-    /// ItemHelper with the permission helpers of a scan, Ann holding List access to the items of A's office only.
+    /// The host's ItemHelper for a scan, Ann holding List access to the items of A's office only.
     /// </summary>
     private ItemHelper ScanningHelper()
     {
@@ -335,9 +353,7 @@ public class ItemMongoTests : ItemMongoFixture
                 ACLOrganizations.Build(orgA, group.Id, (long)ModelType.Items, (long)AccessType.List, true));
             db.SaveChangesNoHistory();
         }
-        var permissions = new PermissionsHelper(dbFactory);
-        return new ItemHelper(mongo, mapper, null, null, ItemHandler(), dbFactory, fieldsSettings, null, null, null, new ItemStatusList(dbFactory),
-            new CaseLevelPermissionsHelper(dbFactory, permissions), permissions, dataCache);
+        return NewItemHelper();
     }
 
     [Fact]

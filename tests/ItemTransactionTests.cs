@@ -1,7 +1,11 @@
+using AutoMapper;
+using Core.Db;
 using Core.Db.ElasticSearch;
 using Core.Db.Models;
 using Core.Db.Mongo;
+using Core.Helpers.Automapper;
 using Core.Helpers.Enums;
+using Core.Helpers.FieldsSettings;
 using Core.Helpers.General;
 using Core.Helpers.GeneralViewModels;
 using Core.Helpers.Locations;
@@ -55,15 +59,18 @@ public class ItemTransactionTests : ItemMongoFixture, IDisposable
             Directory.Delete(root, true);
     }
 
-    private ItemTransactionHelper Transactions(ElasticsearchStandIn es = null)
+    private ItemTransactionHelper Transactions(ElasticsearchStandIn es = null) => Host(dbFactory, mongo, mapper, dataCache, new LocalMediaStorageFileHelper(root), es);
+
+    /// <summary>ItemTransactionHelper as the host joins it (the item helper and indexes as TaskHelpers joins them).</summary>
+    internal static ItemTransactionHelper Host(Func<TrackerContext> dbFactory, IMongoFactory mongo, IMapper mapper, IDataCache dataCache, LocalMediaStorageFileHelper storage,
+        ElasticsearchStandIn es = null)
     {
-        var permissions = new PermissionsHelper(dbFactory);
-        var storage = new LocalMediaStorageFileHelper(root);
-        var config = es == null ? null : new StandInElasticSearchConfig(es.Uri);
-        return new ItemTransactionHelper(new MongoPersonHandler(mongo, fieldsSettings), new LocationHelper(dbFactory), ItemHandler(), storage, statuses, mongo,
-            es == null ? null : new EsUpdateHelper<ItemViewModelES>(config, mapper), config, dbFactory, new PropUtils(), dataCache, NewItemHelper(es),
-            new CaseLevelPermissionsHelper(dbFactory, permissions), permissions, new TranslationsHelperBase(dbFactory), mapper, new TransactionUpdateHelper(storage),
-            new UserHelper(dbFactory), NullLogger<IItemTransactionHelper>.Instance, new SharedMediaHelper(dbFactory), new SharedNotesUtilHelper(dbFactory));
+        var (config, fields, permissions) = (TaskHelpers.Es(es), new OrganizationFieldsSettingsHelper(dbFactory), new PermissionsHelper(dbFactory));
+        return new ItemTransactionHelper(new MongoPersonHandler(mongo, fields), new LocationHelper(dbFactory), new MongoItemHandler(mongo, mapper, dbFactory, dataCache, fields), storage,
+            new ItemStatusList(dbFactory), mongo, new EsUpdateHelper<ItemViewModelES>(config, mapper), config, dbFactory, new PropUtils(), dataCache,
+            TaskHelpers.Items(dbFactory, mongo, mapper, dataCache, es), new CaseLevelPermissionsHelper(dbFactory, permissions), permissions, new TranslationsHelperBase(dbFactory),
+            mapper, new TransactionUpdateHelper(storage), new UserHelper(dbFactory), NullLogger<IItemTransactionHelper>.Instance, new SharedMediaHelper(dbFactory),
+            new SharedNotesUtilHelper(dbFactory));
     }
 
     private async Task<ItemViewModel> Stored(long id, long statusId, long creatingOrgId, long? custodyOrgId = null)

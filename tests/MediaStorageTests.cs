@@ -1,5 +1,6 @@
 using Core.Db.Models;
 using Core.Helpers.Media;
+using Core.Helpers.Permissions;
 using Core.Helpers.Transactions;
 using Core.Helpers.Translations;
 using Stubs.Files;
@@ -25,7 +26,7 @@ public class MediaStorageTests : ItemMongoFixture, IDisposable
         Directory.Delete(root, true);
     }
 
-    private MediaHelper NewMediaHelper() => new(dbFactory, new TranslationsHelperBase(dbFactory), mongo, storage, null);
+    private MediaHelper NewMediaHelper() => new(dbFactory, new TranslationsHelperBase(dbFactory), mongo, storage, new PermissionsHelper(dbFactory));
 
     private static string Uri(params string[] path) => new Uri(Path.Combine(path)).AbsoluteUri;
 

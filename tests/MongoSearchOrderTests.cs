@@ -2,10 +2,8 @@ using Core.Db.Models;
 using Core.Db.Mongo;
 using Core.Helpers.Automapper;
 using Core.Helpers.FieldsSettings;
-using Core.Helpers.General;
 using Core.Helpers.GeneralViewModels;
 using Core.Helpers.Querying.Mongo;
-using Microsoft.Extensions.Logging.Abstractions;
 using MongoDB.Bson;
 using MongoDB.Driver;
 using Stubs.Mongo;
@@ -42,9 +40,9 @@ public class MongoSearchOrderTests : SqliteTests
 
     private async Task<List<ItemViewModel>> Search(SearchViewModelBase model, long expectedTotal = 4)
     {
-        var cache = new DataCache(dbFactory, mongo, new JsonConverter(dbFactory), new SingleServerMemoryCacheStrategy(), NullLogger<DataCache>.Instance);
+        var cache = ItemMongoFixture.HostDataCache(dbFactory, mongo);
         // AutoMap asks for the condensed mapping, which reads neither people nor item history.
-        var mapper = AutomapperTests.Mapper((m, t) => new ItemViewModelConverterBase(m, cache, null, null, dbFactory));
+        var mapper = ItemMongoFixture.HostMapper(dbFactory, mongo, cache);
         var search = new MongoSearchOrderByCustomField(new OrganizationFieldsSettingsHelper(dbFactory), mapper);
         var (items, total) = await search.SearchOrderByCustomField<ItemViewModel>(model, Items(), Builders<BsonDocument>.Filter.Eq("CreatingOrgId", orgId), orgId, 100);
         Assert.Equal(expectedTotal, total);

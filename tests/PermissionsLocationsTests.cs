@@ -1,7 +1,9 @@
 using API.Classes;
+using AutoMapper;
 using Core.Db.Helpers;
 using Core.Db.Models;
 using Core.Db.Mongo;
+using Core.Helpers.Automapper;
 using Core.Helpers.ChainOfCustody;
 using Core.Helpers.DiscrepancyReports;
 using Core.Helpers.Enums;
@@ -12,6 +14,7 @@ using Core.Helpers.GeneralViewModels;
 using Core.Helpers.Helpers;
 using Core.Helpers.Locations;
 using Core.Helpers.Media;
+using Core.Helpers.Mongo;
 using Core.Helpers.People;
 using Core.Helpers.Permissions;
 using Core.Helpers.Querying;
@@ -20,6 +23,8 @@ using Core.Helpers.Transactions;
 using Core.Helpers.Translations;
 using Microsoft.EntityFrameworkCore;
 using MongoDB.Bson;
+using Stubs.Email;
+using Stubs.Files;
 using Stubs.Mongo;
 using Xunit;
 
@@ -36,12 +41,17 @@ public class PermissionsLocationsTests : SqliteTests
     private readonly LocationHelper locationHelper;
     private readonly PermissionsHelper permissionsHelper;
     private readonly TranslationsHelperBase translations;
+    private readonly DataCache dataCache;
+    private readonly IMapper mapper;
+    private readonly LocalMediaStorageFileHelper storage = new(Path.Combine(Path.GetTempPath(), "permissions-media"));
 
     public PermissionsLocationsTests()
     {
         locationHelper = new LocationHelper(dbFactory);
         permissionsHelper = new PermissionsHelper(dbFactory);
         translations = new TranslationsHelperBase(dbFactory);
+        dataCache = ItemMongoFixture.HostDataCache(dbFactory, mongo);
+        mapper = ItemMongoFixture.HostMapper(dbFactory, mongo, dataCache);
         using var db = dbFactory();
         var (org, office) = TrackerContextTests.AddOrganization(db);
         var office2 = new Office { Name = "Far office", OrganizationId = org.Id, Active = true };
@@ -97,11 +107,9 @@ public class PermissionsLocationsTests : SqliteTests
         Seed(entity, new UserCaseLevelPermission { CaseLevelPermissionsEntity = entity, UserId = userId, PermissionGroupId = permissionGroupId });
     }
 
-    private ItemTransactionHelper Transactions() => new(null, locationHelper, null, null, new ItemStatusList(dbFactory), mongo, null, null, dbFactory, null, null, null,
-        new CaseLevelPermissionsHelper(dbFactory, permissionsHelper), permissionsHelper, translations, null, null, null, null, null, null);
+    private ItemTransactionHelper Transactions() => ItemTransactionTests.Host(dbFactory, mongo, mapper, dataCache, storage);
 
-    private ItemHelper Items() => new(mongo, null, null, null, null, dbFactory, new OrganizationFieldsSettingsHelper(dbFactory), null, translations, null, null,
-        new CaseLevelPermissionsHelper(dbFactory, permissionsHelper), permissionsHelper, null);
+    private ItemHelper Items() => TaskHelpers.Items(dbFactory, mongo, mapper, dataCache);
 
     [Fact]
     public async Task HasAccessToLocation_FollowsTheGroupsOfTheLocationsLineage()
@@ -206,7 +214,7 @@ public class PermissionsLocationsTests : SqliteTests
     public async Task LocationTypeahead_ListsOnlyLocationsUnderTheUsersGroups()
     {
         // One helper per search: it keeps the last search's query, on a disposed context.
-        Task<FoundLocations> Search(bool isOrgAdmin) => new LocationTypeAheadHelper(dbFactory, mongo, locationHelper, null)
+        Task<FoundLocations> Search(bool isOrgAdmin) => new LocationTypeAheadHelper(dbFactory, mongo, locationHelper, mapper)
             .GetOfficeLocations("Shelf", officeId, false, true, userId, false, isOrgAdmin, orgId);
 
         var found = (await Search(false)).Locations.ToList();
@@ -229,7 +237,7 @@ public class PermissionsLocationsTests : SqliteTests
             db.SaveChangesNoHistory();
             foreignLocation = location.Id;
         }
-        var reports = new DiscReportMethods(dbFactory, null, mongo, locationHelper);
+        var reports = new DiscReportMethods(dbFactory, mapper, mongo, locationHelper);
         var errors = new List<DrErrorViewModel> { new() { ScannedLocationId = shelf, SystemLocationId = top }, new() { ScannedLocationId = foreignLocation } };
 
         await reports.AddFullLocationPaths(errors, orgId);
@@ -242,7 +250,7 @@ public class PermissionsLocationsTests : SqliteTests
     [Fact]
     public void ChainOfCustody_VerificationTextShowsTheRequestedDate()
     {
-        var generator = new ItemChainOfCustodyGenerator(dbFactory, new UserFormattingHelper(), new PersonFormattingHelper(), null, translations, new DateTimeHelper(), new DateFormattingHelper());
+        var generator = new ItemChainOfCustodyGenerator(dbFactory, new UserFormattingHelper(), new PersonFormattingHelper(), new MongoPersonHandler(mongo, new OrganizationFieldsSettingsHelper(dbFactory)), translations, new DateTimeHelper(), new DateFormattingHelper());
 
         var text = generator.GetVerificationDetails("Jane", "Pending", new DateTimeOffset(2024, 1, 2, 15, 4, 5, TimeSpan.Zero), null, "UTC", 0);
 
@@ -254,7 +262,7 @@ public class PermissionsLocationsTests : SqliteTests
     {
         Translation("MEDIA.FILE_LOCATION.SAFE_CLOUD", "Cloud");
         Translation("GENERAL.ITEM", "Item (T)");
-        var helper = new MediaHelper(dbFactory, translations, mongo, null, permissionsHelper);
+        var helper = new MediaHelper(dbFactory, translations, mongo, storage, permissionsHelper);
         var medium = new Medium { Id = 1, OrganizationId = orgId };
 
         helper.SetMediaLocation(medium, templateId);
@@ -272,7 +280,7 @@ public class PermissionsLocationsTests : SqliteTests
             new TaskAttachment { Task = task, EntityId = 8, EntityType = TaskAttachmentType.Person });
         mongo.GetCollection<BsonDocument>("people").InsertMany(new[] { new BsonDocument { { "_id", 7L }, { "OrganizationId", orgId } },
             new BsonDocument { { "_id", 8L }, { "OrganizationId", orgId + 1 } } });
-        var attachments = new TasksAttachments(dbFactory, null, mongo, null, null, null, translations, null, null, null, null, new PersonHelper(mongo), null, null, null, null);
+        var attachments = TaskHelpers.Build(dbFactory, mongo, mapper, dataCache, new OutboxEmailService()).Attachments;
 
         var people = await attachments.GetTaskPeople(task.Id, orgId);
 

@@ -7,7 +7,6 @@ using Core.Helpers.LanguageTemplate;
 using Core.Helpers.License_Manager;
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
-using Microsoft.Extensions.Logging.Abstractions;
 using MongoDB.Bson;
 using Stubs.Mongo;
 using Xunit;
@@ -17,7 +16,7 @@ namespace Backend.Tests;
 public class SharedLayerTests : SqliteTests
 {
     private DataCache NewDataCache(InMemoryMongoFactory mongo = null) =>
-        new(dbFactory, mongo ?? new InMemoryMongoFactory(), new JsonConverter(dbFactory), new SingleServerMemoryCacheStrategy(), NullLogger<DataCache>.Instance);
+        ItemMongoFixture.HostDataCache(dbFactory, mongo ?? new InMemoryMongoFactory());
 
     [Fact]
     public async Task LicenseManager_RemovesIdleUsagesAndLogsTheirUsersOut()

@@ -5,9 +5,12 @@ using Core.Db.ElasticSearch;
 using Core.Db.Helpers;
 using Core.Db.Models;
 using Core.Db.Models.Enums;
+using Core.Db.Mongo;
 using Core.Helpers.AutoDispo;
 using Core.Helpers.Auto_Disposition;
 using Core.Helpers.Automapper;
+using Core.Helpers.Enums;
+using Core.Helpers.FieldsSettings;
 using Core.Helpers.General;
 using Core.Helpers.GeneralViewModels;
 using Core.Helpers.Helpers;
@@ -18,7 +21,6 @@ using Core.Helpers.Tasks;
 using Core.Helpers.Translations;
 using Core.Helpers.Users;
 using Microsoft.EntityFrameworkCore;
-using Microsoft.Extensions.Logging.Abstractions;
 using MongoDB.Bson;
 using MongoDB.Driver;
 using Stubs.Elasticsearch;
@@ -29,24 +31,43 @@ using Xunit;
 namespace Backend.Tests;
 
 /// <summary>
-/// The task classes as the host builds them; the collaborators these paths never reach (the case Elasticsearch index and
-/// Mongo handler, the item helper, supervisors; the item index unless given) are null.
+/// The task classes and the item helper as the host joins them, on the test's database, Mongo, mapper and data cache; the
+/// indexes are those of the Elasticsearch stand-in given, else of one stand-in that the tests whose paths never reach an index share.
 /// </summary>
 internal record TaskHelpers(CreateUpdateTaskHelper Tasks, TasksAttachments Attachments, DispoAuthHelper Dispo)
 {
-    internal static TaskHelpers Build(Func<TrackerContext> dbFactory, InMemoryMongoFactory mongo, IMapper mapper, DataCache dataCache, OutboxEmailService outbox,
-        IFormHelper formHelper = null, IMongoItemHandler itemHandler = null, IEsUpdateHelper<ItemViewModelES> itemsEs = null)
+    private static readonly Lazy<StandInElasticSearchConfig> SharedEs = new(() =>
     {
-        var translations = new TranslationsHelperBase(dbFactory);
-        var clp = new CaseLevelPermissionsHelper(dbFactory, new PermissionsHelper(dbFactory));
+        var es = new ElasticsearchStandIn().Start();
+        es.CreateIndex("people", StandInElasticSearchConfig.PeopleIndexBody);
+        return new StandInElasticSearchConfig(es.Uri);
+    });
+
+    internal static IElasticSearchConfig Es(ElasticsearchStandIn es) => es == null ? SharedEs.Value : new StandInElasticSearchConfig(es.Uri);
+
+    internal static ItemHelper Items(Func<TrackerContext> dbFactory, IMongoFactory mongo, IMapper mapper, IDataCache dataCache, ElasticsearchStandIn es = null)
+    {
+        var (config, fields, permissions) = (Es(es), new OrganizationFieldsSettingsHelper(dbFactory), new PermissionsHelper(dbFactory));
+        var clp = new CaseLevelPermissionsHelper(dbFactory, permissions);
+        return new ItemHelper(mongo, mapper, new EsUpdateHelper<ItemViewModelES>(config, mapper), new EsUpdateHelper<CaseViewModelES>(config, mapper),
+            new MongoItemHandler(mongo, mapper, dbFactory, dataCache, fields), dbFactory, fields, new TasksHelper(dbFactory, mongo, clp, new FormHelper(dbFactory, new JsonConverter(dbFactory))),
+            new TranslationsHelperBase(dbFactory), config, new ItemStatusList(dbFactory), clp, permissions, dataCache);
+    }
+
+    internal static TaskHelpers Build(Func<TrackerContext> dbFactory, InMemoryMongoFactory mongo, IMapper mapper, DataCache dataCache, OutboxEmailService outbox,
+        ElasticsearchStandIn es = null)
+    {
+        var (config, translations, permissionsHelper, formHelper) = (Es(es), new TranslationsHelperBase(dbFactory), new PermissionsHelper(dbFactory), new FormHelper(dbFactory, new JsonConverter(dbFactory)));
+        var clp = new CaseLevelPermissionsHelper(dbFactory, permissionsHelper);
         var tasksHelper = new TasksHelper(dbFactory, mongo, clp, formHelper);
         var permissions = new TasksPermissions(dbFactory, mongo, clp, tasksHelper, translations);
-        var notes = new NoteTaskHelper(dbFactory);
-        var attachments = new TasksAttachments(dbFactory, mapper, mongo, clp, permissions, null, translations, null, dataCache, null, null, new PersonHelper(mongo),
-            itemHandler, itemsEs, tasksHelper, notes);
-        var tasks = new CreateUpdateTaskHelper(outbox, new PermissionsHelper(dbFactory), tasksHelper, attachments, translations, permissions,
-            new TasksLogHelper(dbFactory, translations, notes), formHelper, new FormTaskHelper(formHelper), new UserHelper(dbFactory), new AutoDispoHelper(dbFactory, translations), mapper, null);
-        var dispo = new DispoAuthHelper(dbFactory, mongo, attachments, outbox, new OfficeAutoDispositionReviewerHelper(dbFactory), null, tasksHelper, dataCache);
+        var (notes, items) = (new NoteTaskHelper(dbFactory), Items(dbFactory, mongo, mapper, dataCache, es));
+        var attachments = new TasksAttachments(dbFactory, mapper, mongo, clp, permissions, new FormatNoteTask(), translations, items, dataCache, new MongoCaseHandler(mongo, dataCache),
+            new EsUpdateHelper<CaseViewModelES>(config, mapper), new PersonHelper(mongo), new MongoItemHandler(mongo, mapper, dbFactory, dataCache, new OrganizationFieldsSettingsHelper(dbFactory)),
+            new EsUpdateHelper<ItemViewModelES>(config, mapper), tasksHelper, notes);
+        var dispo = new DispoAuthHelper(dbFactory, mongo, attachments, outbox, new OfficeAutoDispositionReviewerHelper(dbFactory), items, tasksHelper, dataCache);
+        var tasks = new CreateUpdateTaskHelper(outbox, permissionsHelper, tasksHelper, attachments, translations, permissions, new TasksLogHelper(dbFactory, translations, notes),
+            formHelper, new FormTaskHelper(formHelper), new UserHelper(dbFactory), new AutoDispoHelper(dbFactory, translations), mapper, dispo);
         return new TaskHelpers(tasks, attachments, dispo);
     }
 }
@@ -75,6 +96,7 @@ public class TasksTests : SqliteTests
         var dispo = new TaskTemplate { Title = "Dispo", OrganizationId = org.Id, UseDispositionAuthorizationActions = true,
             TaskType = new TaskType { Name = "Disposition Authorization", OrganizationId = org.Id } };
         db.TaskTemplates.AddRange(general, audit, dispo);
+        db.Statuses.AddRange(new[] { "Checked In", "Checked Out", "Disposed" }.Select(n => new ItemStatus { Name = n }));
         db.SaveChangesNoHistory();
         (orgId, otherOrgId, officeId, annId, bobId) = (org.Id, other.Id, office.Id, ann.Id, bob.Id);
         (generalTypeId, generalTemplateId, auditTemplateId, dispoTemplateId) = (general.TaskTypeId, general.Id, audit.Id, dispo.Id);
@@ -112,9 +134,9 @@ public class TasksTests : SqliteTests
     private void AddItem(long id, BsonValue dispositionActionId) => mongo.GetCollection<BsonDocument>("items")
         .InsertOne(new BsonDocument { { "_id", id }, { "CreatingOrgId", orgId }, { "DispositionAuthorizationActionId", dispositionActionId } });
 
-    private DataCache NewDataCache() => new(dbFactory, mongo, new JsonConverter(dbFactory), new SingleServerMemoryCacheStrategy(), NullLogger<DataCache>.Instance);
+    private DataCache NewDataCache() => ItemMongoFixture.HostDataCache(dbFactory, mongo);
 
-    private TaskHelpers NewTaskHelpers(IFormHelper formHelper = null) => TaskHelpers.Build(dbFactory, mongo, AutomapperTests.Mapper(), NewDataCache(), outbox, formHelper);
+    private TaskHelpers NewTaskHelpers() => TaskHelpers.Build(dbFactory, mongo, AutomapperTests.Mapper(), NewDataCache(), outbox);
 
     private DispoAuthHelper NewDispoAuthHelper() => NewTaskHelpers().Dispo;
 
@@ -142,7 +164,7 @@ public class TasksTests : SqliteTests
         AddTask("B", TskStatus.Closed, orgId, generalTemplateId, At(TaskAttachmentType.Item, 101), At(TaskAttachmentType.Person, 7));
         AddTask("C", TskStatus.New, orgId, generalTemplateId, At(TaskAttachmentType.Item, 202));
         AddTask("D", TskStatus.New, otherOrgId, generalTemplateId, At(TaskAttachmentType.Item, 101));
-        var itemHelper = new ItemHelper(mongo, null, null, null, null, dbFactory, null, new TasksHelper(dbFactory, mongo, null, null), null, null, null, null, null, null);
+        var itemHelper = TaskHelpers.Items(dbFactory, mongo, AutomapperTests.Mapper(), NewDataCache());
 
         Assert.Equal(2, await itemHelper.GetItemTasksCount(101, orgId));
         Assert.Equal(0, await itemHelper.GetItemTasksCount(303, orgId));
@@ -301,7 +323,7 @@ public class TasksTests : SqliteTests
         var open = AddTask("T-3", TskStatus.New, orgId, generalTemplateId);
         Restrict((mine, PermissionsEntityType.Task), (101, PermissionsEntityType.Item));
         var clp = Clp();
-        var permissions = new TasksPermissions(dbFactory, mongo, clp, new TasksHelper(dbFactory, mongo, clp, null), new TranslationsHelperBase(dbFactory));
+        var permissions = new TasksPermissions(dbFactory, mongo, clp, new TasksHelper(dbFactory, mongo, clp, new FormHelper(dbFactory, new JsonConverter(dbFactory))), new TranslationsHelperBase(dbFactory));
         var typeahead = new[] { mine, open }.Select(id => new TypeaheadResult<long> { Id = id }).ToList();
         TaskAttachment[] Items(params long[] ids) => ids.Select(id => At(TaskAttachmentType.Item, id)).ToArray();
 
@@ -320,7 +342,7 @@ public class TasksTests : SqliteTests
     [Fact]
     public void TasksLogHelper_NamesANewlyAssignedUser()
     {
-        var helper = new TasksLogHelper(dbFactory, new TranslationsHelperBase(dbFactory), null);
+        var helper = new TasksLogHelper(dbFactory, new TranslationsHelperBase(dbFactory), new NoteTaskHelper(dbFactory));
         var before = new EditedTaskBasicInfo { AssignedUserIds = new List<long> { annId } };
         var after = new EditedTaskBasicInfo { AssignedUserIds = new List<long> { annId, bobId } };
 
@@ -361,7 +383,7 @@ public class TasksTests : SqliteTests
         for (var i = 1; i <= 11; i++)
             AddTask($"T-{i}", TskStatus.New, orgId, generalTemplateId, At(TaskAttachmentType.Item, 101));
         AddTask("T-12", TskStatus.Closed, orgId, generalTemplateId, At(TaskAttachmentType.Item, 101));
-        var itemHelper = new ItemHelper(mongo, AutomapperTests.Mapper(), null, null, null, dbFactory, null, new TasksHelper(dbFactory, mongo, null, null), null, null, null, null, null, null);
+        var itemHelper = TaskHelpers.Items(dbFactory, mongo, AutomapperTests.Mapper(), NewDataCache());
 
         var list = await itemHelper.GetTasks(101, new TasksListRequest { IsClosed = false, PageNumber = 2 }, annId, orgId);
 
@@ -400,7 +422,7 @@ public class TasksTests : SqliteTests
 
     private async Task<string> PerformUpdate(long task, EditedTaskBasicInfo update)
     {
-        var helper = NewTaskHelpers(new FormHelper(dbFactory, new JsonConverter(dbFactory))).Tasks;
+        var helper = NewTaskHelpers().Tasks;
         using var db = dbFactory();
         var taskFromDb = db.Tsks.Include(t => t.AssignedUsers).Include(t => t.UserGroups).Include(t => t.Forms).ThenInclude(f => f.FormValues).Single(t => t.Id == task);
         return await helper.PerformUpdateTask(db, update, taskFromDb, false, false, orgId, officeId, annId, false, false, 0);
@@ -456,7 +478,7 @@ public class TaskItemTests : ItemMongoFixture
         templateId = template.Id;
     }
 
-    private TaskHelpers NewTaskHelpers() => TaskHelpers.Build(dbFactory, mongo, mapper, dataCache, outbox, null, ItemHandler());
+    private TaskHelpers NewTaskHelpers(ElasticsearchStandIn es = null) => TaskHelpers.Build(dbFactory, mongo, mapper, dataCache, outbox, es);
 
     [Fact]
     public async Task CreateTask_SavesANewTaskNotesTheAttachedItemAndMailsTheAssignee()
@@ -520,7 +542,7 @@ public class TaskItemTests : ItemMongoFixture
         using var context = dbFactory();
         context.TaskTemplates.Add(template);
         context.SaveChangesNoHistory();
-        var helper = TaskHelpers.Build(dbFactory, mongo, mapper, dataCache, outbox, null, ItemHandler(), new EsUpdateHelper<ItemViewModelES>(new StandInElasticSearchConfig(es.Uri), mapper)).Tasks;
+        var helper = NewTaskHelpers(es).Tasks;
         var newTask = new NewTaskBasicInfo { Title = "Review", TaskTemplateId = template.Id, AssignedUserIds = new(), UserGroupIds = new(),
             TaskAttachments = new List<TaskAttachment> { new() { EntityId = 1403, EntityType = TaskAttachmentType.Item } } };
 
