@@ -154,6 +154,7 @@ public class QueryTypesTests : SqliteTests
         var tagged = new[] { Item(1, 1), Item(2, 1), Item(3, 2) };
         tagged[0].Tags.Add(new TagViewModel { tagModelId = 7 });
         tagged[1].Tags.Add(new TagViewModel { tagModelId = 8 });
+        tagged[1].Media.AddRange(new[] { 1L, 2L });
         await AddItems(es, tagged);
         var config = new StandInElasticSearchConfig(es.Uri);
         var builder = new ItemEsQueryBuilderV2(config, new OrganizationFieldsSettingsHelper(dbFactory), dataCache,
@@ -165,7 +166,9 @@ public class QueryTypesTests : SqliteTests
             OfficeIds = new() { office }, PageNumber = 1, PageSize = 10, OrderBy = "Id", OrderByAsc = true
         };
 
-        Assert.Equal(2L, (await builder.PerformSearchAsync(model, org)).Item1.Single().Id);
+        var found = (await builder.PerformSearchAsync(model, org)).Item1.Single();
+        Assert.Equal(2L, found.Id);
+        Assert.Equal(new List<long> { 1, 2 }, found.MediaIds);
     }
 
     [Fact]
