@@ -13,15 +13,11 @@ namespace Core.Helpers.Automapper
     /// </summary>
     public abstract class CaseViewModelConverterBase
     {
-        protected readonly Func<TrackerContext> _dbFactory;
         protected readonly IMapper _mapper;
-        protected readonly IPropUtils _propUtils;
 
         protected CaseViewModelConverterBase(Func<TrackerContext> dbFactory, IMapper mapper, IPropUtils propUtils)
         {
-            _dbFactory = dbFactory;
             _mapper = mapper;
-            _propUtils = propUtils;
         }
 
         public void Convert(BsonDocument source, CaseViewModelList destination)
