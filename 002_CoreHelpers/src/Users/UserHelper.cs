@@ -26,7 +26,7 @@ namespace Core.Helpers.Users
         public async Task<User> GetExternalUser(TrackerContext db, long userId, long orgId)
         {
             return await db.Users.Where(u => u.Id == userId && u.OrganizationId != orgId)
-                           .Where(HomeOrLinked(orgId, false))
+                           .Where(HomeOrLinked(orgId))
                            .FirstOrDefaultAsync();
         }
 
@@ -34,13 +34,13 @@ namespace Core.Helpers.Users
         {
             using var db = dbFactory();
             return await db.Users.Where(u => u.Id == userId)
-                           .Where(HomeOrLinked(orgId, true))
+                           .Where(HomeOrLinked(orgId))
                            .FirstOrDefaultAsync();
         }
 
-        private static Expression<Func<User, bool>> HomeOrLinked(long orgId, bool includeHome)
+        private static Expression<Func<User, bool>> HomeOrLinked(long orgId)
         {
-            return u => (includeHome && u.OrganizationId == orgId)
+            return u => u.OrganizationId == orgId
                         || (u.Organization.Private == false
                             && (u.OrgAdmins.Any(o => o.OrganizationId == orgId) || u.UserOfficePermissions.Any(p => p.Office.OrganizationId == orgId) || u.IsAdmin));
         }
