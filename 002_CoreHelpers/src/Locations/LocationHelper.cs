@@ -134,19 +134,7 @@ namespace Core.Helpers.Locations
         public async Task<(Location location, string error)> CreateAutoNumberedContainer(long orgId, long officeId, long userId, bool isAdmin, bool isOrgAdmin, long languageTemplateId)
         {
             using var db = dbFactory();
-            var location = new Location
-            {
-                Name = await db.GetNextContainerNumber(orgId),
-                OfficeId = officeId,
-                Active = true,
-                IsContainer = true,
-                CanStoreHere = true,
-                Barcode = Guid.NewGuid(),
-                Level = 1
-            };
-            db.Locations.Add(location);
-            await db.SaveChangesAsync(userId);
-            db.AddLocationHierarchy(location.Id, null);
+            var location = await AddContainer(db, await db.GetNextContainerNumber(orgId), officeId, null, userId);
             return (location, string.Empty);
         }
 
@@ -168,32 +156,37 @@ namespace Core.Helpers.Locations
             foreach (var name in names)
             {
                 var parentId = parent?.Id;
-                var location = await db.Locations.FirstOrDefaultAsync(l => l.OfficeId == officeId && l.ParentId == parentId && l.Name == name);
-                if (location == null)
-                {
-                    location = new Location
-                    {
-                        Name = name,
-                        OfficeId = officeId,
-                        Active = true,
-                        IsContainer = true,
-                        CanStoreHere = true,
-                        Barcode = Guid.NewGuid(),
-                        ParentId = parentId,
-                        Level = (short)((parent?.Level ?? 0) + 1)
-                    };
-                    if (parent != null)
-                    {
-                        parent.HasChildren = true;
-                    }
-                    db.Locations.Add(location);
-                    await db.SaveChangesAsync(userId);
-                    db.AddLocationHierarchy(location.Id, parentId);
-                }
-                parent = location;
+                parent = await db.Locations.FirstOrDefaultAsync(l => l.OfficeId == officeId && l.ParentId == parentId && l.Name == name)
+                         ?? await AddContainer(db, name, officeId, parent, userId);
             }
 
             return parent;
+        }
+
+        /// <summary>
+        /// Saves a new active container under parent (at the top when null) and adds its hierarchy row.
+        /// </summary>
+        private static async Task<Location> AddContainer(TrackerContext db, string name, long officeId, Location parent, long userId)
+        {
+            var location = new Location
+            {
+                Name = name,
+                OfficeId = officeId,
+                Active = true,
+                IsContainer = true,
+                CanStoreHere = true,
+                Barcode = Guid.NewGuid(),
+                ParentId = parent?.Id,
+                Level = (short)((parent?.Level ?? 0) + 1)
+            };
+            if (parent != null)
+            {
+                parent.HasChildren = true;
+            }
+            db.Locations.Add(location);
+            await db.SaveChangesAsync(userId);
+            db.AddLocationHierarchy(location.Id, parent?.Id);
+            return location;
         }
 
         private static List<long> LineageIds(LocationHierarchy locationHierarchy)
