@@ -56,10 +56,16 @@ namespace Core.Helpers.Mongo
         private async Task<IFindFluent<BsonDocument, BsonDocument>> Find(FilterDefinition<BsonDocument> filter, long orgId, bool applyFieldsSettingsRules)
         {
             var find = Items.Find(filter);
-            if (!applyFieldsSettingsRules)
-                return find;
+            return applyFieldsSettingsRules ? await WithoutHiddenFields(find, organizationFieldsSettingsHelper, FieldEntityType.Item, orgId) : find;
+        }
 
-            var hiddenFields = await organizationFieldsSettingsHelper.GetHiddenFieldsAsync(FieldEntityType.Item, orgId);
+        /// <summary>
+        /// The find without the fields the organization hides for the entity type.
+        /// </summary>
+        internal static async Task<IFindFluent<BsonDocument, BsonDocument>> WithoutHiddenFields(IFindFluent<BsonDocument, BsonDocument> find,
+            IOrganizationFieldsSettingsHelper organizationFieldsSettingsHelper, FieldEntityType fieldEntityType, long orgId)
+        {
+            var hiddenFields = await organizationFieldsSettingsHelper.GetHiddenFieldsAsync(fieldEntityType, orgId);
             if (hiddenFields?.Count > 0)
             {
                 var projection = Builders<BsonDocument>.Projection;

@@ -56,14 +56,7 @@ namespace Core.Helpers.Mongo
 
             var find = People.Find(filter.Eq("_id", personId) & orgFilter);
             if (applyFieldsSettingsRules)
-            {
-                var hiddenFields = await organizationFieldsSettingsHelper.GetHiddenFieldsAsync(FieldEntityType.Person, orgId);
-                if (hiddenFields?.Count > 0)
-                {
-                    var projection = Builders<BsonDocument>.Projection;
-                    find = find.Project<BsonDocument>(projection.Combine(hiddenFields.Select(f => projection.Exclude(f))));
-                }
-            }
+                find = await MongoItemHandler.WithoutHiddenFields(find, organizationFieldsSettingsHelper, FieldEntityType.Person, orgId);
             return await find.FirstOrDefaultAsync();
         }
     }
