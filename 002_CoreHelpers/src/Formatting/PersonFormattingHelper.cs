@@ -8,13 +8,8 @@ namespace Core.Helpers.Formatting
     /// </summary>
     public class PersonFormattingHelper : IPersonFormattingHelper
     {
-        private long organizationId;
-        private long userId;
-
         public void SetOrganizationAndUser(long orgId, long userId)
         {
-            organizationId = orgId;
-            this.userId = userId;
         }
 
         public Task<string> PersonFieldFormatting(PersonViewModel person, string value)
