@@ -1,9 +1,9 @@
 namespace Core.Helpers.ChainOfCustody
 {
-    /// <summary>
-    /// The chain of custody of an item.
-    /// </summary>
-    public interface IItemChainOfCustodyGenerator
-    {
-    }
+	/// <summary>
+	/// The chain of custody of an item.
+	/// </summary>
+	public interface IItemChainOfCustodyGenerator
+	{
+	}
 }

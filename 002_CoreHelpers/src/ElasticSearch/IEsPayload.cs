@@ -1,9 +1,9 @@
 namespace Core.Helpers.ElasticSearch
 {
-    /// <summary>
-    /// Marks a queued search index job.
-    /// </summary>
-    public interface IEsPayload
-    {
-    }
+  /// <summary>
+  /// Marks a queued search index job.
+  /// </summary>
+  public interface IEsPayload
+  {
+  }
 }

@@ -14,8 +14,14 @@ public class TaskPaginationInfo
 /// <summary>
 /// A page of tasks with its paging values.
 /// </summary>
-public class TaskListAndPaginationInfo(TaskPaginationInfo paginationInfo, List<TaskViewModel> tasks)
+public class TaskListAndPaginationInfo
 {
-    public TaskPaginationInfo PaginationInfo { get; } = paginationInfo;
-    public List<TaskViewModel> Tasks { get; } = tasks;
+    public TaskListAndPaginationInfo(TaskPaginationInfo paginationInfo, List<TaskViewModel> tasks)
+    {
+        PaginationInfo = paginationInfo;
+        Tasks = tasks;
+    }
+
+    public TaskPaginationInfo PaginationInfo { get; }
+    public List<TaskViewModel> Tasks { get; }
 }
