@@ -1,3 +1,5 @@
+using System.Runtime.InteropServices;
+
 namespace Core.Helpers.Exports
 {
     /// <summary>
@@ -5,16 +7,9 @@ namespace Core.Helpers.Exports
     /// </summary>
     public static class Shuffler
     {
-        /// <summary>
-        /// Fisher-Yates shuffle using Random.Shared.
-        /// </summary>
         public static void Shuffle<T>(List<T> list)
         {
-            for (var i = list.Count - 1; i > 0; i--)
-            {
-                var j = Random.Shared.Next(i + 1);
-                (list[i], list[j]) = (list[j], list[i]);
-            }
+            Random.Shared.Shuffle(CollectionsMarshal.AsSpan(list));
         }
     }
 }

@@ -1,3 +1,4 @@
+using Core.Db.Helpers;
 using MongoDB.Bson;
 
 namespace Core.Helpers.Extensions
@@ -9,7 +10,7 @@ namespace Core.Helpers.Extensions
         /// </summary>
         public static string ToNullSafeString(this BsonValue value)
         {
-            return value == null || value.IsBsonNull ? null : value.ToString();
+            return value?.ToNullString();
         }
     }
 }
