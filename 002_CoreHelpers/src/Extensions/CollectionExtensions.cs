@@ -18,15 +18,12 @@ namespace Core.Helpers.Extensions
 
         /// <summary>
         /// Adds the entity, or, when a row with the same key values exists, copies the entity's
-        /// values onto that row and hands it back through entity. The key expression selects the
-        /// properties to match on, e.g. x => new { x.EntityId, x.Value }.
+        /// values onto that row and hands it back through entity. The key expression is an anonymous
+        /// object of the properties to match on, e.g. x => new { x.EntityId, x.Value }.
         /// </summary>
         public static void AddOrUpdate<T>(this DbSet<T> set, ref T entity, Expression<Func<T, object>> key) where T : class
         {
-            var body = key.Body is UnaryExpression unary ? unary.Operand : key.Body;
-            var members = body is NewExpression newExpression
-                ? newExpression.Arguments.Cast<MemberExpression>().Select(m => m.Member.Name)
-                : new[] { ((MemberExpression)body).Member.Name };
+            var members = ((NewExpression)key.Body).Arguments.Cast<MemberExpression>().Select(m => m.Member.Name);
             var parameter = Expression.Parameter(typeof(T), "x");
             Expression match = null;
             foreach (var name in members)

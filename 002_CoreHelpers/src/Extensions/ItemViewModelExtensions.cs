@@ -10,27 +10,18 @@ namespace Core.Helpers.Extensions
     public static class ItemViewModelExtensions
     {
         /// <summary>
-        /// The fields stored on the item document itself, without the cache or database lookups
-        /// of ItemViewModelConverterBase: ids, numbers, description, Locked and ChildItems. A child
-        /// reference without SequentialCaseId gets an empty one.
+        /// The fields that numbering a new child item reads, taken from the item document itself
+        /// without the cache or database lookups of ItemViewModelConverterBase: SequentialCaseId,
+        /// Locked and the SequentialCaseId of each child reference (empty when it has none).
         /// </summary>
         public static ItemViewModel ToItemViewModel(this BsonDocument item) => new ItemViewModel
         {
-            Id = item["_id"].ToInt64(),
-            Description = item.GetValue("Description", BsonNull.Value).ToNullSafeString(),
-            CreatingOrgId = item.GetValue("CreatingOrgId", 0L).ToInt64(),
-            CurrentOfficeId = item.GetValue("CurrentOfficeId", 0L).ToInt64(),
-            PrimaryCaseId = item.GetValue("PrimaryCaseId", 0L).ToInt64(),
-            SequentialOrgId = item.GetValue("SequentialOrgId", 0L).ToInt64(),
             SequentialCaseId = item.GetValue("SequentialCaseId", BsonNull.Value).ToNestedSection()?.ToString() ?? string.Empty,
             Locked = item.GetValue("Locked", false).ToBoolean(),
             ChildItems = item.GetValue("ChildItems", BsonNull.Value) is BsonArray children
-                ? children.Select(c => c.AsBsonDocument).Select(c => new ChildItemViewModel
+                ? children.Select(c => new ChildItemViewModel
                 {
-                    Id = c["_id"].ToInt64(),
-                    Description = c.GetValue("Description", BsonNull.Value).ToNullSafeString(),
-                    SequentialOrgId = c.GetValue("SequentialOrgId", 0L).ToInt64(),
-                    SequentialCaseId = c.GetValue("SequentialCaseId", BsonNull.Value).ToNullSafeString() ?? string.Empty
+                    SequentialCaseId = c.AsBsonDocument.GetValue("SequentialCaseId", BsonNull.Value).ToNullString() ?? string.Empty
                 }).ToList()
                 : new List<ChildItemViewModel>()
         };

@@ -19,7 +19,7 @@ namespace Core.Helpers.Extensions
         {
             var result = new TDest[source.Count];
             await Parallel.ForEachAsync(Enumerable.Range(0, source.Count),
-                new ParallelOptions { MaxDegreeOfParallelism = Math.Max(1, maxDegreeOfParallelism) },
+                new ParallelOptions { MaxDegreeOfParallelism = maxDegreeOfParallelism },
                 (i, _) =>
                 {
                     result[i] = mapper.Map<TSrc, TDest>(source[i], opts => opts.Items[CondenseResults] = condenseResults);
