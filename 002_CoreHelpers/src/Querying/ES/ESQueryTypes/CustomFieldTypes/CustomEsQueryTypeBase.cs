@@ -15,7 +15,7 @@ public abstract class CustomEsQueryTypeBase : ESQueryTypesBase, ICustomEsQueryTy
 {
     public abstract void CreateQuery(ElasticQueryContainer queryContainer, List<QueryContainer> formQueries, List<QueryContainer> formNotQueries, SearchFormField searchField, SearchViewModel model, string formFieldNameES, CustomFormItem fieldType);
 
-    protected static double? GetNumberOrNull(string model)
+    protected internal static double? GetNumberOrNull(string model)
     {
         return !string.IsNullOrWhiteSpace(model)
             ? Convert.ToDouble(model)

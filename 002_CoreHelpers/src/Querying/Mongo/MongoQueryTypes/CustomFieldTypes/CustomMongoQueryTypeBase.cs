@@ -3,6 +3,7 @@ using System.Linq;
 using Core.Db.Mongo;
 using Core.Helpers.Automapper;
 using Core.Helpers.GeneralViewModels;
+using Core.Helpers.Querying.ES.ESQueryTypes.CustomFieldTypes;
 using MongoDB.Bson;
 using MongoDB.Driver;
 
@@ -73,11 +74,9 @@ namespace Core.Helpers.Querying.Mongo.MongoQueryTypes.CustomFieldTypes
             return dataCache.GetFormCustomFields(searchField.FormId).CustomFormItems.SingleOrDefault(i => i.Name == searchField.Name);
         }
 
-        protected static double? GetNumberOrNull(string model)
-        {
-            return !string.IsNullOrWhiteSpace(model)
-                ? Convert.ToDouble(model)
-                : null;
-        }
+        /// <summary>
+        /// A whitespace Model gives no number, as in the Elasticsearch types.
+        /// </summary>
+        protected static double? GetNumberOrNull(string model) => CustomEsQueryTypeBase.GetNumberOrNull(model);
     }
 }
