@@ -25,7 +25,7 @@ namespace Core.Helpers.Tasks
         /// <summary>
         /// Tasks on one page of an entity's task list; the list request carries no page size.
         /// </summary>
-        public const int TasksPageSize = 10;
+        private const int TasksPageSize = 10;
 
         private readonly Func<TrackerContext> _dbFactory;
         private readonly ICaseLevelPermissionsHelper _caseLevelPermissionsHelper;
