@@ -1,8 +1,9 @@
-namespace Core.Helpers.Querying;
-
-/// <summary>
-/// Checks search requests before they run (SearchModelValidation).
-/// </summary>
-public interface ISearchModelValidation
+namespace Core.Helpers.Querying
 {
+    /// <summary>
+    /// Checks search requests before they run (SearchModelValidation).
+    /// </summary>
+    public interface ISearchModelValidation
+    {
+    }
 }
