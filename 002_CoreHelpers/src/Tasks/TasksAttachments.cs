@@ -555,33 +555,35 @@ namespace Core.Helpers.Tasks
         /// </summary>
         public List<TaskAttachmentsOwners> GetTaskAttachmentsOwners(ICollection<long> taskIds, long organizationId)
         {
-            using var db = _dbFactory.Invoke();
-            var taskAttachments = db.TaskAttachments.Where(t => taskIds.Contains(t.TaskId)).ToList();
-
-            var caseIds = taskAttachments.Where(t => t.EntityType == TaskAttachmentType.Case).Select(t => t.EntityId).Distinct().ToList();
-            var caseOwners = caseIds.Count == 0 ? new Dictionary<long, long>() : _mongoCases
-                .Find(Builders<BsonDocument>.Filter.Eq("OrganizationId", organizationId) & Builders<BsonDocument>.Filter.In("_id", caseIds))
-                .Project(Builders<BsonDocument>.Projection.Include("CreatorId"))
-                .ToList()
-                .ToDictionary(c => c["_id"].AsInt64, c => c["CreatorId"].AsInt64);
-
-            var itemIds = taskAttachments.Where(t => t.EntityType == TaskAttachmentType.Item).Select(t => t.EntityId).Distinct().ToList();
-            var itemOwners = itemIds.Count == 0 ? new Dictionary<long, long>() : _mongoItems
-                .Find(Builders<BsonDocument>.Filter.Eq("CreatingOrgId", organizationId) & Builders<BsonDocument>.Filter.In("_id", itemIds))
-                .Project(Builders<BsonDocument>.Projection.Include("SubmittedById"))
-                .ToList()
-                .ToDictionary(i => i["_id"].AsInt64, i => i["SubmittedById"].AsInt64);
-
-            return taskIds.Select(taskId =>
+            using (var db = _dbFactory.Invoke())
             {
-                var attachments = taskAttachments.Where(t => t.TaskId == taskId).ToList();
-                return new TaskAttachmentsOwners
+                var taskAttachments = db.TaskAttachments.Where(t => taskIds.Contains(t.TaskId)).ToList();
+
+                var caseIds = taskAttachments.Where(t => t.EntityType == TaskAttachmentType.Case).Select(t => t.EntityId).Distinct().ToList();
+                var caseOwners = caseIds.Count == 0 ? new Dictionary<long, long>() : _mongoCases
+                    .Find(Builders<BsonDocument>.Filter.Eq("OrganizationId", organizationId) & Builders<BsonDocument>.Filter.In("_id", caseIds))
+                    .Project(Builders<BsonDocument>.Projection.Include("CreatorId"))
+                    .ToList()
+                    .ToDictionary(c => c["_id"].AsInt64, c => c["CreatorId"].AsInt64);
+
+                var itemIds = taskAttachments.Where(t => t.EntityType == TaskAttachmentType.Item).Select(t => t.EntityId).Distinct().ToList();
+                var itemOwners = itemIds.Count == 0 ? new Dictionary<long, long>() : _mongoItems
+                    .Find(Builders<BsonDocument>.Filter.Eq("CreatingOrgId", organizationId) & Builders<BsonDocument>.Filter.In("_id", itemIds))
+                    .Project(Builders<BsonDocument>.Projection.Include("SubmittedById"))
+                    .ToList()
+                    .ToDictionary(i => i["_id"].AsInt64, i => i["SubmittedById"].AsInt64);
+
+                return taskIds.Select(taskId =>
                 {
-                    TaskId = taskId,
-                    CaseOwnerIds = attachments.Where(t => t.EntityType == TaskAttachmentType.Case && caseOwners.ContainsKey(t.EntityId)).Select(t => caseOwners[t.EntityId]).Distinct().ToList(),
-                    ItemOwnerIds = attachments.Where(t => t.EntityType == TaskAttachmentType.Item && itemOwners.ContainsKey(t.EntityId)).Select(t => itemOwners[t.EntityId]).Distinct().ToList()
-                };
-            }).ToList();
+                    var attachments = taskAttachments.Where(t => t.TaskId == taskId).ToList();
+                    return new TaskAttachmentsOwners
+                    {
+                        TaskId = taskId,
+                        CaseOwnerIds = attachments.Where(t => t.EntityType == TaskAttachmentType.Case && caseOwners.ContainsKey(t.EntityId)).Select(t => caseOwners[t.EntityId]).Distinct().ToList(),
+                        ItemOwnerIds = attachments.Where(t => t.EntityType == TaskAttachmentType.Item && itemOwners.ContainsKey(t.EntityId)).Select(t => itemOwners[t.EntityId]).Distinct().ToList()
+                    };
+                }).ToList();
+            }
         }
 
         /// <summary>
