@@ -37,14 +37,29 @@ public abstract class EsBase<TViewModel> where TViewModel : class
     };
 
     /// <summary>
-    /// Converts a static field value to the indexed type: booleans and numbers by property name,
-    /// anything else lower-cased; a null model yields an empty string.
+    /// Converts a static field value to the type stored in the index: booleans and numbers by
+    /// property-name lists, everything else lower-cased so it matches lower-case keyword
+    /// values. A null model yields an empty string.
     /// </summary>
-    protected object ConvertToStaticFieldType(StaticFieldV2 field)
+    protected virtual object ConvertToStaticFieldType(StaticField field)
     {
-        if (field.Model == null) return string.Empty;
-        if (BooleanPropertyNames.Contains(field.FieldName)) return Convert.ToBoolean(field.Model.ToString());
-        if (NumericPropertyNames.Contains(field.FieldName)) return Convert.ToInt64(field.Model.ToString());
-        return field.Model.ToString().ToLower();
+        if (field.Model == null)
+        {
+            return string.Empty;
+        }
+        else if (BooleanPropertyNames.Contains(field.FieldName))
+        {
+            return Convert.ToBoolean(field.Model.ToString());
+        }
+        else if (NumericPropertyNames.Contains(field.FieldName))
+        {
+            // Throws FormatException or OverflowException when a numeric field holds text that
+            // does not parse as a 64-bit integer.
+            return Convert.ToInt64(field.Model.ToString());
+        }
+        else
+        {
+            return field.Model.ToString().ToLower();
+        }
     }
 }

@@ -298,33 +298,6 @@ namespace Core.Helpers.Querying.ES
             });
         }
 
-        /// <summary>
-        /// Converts a static field value to the type stored in the index: booleans and numbers by
-        /// property-name lists, everything else lower-cased so it matches lower-case keyword
-        /// values. A null model yields an empty string.
-        /// </summary>
-        protected virtual object ConvertToStaticFieldType(StaticField field)
-        {
-            if (field.Model == null)
-            {
-                return string.Empty;
-            }
-            else if (BooleanPropertyNames.Contains(field.FieldName))
-            {
-                return Convert.ToBoolean(field.Model.ToString());
-            }
-            else if (NumericPropertyNames.Contains(field.FieldName))
-            {
-                // Throws FormatException or OverflowException when a numeric field holds text that
-                // does not parse as a 64-bit integer.
-                return Convert.ToInt64(field.Model.ToString());
-            }
-            else
-            {
-                return field.Model.ToString().ToLower();
-            }
-        }
-
         protected bool OfficesFilterDefinition(
             ICollection<long> selectedOfficeIds,
             StaticField officeField, string fieldName)
