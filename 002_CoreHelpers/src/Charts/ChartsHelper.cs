@@ -11,15 +11,10 @@ namespace Core.Helpers.Charts
         private static readonly string[] Palette = { "#4E79A7", "#F28E2B", "#E15759", "#76B7B2", "#59A14F", "#EDC948" };
 
         /// <summary>
-        /// Colours the slices in order, starting again after the sixth; a null list is left alone.
+        /// Colours the slices in order, starting again after the sixth.
         /// </summary>
         public void SetColors(List<ItemsByCategory> items)
         {
-            if (items == null)
-            {
-                return;
-            }
-
             for (var i = 0; i < items.Count; i++)
             {
                 items[i].Color = Palette[i % Palette.Length];
