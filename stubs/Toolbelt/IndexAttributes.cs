@@ -15,7 +15,6 @@ namespace Toolbelt.ComponentModel.DataAnnotations.Schema
         public string Name { get; }
         public int Order { get; }
         public bool IsUnique { get; set; }
-        public bool IsClustered { get; set; }
     }
 }
 
@@ -24,13 +23,11 @@ namespace Toolbelt.ComponentModel.DataAnnotations.Schema.V5
     [AttributeUsage(AttributeTargets.Property, AllowMultiple = true)]
     public class IndexColumnAttribute : Attribute
     {
-        public IndexColumnAttribute(string name = "", int order = 0)
+        public IndexColumnAttribute(string name)
         {
             Name = name;
-            Order = order;
         }
 
         public string Name { get; }
-        public int Order { get; }
     }
 }
