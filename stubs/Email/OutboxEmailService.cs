@@ -14,12 +14,12 @@ namespace Stubs.Email
 
         public Task SendTaskEmailNotifications(Tsk task, long userId, string noteContext, string attachmentsContext)
         {
-            return Keep(TaskMessage(nameof(SendTaskEmailNotifications), task, userId, noteContext, attachmentsContext));
+            return Keep(TaskMessage(nameof(SendTaskEmailNotifications), task, noteContext, attachmentsContext));
         }
 
         public Task SendTaskEmailFormattedNotifications(Tsk task, long userId, string noteContext, string attachmentsContext, EditedTaskBasicInfo oldValues, EditedTaskBasicInfo newValues)
         {
-            var message = TaskMessage(nameof(SendTaskEmailFormattedNotifications), task, userId, noteContext, attachmentsContext);
+            var message = TaskMessage(nameof(SendTaskEmailFormattedNotifications), task, noteContext, attachmentsContext);
             message.OldValues = oldValues;
             message.NewValues = newValues;
             return Keep(message);
@@ -28,22 +28,19 @@ namespace Stubs.Email
         // The supervisors are looked up by the mail host; the stand-in has no database, so To stays empty.
         public Task SendTaskNotificationToSupervisor(long taskId, string taskNumber, long orgId)
         {
-            return Keep(new OutboxMessage { Kind = nameof(SendTaskNotificationToSupervisor), TaskId = taskId, TaskNumber = taskNumber, OrganizationId = orgId });
+            return Keep(new OutboxMessage { Kind = nameof(SendTaskNotificationToSupervisor), TaskNumber = taskNumber });
         }
 
         public Task SendTaskApprovedForDispoNotificationToAuthReviewers(string taskNumber, long orgId, List<string> reviewerEmails)
         {
-            return Keep(new OutboxMessage { Kind = nameof(SendTaskApprovedForDispoNotificationToAuthReviewers), TaskNumber = taskNumber, OrganizationId = orgId, To = reviewerEmails.ToList() });
+            return Keep(new OutboxMessage { Kind = nameof(SendTaskApprovedForDispoNotificationToAuthReviewers), TaskNumber = taskNumber, To = reviewerEmails.ToList() });
         }
 
         // Addressed to the task's assigned users that have an email; groups are not expanded.
-        private static OutboxMessage TaskMessage(string kind, Tsk task, long userId, string noteContext, string attachmentsContext) => new()
+        private static OutboxMessage TaskMessage(string kind, Tsk task, string noteContext, string attachmentsContext) => new()
         {
             Kind = kind,
-            TaskId = task.Id,
             TaskNumber = task.TaskNumber,
-            OrganizationId = task.OrganizationId,
-            UserId = userId,
             To = task.AssignedUsers.Select(u => u.User?.Email).Where(e => !string.IsNullOrWhiteSpace(e)).ToList(),
             NoteContext = noteContext,
             AttachmentsContext = attachmentsContext
@@ -59,10 +56,7 @@ namespace Stubs.Email
     public class OutboxMessage
     {
         public string Kind { get; set; }
-        public long? TaskId { get; set; }
         public string TaskNumber { get; set; }
-        public long? OrganizationId { get; set; }
-        public long? UserId { get; set; }
         public List<string> To { get; set; } = new();
         public string NoteContext { get; set; }
         public string AttachmentsContext { get; set; }
