@@ -1,8 +1,9 @@
 // Stand-in for a MongoDB collection on a server: keeps the documents in memory as BsonDocuments and runs
 // the filters, updates, sorts and projections that the driver renders, so the tests use it in place of the
-// real database. Change streams, map-reduce, search indexes and unknown operators or stages throw
-// NotSupportedException; the overloads that take a session are left to the driver's base class, which throws
-// NotImplementedException.
+// real database. The calls the code does not make (distinct, counts other than CountDocuments, deletes, upserts,
+// FindOneAndReplace/Delete, indexes, map-reduce) and unknown operators or stages throw NotSupportedException;
+// the other overloads (those that take a session, change streams) are left to the driver's base class, which
+// throws NotImplementedException.
 #pragma warning disable CS0618, CS0672 // MongoCollectionBase and the Count/MapReduce members are marked obsolete
 using System;
 using System.Collections.Generic;
@@ -31,28 +32,25 @@ namespace Stubs.Mongo
         private readonly string _databaseName;
 
         /// <summary>
-        /// A collection over the given list of documents (a new one when null); collections that share the
-        /// list see the same documents. The list is the lock for every operation.
+        /// A collection over the given list of documents; collections that share the list see the same
+        /// documents. The list is the lock for every operation.
         /// </summary>
-        public InMemoryMongoCollection(string collectionName, List<BsonDocument> documents = null, string databaseName = "inmemory")
+        public InMemoryMongoCollection(string collectionName, List<BsonDocument> documents, string databaseName)
         {
-            _documents = documents ?? new List<BsonDocument>();
+            _documents = documents;
             _databaseName = databaseName;
             CollectionNamespace = new CollectionNamespace(databaseName, collectionName);
             DocumentSerializer = BsonSerializer.LookupSerializer<TDocument>();
-            Indexes = new IndexManager(this);
         }
 
-        public List<BsonDocument> Documents => _documents;
         public override CollectionNamespace CollectionNamespace { get; }
         public override IMongoDatabase Database => InMemoryMongoFactory.Client.GetDatabase(_databaseName);
         public override IBsonSerializer<TDocument> DocumentSerializer { get; }
-        public override IMongoIndexManager<TDocument> Indexes { get; }
+        public override IMongoIndexManager<TDocument> Indexes => throw Q.Unsupported(nameof(Indexes));
         public override IMongoSearchIndexManager SearchIndexes => throw Q.Unsupported(nameof(SearchIndexes));
         public override MongoCollectionSettings Settings { get; } = new MongoCollectionSettings();
 
         public override IFilteredMongoCollection<TDerived> OfType<TDerived>() => throw Q.Unsupported(nameof(OfType));
-        public override IMongoCollection<TDocument> WithReadConcern(ReadConcern readConcern) => this;
         public override IMongoCollection<TDocument> WithReadPreference(ReadPreference readPreference) => this;
         public override IMongoCollection<TDocument> WithWriteConcern(WriteConcern writeConcern) => this;
 
@@ -82,45 +80,11 @@ namespace Stubs.Mongo
         public override Task<long> CountDocumentsAsync(FilterDefinition<TDocument> filter, CountOptions options, CancellationToken cancellationToken)
             => Run(() => CountDocuments(filter, options, cancellationToken));
 
-        public override long Count(FilterDefinition<TDocument> filter, CountOptions options, CancellationToken cancellationToken)
-            => CountDocuments(filter, options, cancellationToken);
-
         public override Task<long> CountAsync(FilterDefinition<TDocument> filter, CountOptions options, CancellationToken cancellationToken)
-            => Run(() => CountDocuments(filter, options, cancellationToken));
-
-        public override long EstimatedDocumentCount(EstimatedDocumentCountOptions options, CancellationToken cancellationToken)
-        {
-            lock (_documents)
-            {
-                return _documents.Count;
-            }
-        }
-
-        public override Task<long> EstimatedDocumentCountAsync(EstimatedDocumentCountOptions options, CancellationToken cancellationToken)
-            => Run(() => EstimatedDocumentCount(options, cancellationToken));
-
-        public override IAsyncCursor<TField> Distinct<TField>(FieldDefinition<TDocument, TField> field, FilterDefinition<TDocument> filter, DistinctOptions options, CancellationToken cancellationToken)
-        {
-            var rendered = field.Render(Args());
-            var values = new List<BsonValue>();
-            lock (_documents)
-            {
-                foreach (var value in Query(Render(filter)).SelectMany(i => Q.DistinctValues(_documents[i], rendered.FieldName)))
-                {
-                    if (!values.Any(v => Q.Compare(v, value) == 0))
-                    {
-                        values.Add(value);
-                    }
-                }
-            }
-            // Distinct on an array field returns its elements, as the driver does.
-            var serializer = rendered.UnderlyingSerializer is IBsonArraySerializer array && array.TryGetItemSerializationInfo(out var item)
-                && item.Serializer.ValueType == typeof(TField) ? (IBsonSerializer<TField>)item.Serializer : rendered.FieldSerializer ?? BsonSerializer.LookupSerializer<TField>();
-            return new InMemoryCursor<TField>(values.Select(v => DeserializeValue(v, serializer)).ToList());
-        }
+            => throw Q.Unsupported(nameof(CountAsync));
 
         public override Task<IAsyncCursor<TField>> DistinctAsync<TField>(FieldDefinition<TDocument, TField> field, FilterDefinition<TDocument> filter, DistinctOptions options, CancellationToken cancellationToken)
-            => Run(() => Distinct(field, filter, options, cancellationToken));
+            => throw Q.Unsupported(nameof(DistinctAsync));
 
         // The stages $match, $sort, $skip, $limit, $project, $count, $unwind, $addFields and $group. Collations
         // are not applied: strings compare by code point.
@@ -171,47 +135,19 @@ namespace Stubs.Mongo
         public override Task<TProjection> FindOneAndUpdateAsync<TProjection>(FilterDefinition<TDocument> filter, UpdateDefinition<TDocument> update, FindOneAndUpdateOptions<TDocument, TProjection> options, CancellationToken cancellationToken)
             => Run(() => FindOneAndUpdate(filter, update, options, cancellationToken));
 
-        public override TProjection FindOneAndReplace<TProjection>(FilterDefinition<TDocument> filter, TDocument replacement, FindOneAndReplaceOptions<TDocument, TProjection> options, CancellationToken cancellationToken)
-        {
-            options ??= new FindOneAndReplaceOptions<TDocument, TProjection>();
-            var (projection, serializer) = Projector(options.Projection);
-            lock (_documents)
-            {
-                var outcome = Modify(Render(filter), ToStored(replacement, false), true, options.IsUpsert, false, Render(options.Sort));
-                return Output(options.ReturnDocument == ReturnDocument.After ? outcome.After : outcome.Before, projection, serializer);
-            }
-        }
-
         public override Task<TProjection> FindOneAndReplaceAsync<TProjection>(FilterDefinition<TDocument> filter, TDocument replacement, FindOneAndReplaceOptions<TDocument, TProjection> options, CancellationToken cancellationToken)
-            => Run(() => FindOneAndReplace(filter, replacement, options, cancellationToken));
-
-        public override TProjection FindOneAndDelete<TProjection>(FilterDefinition<TDocument> filter, FindOneAndDeleteOptions<TDocument, TProjection> options, CancellationToken cancellationToken)
-        {
-            var (projection, serializer) = Projector(options?.Projection);
-            lock (_documents)
-            {
-                var hits = Query(Render(filter), Render(options?.Sort), 0, 1);
-                if (hits.Count == 0)
-                {
-                    return default;
-                }
-                var found = _documents[hits[0]];
-                _documents.RemoveAt(hits[0]);
-                return Output(found, projection, serializer);
-            }
-        }
+            => throw Q.Unsupported(nameof(FindOneAndReplaceAsync));
 
         public override Task<TProjection> FindOneAndDeleteAsync<TProjection>(FilterDefinition<TDocument> filter, FindOneAndDeleteOptions<TDocument, TProjection> options, CancellationToken cancellationToken)
-            => Run(() => FindOneAndDelete(filter, options, cancellationToken));
+            => throw Q.Unsupported(nameof(FindOneAndDeleteAsync));
 
-        // ---- writes: the driver's InsertOne/InsertMany/UpdateOne/UpdateMany/ReplaceOne/DeleteOne/DeleteMany
+        // ---- writes: the driver's InsertOne/InsertMany/UpdateOne/UpdateMany/ReplaceOne
         // all come here through BulkWrite and turn its result or MongoBulkWriteException into their own ----
 
         public override BulkWriteResult<TDocument> BulkWrite(IEnumerable<WriteModel<TDocument>> requests, BulkWriteOptions options, CancellationToken cancellationToken)
         {
             var models = requests.ToList();
-            long matched = 0, deleted = 0, inserted = 0, modified = 0;
-            var upserts = new List<BulkWriteUpsert>();
+            long matched = 0, inserted = 0, modified = 0;
             var errors = new List<BulkWriteError>();
             int done = 0;
             lock (_documents)
@@ -224,8 +160,6 @@ namespace Stubs.Mongo
                         switch (models[done])
                         {
                             case InsertOneModel<TDocument> m: Insert(ToStored(m.Document, true)); inserted++; break;
-                            case DeleteOneModel<TDocument> m: deleted += Delete(m.Filter, false); break;
-                            case DeleteManyModel<TDocument> m: deleted += Delete(m.Filter, true); break;
                             case UpdateOneModel<TDocument> m: outcome = Modify(Render(m.Filter), RenderUpdate(m.Update, m.ArrayFilters), false, m.IsUpsert, false); break;
                             case UpdateManyModel<TDocument> m: outcome = Modify(Render(m.Filter), RenderUpdate(m.Update, m.ArrayFilters), false, m.IsUpsert, true); break;
                             case ReplaceOneModel<TDocument> m: outcome = Modify(Render(m.Filter), ToStored(m.Replacement, false), true, m.IsUpsert, false); break;
@@ -233,10 +167,6 @@ namespace Stubs.Mongo
                         }
                         matched += outcome?.Matched ?? 0;
                         modified += outcome?.Modified ?? 0;
-                        if (outcome?.UpsertedId != null)
-                        {
-                            upserts.Add(Create<BulkWriteUpsert>(done, outcome.UpsertedId));
-                        }
                     }
                     catch (InMemoryWriteFailure failure)
                     {
@@ -245,7 +175,7 @@ namespace Stubs.Mongo
                     }
                 }
             }
-            var result = new BulkWriteResult<TDocument>.Acknowledged(models.Count, matched, deleted, inserted, modified, models.Take(done).ToList(), upserts);
+            var result = new BulkWriteResult<TDocument>.Acknowledged(models.Count, matched, 0, inserted, modified, models.Take(done).ToList(), new List<BulkWriteUpsert>());
             if (errors.Count > 0)
             {
                 throw new MongoBulkWriteException<TDocument>(Connection, result, errors, null, models.Skip(done));
@@ -258,15 +188,6 @@ namespace Stubs.Mongo
 
         // ---- not supported ----
 
-        public override IChangeStreamCursor<TResult> Watch<TResult>(PipelineDefinition<ChangeStreamDocument<TDocument>, TResult> pipeline, ChangeStreamOptions options, CancellationToken cancellationToken)
-            => throw Q.Unsupported(nameof(Watch));
-
-        public override Task<IChangeStreamCursor<TResult>> WatchAsync<TResult>(PipelineDefinition<ChangeStreamDocument<TDocument>, TResult> pipeline, ChangeStreamOptions options, CancellationToken cancellationToken)
-            => throw Q.Unsupported(nameof(WatchAsync));
-
-        public override IAsyncCursor<TResult> MapReduce<TResult>(BsonJavaScript map, BsonJavaScript reduce, MapReduceOptions<TDocument, TResult> options, CancellationToken cancellationToken)
-            => throw Q.Unsupported(nameof(MapReduce));
-
         public override Task<IAsyncCursor<TResult>> MapReduceAsync<TResult>(BsonJavaScript map, BsonJavaScript reduce, MapReduceOptions<TDocument, TResult> options, CancellationToken cancellationToken)
             => throw Q.Unsupported(nameof(MapReduceAsync));
 
@@ -275,7 +196,6 @@ namespace Stubs.Mongo
         private sealed class Outcome
         {
             public long Matched, Modified;
-            public BsonValue UpsertedId;
             public BsonDocument Before, After;
         }
 
@@ -294,6 +214,10 @@ namespace Stubs.Mongo
         // is set; stored documents are swapped for new ones, never changed in place.
         private Outcome Modify(BsonDocument filter, BsonDocument update, bool replace, bool upsert, bool multi, BsonDocument sort = null)
         {
+            if (upsert)
+            {
+                throw Q.Unsupported("upserts");
+            }
             var outcome = new Outcome();
             var hits = Query(filter, sort, 0, multi ? null : 1);
             foreach (var i in hits)
@@ -321,22 +245,6 @@ namespace Stubs.Mongo
                 outcome.Before ??= before;
                 outcome.After ??= _documents[i];
             }
-            if (hits.Count == 0 && upsert)
-            {
-                var seed = Q.UpsertSeed(filter);
-                var created = replace ? (BsonDocument)update.DeepClone() : seed;
-                if (replace && !created.Contains("_id") && seed.Contains("_id"))
-                {
-                    created.InsertAt(0, new BsonElement("_id", seed["_id"]));
-                }
-                if (!replace)
-                {
-                    Q.ApplyUpdate(created, update);
-                }
-                Insert(created);
-                outcome.UpsertedId = created["_id"];
-                outcome.After = created;
-            }
             return outcome;
         }
 
@@ -353,13 +261,6 @@ namespace Stubs.Mongo
                 throw new InMemoryWriteFailure(11000, $"E11000 duplicate key error collection: {CollectionNamespace.FullName} index: _id_ dup key: {{ _id: {id} }}");
             }
             _documents.Add(doc);
-        }
-
-        private long Delete(FilterDefinition<TDocument> filter, bool multi)
-        {
-            var hits = Query(Render(filter), null, 0, multi ? null : 1);
-            hits.OrderByDescending(i => i).ToList().ForEach(_documents.RemoveAt);
-            return hits.Count;
         }
 
         // Serializes a document to store; on insert, first gives it a generated id as the driver does.
@@ -407,15 +308,7 @@ namespace Stubs.Mongo
             return serializer.Deserialize(BsonDeserializationContext.CreateRoot(reader));
         }
 
-        private static T DeserializeValue<T>(BsonValue value, IBsonSerializer<T> serializer)
-        {
-            using var reader = new BsonDocumentReader(new BsonDocument("v", value));
-            reader.ReadStartDocument();
-            reader.ReadName();
-            return serializer.Deserialize(BsonDeserializationContext.CreateRoot(reader));
-        }
-
-        // The driver's result types for upserts and write errors have internal constructors only.
+        // The driver's result type for write errors has internal constructors only.
         private static T Create<T>(params object[] args)
             => (T)Activator.CreateInstance(typeof(T), BindingFlags.Instance | BindingFlags.NonPublic, null, args, null);
 
@@ -429,34 +322,6 @@ namespace Stubs.Mongo
             {
                 return Task.FromException<T>(e);
             }
-        }
-
-        // Index creation only names the index; nothing is indexed and unique indexes are not enforced.
-        private sealed class IndexManager : MongoIndexManagerBase<TDocument>
-        {
-            private readonly InMemoryMongoCollection<TDocument> _collection;
-
-            public IndexManager(InMemoryMongoCollection<TDocument> collection) => _collection = collection;
-
-            public override CollectionNamespace CollectionNamespace => _collection.CollectionNamespace;
-            public override IBsonSerializer<TDocument> DocumentSerializer => _collection.DocumentSerializer;
-            public override MongoCollectionSettings Settings => _collection.Settings;
-
-            public override IEnumerable<string> CreateMany(IEnumerable<CreateIndexModel<TDocument>> models, CreateManyIndexesOptions options, CancellationToken cancellationToken)
-                => models.Select(m => m.Options?.Name ?? string.Join("_", m.Keys.Render(_collection.Args()).Select(k => k.Name + "_" + k.Value))).ToList();
-
-            public override IEnumerable<string> CreateMany(IEnumerable<CreateIndexModel<TDocument>> models, CancellationToken cancellationToken)
-                => CreateMany(models, null, cancellationToken);
-
-            public override Task<IEnumerable<string>> CreateManyAsync(IEnumerable<CreateIndexModel<TDocument>> models, CreateManyIndexesOptions options, CancellationToken cancellationToken)
-                => Task.FromResult(CreateMany(models, options, cancellationToken));
-
-            public override Task<IEnumerable<string>> CreateManyAsync(IEnumerable<CreateIndexModel<TDocument>> models, CancellationToken cancellationToken)
-                => Task.FromResult(CreateMany(models, null, cancellationToken));
-
-            public override Task DropAllAsync(CancellationToken cancellationToken) => Task.CompletedTask;
-            public override Task DropOneAsync(string name, CancellationToken cancellationToken) => Task.CompletedTask;
-            public override Task<IAsyncCursor<BsonDocument>> ListAsync(CancellationToken cancellationToken) => throw Q.Unsupported("listing indexes");
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for Core.Db.Mongo.MongoFactory and MongoLogFactory: hands out in-memory collections, so the tests
+// Stand-in for Core.Db.Mongo.MongoFactory: hands out in-memory collections, so the tests
 // run without a MongoDB server. Each factory keeps one store per collection name for the main database and
 // another for the log database; every call for the same name sees the same documents, whatever TDocument is.
 using System;
@@ -10,7 +10,7 @@ using MongoDB.Driver;
 
 namespace Stubs.Mongo
 {
-    public class InMemoryMongoFactory : IMongoFactory, IMongoLogFactory
+    public class InMemoryMongoFactory : IMongoFactory
     {
         // Never connected: it only answers settings questions (the driver's LINQ reads them from the client).
         private static readonly Lazy<MongoClient> UnconnectedClient = new Lazy<MongoClient>(() => new MongoClient("mongodb://127.0.0.1:1"));
@@ -24,8 +24,6 @@ namespace Stubs.Mongo
 
         public IMongoCollection<TDocument> GetLogCollection<TDocument>(string collection)
             => new InMemoryMongoCollection<TDocument>(collection, _log.GetOrAdd(collection, _ => new List<BsonDocument>()), "log");
-
-        IMongoCollection<TDocument> IMongoLogFactory.GetCollection<TDocument>(string collection) => GetLogCollection<TDocument>(collection);
 
         public MongoClient GetMongoClient() => Client;
     }

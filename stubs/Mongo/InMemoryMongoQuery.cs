@@ -248,17 +248,11 @@ namespace Stubs.Mongo
             return Candidates(leaves).Any(c => c != null && Rank(c) == Rank(value) && test(Compare(c, value)));
         }
 
-        // $elemMatch and $pull conditions: operators apply to the element itself, field names to its fields.
+        // $elemMatch conditions: operators apply to the element itself, field names to its fields.
         public static bool ElementMatches(BsonValue element, BsonDocument condition)
         {
             bool onValue = condition.ElementCount > 0 && condition.Names.All(n => n.StartsWith('$') && n != "$and" && n != "$or" && n != "$nor");
             return onValue ? MatchOperators(new List<BsonValue> { element }, condition) : element is BsonDocument d && Matches(d, condition);
-        }
-
-        // The values at a path as Distinct returns them: array elements rather than arrays, nothing when missing.
-        public static IEnumerable<BsonValue> DistinctValues(BsonDocument doc, string path)
-        {
-            return Leaves(doc, path).Where(v => v != null).SelectMany(v => v is BsonArray a ? a : new BsonArray { v });
         }
 
         // ---- sorting ----
@@ -307,32 +301,12 @@ namespace Stubs.Mongo
                         case "$set":
                             Set(doc, field.Name, value.DeepClone());
                             break;
-                        case "$unset":
-                            Unset(doc, field.Name);
-                            break;
                         case "$inc":
                             var current = Get(doc, field.Name);
                             Set(doc, field.Name, current == null || current.IsBsonNull ? value : Add(current, value, field.Name));
                             break;
                         case "$push":
-                        case "$addToSet":
-                            var array = ArrayAt(doc, field.Name, true);
-                            var items = value is BsonDocument each && each.Contains("$each") ? each : null;
-                            if (items != null && items.ElementCount > 1)
-                            {
-                                throw Unsupported($"{items} in {op.Name} (only $each)");
-                            }
-                            foreach (var item in items != null ? items["$each"].AsBsonArray : new BsonArray { value })
-                            {
-                                if (op.Name == "$push" || !array.Any(x => Compare(x, item) == 0))
-                                {
-                                    array.Add(item.DeepClone());
-                                }
-                            }
-                            break;
-                        case "$pull":
-                            RemoveWhere(ArrayAt(doc, field.Name, false), x => value is BsonDocument condition
-                                ? ElementMatches(x, condition) : AnyEquals(new List<BsonValue> { x }, value));
+                            ArrayAt(doc, field.Name).Add(value.DeepClone());
                             break;
                         default:
                             throw Unsupported("the update operator " + op.Name);
@@ -341,17 +315,7 @@ namespace Stubs.Mongo
             }
         }
 
-        private static void RemoveWhere(BsonArray array, Func<BsonValue, bool> remove)
-        {
-            if (array != null)
-            {
-                var kept = array.Where(x => !remove(x)).ToList();
-                array.Clear();
-                array.AddRange(kept);
-            }
-        }
-
-        private static BsonArray ArrayAt(BsonDocument doc, string path, bool create)
+        private static BsonArray ArrayAt(BsonDocument doc, string path)
         {
             var value = Get(doc, path);
             if (value is BsonArray array)
@@ -361,10 +325,6 @@ namespace Stubs.Mongo
             if (value != null && !value.IsBsonNull)
             {
                 throw new InMemoryWriteFailure(2, $"The field '{path}' must be an array but is of type {value.BsonType}");
-            }
-            if (!create)
-            {
-                return null;
             }
             array = new BsonArray();
             Set(doc, path, array);
@@ -387,28 +347,6 @@ namespace Stubs.Mongo
             }
             long sum = a.ToInt64() + b.ToInt64();
             return a.IsInt64 || b.IsInt64 || sum > int.MaxValue || sum < int.MinValue ? new BsonInt64(sum) : new BsonInt32((int)sum);
-        }
-
-        // The document an upsert starts from: the equality conditions of the filter.
-        public static BsonDocument UpsertSeed(BsonDocument filter, BsonDocument seed = null)
-        {
-            seed ??= new BsonDocument();
-            foreach (var e in filter)
-            {
-                if (e.Name == "$and")
-                {
-                    e.Value.AsBsonArray.ToList().ForEach(f => UpsertSeed(f.AsBsonDocument, seed));
-                }
-                else if (!e.Name.StartsWith('$') && !IsOperatorDocument(e.Value))
-                {
-                    Set(seed, e.Name, e.Value.DeepClone());
-                }
-                else if (!e.Name.StartsWith('$') && e.Value.AsBsonDocument.Contains("$eq"))
-                {
-                    Set(seed, e.Name, e.Value["$eq"].DeepClone());
-                }
-            }
-            return seed;
         }
 
         // ---- projections (find projections and the $project stage) ----
