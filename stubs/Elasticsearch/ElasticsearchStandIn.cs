@@ -1,7 +1,7 @@
 // Stand-in for an Elasticsearch 7.17 server: an in-process HTTP server on 127.0.0.1 that keeps indices,
 // mappings and documents in memory and answers the REST calls NEST 7.17.5 makes for Core.Db and Core.Helpers
-// (cluster info, index create/exists/delete, mapping and field-mapping reads, document index/get/update/delete,
-// bulk, search, count, scroll, msearch, update-by-query, delete-by-query, refresh). Queries are evaluated over
+// (cluster info, index create, field-mapping reads, document index/get/update, bulk, search, count, scroll,
+// msearch, update-by-query). Queries are evaluated over
 // the stored _source; Painless scripts are acknowledged but never run. Anything else answers 400 naming it.
 using System;
 using System.Collections.Generic;
@@ -81,8 +81,6 @@ namespace Stubs.Elasticsearch
         /// <summary>Base address to give NEST, e.g. http://127.0.0.1:41234/ (set by Start).</summary>
         public string Uri { get; private set; }
 
-        public int Port { get; private set; }
-
         /// <summary>Every request received so far, as "METHOD /path?query".</summary>
         public IReadOnlyList<string> Requests
         {
@@ -113,7 +111,6 @@ namespace Stubs.Elasticsearch
                     continue;
                 }
                 listener = l;
-                Port = port;
                 Uri = $"http://127.0.0.1:{port}/";
                 _ = Task.Run(() => Loop(l));
                 return this;
@@ -198,7 +195,7 @@ namespace Stubs.Elasticsearch
             string a = n > 0 ? s[0] : "", b = n > 1 ? s[1] : null, id = n > 2 ? s[2] : null;
             bool read = m == "GET" || m == "POST", write = m == "PUT" || m == "POST";
             if (n == 0 && (m == "GET" || m == "HEAD")) return (200, JsonNode.Parse(InfoJson));
-            if (a == "_search" && b == "scroll") return m == "DELETE" ? (200, ClearScroll(Body(text), id)) : (200, ScrollNext(Body(text), q, id));
+            if (a == "_search" && b == "scroll" && read) return (200, ScrollNext(Body(text), q, id));
             if (n == 1 && read)
             {
                 switch (a)
@@ -207,7 +204,6 @@ namespace Stubs.Elasticsearch
                     case "_count": return (200, Count(null, Body(text)));
                     case "_msearch": return (200, MultiSearch(null, q, text));
                     case "_bulk": return (200, Bulk(null, text));
-                    case "_refresh": return (200, Shards());
                 }
             }
             if (n == 0 || (a.StartsWith('_') && a != "_all")) throw Unsupported(m, path);
@@ -215,20 +211,12 @@ namespace Stubs.Elasticsearch
             {
                 case null when m == "PUT":
                     return (200, CreateIdx(a, Body(text)));
-                case null when m == "HEAD":
-                    return (Resolve(a, false).Count > 0 ? 200 : 404, null);
-                case null when m == "DELETE":
-                    Resolve(a, true).ForEach(x => indices.Remove(x));
-                    return (200, new JsonObject { ["acknowledged"] = true });
                 case "_doc" when n == 3 && write:
-                case "_create" when n == 3 && write:
-                    return PutDoc(a, id, Body(text) ?? throw Bad("request body is required"), b == "_create" || q["op_type"] == "create");
+                    return PutDoc(a, id, Body(text) ?? throw Bad("request body is required"));
                 case "_doc" when n == 2 && m == "POST":
-                    return PutDoc(a, null, Body(text) ?? throw Bad("request body is required"), false);
-                case "_doc" when n == 3 && (m == "GET" || m == "HEAD"):
+                    return PutDoc(a, null, Body(text) ?? throw Bad("request body is required"));
+                case "_doc" when n == 3 && m == "GET":
                     return GetDoc(a, id);
-                case "_doc" when n == 3 && m == "DELETE":
-                    return DeleteDoc(a, id);
                 case "_update" when n == 3 && m == "POST":
                     return UpdateDoc(a, id, Body(text) ?? throw Bad("request body is required"));
                 case "_search" when n == 2 && read:
@@ -240,16 +228,7 @@ namespace Stubs.Elasticsearch
                 case "_bulk" when n == 2 && write:
                     return (200, Bulk(a, text));
                 case "_update_by_query" when n == 2 && m == "POST":
-                    return (200, ByQuery(a, q, Body(text), false));
-                case "_delete_by_query" when n == 2 && m == "POST":
-                    return (200, ByQuery(a, q, Body(text), true));
-                case "_refresh" when n == 2 && read:
-                    Resolve(a, true);
-                    return (200, Shards());
-                case "_mapping" when n == 2 && m == "GET":
-                    var r = new JsonObject();
-                    Resolve(a, true).ForEach(x => r[x] = new JsonObject { ["mappings"] = indices[x].Mappings.DeepClone() });
-                    return (200, r);
+                    return (200, UpdateByQuery(a, q, Body(text)));
                 case "_mapping" when n == 4 && s[2] == "field" && m == "GET":
                     return (200, FieldMapping(a, s[3]));
             }
@@ -281,9 +260,6 @@ namespace Stubs.Elasticsearch
             error["root_cause"] = new JsonArray(cause);
             return new JsonObject { ["error"] = error, ["status"] = e.Status };
         }
-
-        private static JsonObject Shards(int total = 2, int ok = 1) =>
-            new JsonObject { ["_shards"] = new JsonObject { ["total"] = total, ["successful"] = ok, ["failed"] = 0 } };
 
         // ---- indices and mappings ----
 
@@ -360,21 +336,17 @@ namespace Stubs.Elasticsearch
         private static JsonObject DocResult(string index, string id, Doc d, string result, bool noop = false)
         {
             var r = new JsonObject { ["_index"] = index, ["_type"] = "_doc", ["_id"] = id, ["_version"] = d.Version, ["result"] = result };
-            r["_shards"] = Shards(noop ? 0 : 2, noop ? 0 : 1)["_shards"].DeepClone();
+            r["_shards"] = new JsonObject { ["total"] = noop ? 0 : 2, ["successful"] = noop ? 0 : 1, ["failed"] = 0 };
             r["_seq_no"] = d.SeqNo;
             r["_primary_term"] = 1;
             return r;
         }
 
-        private (int, JsonNode) PutDoc(string index, string id, JsonObject source, bool create)
+        private (int, JsonNode) PutDoc(string index, string id, JsonObject source)
         {
             var ix = Ensure(index);
             id ??= Guid.NewGuid().ToString("N")[..20];
             bool exists = ix.Docs.TryGetValue(id, out var old);
-            if (exists && create)
-            {
-                throw new EsError(409, "version_conflict_engine_exception", $"[{id}]: version conflict, document already exists (current version [{old.Version}])", index);
-            }
             var d = new Doc((JsonObject)source.DeepClone(), exists ? old.Version + 1 : 1, ix.SeqNo++);
             ix.Docs[id] = d;
             return (exists ? 200 : 201, DocResult(index, id, d, exists ? "updated" : "created"));
@@ -391,13 +363,6 @@ namespace Stubs.Elasticsearch
             });
         }
 
-        private (int, JsonNode) DeleteDoc(string index, string id)
-        {
-            if (!indices.TryGetValue(index, out var ix)) throw IndexMissing(index);
-            if (ix.Docs.Remove(id, out var d)) return (200, DocResult(index, id, new Doc(null, d.Version + 1, ix.SeqNo++), "deleted"));
-            return (404, DocResult(index, id, new Doc(null, 1, ix.SeqNo), "not_found"));
-        }
-
         // A partial doc is merged deeply (doc_as_upsert or upsert create a missing doc); a script is never run.
         private (int, JsonNode) UpdateDoc(string index, string id, JsonObject body)
         {
@@ -411,7 +376,7 @@ namespace Stubs.Elasticsearch
             {
                 var upsert = body["upsert"] as JsonObject ?? (body["doc_as_upsert"]?.GetValue<bool>() == true ? doc : null);
                 if (upsert == null) throw new EsError(404, "document_missing_exception", $"[_doc][{id}]: document missing", index);
-                return PutDoc(index, id, upsert, false);
+                return PutDoc(index, id, upsert);
             }
             var merged = (JsonObject)old.Source.DeepClone();
             if (doc != null) Merge(merged, doc);
@@ -440,25 +405,21 @@ namespace Stubs.Elasticsearch
                 var action = JsonNode.Parse(lines[i]) as JsonObject;
                 if (action == null || action.Count != 1) throw Bad($"Malformed action/metadata line [{i + 1}]");
                 var (op, meta) = action.First();
-                if (op is not ("index" or "create" or "update" or "delete"))
+                if (op is not ("index" or "update"))
                 {
-                    throw Bad($"Malformed action/metadata line [{i + 1}], expected one of [create, delete, index, update] but found [{op}]");
+                    throw Bad($"Elasticsearch stand-in does not support the bulk action [{op}]");
                 }
                 string index = meta?["_index"]?.GetValue<string>() ?? defaultIndex ?? throw Bad("Validation Failed: 1: index is missing;");
                 string id = meta?["_id"] == null ? null : Str(meta["_id"]);
-                var source = op == "delete" ? null : ++i < lines.Count ? JsonNode.Parse(lines[i]) as JsonObject : null;
-                if (op != "delete" && source == null) throw Bad($"Malformed bulk request: [{op}] without a source line");
+                var source = ++i < lines.Count ? JsonNode.Parse(lines[i]) as JsonObject : null;
+                if (source == null) throw Bad($"Malformed bulk request: [{op}] without a source line");
                 int status;
                 JsonNode result;
                 try
                 {
-                    (status, result) = op switch
-                    {
-                        "index" => PutDoc(index, id, source, false),
-                        "create" => PutDoc(index, id, source, true),
-                        "update" => UpdateDoc(index, id ?? throw Bad("Validation Failed: 1: id is missing;"), source),
-                        _ => indices.ContainsKey(index) ? DeleteDoc(index, id) : throw IndexMissing(index)
-                    };
+                    (status, result) = op == "index"
+                        ? PutDoc(index, id, source)
+                        : UpdateDoc(index, id ?? throw Bad("Validation Failed: 1: id is missing;"), source);
                 }
                 catch (EsError e)
                 {
@@ -552,14 +513,6 @@ namespace Stubs.Elasticsearch
             return r;
         }
 
-        private JsonObject ClearScroll(JsonObject body, string pathId)
-        {
-            var ids = pathId != null ? pathId.Split(',').ToList() : List(body?["scroll_id"]).Select(Str).ToList();
-            int freed = ids.Contains("_all") ? scrolls.Count : ids.Count(scrolls.Remove);
-            if (ids.Contains("_all")) scrolls.Clear();
-            return new JsonObject { ["succeeded"] = true, ["num_freed"] = freed };
-        }
-
         private JsonObject Count(string expr, JsonObject body)
         {
             foreach (var p in (body ?? new JsonObject()).Where(p => p.Key != "query"))
@@ -595,18 +548,17 @@ namespace Stubs.Elasticsearch
             return new JsonObject { ["took"] = 1, ["responses"] = responses };
         }
 
-        // update_by_query counts the matching documents without running its script; delete_by_query deletes them.
-        private JsonObject ByQuery(string expr, NameValueCollection q, JsonObject body, bool delete)
+        // update_by_query counts the matching documents without running its script.
+        private JsonObject UpdateByQuery(string expr, NameValueCollection q, JsonObject body)
         {
             foreach (var p in (body ?? new JsonObject()).Where(p => p.Key is not ("query" or "script" or "max_docs" or "conflicts")))
             {
-                throw Parsing($"Elasticsearch stand-in does not support by-query option [{p.Key}]");
+                throw Parsing($"Elasticsearch stand-in does not support update-by-query option [{p.Key}]");
             }
             var hits = Matching(expr, body?["query"]).Take(Int(body?["max_docs"] ?? Param(q, "max_docs"), int.MaxValue)).ToList();
-            if (delete) hits.ForEach(h => indices[h.Index].Docs.Remove(h.Id));
             var r = (JsonObject)JsonNode.Parse(ByQueryJson);
             r["total"] = hits.Count;
-            r[delete ? "deleted" : "updated"] = hits.Count;
+            r["updated"] = hits.Count;
             return r;
         }
 
@@ -872,7 +824,7 @@ namespace Stubs.Elasticsearch
             return kinds != 0 ? kinds : string.CompareOrdinal(Str(a), Str(b));
         }
 
-        // ---- aggregations: those EsQueryBuilderBase uses (nested, terms, min, max, sum, avg) and value_count, cardinality ----
+        // ---- aggregations: those EsQueryBuilderBase uses (nested, terms, min, max, sum, avg) ----
 
         private JsonObject Aggs(JsonObject defs, List<Ctx> set, bool typed)
         {
@@ -918,14 +870,12 @@ namespace Stubs.Elasticsearch
                         result["sum_other_doc_count"] = ordered.Skip(size).Sum(g => g.Set.Count);
                         result["buckets"] = buckets;
                         break;
-                    case "min" or "max" or "sum" or "avg" or "value_count" or "cardinality":
-                        var all = set.SelectMany(c => Values(c, field)).Where(v => v is JsonValue).ToList();
-                        var nums = all.Select(v => Num(v) ?? Date(v)?.ToUnixTimeMilliseconds()).OfType<double>().ToList();
+                    case "min" or "max" or "sum" or "avg":
+                        var nums = set.SelectMany(c => Values(c, field)).Where(v => v is JsonValue)
+                            .Select(v => Num(v) ?? Date(v)?.ToUnixTimeMilliseconds()).OfType<double>().ToList();
                         result["value"] = kind switch
                         {
-                            "value_count" => (double?)all.Count,
-                            "cardinality" => all.Select(Str).Distinct().Count(),
-                            "sum" => nums.Sum(),
+                            "sum" => (double?)nums.Sum(),
                             _ when nums.Count == 0 => (double?)null,
                             "min" => nums.Min(),
                             "max" => nums.Max(),
