@@ -686,21 +686,13 @@ namespace Stubs.Elasticsearch
             var a = arg as JsonObject ?? new JsonObject();
             switch (name)
             {
-                case "match_all":
-                    return true;
-                case "match_none":
-                    return false;
                 case "bool":
                     return Bool(a, c);
                 case "function_score":
-                case "constant_score":
-                    var inner = a["query"] ?? a["filter"];
-                    return inner == null || Eval(inner, c);
+                    return a["query"] == null || Eval(a["query"], c);
                 case "nested":
                     string path = a["path"]?.GetValue<string>() ?? throw Parsing("[nested] requires 'path' field");
                     return Values(c, path).OfType<JsonObject>().Any(e => Eval(a["query"], new Ctx(c.Id, e, path, c)));
-                case "ids":
-                    return List(a["values"]).Any(v => Str(v) == c.Id);
                 case "exists":
                     return Values(c, StripKeyword(Str(a["field"]))).Count > 0;
             }
