@@ -86,7 +86,7 @@ namespace Stubs.Mongo
         public override Task<IAsyncCursor<TField>> DistinctAsync<TField>(FieldDefinition<TDocument, TField> field, FilterDefinition<TDocument> filter, DistinctOptions options, CancellationToken cancellationToken)
             => throw Q.Unsupported(nameof(DistinctAsync));
 
-        // The stages $match, $sort, $skip, $limit, $project, $count, $unwind, $addFields and $group. Collations
+        // The stages $match, $sort, $skip, $limit, $project, $unwind, $addFields and $group. Collations
         // are not applied: strings compare by code point.
         public override IAsyncCursor<TResult> Aggregate<TResult>(PipelineDefinition<TDocument, TResult> pipeline, AggregateOptions options, CancellationToken cancellationToken)
         {
@@ -106,7 +106,6 @@ namespace Stubs.Mongo
                     case "$skip": docs = docs.Skip(arg.ToInt32()).ToList(); break;
                     case "$limit": docs = docs.Take(arg.ToInt32()).ToList(); break;
                     case "$project": docs = docs.Select(d => Q.Project(d, arg.AsBsonDocument)).ToList(); break;
-                    case "$count": docs = docs.Count == 0 ? docs : new List<BsonDocument> { new BsonDocument(arg.AsString, docs.Count) }; break;
                     case "$unwind": docs = docs.SelectMany(d => Q.Unwind(d, arg)).ToList(); break;
                     case "$addFields": docs = docs.Select(d => Q.AddFields(d, arg.AsBsonDocument)).ToList(); break;
                     case "$group": docs = Q.Group(docs, arg.AsBsonDocument); break;

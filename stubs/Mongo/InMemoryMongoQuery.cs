@@ -198,7 +198,6 @@ namespace Stubs.Mongo
         {
             "$and" => e.Value.AsBsonArray.All(f => Matches(doc, f.AsBsonDocument)),
             "$or" => e.Value.AsBsonArray.Any(f => Matches(doc, f.AsBsonDocument)),
-            "$nor" => !e.Value.AsBsonArray.Any(f => Matches(doc, f.AsBsonDocument)),
             _ when e.Name.StartsWith('$') => throw Unsupported("the filter operator " + e.Name),
             _ when IsOperatorDocument(e.Value) => MatchOperators(Leaves(doc, e.Name), e.Value.AsBsonDocument),
             _ => AnyEquals(Leaves(doc, e.Name), e.Value),
@@ -234,7 +233,6 @@ namespace Stubs.Mongo
             "$in" => op.Value.AsBsonArray.Any(v => AnyEquals(leaves, v)),
             "$nin" => !op.Value.AsBsonArray.Any(v => AnyEquals(leaves, v)),
             "$exists" => leaves.Any(l => l != null) == op.Value.ToBoolean(),
-            "$size" => leaves.Any(l => l is BsonArray a && a.Count == op.Value.ToInt32()),
             "$options" => true,
             "$regex" => AnyEquals(leaves, op.Value as BsonRegularExpression ?? new BsonRegularExpression(op.Value.AsString, ops.GetValue("$options", "").AsString)),
             "$not" => !(IsOperatorDocument(op.Value) ? MatchOperators(leaves, op.Value.AsBsonDocument) : AnyEquals(leaves, op.Value)),
@@ -251,7 +249,7 @@ namespace Stubs.Mongo
         // $elemMatch conditions: operators apply to the element itself, field names to its fields.
         public static bool ElementMatches(BsonValue element, BsonDocument condition)
         {
-            bool onValue = condition.ElementCount > 0 && condition.Names.All(n => n.StartsWith('$') && n != "$and" && n != "$or" && n != "$nor");
+            bool onValue = condition.ElementCount > 0 && condition.Names.All(n => n.StartsWith('$') && n != "$and" && n != "$or");
             return onValue ? MatchOperators(new List<BsonValue> { element }, condition) : element is BsonDocument d && Matches(d, condition);
         }
 
@@ -478,13 +476,11 @@ namespace Stubs.Mongo
             return null;
         }
 
-        // The expression operators: $literal, $eq, $ifNull, and $cond in its array and its if/then/else form.
+        // The expression operators: $eq, $ifNull, and $cond in its array and its if/then/else form.
         private static BsonValue Operator(string name, BsonValue args, BsonDocument root)
         {
             switch (name)
             {
-                case "$literal":
-                    return args.DeepClone();
                 case "$eq":
                     return Compare(Evaluate(args[0], root), Evaluate(args[1], root)) == 0;
                 case "$ifNull":
