@@ -51,8 +51,7 @@ namespace Stubs.Elasticsearch
 
         private static readonly HashSet<string> SearchKeys = new HashSet<string>
         {
-            "query", "from", "size", "sort", "_source", "track_total_hits", "aggs", "aggregations", "timeout",
-            "track_scores", "version", "seq_no_primary_term", "explain", "min_score", "stored_fields"
+            "query", "from", "size", "sort", "_source", "track_total_hits", "aggs", "aggregations"
         };
 
         private static readonly HashSet<string> FieldQueries = new HashSet<string>
