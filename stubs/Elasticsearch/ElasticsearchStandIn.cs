@@ -174,7 +174,7 @@ namespace Stubs.Elasticsearch
                 res.StatusCode = status;
                 res.AddHeader("X-Elastic-Product", "Elasticsearch");
                 res.ContentType = "application/json; charset=UTF-8";
-                if (req.HttpMethod != "HEAD" && body != null)
+                if (req.HttpMethod != "HEAD")
                 {
                     byte[] bytes = Encoding.UTF8.GetBytes(body.ToJsonString());
                     res.ContentLength64 = bytes.Length;
@@ -279,15 +279,15 @@ namespace Stubs.Elasticsearch
             return indices[name];
         }
 
-        // Index names from a comma list with * patterns and _all; a missing plain name throws when mustExist.
-        private List<string> Resolve(string expr, bool mustExist)
+        // Index names from a comma list with * patterns and _all; a missing plain name throws.
+        private List<string> Resolve(string expr)
         {
             var r = new List<string>();
             foreach (var part in (expr ?? "_all").Split(','))
             {
                 if (part == "_all" || part.Contains('*')) r.AddRange(indices.Keys.Where(k => Glob(part == "_all" ? "*" : part).IsMatch(k)));
                 else if (indices.ContainsKey(part)) r.Add(part);
-                else if (mustExist) throw IndexMissing(part);
+                else throw IndexMissing(part);
             }
             return r.Distinct().ToList();
         }
@@ -295,7 +295,7 @@ namespace Stubs.Elasticsearch
         private JsonObject FieldMapping(string expr, string fields)
         {
             var r = new JsonObject();
-            foreach (var name in Resolve(expr, true))
+            foreach (var name in Resolve(expr))
             {
                 var flat = new List<(string Full, string Leaf, JsonNode Map)>();
                 FlattenMapping(indices[name].Mappings["properties"] as JsonObject, "", flat);
@@ -438,7 +438,7 @@ namespace Stubs.Elasticsearch
         private List<Hit> Matching(string expr, JsonNode query)
         {
             var hits = new List<Hit>();
-            foreach (var name in Resolve(expr, true))
+            foreach (var name in Resolve(expr))
             {
                 foreach (var p in indices[name].Docs)
                 {
