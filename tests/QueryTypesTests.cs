@@ -375,6 +375,30 @@ public class QueryTypesTests : SqliteTests
         Assert.Equal(new List<long> { 1 }, FindIds("cases", builder.CreateQuery(model, org)));
     }
 
+    [Fact]
+    public async Task EsItemSearch_NestedSavedItemSearchWithOnlyAnOfficeSelectionKeepsTheItemsNamedByItsItemsCases()
+    {
+        using var es = StartEs();
+        var items = new[] { Item(1, 1), Item(2, 1), Item(3, 1) };
+        items[0].Cases = new() { 2 };
+        await AddItems(es, items);
+        var elsewhere = Item(4, 1);
+        (elsewhere.CreatingOrgId, elsewhere.CurrentOfficeId, elsewhere.Cases) = (org, office + 1, new() { 3 });
+        await new EsUpdateHelper<ItemViewModelES>(new StandInElasticSearchConfig(es.Uri), AutomapperTests.Mapper()).AddDocAsync(elsewhere);
+        var saved = AddSavedSearch("items", new SavedSearchParamsViewModel { Fields = Search(Array.Empty<StaticField>()).StaticFields.ToList() });
+        var services = Services(new StandInElasticSearchConfig(es.Uri), s => s.AddSingleton(AutomapperTests.Mapper()).AddLogging()
+            .AddSingleton<IOrganizationFieldsSettingsHelper, OrganizationFieldsSettingsHelper>().AddSingleton<IOrganizationItemSharingHelper, OrganizationItemSharingHelper>()
+            .AddSingleton<IESQueryTypesBuilder, ESQueryTypesBuilder>().AddSingleton(typeof(IEsUpdateHelper<>), typeof(EsUpdateHelper<>))
+            .AddSingleton<IGetSortFieldHandler<ItemViewModelES>, ItemGetSortFieldHandler>()
+            .AddTransient<ItemEsQueryBuilder>().AddTransient<IEsQueryBuilder<ItemViewModelList>, ItemEsQueryBuilder>().AddTransient<ItemEsNestedFIlter>());
+        var model = Search(Array.Empty<StaticField>());
+        model.SavedSearchEntities = new[] { new SavedSearchEntity { Model = saved } };
+
+        var result = await services.GetService<ItemEsQueryBuilder>().PerformSearchAsync(model, org);
+
+        Assert.Equal(new[] { 2L }, result.Item1.Select(i => i.Id));
+    }
+
     /// <summary>
     /// Check-ins of org 1 in its office at location 5 (Ann, item 11) and in a second office at
     /// location 6 (Bob, item 12), and one of another organization at location 5 (item 13).

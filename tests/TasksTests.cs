@@ -193,7 +193,8 @@ public class TasksTests : SqliteTests
         {
             new BsonDocument { { "_id", 501L }, { "OrganizationId", orgId }, { "Items", new BsonArray { 101L } }, { "CaseOfficerIds", new BsonArray { bobId } },
                 { "FormData", new BsonArray { new BsonDocument("Data", new BsonDocument("color", "1")) } } },
-            new BsonDocument { { "_id", 502L }, { "OrganizationId", otherOrgId }, { "FormData", new BsonArray { new BsonDocument("Data", new BsonDocument("color", "2")) } } }
+            new BsonDocument { { "_id", 502L }, { "OrganizationId", otherOrgId }, { "FormData", new BsonArray { new BsonDocument("Data", new BsonDocument("color", "2")) } } },
+            new BsonDocument { { "_id", 503L }, { "OrganizationId", orgId }, { "FormData", new BsonArray { new BsonDocument("Data", "{\"color\":\"3\"}") } } }
         });
         mongo.GetCollection<BsonDocument>("items").InsertMany(new[]
         {
@@ -204,7 +205,7 @@ public class TasksTests : SqliteTests
         var helper = new TasksHelper(dbFactory, mongo, Clp(), new FormHelper(dbFactory, new JsonConverter(dbFactory)));
 
         Assert.Equal(new[] { "1" }, await helper.GetCustomFieldValues(new Tsk { Id = t1 }, "color"));
-        Assert.Equal(new[] { "1" }, await helper.GetCustomFieldValues(new List<long> { 501, 502 }, TaskAttachmentType.Case, "color", orgId));
+        Assert.Equal(new[] { "1", "3" }, await helper.GetCustomFieldValues(new List<long> { 501, 502, 503 }, TaskAttachmentType.Case, "color", orgId));
         Assert.Equal(new[] { "Red", "9" }, await helper.GetCustomFieldValuesNames(new List<string> { "1", "9" }, "color", orgId));
         Assert.Equal(1, await helper.GetEntityTasksCount(101, TaskAttachmentType.Item, false, "bob", null, null, orgId));
         Assert.Equal(1, await helper.GetEntityTasksCount(101, TaskAttachmentType.Item, null, null, generalTypeId, null, orgId));
@@ -527,6 +528,25 @@ public class TaskItemTests : ItemMongoFixture
         var note = check.NoteTasks.Single(n => n.TskId == taskId);
         Assert.Matches(@"^Item Knife 1402  - orgNumber 1402 \(\w*\) - Disposition Authorization Action set to Destroy$", note.Text);
         Assert.Equal(TskSource.System, note.Source);
+    }
+
+    [Fact]
+    public async Task TaskAttachments_NameTheItemsErrorCorrectionAction()
+    {
+        Items.InsertOne(NewItem(1404, orgA));
+        var action = new TaskAction { Name = "Package Must be Sealed", OrganizationId = orgA };
+        var task = new Tsk { TaskNumber = "T-1", OrganizationId = orgA, OfficeId = officeA, DateCreated = DateTimeOffset.UtcNow,
+            TaskAttachments = new List<TaskAttachment> { new() { EntityId = 1404, EntityType = TaskAttachmentType.Item, TaskAction = action } } };
+        using (var db = dbFactory())
+        {
+            task.TaskTypeId = db.TaskTemplates.Find(templateId).TaskTypeId;
+            db.Add(task);
+            db.SaveChangesNoHistory();
+        }
+
+        var attachment = Assert.Single(await NewTaskHelpers().Attachments.GetTaskAttachments(task.Id, orgA, userId, false, false));
+
+        Assert.Equal((1404L, action.Id, "Package Must be Sealed"), (attachment.Id, attachment.ErrorCorrectionActionId, attachment.ErrorCorrectionAction));
     }
 
     [Fact]

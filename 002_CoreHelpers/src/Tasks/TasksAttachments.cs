@@ -403,7 +403,7 @@ namespace Core.Helpers.Tasks
 
             using (var db = _dbFactory.Invoke())
             {
-                var taskAttachments = await db.TaskAttachments.Where(t => t.TaskId == id).ToListAsync();
+                var taskAttachments = await db.TaskAttachments.Include(t => t.TaskAction).Where(t => t.TaskId == id).ToListAsync();
 
                 // The Mongo lookup is skipped when the task has no case attachments.
                 if (taskAttachments.Any(t => t.EntityType == TaskAttachmentType.Case))

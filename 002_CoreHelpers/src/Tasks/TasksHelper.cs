@@ -104,6 +104,7 @@ namespace Core.Helpers.Tasks
             return entities
                 .SelectMany(e => ArrayOf(e, MongoConstants.FormDataArray))
                 .Select(f => f.AsBsonDocument.GetValue(MongoConstants.FormDataField, BsonNull.Value))
+                .Select(data => data.IsString ? BsonDocument.Parse(data.AsString) : data)
                 .OfType<BsonDocument>()
                 .Where(data => data.Contains(customFieldName))
                 .Select(data => data[customFieldName].ToString())

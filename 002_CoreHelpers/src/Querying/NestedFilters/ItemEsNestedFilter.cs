@@ -63,8 +63,8 @@ namespace Core.Helpers.Querying.NestedFilters
 
             var searchViewModel = searchParamsViewModel.ToSearchViewModel(_clientDate, _clientTz, _timeZoneOffset, offices);
             // Set after conversion because ToSearchViewModel only receives offices.
-            searchViewModel.FromOrgIds = fromOrgIds;
-            searchViewModel.CustodyOrgIds = custodyOrgIds;
+            searchViewModel.FromOrgIds = fromOrgIds ?? new List<long>();
+            searchViewModel.CustodyOrgIds = custodyOrgIds ?? new List<long>();
 
             // The builder is told the saving user before querying, so results follow that user
             // rather than the caller.
