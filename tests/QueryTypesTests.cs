@@ -97,12 +97,12 @@ public class QueryTypesTests : SqliteTests
         return es;
     }
 
-    private ItemEsQueryBuilder ItemBuilder(ElasticsearchStandIn es)
+    private ItemEsQueryBuilder ItemBuilder(ElasticsearchStandIn es, Func<IServiceCollection, IServiceCollection> more = null)
     {
         var config = new StandInElasticSearchConfig(es.Uri);
         var mapper = AutomapperTests.Mapper();
         return new ItemEsQueryBuilder(config, dataCache, new OrganizationFieldsSettingsHelper(dbFactory), new OrganizationItemSharingHelper(dbFactory),
-            new PropUtils(), json, mapper, Services(config).GetService<INestedFilterBuilder>(), new ESQueryTypesBuilder(new DateTimeHelper()),
+            new PropUtils(), json, mapper, Services(config, more).GetService<INestedFilterBuilder>(), new ESQueryTypesBuilder(new DateTimeHelper()),
             new PermissionsHelper(dbFactory), new EsUpdateHelper<ItemViewModelES>(config, mapper), new ItemGetSortFieldHandler(), NullLogger<ItemEsQueryBuilder>.Instance);
     }
 
@@ -304,6 +304,47 @@ public class QueryTypesTests : SqliteTests
         model.SavedSearchEntities = new[] { new SavedSearchEntity { Model = saved } };
 
         Assert.Equal(new List<long> { 1 }, FindIds("cases", builder.CreateQuery(model, org)));
+    }
+
+    private CaseViewModelES Case(long id, string number, long item, string colour = null, long? officeId = null, long? orgId = null) => new()
+    {
+        Id = id, OrganizationId = orgId ?? org, OfficeId = officeId ?? office, CaseNumber = number, CaseNumberLC = number.ToLower(), Items = new() { item },
+        FormData = new() { new FormDataES { FormId = form, String1 = colour } }
+    };
+
+    // The case builder, its sort handler and the saved case search filter as the host registers them.
+    private static IServiceCollection CaseEs(IServiceCollection s) => s.AddSingleton(AutomapperTests.Mapper())
+        .AddSingleton<IOrganizationFieldsSettingsHelper, OrganizationFieldsSettingsHelper>().AddSingleton<IESQueryTypesBuilder, ESQueryTypesBuilder>()
+        .AddTransient<IGetSortFieldHandler<CaseViewModelES>, CaseGetSortFieldHandler>().AddTransient<IEsQueryBuilder<CaseViewModelList>, CaseEsQueryBuilder>()
+        .AddTransient<CaseEsNestedFilter>();
+
+    [Fact]
+    public async Task EsItemSearch_NestedSavedCaseSearchKeepsTheItemsOfMatchingCasesInTheOffice()
+    {
+        using var es = StartEs();
+        await AddDocs(es, Case(1, "AB-1", 11), Case(2, "XY-2", 12), Case(3, "AB-3", 13, officeId: office + 1));
+        await AddItems(es, Item(11, 1), Item(12, 1), Item(13, 1));
+        var saved = AddSavedSearch("cases", new SavedSearchParamsViewModel { Fields = Search(new[] { Field("CaseNumber", "ab", FormSearchTypes.StartsWith) }).StaticFields.ToList() });
+        var model = Search(Array.Empty<StaticField>());
+        model.SavedSearchEntities = new[] { new SavedSearchEntity { Model = saved } };
+
+        Assert.Equal(new[] { 11L }, (await ItemBuilder(es, CaseEs).PerformSearchAsync(model, org)).Item1.Select(i => i.Id));
+    }
+
+    [Fact]
+    public async Task EsCaseSearch_StaticStartsWithAndCustomContains_OrderedOnTheLowerCaseNumber()
+    {
+        using var es = StartEs();
+        await AddDocs(es, Case(1, "AB-2", 0, "red"), Case(2, "ab-1", 0, "dark red"), Case(3, "AB-3", 0, "blue"), Case(4, "XY-4", 0, "red"),
+            Case(5, "ab-0", 0, "red", orgId: org + 1));
+        var builder = (CaseEsQueryBuilder)Services(new StandInElasticSearchConfig(es.Uri), CaseEs).GetService<IEsQueryBuilder<CaseViewModelList>>();
+        var model = Search(new[] { Field("CaseNumber", "ab", FormSearchTypes.StartsWith) }, Custom("colour", "Red", FormSearchTypes.Contains));
+        model.OrderBy = "CaseNumber";
+
+        var result = await builder.PerformSearchAsync(model, org);
+
+        Assert.Equal(new[] { 2L, 1L }, result.Item1.Select(c => c.Id));
+        Assert.Equal(2L, result.Item2);
     }
 
     [Theory]

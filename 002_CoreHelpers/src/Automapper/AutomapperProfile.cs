@@ -57,6 +57,9 @@ namespace Core.Helpers.Automapper
                 .ForMember(d => d.FormData, o => o.Ignore());
             CreateMap<PersonViewModelES, PersonViewModelList>()
                 .ForMember(d => d.FormData, o => o.Ignore());
+            CreateMap<CaseViewModelES, CaseViewModelList>()
+                .ForMember(d => d.Media, o => o.Ignore())
+                .ForMember(d => d.FormData, o => o.Ignore());
             // The index id ("item-note-3") is not the note's id.
             CreateMap<NoteViewModelES, NoteViewModel>()
                 .ForMember(d => d.Id, o => o.MapFrom(s => s.OriginalNoteId))
