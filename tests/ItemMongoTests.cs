@@ -222,17 +222,26 @@ public class ItemMongoTests : ItemMongoFixture
     }
 
     [Fact]
-    public async Task UpdateChildParentRelationships_LinksTheChildToTheItemOneSectionUp()
+    public async Task UpdateChildParentRelationships_LinksTheChildToTheItemOneSectionUpAndATopLevelItemToNone()
     {
         using var es = await StartEs(1);
         Items.InsertMany(new[] { NewItem(1, orgA, sequentialCaseId: "1"), NewItem(2, orgA, sequentialCaseId: "1.1") });
         var helper = NewItemHelper(es);
 
+        await helper.UpdateChildParentRelationships(await ItemHandler().GetItemVm(1, orgA, false));
         await helper.UpdateChildParentRelationships(await ItemHandler().GetItemVm(2, orgA, false));
 
         var byId = Items.Find(FilterDefinition<BsonDocument>.Empty).ToList().ToDictionary(i => i["_id"].AsInt64);
-        Assert.Equal(1L, byId[2]["ParentItemId"].AsInt64);
+        Assert.Equal((BsonNull.Value, 1L), (byId[1]["ParentItemId"], byId[2]["ParentItemId"].AsInt64));
         Assert.Equal((1, 2L), (byId[1]["ChildItemsAmount"].AsInt32, byId[1]["ChildItems"][0]["_id"].ToInt64()));
+    }
+
+    [Fact]
+    public async Task GetChildItemSequentialCaseId_NumbersTheFirstChildOne()
+    {
+        Items.InsertOne(NewItem(1, orgA, sequentialCaseId: "4"));
+
+        Assert.Equal("4.1", await NewItemHelper().GetChildItemSequentialCaseId(new ItemViewModel { ParentItemId = 1 }));
     }
 
     [Fact]
@@ -381,6 +390,18 @@ public class ItemMongoTests : ItemMongoFixture
         var result = await helper.GetItemsByBarcodeParam(null, orgA, officeA, userId, false);
 
         Assert.Equal((false, "Knife 1 is available in A2.", 0), (result.Success, result.ErrorMessage, result.Items.Count));
+    }
+
+    [Fact]
+    public async Task GetItemsByBarcodeParam_TheItemsGuidOrExtraBarcodeFindsThatItemOnly()
+    {
+        var helper = ScanningHelper();
+        var item = NewItem(1, orgA);
+        item["Barcodes"] = new BsonArray { new BsonDocument { { "Value", "EXT-100" }, { "ValueLC", "ext-100" } } };
+        Items.InsertMany(new[] { item, NewItem(2, orgA) });
+
+        foreach (var barcode in new[] { item["Barcode"].AsGuid.ToString(), "EXT-100" })
+            Assert.Equal(1L, Assert.Single((await helper.GetItemsByBarcodeParam(barcode, orgA, officeA, userId, false)).Items).Id);
     }
 
     [Fact]

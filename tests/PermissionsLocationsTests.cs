@@ -214,15 +214,16 @@ public class PermissionsLocationsTests : SqliteTests
     public async Task LocationTypeahead_ListsOnlyLocationsUnderTheUsersGroups()
     {
         // One helper per search: it keeps the last search's query, on a disposed context.
-        Task<FoundLocations> Search(bool isOrgAdmin) => new LocationTypeAheadHelper(dbFactory, mongo, locationHelper, mapper)
-            .GetOfficeLocations("Shelf", officeId, false, true, userId, false, isOrgAdmin, orgId);
+        Task<FoundLocations> Search(bool isOrgAdmin, string search = "Shelf") => new LocationTypeAheadHelper(dbFactory, mongo, locationHelper, mapper)
+            .GetOfficeLocations(search, officeId, false, true, userId, false, isOrgAdmin, orgId);
 
         var found = (await Search(false)).Locations.ToList();
 
-        Assert.Equal(new[] { shelf }, found.Select(l => l.Id).Distinct());
+        Assert.Equal(new[] { shelf }, found.Select(l => l.Id));
         Assert.Equal("Top/Shelf", found[0].Path);
         found = (await Search(true)).Locations.ToList();
-        Assert.Equal(new[] { shelf, shelfB }, found.Select(l => l.Id).Distinct().Order());
+        Assert.Equal(new[] { shelf, shelfB }, found.Select(l => l.Id).Order());
+        Assert.Empty((await Search(true, "Nowhere")).Locations);
     }
 
     [Fact]

@@ -137,7 +137,7 @@ namespace Core.Helpers.Helpers
         private async Task<ItemViewModel> GetParentBySequentialCaseId(ItemViewModel item)
         {
             var parentSequentialCaseId = GetParentSequentialCaseId(item.SequentialCaseId);
-            var parent = await this.GetItemFromMongoBySequentialCaseId(parentSequentialCaseId, item.PrimaryCaseId, item.CurrentOfficeId, item.CreatingOrgId);
+            var parent = parentSequentialCaseId == null ? null : await this.GetItemFromMongoBySequentialCaseId(parentSequentialCaseId, item.PrimaryCaseId, item.CurrentOfficeId, item.CreatingOrgId);
             return parent;
         }
 
@@ -1189,8 +1189,9 @@ namespace Core.Helpers.Helpers
 
             // The new child's section is one past the highest last section among existing
             // children. Children "5.1" and "5.3" give last sections 1 and 3, so the result is
-            // "5.4". GetLastSection gives 0 for a top-level or non-numeric id.
-            var higherChildEntry = parentItem.ChildItems.Max(i => GetLastSection(i.SequentialCaseId));
+            // "5.4"; the first child gets "5.1". GetLastSection gives 0 for a top-level or
+            // non-numeric id.
+            var higherChildEntry = parentItem.ChildItems.Select(i => GetLastSection(i.SequentialCaseId)).DefaultIfEmpty().Max();
             return $"{parentItem.SequentialCaseId}.{higherChildEntry + 1}";
         }
 
@@ -1451,6 +1452,16 @@ namespace Core.Helpers.Helpers
         }
 
         /// <summary>
+        /// A scanned barcode as the item's own GUID barcode (only when it parses as a GUID) or one
+        /// of its extra barcodes, as DiscReportMethods.GetItemFromDb matches it.
+        /// </summary>
+        private static FilterDefinition<BsonDocument> ScannedBarcodeFilter(string barcode)
+        {
+            var extraBarcodeFilter = Builders<BsonDocument>.Filter.Eq("Barcodes.ValueLC", barcode?.ToLowerInvariant());
+            return Guid.TryParse(barcode, out var barcodeGuid) ? Builders<BsonDocument>.Filter.Eq("Barcode", barcodeGuid) | extraBarcodeFilter : extraBarcodeFilter;
+        }
+
+        /// <summary>
         /// Returns items matching the barcode in the selected office, plus accessible matches
         /// elsewhere. When nothing is found, it returns a message about a match in an office the
         /// user cannot see.
@@ -1465,11 +1476,7 @@ namespace Core.Helpers.Helpers
 
             if (!IsNullOrWhiteSpace(barcode) && barcode != "00000000-0000-0000-0000-000000000000")
             {
-                var barcodeNumberFilter = builder.Eq("Barcode.Value", barcode);
-                var barcodeGuid = String.Format("{0:" + "D" + "}", barcode);
-                var barcodeGuidFilter = builder.Eq("Barcode.GuidValue", barcodeGuid);
-                var barcodeOptions = new FilterDefinition<BsonDocument>[] { barcodeGuidFilter, barcodeNumberFilter };
-                var barcodeOptionsFilter = builder.Or(barcodeOptions);
+                var barcodeOptionsFilter = ScannedBarcodeFilter(barcode);
                 compositeFilter = compositeFilter & barcodeOptionsFilter;
                 compositeFilterNoOffice = compositeFilterNoOffice & barcodeOptionsFilter;
             }
@@ -1518,11 +1525,7 @@ namespace Core.Helpers.Helpers
                     }
                     else
                     {
-                        var barcodeNumberCheckedOutFilter = builder.Eq("Barcode.Value", barcode);
-                        var barcodeGuidCheckedOut = String.Format("{0:" + "D" + "}", barcode);
-                        var barcodeGuidCheckedOutFilter = builder.Eq("Barcode.GuidValue", barcodeGuidCheckedOut);
-                        var barcodeOptionsCheckedOut = new FilterDefinition<BsonDocument>[] { barcodeGuidCheckedOutFilter, barcodeNumberCheckedOutFilter };
-                        var barcodeOptionsFilter = builder.Or(barcodeOptionsCheckedOut);
+                        var barcodeOptionsFilter = ScannedBarcodeFilter(barcode);
                         compositeOfficeFilter = officesInOrgFilter & officeIdFilter & barcodeOptionsFilter;
                     }
 
@@ -1565,11 +1568,7 @@ namespace Core.Helpers.Helpers
                 // return items that match the barcode that the person has no access to, so that the scanner can know that it exists and show a message
                 var compositeFilterNoAccessToOffice = builder.Eq("CreatingOrgId", orgId);
 
-                var barcodeNumberFilter = builder.Eq("Barcode.Value", barcode);
-                var barcodeGuid = String.Format("{0:" + "D" + "}", barcode);
-                var barcodeGuidFilter = builder.Eq("Barcode.GuidValue", barcodeGuid);
-                var barcodeOptions = new FilterDefinition<BsonDocument>[] { barcodeGuidFilter, barcodeNumberFilter };
-                var barcodeOptionsFilter = builder.Or(barcodeOptions);
+                var barcodeOptionsFilter = ScannedBarcodeFilter(barcode);
 
                 compositeFilterNoAccessToOffice = compositeFilterNoAccessToOffice & barcodeOptionsFilter & extraAndLegacyBarcodesFilter.restricted;
 

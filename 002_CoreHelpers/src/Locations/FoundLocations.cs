@@ -5,7 +5,7 @@ namespace Core.Helpers.Locations
     /// </summary>
     public class FoundLocations
     {
-        public IEnumerable<LocationTypeAdheadViewModel> Locations { get; set; }
+        public IEnumerable<LocationTypeAdheadViewModel> Locations { get; set; } = new List<LocationTypeAdheadViewModel>();
         public bool IsFoundByBarcode { get; set; }
     }
 }

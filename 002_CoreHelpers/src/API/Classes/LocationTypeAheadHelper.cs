@@ -237,7 +237,7 @@ namespace API.Classes
 
             
 
-            var loccAll = t
+            var loccAll = t.DistinctBy(r => r.LocationId)
                 .SelectMany(r => _officeLocations
                                   .Where(i => i.Id == r.LocationId))
                 .Where(k => k.Active)
