@@ -7,6 +7,10 @@ using Core.Helpers.LanguageTemplate;
 using Core.Helpers.License_Manager;
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Caching.Distributed;
+using Microsoft.Extensions.Caching.Memory;
+using Microsoft.Extensions.Logging.Abstractions;
+using Microsoft.Extensions.Options;
 using MongoDB.Bson;
 using Stubs.Mongo;
 using Xunit;
@@ -164,5 +168,43 @@ public class SharedLayerTests : SqliteTests
         var person = cache.ItemSearchPerson(8201);
         Assert.Equal(("Bo Stone", null, guid), (person.Name, person.BusinessName, person.Guid));
         Assert.Null(cache.ItemSearchPerson(8202));
+    }
+
+    [Fact]
+    public async Task DataCache_OnTheDistributedStrategy_CachesLocationsPeopleGroupsAndItems()
+    {
+        long locationId, groupId, orgId;
+        using (var db = dbFactory())
+        {
+            var (org, office) = TrackerContextTests.AddOrganization(db);
+            var location = new Location { Name = "Shelf A", OfficeId = office.Id, Active = true };
+            var group = new UserGroup { Name = "Night shift", OrganizationId = org.Id };
+            db.AddRange(location, group);
+            db.SaveChangesNoHistory();
+            (locationId, groupId, orgId) = (location.Id, group.Id, org.Id);
+        }
+        var mongo = new InMemoryMongoFactory();
+        mongo.GetCollection<BsonDocument>("people").InsertOne(new BsonDocument { { "_id", 8301L }, { "Name", "Cy Moss" }, { "BusinessName", BsonNull.Value }, { "Guid", new BsonBinaryData(Guid.NewGuid(), GuidRepresentation.Standard) } });
+        var json = new JsonConverter(dbFactory);
+        var strategy = new DistributedDataCacheStrategy(new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions())), json, NullLogger<DistributedDataCacheStrategy>.Instance);
+        var cache = new DataCache(dbFactory, mongo, json, strategy, NullLogger<DataCache>.Instance);
+
+        Assert.Equal("Shelf A", cache.GetLocation(locationId, orgId).Name);
+        Assert.Equal("Shelf A", cache.GetLocationDictionaryForOrg(orgId)[locationId].Name);
+
+        cache.AddPersonCache(new List<long> { 8301 });
+        Assert.Equal("Cy Moss", cache.ItemSearchPerson(8301).Name);
+
+        Assert.Equal("Night shift", cache.GetUserGroupName(groupId, orgId));
+        using (var db = dbFactory())
+        {
+            db.UserGroups.Single().Name = "Day shift";
+            db.SaveChangesNoHistory();
+        }
+        cache.InvalidateUserGroup(groupId, orgId);
+        Assert.Equal("Day shift", cache.GetUserGroupName(groupId, orgId));
+
+        await cache.SetCacheItem("report", new { Count = 3, Name = "Weekly" });
+        Assert.Equal("{\"count\":3,\"name\":\"Weekly\"}", await cache.GetCacheItem("report"));
     }
 }

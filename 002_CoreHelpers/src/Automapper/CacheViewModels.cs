@@ -1,5 +1,6 @@
 using Core.Db.Models;
 using Core.Db.Mongo;
+using MessagePack;
 using MongoDB.Bson;
 
 namespace Core.Helpers.Automapper
@@ -16,6 +17,7 @@ namespace Core.Helpers.Automapper
     /// <summary>
     /// The location fields that DataCache keeps per location id.
     /// </summary>
+    [MessagePackObject(keyAsPropertyName: true)]
     public class LocationCache
     {
         public long? ParentId { get; set; }
@@ -26,6 +28,7 @@ namespace Core.Helpers.Automapper
     /// <summary>
     /// The names of a person, as DataCache keeps them under Person-{id}.
     /// </summary>
+    [MessagePackObject(keyAsPropertyName: true)]
     public class PersonNamesContainer
     {
         public long Id { get; set; }

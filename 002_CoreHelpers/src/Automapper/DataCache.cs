@@ -316,8 +316,8 @@ namespace Core.Helpers.Automapper
             var cacheItem = String.Format(UserGroupCacheKey, orgId);
             var dict = cacheStrategy.Get<Dictionary<long, string>>(cacheItem);
             if (dict != null)
-                if (dict.ContainsKey(userGroupId))
-                    dict.Remove(userGroupId);
+                if (dict.Remove(userGroupId))
+                    cacheStrategy.Set(cacheItem, dict);
         }
 
         public Office GetOfficeWithOrg(long id)
@@ -905,7 +905,7 @@ namespace Core.Helpers.Automapper
         }
         public async Task<string> GetCacheItem(string cacheKey)
         {
-            return await cacheStrategy.GetAsStringAsync(cacheKey);
+            return await cacheStrategy.GetAsync<string>(cacheKey);
         }
         public List<TagViewModel> GetTagModels(IEnumerable<long> tagIds)
         {
