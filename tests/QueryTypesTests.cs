@@ -312,9 +312,12 @@ public class QueryTypesTests : SqliteTests
         FormData = new() { new FormDataES { FormId = form, String1 = colour } }
     };
 
+    // What the Elasticsearch builders take, as the host registers it.
+    private static IServiceCollection EsSearch(IServiceCollection s) => s.AddSingleton(AutomapperTests.Mapper())
+        .AddSingleton<IOrganizationFieldsSettingsHelper, OrganizationFieldsSettingsHelper>().AddSingleton<IESQueryTypesBuilder, ESQueryTypesBuilder>();
+
     // The case builder, its sort handler and the saved case search filter as the host registers them.
-    private static IServiceCollection CaseEs(IServiceCollection s) => s.AddSingleton(AutomapperTests.Mapper())
-        .AddSingleton<IOrganizationFieldsSettingsHelper, OrganizationFieldsSettingsHelper>().AddSingleton<IESQueryTypesBuilder, ESQueryTypesBuilder>()
+    private static IServiceCollection CaseEs(IServiceCollection s) => EsSearch(s)
         .AddTransient<IGetSortFieldHandler<CaseViewModelES>, CaseGetSortFieldHandler>().AddTransient<IEsQueryBuilder<CaseViewModelList>, CaseEsQueryBuilder>()
         .AddTransient<CaseEsNestedFilter>();
 
@@ -425,11 +428,10 @@ public class QueryTypesTests : SqliteTests
         await AddItems(es, items);
         var elsewhere = Item(4, 1);
         (elsewhere.CreatingOrgId, elsewhere.CurrentOfficeId, elsewhere.Cases) = (org, office + 1, new() { 3 });
-        await new EsUpdateHelper<ItemViewModelES>(new StandInElasticSearchConfig(es.Uri), AutomapperTests.Mapper()).AddDocAsync(elsewhere);
+        await AddDocs(es, elsewhere);
         var saved = AddSavedSearch("items", new SavedSearchParamsViewModel { Fields = Search(Array.Empty<StaticField>()).StaticFields.ToList() });
-        var services = Services(new StandInElasticSearchConfig(es.Uri), s => s.AddSingleton(AutomapperTests.Mapper()).AddLogging()
-            .AddSingleton<IOrganizationFieldsSettingsHelper, OrganizationFieldsSettingsHelper>().AddSingleton<IOrganizationItemSharingHelper, OrganizationItemSharingHelper>()
-            .AddSingleton<IESQueryTypesBuilder, ESQueryTypesBuilder>().AddSingleton(typeof(IEsUpdateHelper<>), typeof(EsUpdateHelper<>))
+        var services = Services(new StandInElasticSearchConfig(es.Uri), s => EsSearch(s).AddLogging()
+            .AddSingleton<IOrganizationItemSharingHelper, OrganizationItemSharingHelper>().AddSingleton(typeof(IEsUpdateHelper<>), typeof(EsUpdateHelper<>))
             .AddSingleton<IGetSortFieldHandler<ItemViewModelES>, ItemGetSortFieldHandler>()
             .AddTransient<ItemEsQueryBuilder>().AddTransient<IEsQueryBuilder<ItemViewModelList>, ItemEsQueryBuilder>().AddTransient<ItemEsNestedFIlter>());
         var model = Search(Array.Empty<StaticField>());
