@@ -339,7 +339,7 @@ public class QueryTypesTests : SqliteTests
     {
         using var es = StartEs();
         await AddDocs(es, Case(1, "AB-2", 0, "red"), Case(2, "ab-1", 0, "dark red"), Case(3, "AB-3", 0, "blue"), Case(4, "XY-4", 0, "red"),
-            Case(5, "ab-0", 0, "red", orgId: org + 1));
+            Case(5, "ab-0", 0, "red", orgId: org + 1), Case(6, "ab-6", 0, "red", officeId: office + 1));
         var builder = (CaseEsQueryBuilder)Services(new StandInElasticSearchConfig(es.Uri), CaseEs).GetService<IEsQueryBuilder<CaseViewModelList>>();
         var model = Search(new[] { Field("CaseNumber", "ab", FormSearchTypes.StartsWith) }, Custom("colour", "Red", FormSearchTypes.Contains));
         model.OrderBy = "CaseNumber";
@@ -348,6 +348,12 @@ public class QueryTypesTests : SqliteTests
 
         Assert.Equal(new[] { 2L, 1L }, result.Item1.Select(c => c.Id));
         Assert.Equal(2L, result.Item2);
+
+        // The global search keeps to the given offices: case 6 of the organization's other office is left out.
+        using var db = dbFactory();
+        var global = await ((CaseEsQueryBuilder)Services(new StandInElasticSearchConfig(es.Uri), CaseEs).GetService<IEsQueryBuilder<CaseViewModelList>>())
+            .PerformSearchGlobal(new[] { "AB" }, org, new List<long> { office }, db, 0, 10, "CaseNumber", true);
+        Assert.Equal(new[] { 2L, 1L, 3L }, global.Item1.Select(c => c.Id));
     }
 
     [Theory]

@@ -71,8 +71,8 @@ namespace Core.Helpers.Querying.ES
         }
 
         /// <summary>
-        /// Global search: each search string becomes its own group of field queries, matched
-        /// against the lower-case text fields and custom form fields.
+        /// Global search in the given offices: each search string becomes its own group of field
+        /// queries, matched against the lower-case text fields and custom form fields.
         /// </summary>
         public override async Task<Tuple<List<CaseViewModelList>, long>> PerformSearchGlobal(string[] searchStrings, long orgId, List<long> officeIds, TrackerContext db,
             int pageNumber, int pageSize, string orderBy, bool orderByAsc)
@@ -100,6 +100,7 @@ namespace Core.Helpers.Querying.ES
                 paramList.Add(lst);
             }
             AddTermQuery(_propUtils.GetPropertyName<CaseViewModelES>(x => x.OrganizationId), orgId);
+            OfficesFilterDefinition(officeIds, new StaticField { SearchCriteria = (int)FormSearchTypes.Equal }, _propUtils.GetPropertyName<CaseViewModelES>(x => x.OfficeId));
             var hiddenFields = _organizationFieldsSettingsHelper.GetHiddenFields(FieldEntityType.Case, orgId);
             var response = await PerformSearchGlobal(orderBy, orderByAsc, paramList, hiddenFields, pageNumber, pageSize);
             List<CaseViewModelList> docs = response.Documents.Select(i => _mapper.Map<CaseViewModelList>(i)).ToList();
