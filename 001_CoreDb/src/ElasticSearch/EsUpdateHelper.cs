@@ -674,12 +674,10 @@ namespace Core.Db.ElasticSearch
                     throw new Exception(errorMessage, result.OriginalException);
                 }
 
-                // Only the ids listed as failures are retried. Example: of 1000 ids, 3 conflict,
-                // so the next call runs on those 3. There is no delay between these retries.
-                var retryIds = result.Failures.Select(x => long.Parse(x.Id));
-                // The returned result is from the last attempt only, so its counts cover just the
-                // retried ids.
-                result = await ExecuteInIterations(client, retryIds, script, orgId, scriptParams, ++retryCount);
+                // The whole id set is retried, because a failed or aborted request may leave ids
+                // unprocessed that are not listed as failures. There is no delay between these
+                // retries, and the returned result is from the last attempt only.
+                result = await ExecuteInIterations(client, Ids, script, orgId, scriptParams, ++retryCount);
             }
             return result;
         }
@@ -720,8 +718,7 @@ namespace Core.Db.ElasticSearch
             {
                 if (retryCount > MaxRetries) throw new Exception("Error updating items in elastic search", result.OriginalException);
 
-                var retryIds = result.Failures.Select(x => long.Parse(x.Id));
-                result = await ExecuteCasesInIterations(client, retryIds, script, orgId, scriptParams, ++retryCount);
+                result = await ExecuteCasesInIterations(client, Ids, script, orgId, scriptParams, ++retryCount);
             }
             return result;
         }
