@@ -18,7 +18,7 @@ public static class BsonExtensions
     /// </summary>
     public static BsonArray SafeAdd(this BsonArray array, BsonValue value)
     {
-        if (array.IsBsonNull)
+        if (array is null || array.IsBsonNull)
         {
             array = new BsonArray();
         }
