@@ -30,9 +30,9 @@ public class DictionaryArrayConverter: JsonConverter<Dictionary<string, string>[
             Dictionary<string, string> dict = new Dictionary<string, string>();
             foreach (KeyValuePair<string, object> kvp in readerItem)
             {
-                // A null JSON value has no object here, so the ToString call fails. Add throws if
+                // A null JSON value has no object here, so it is stored as null. Add throws if
                 // a key repeats.
-                dict.Add(kvp.Key, kvp.Value.ToString());
+                dict.Add(kvp.Key, kvp.Value?.ToString());
             }
             list.Add(dict);
         }
