@@ -15,7 +15,12 @@ public class DynamicFieldModelToString : JsonConverter<string>
         if (reader.TokenType == JsonTokenType.False || reader.TokenType == JsonTokenType.True)
             return reader.GetBoolean().ToString();
         else if (reader.TokenType == JsonTokenType.Number)
-            return reader.GetInt64().ToString();
+        {
+            if (reader.TryGetInt64(out long number))
+                return number.ToString();
+            using var document = JsonDocument.ParseValue(ref reader);
+            return document.RootElement.GetRawText();
+        }
         else
             return reader.GetString();
     }
