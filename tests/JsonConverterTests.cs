@@ -59,10 +59,13 @@ public class JsonConverterTests
         var read = JsonSerializer.Deserialize<Loose[]>("""
             [{"Count":null,"Answer":true,"Value":5000000000,"Rows":[{"a":5,"b":true},{"c":"x"}]},
              {"Count":[],"Answer":12,"Value":[1,"skip",{"k":2},[3],4]},
-             {"Count":8,"Answer":"text","Value":"2026-01-02"}]
+             {"Count":8,"Answer":"text","Value":"2026-01-02"},
+             {"Answer":1.5,"Value":[2.5],"Rows":[{"a":null}]}]
             """);
-        Assert.Equal(new[] { 0L, 0L, 8L }, read.Select(r => r.Count));
-        Assert.Equal(new[] { "True", "12", "text" }, read.Select(r => r.Answer));
+        Assert.Equal(new[] { 0L, 0L, 8L, 0L }, read.Select(r => r.Count));
+        Assert.Equal(new[] { "True", "12", "text", "1.5" }, read.Select(r => r.Answer));
+        Assert.Equal(new object[] { 2.5 }, (List<object>)read[3].Value);
+        Assert.Null(read[3].Rows.Single()["a"]);
         Assert.Equal(5000000000L, read[0].Value);
         Assert.Equal(new object[] { 1L, """{"k":2}""", 4L }, (List<object>)read[1].Value);
         Assert.Equal(new DateTime(2026, 1, 2), read[2].Value);

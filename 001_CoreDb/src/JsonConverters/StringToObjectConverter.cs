@@ -38,13 +38,20 @@ public class StringToObjectConverter : JsonConverter<object?>
 
             case JsonTokenType.StartArray:
                 List<object> l_list = new List<object>();
-                // Within arrays only numbers, as long, and objects, as their ToString text, are
-                // kept. Strings, booleans and nested arrays are skipped.
+                // Within arrays only numbers, as long (or double when fractional), and objects, as
+                // their ToString text, are kept. Strings, booleans and nested arrays are skipped.
                 while (reader.Read())
                 {
                     if (reader.TokenType == JsonTokenType.Number)
                     {
-                        l_list.Add(reader.GetInt64());
+                        if (reader.TryGetInt64(out long n))
+                        {
+                            l_list.Add(n);
+                        }
+                        else
+                        {
+                            l_list.Add(reader.GetDouble());
+                        }
                     }
                     if (reader.TokenType == JsonTokenType.EndArray)
                     {
