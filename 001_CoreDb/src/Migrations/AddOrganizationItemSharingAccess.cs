@@ -31,7 +31,7 @@ public partial class AddOrganizationItemSharingAccess : Migration
                     .Annotation("SqlServer:Identity", "1, 1"),
                 UserIdCreated = table.Column<long>(type: "bigint", nullable: false),
                 UserIdUpdated = table.Column<long>(type: "bigint", nullable: false),
-                DestinationOrganizationId = table.Column<int>(type: "int", nullable: false),
+                DestinationOrganizationId = table.Column<long>(type: "bigint", nullable: false),
                 DateTimeCreated = table.Column<DateTimeOffset>(type: "datetimeoffset", nullable: false),
                 DateTimeUpdated = table.Column<DateTimeOffset>(type: "datetimeoffset", nullable: true),
                 SourceOrganizationId = table.Column<long>(type: "bigint", nullable: false),
