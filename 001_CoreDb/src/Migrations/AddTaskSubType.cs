@@ -192,9 +192,13 @@ namespace Core.Db.Migrations
                 name: "IX_Tsks_TaskSubTypeId",
                 table: "Tsks");
 
-            // The TaskType column on Tsks and the added strings remain after rollback.
+            // The added strings remain after rollback.
             migrationBuilder.DropColumn(
                 name: "TaskSubTypeId",
+                table: "Tsks");
+
+            migrationBuilder.DropColumn(
+                name: "TaskType",
                 table: "Tsks");
         }
     }
