@@ -17,24 +17,6 @@ namespace Core.Db.Migrations
         /// </summary>
         protected override void Up(MigrationBuilder migrationBuilder)
         {
-            // Dropping DeleteDate discards its values. Active is not derived from them, so after
-            // Up every existing note reads as active, including ones that had a DeleteDate.
-            migrationBuilder.DropColumn(
-                name: "DeleteDate",
-                table: "NoteTasks");
-
-            migrationBuilder.DropColumn(
-                name: "DeleteDate",
-                table: "NotePersons");
-
-            migrationBuilder.DropColumn(
-                name: "DeleteDate",
-                table: "NoteItems");
-
-            migrationBuilder.DropColumn(
-                name: "DeleteDate",
-                table: "NoteCases");
-
             // A non-nullable column added to a table that already has rows needs a default. With
             // true, every existing row is backfilled as active.
             migrationBuilder.AddColumn<bool>(
@@ -94,6 +76,28 @@ namespace Core.Db.Migrations
                 type: "bit",
                 nullable: false,
                 defaultValue: true);
+
+            // Notes that had a DeleteDate become inactive before DeleteDate is dropped.
+            migrationBuilder.Sql("UPDATE NoteTasks SET Active = 0 WHERE DeleteDate IS NOT NULL");
+            migrationBuilder.Sql("UPDATE NotePersons SET Active = 0 WHERE DeleteDate IS NOT NULL");
+            migrationBuilder.Sql("UPDATE NoteItems SET Active = 0 WHERE DeleteDate IS NOT NULL");
+            migrationBuilder.Sql("UPDATE NoteCases SET Active = 0 WHERE DeleteDate IS NOT NULL");
+
+            migrationBuilder.DropColumn(
+                name: "DeleteDate",
+                table: "NoteTasks");
+
+            migrationBuilder.DropColumn(
+                name: "DeleteDate",
+                table: "NotePersons");
+
+            migrationBuilder.DropColumn(
+                name: "DeleteDate",
+                table: "NoteItems");
+
+            migrationBuilder.DropColumn(
+                name: "DeleteDate",
+                table: "NoteCases");
 
             // ALTER VIEW must be the first statement in its batch, so it is wrapped in EXEC to run
             // as its own batch. It has to come after the Active columns are added, because the
