@@ -21,12 +21,12 @@ namespace Core.Db.Migrations
                 ";
             migrationBuilder.Sql(dropIfExistsCoc);
     
-            migrationBuilder.Sql("EXEC('  " +
+            migrationBuilder.Sql("  " +
                     "SET ANSI_NULLS ON\r\n" +
-                    "GO\r\n" +
+                    "\r\n" +
                     "\r\n" +
                     "SET QUOTED_IDENTIFIER ON\r\n" +
-                    "GO\r\n" +
+                    "\r\n" +
                     "\r\n" +
                     "   EXEC('" +
                         "CREATE PROCEDURE [dbo].[GetChainOfCustody]\r\n" +
@@ -281,7 +281,7 @@ namespace Core.Db.Migrations
                             "\r\n" +
                             ") trans ORDER BY trans.[Date]')" +
                     "\r\n" +
-			"')", suppressTransaction: false);
+			"", suppressTransaction: false);
 
 			var storedProcedureGlCoc = "GetLatestChainOfCustody";
             var dropIfExistsGlCoc = $@"
@@ -290,12 +290,12 @@ namespace Core.Db.Migrations
                 ";
             migrationBuilder.Sql(dropIfExistsGlCoc);
 
-            migrationBuilder.Sql("EXEC(' " +
+            migrationBuilder.Sql(" " +
                 "\r\n" +
                 "SET ANSI_NULLS ON\r\n" +
-                "GO\r\n" +
+                "\r\n" +
                 "SET QUOTED_IDENTIFIER ON\r\n" +
-                "GO\r\n" +
+                "\r\n" +
                 "\r\n" +
                 "EXEC('" +
                     "CREATE PROCEDURE [dbo].[GetLatestChainOfCustody] \r\n" +
@@ -319,7 +319,7 @@ namespace Core.Db.Migrations
     				"NULL as ActualDisposedDate,\r\n" +
                     "c.[Date],\r\n" +
                     "c.LocationId as LocationId,\r\n" +
-    				"null as LocationFullPath,\r\n" +
+    				"c.LocationFullPath as LocationFullPath,\r\n" +
                     "NULL as ReasonId,\r\n" +
     				"NULL as ReasonName,\r\n" +
                     "0 as MethodId,\r\n" +
@@ -545,7 +545,7 @@ namespace Core.Db.Migrations
                 "\r\n" +
                 ") trans ORDER BY trans.[Date] DESC')" +
                     "\r\n" +
-                "')",false);
+                "",false);
 
         }
     }
