@@ -312,7 +312,7 @@ ALTER   PROCEDURE [dbo].[GetLatestChainOfCustody]
                         NULL as ActualDisposedDate,
                         c.[Date],
                         c.LocationId as LocationId,
-                        null as LocationFullPath,
+                        c.LocationFullPath as LocationFullPath,
                         NULL as ReasonId,
 						NULL as ReasonName,
                         0 as MethodId,
