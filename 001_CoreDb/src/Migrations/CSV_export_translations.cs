@@ -70,9 +70,26 @@ namespace Core.Db.Migrations
         }
         protected override void Down(MigrationBuilder migrationBuilder)
         {
-            migrationBuilder.DropColumn(
-                name: "LegacyBarcode",
-                table: "LocationQueryView");
+            migrationBuilder.Sql(@"
+					UPDATE 
+						CustomStringNames   
+					SET 
+						[Name] = 'BSGRID.SUBSET_OF_SEARCH_RESULTS' 
+					WHERE 
+						[Name] LIKE 'BSGRID.SUBSET_OF_SEARCH_RESULTS_CSV'
+					UPDATE 
+						CustomStringNames   
+					SET 
+						DefaultValue = 'Subset of Search Results' 
+					WHERE 
+						[Name] LIKE 'BSGRID.SUBSET_OF_SEARCH_RESULTS'
+					UPDATE 
+						CustomStringValues 
+					SET 
+						[Value] = 'Subset of Search Results'
+					WHERE 
+						[Value] LIKE 'Subset of Search Results - CSV'
+			");
         }
     }
 }
