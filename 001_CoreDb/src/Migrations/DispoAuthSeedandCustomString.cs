@@ -13,7 +13,7 @@ namespace Core.Db.Migrations;
 /// </summary>
 [DbContext(typeof(TrackerContext))]
 [Migration("20230117111231_DispoAuthSeedandCustomString")]
-public class DispoAuthSeedandCustomString : Migration
+public partial class DispoAuthSeedandCustomString : Migration
 {
     protected override void Up(MigrationBuilder migrationBuilder)
     {
