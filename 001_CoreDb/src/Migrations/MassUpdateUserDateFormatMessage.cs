@@ -8,7 +8,7 @@ namespace Core.Db.Migrations;
 
 [DbContext(typeof(TrackerContext))]
 [Migration("20220916175702_MassUpdateUserDateFormatMessage")]
-public class MassUpdateUserDateFormatMessage : Migration
+public partial class MassUpdateUserDateFormatMessage : Migration
 {
     protected override void Up(MigrationBuilder migrationBuilder)
     {
