@@ -7,7 +7,7 @@ namespace Core.Db.Migrations
 {
     [DbContext(typeof(TrackerContext))]
     [Migration("20220329161004_MediaAccessEmailBodyUpdate")]
-    public class MediaAccessEmailBodyUpdate : Migration
+    public partial class MediaAccessEmailBodyUpdate : Migration
     {
         protected override void Up(MigrationBuilder migrationBuilder)
         {
