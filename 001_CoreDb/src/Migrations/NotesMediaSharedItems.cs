@@ -125,7 +125,7 @@ namespace Core.Db.Migrations
 		            INNER JOIN	dbo.Offices AS o 
 			            ON n.OfficeId = o.Id 
 		            LEFT OUTER JOIN	dbo.NoteSharedItem AS sn 
-			            ON n.Id = sn.NoteItemId
+			            ON n.Id = sn.NoteItemId AND n.NoteType = 1
                 )')
                 ", false);
         }
