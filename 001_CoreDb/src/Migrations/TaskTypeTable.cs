@@ -211,7 +211,7 @@ public partial class TaskTypeTable : Migration
 
         // Subtypes are matched by name. A name that appears twice in this list, such as 'Other',
         // ends with the value from its last update, here 2. Subtypes whose name is in none of
-        // these lines keep a null TaskTypeId.
+        // these lines are set to type 1.
         migrationBuilder.Sql(@" 
             update dbo.TaskSubTypes set TaskTypeId = 1 where [Name] = 'Packaging and Labeling'
             update dbo.TaskSubTypes set TaskTypeId = 1 where [Name] = 'Documentation'
@@ -220,6 +220,7 @@ public partial class TaskTypeTable : Migration
             update dbo.TaskSubTypes set TaskTypeId = 2 where [Name] = 'Lab'
             update dbo.TaskSubTypes set TaskTypeId = 2 where [Name] = 'Court'
             update dbo.TaskSubTypes set TaskTypeId = 2 where [Name] = 'Other'
+            update dbo.TaskSubTypes set TaskTypeId = 1 where TaskTypeId is null
 
             update dbo.Tsks set TaskTypeId = 1, TaskSubTypeId = null
 
@@ -331,8 +332,8 @@ public partial class TaskTypeTable : Migration
             oldType: "bigint",
             oldNullable: true);
 
-        // The null-to-non-null change requires every subtype to have a TaskTypeId; any row left
-        // null by the name updates would block this change.
+        // The null-to-non-null change requires every subtype to have a TaskTypeId, which the
+        // updates above give.
         migrationBuilder.AlterColumn<long>(
             name: "TaskTypeId",
             table: "TaskSubTypes",
@@ -365,6 +366,39 @@ public partial class TaskTypeTable : Migration
     /// <inheritdoc />
     protected override void Down(MigrationBuilder migrationBuilder)
     {
+        migrationBuilder.DropForeignKey("FK_TaskSubTypes_TaskTypes_TaskTypeId", "TaskSubTypes");
+        migrationBuilder.DropForeignKey("FK_Tsks_TaskTypes_TaskTypeId", "Tsks");
+
+        migrationBuilder.AlterColumn<long>(
+            name: "TaskTypeId",
+            table: "Tsks",
+            type: "bigint",
+            nullable: true,
+            oldClrType: typeof(long),
+            oldType: "bigint");
+
+        migrationBuilder.AlterColumn<long>(
+            name: "TaskTypeId",
+            table: "TaskSubTypes",
+            type: "bigint",
+            nullable: true,
+            oldClrType: typeof(long),
+            oldType: "bigint");
+
+        migrationBuilder.AddForeignKey(
+            name: "FK_TaskSubTypes_TaskTypes_TaskTypeId",
+            table: "TaskSubTypes",
+            column: "TaskTypeId",
+            principalTable: "TaskTypes",
+            principalColumn: "Id");
+
+        migrationBuilder.AddForeignKey(
+            name: "FK_Tsks_TaskTypes_TaskTypeId",
+            table: "Tsks",
+            column: "TaskTypeId",
+            principalTable: "TaskTypes",
+            principalColumn: "Id");
+
         migrationBuilder.DropForeignKey(
             name: "FK_OrganizationTaskDeliveryOptions_TaskTypes_TaskTypeId",
             table: "OrganizationTaskDeliveryOptions");
@@ -448,38 +482,5 @@ public partial class TaskTypeTable : Migration
             type: "int",
             nullable: false,
             defaultValue: 0);
-
-        migrationBuilder.DropForeignKey("FK_TaskSubTypes_TaskTypes_TaskTypeId", "TaskSubTypes");
-        migrationBuilder.DropForeignKey("FK_Tsks_TaskTypes_TaskTypeId", "Tsks");
-
-        migrationBuilder.AlterColumn<long>(
-            name: "TaskTypeId",
-            table: "Tsks",
-            type: "bigint",
-            nullable: true,
-            oldClrType: typeof(long),
-            oldType: "bigint");
-
-        migrationBuilder.AlterColumn<long>(
-            name: "TaskTypeId",
-            table: "TaskSubTypes",
-            type: "bigint",
-            nullable: true,
-            oldClrType: typeof(long),
-            oldType: "bigint");
-
-        migrationBuilder.AddForeignKey(
-            name: "FK_TaskSubTypes_TaskTypes_TaskTypeId",
-            table: "TaskSubTypes",
-            column: "TaskTypeId",
-            principalTable: "TaskTypes",
-            principalColumn: "Id");
-
-        migrationBuilder.AddForeignKey(
-            name: "FK_Tsks_TaskTypes_TaskTypeId",
-            table: "Tsks",
-            column: "TaskTypeId",
-            principalTable: "TaskTypes",
-            principalColumn: "Id");
     }
 }
