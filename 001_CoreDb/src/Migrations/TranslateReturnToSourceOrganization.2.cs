@@ -41,12 +41,12 @@ BEGIN
 
 	DECLARE @portion nvarchar(30) = 'Other info: '
 
-	print '@value: ' + isnull( @value, 'null' )
+	--print '@value: ' + isnull( @value, 'null' )
 
 	--make sure the @value is not null
 	IF @value IS NULL
 		BEGIN
-			print 'null @value was found:' + ISNULL(@value, 'MISSING')
+			--print 'null @value was found:' + ISNULL(@value, 'MISSING')
 			SET @rslt = @value --<-- cannot process emprty input
 		END
 	ELSE
@@ -102,17 +102,17 @@ BEGIN
 					END
 					ELSE
 					BEGIN
-						--capture unique key for source Organization (the first unique one)
-						IF ( @nvp like 'JCALL' )
-						BEGIN 
-							UPDATE Rims.dbo.EpmDocument
-							SET 
-								inBoxMsg = (
-									@source_org_msg +
-									SUBSTRING( @value, len(@source_org_msg), 5 ) 
-								)
-							WHERE NCDD_ID = SUBSTRING( @value, len(@source_org_msg), 5 )
-						END
+						--a function cannot write to tables, so the source Organization key is not stored here
+						--IF ( @nvp like 'JCALL' )
+						--BEGIN 
+						--	UPDATE Rims.dbo.EpmDocument
+						--	SET 
+						--		inBoxMsg = (
+						--			@source_org_msg +
+						--			SUBSTRING( @value, len(@source_org_msg), 5 ) 
+						--		)
+						--	WHERE NCDD_ID = SUBSTRING( @value, len(@source_org_msg), 5 )
+						--END
 					END
 				END
 
@@ -135,7 +135,7 @@ BEGIN
 				)
 		END
 
-	print '@rslt: ' + isnull( @rslt, 'null' )
+	--print '@rslt: ' + isnull( @rslt, 'null' )
 
     -- Return the result of the function
     RETURN @rslt
