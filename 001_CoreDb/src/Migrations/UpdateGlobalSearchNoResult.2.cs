@@ -9,8 +9,6 @@ using Tracker.Core.Db;
 
 namespace Core.Db.Migrations
 {
-    [DbContext(typeof(TrackerContext))]
-    [Migration("20230714063349_UpdateGlobalSearchNoResult")]
     public partial class UpdateGlobalSearchNoResult : Migration
     {
         protected override void Up(MigrationBuilder migrationBuilder)
