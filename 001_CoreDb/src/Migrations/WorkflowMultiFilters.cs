@@ -160,10 +160,6 @@ namespace Core.Db.Migrations
             migrationBuilder.DropTable(
                 name: "WorkflowFilters");
 
-            migrationBuilder.DropColumn(
-                name: "LegacyBarcode",
-                table: "LocationAndSublocationQuery");
-
             migrationBuilder.AddColumn<int>(
                 name: "RecordSelectionFilter",
                 table: "Workflows",
