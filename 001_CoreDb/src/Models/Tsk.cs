@@ -128,14 +128,15 @@ namespace Core.Db.Models
 
         /// <summary>
         /// Runs only for serializers that honor OnSerializing. When IsForbidden is set, every
-        /// writable property is nulled on this very object before output, so the data is lost in
-        /// memory too.
+        /// writable property is nulled on this very object before output, and the values are put
+        /// back once output is done.
         /// </summary>
         [OnSerializing]
         internal void OnSerializingMethod(StreamingContext context)
         {
             if (IsForbidden)
             {
+                _forbiddenSnapshot = new Dictionary<PropertyInfo, object>();
                 var props = typeof(Tsk).GetProperties();
                 foreach (PropertyInfo prop in props)
                 {
@@ -143,10 +144,24 @@ namespace Core.Db.Models
                     // its default, for example 0.
                     if (prop.CanWrite)
                     {
+                        _forbiddenSnapshot[prop] = prop.GetValue(this);
                         prop.SetValue(this, null);
                     }
                 }
             }
+        }
+
+        private Dictionary<PropertyInfo, object> _forbiddenSnapshot;
+
+        [OnSerialized]
+        internal void OnSerializedMethod(StreamingContext context)
+        {
+            if (_forbiddenSnapshot == null) return;
+            foreach (var entry in _forbiddenSnapshot)
+            {
+                entry.Key.SetValue(this, entry.Value);
+            }
+            _forbiddenSnapshot = null;
         }
     }
 
