@@ -29,13 +29,13 @@ public class TrackerContextTests
     };
 
     [Fact]
-    public void SaveChanges_WritesHistoryForNewUserAttributedToCaller()
+    public async Task SaveChanges_WritesHistoryForNewUserAttributedToCaller()
     {
         using var db = SqliteTrackerContext.Create();
         var (org, office) = AddOrganization(db);
         var admin = NewUser(org, office, "admin");
         db.Users.Add(admin);
-        db.SaveChangesNoHistory();
+        await db.SaveChangesAsync();
 
         var user = NewUser(org, office, "newuser");
         db.Users.Add(user);

@@ -53,9 +53,12 @@ namespace Core.Db
         //the UserId of the first user in the Users set is used
         public override async Task<int> SaveChangesAsync(CancellationToken cancellationToken = default)
         {
-            // Same attribution rule as SaveChanges(): first user returned, and an exception if
-            // there are no users.
-            return await SaveChangesAsync(Users.First().Id);
+            // Same attribution rule as SaveChanges(): first user returned. When there are no users
+            // yet, the changes are saved as SaveChangesNoHistoryAsync saves them.
+            long? firstUserId = await Users.Select(u => (long?)u.Id).FirstOrDefaultAsync(cancellationToken);
+            if (firstUserId == null)
+                return await base.SaveChangesAsync(cancellationToken);
+            return await SaveChangesAsync(firstUserId.Value);
         }
 
         /// <summary>
@@ -584,7 +587,7 @@ namespace Core.Db
         /// <typeparam name="T"></typeparam>
         public virtual void BulkInsert<T>(string tableName, IList<T> list)
         {
-            using System.Data.SqlClient.SqlBulkCopy sqlBulkCopy = new System.Data.SqlClient.SqlBulkCopy(this.Database.GetDbConnection().ConnectionString);
+            using System.Data.SqlClient.SqlBulkCopy sqlBulkCopy = new System.Data.SqlClient.SqlBulkCopy(this.Database.GetConnectionString());
             // All rows go in a single batch, so the batch size equals the number of rows. With an
             // empty list the size is 0, which SqlBulkCopy treats as one batch with no rows.
             sqlBulkCopy.BatchSize = list.Count;
