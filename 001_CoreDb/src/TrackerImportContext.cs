@@ -31,7 +31,7 @@ namespace Core.Db
         {
             // BatchSize equals the row count, so an empty list gives a batch size of zero, which
             // SqlBulkCopy treats as one batch for the whole write.
-            using (var bulkCopy = new SqlBulkCopy(Database.GetDbConnection().ConnectionString)
+            using (var bulkCopy = new SqlBulkCopy(Database.GetConnectionString())
             { BatchSize = list.Count, DestinationTableName = tableName })
             {
                 var table = new DataTable();
