@@ -57,9 +57,7 @@ namespace Core.Helpers.Automapper
             result.TaskTemplateId = taskSource.TaskTemplateId ?? 0;
             result.TaskType = taskSource.TaskTemplate?.TaskType?.Name;
             result.TaskTypeId = taskSource.TaskTemplate?.TaskType?.Id ?? 0;
-            // Unlike the lines around it, this line dereferences TaskTemplate directly, so a task
-            // with no template throws here.
-            result.TaskSubTypeId = taskSource.TaskTemplate.TaskSubTypeId;
+            result.TaskSubTypeId = taskSource.TaskTemplate?.TaskSubTypeId;
             result.TaskSubType = taskSource.TaskTemplate?.TaskSubType?.Name ?? string.Empty;
 
             return result;
