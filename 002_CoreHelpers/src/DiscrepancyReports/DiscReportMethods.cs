@@ -474,7 +474,8 @@ public class DiscReportMethods : IDiscReportMethods
         // If the summary is not in orgId, this returns 0, and location id 0 is then added to the
         // scanned list.
         var auditRootLocationId = await db.DiscrepancyReportSummaries.Where(d => d.OrganizationId == orgId && d.Id == summaryId).Select(d => d.AuditLocationId).SingleOrDefaultAsync();
-        otherLocations!.Add(auditRootLocationId);
+        otherLocations ??= new List<long>();
+        otherLocations.Add(auditRootLocationId);
         var allScannedLocationsIds = otherLocations.Distinct().ToList();
         return allScannedLocationsIds;
     }
@@ -873,7 +874,7 @@ public class DiscReportMethods : IDiscReportMethods
         {
             //Check to see if scanned barcode is part of a valid container location
             // handle container scanned in wrong location
-            var containerLocationEntry = await IsContainerBarcode(i.Barcode);
+            var containerLocationEntry = await IsContainerBarcode(i.Barcode.ToLower());
             if (containerLocationEntry == null)
             {
                 DiscrepancyReportResult error = new("0", 0, 0, "Not in System", summaryId, i.Barcode, null, i.LocationId, null, "notInSystem", null, null);
