@@ -137,7 +137,7 @@ namespace Core.Helpers.ElasticSearch
           {
             fieldValue = string.Empty;
           }
-          else if (field.Value.BsonType == BsonType.Int32)
+          else if (field.Value.BsonType == BsonType.Int32 || field.Value.BsonType == BsonType.Int64)
           {
             _logger.LogWarning($"Id: {newFormData.EntityId} Form: {newFormData.FormId} Field: {esMap.FieldNameMongo} expected string but got int.  Fix");
             fieldValue = field.Value.ToString();
@@ -168,7 +168,7 @@ namespace Core.Helpers.ElasticSearch
           else if (field.Value.BsonType == BsonType.String)
           {
             _logger.LogWarning($"Id: {newFormData.EntityId} Form: {newFormData.FormId} Field: {esMap.FieldNameMongo} expected number but got string.  Fix");
-            fieldValue = Convert.ToDouble(field.Value.AsString);
+            fieldValue = string.IsNullOrWhiteSpace(field.Value.AsString) ? null : Convert.ToDouble(field.Value.AsString);
           }
           else
           {
@@ -223,7 +223,7 @@ namespace Core.Helpers.ElasticSearch
           } else if (field.Value.BsonType == BsonType.String)
           {
             _logger.LogWarning($"Id: {newFormData.EntityId} Form: {newFormData.FormId} Field: {esMap.FieldNameMongo} expected long but got string.  Fix");
-            fieldValue = Convert.ToInt64(field.Value.AsString);
+            fieldValue = string.IsNullOrWhiteSpace(field.Value.AsString) ? null : Convert.ToInt64(field.Value.AsString);
           } else
           {
             fieldValue = field.Value == MongoDB.Bson.BsonNull.Value ? null : Convert.ToInt64(field.Value.AsInt32);
