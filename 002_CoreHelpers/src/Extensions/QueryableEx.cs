@@ -207,10 +207,11 @@ namespace Core.Helpers.Extensions
 
             orderBy = string.IsNullOrEmpty(orderBy) ? "id" : orderBy;
 
-            // Title-casing matters only for the default branch. Reflection in ThenSortBy is
-            // case-sensitive, so "duedate" becomes "Duedate". That matches only a property spelled
-            // with that exact casing. Other keys are lower-cased again before matching.
-            orderBy = textInfo.ToTitleCase(orderBy);
+            // Capitalising the first letter matters only for the default branch. Reflection in
+            // ThenSortBy is case-sensitive, so "duedate" becomes "Duedate" while "DueDate" keeps
+            // its casing. That matches only a property spelled with that exact casing. Other keys
+            // are lower-cased again before matching.
+            orderBy = textInfo.ToUpper(orderBy[0]) + orderBy.Substring(1);
 
             switch (orderBy.ToLower())
             {
