@@ -37,7 +37,7 @@ public class GeneralHelpersTests : SqliteTests
         Assert.Equal(5, json.ConvertToModel<MultipleSelectionViewModel>("""{"id":5}""").Id);
         Assert.Equal(5, json.ConvertToModelFast<MultipleSelectionViewModel>("""{"id":5}""").Id);
         Assert.Equal("""{"itemId":1}""", json.SerializeObjectAsCamelCase(new { ItemId = 1 }));
-        Assert.Equal("""{"ItemId":1}""", json.SerializeObjectAsCamelCaseFast(new { ItemId = 1 }));
+        Assert.Equal("""{"itemId":1}""", json.SerializeObjectAsCamelCaseFast(new { ItemId = 1 }));
 
         const string schema = """
             {"fields":[{"name":"a","type":"text"},{"name":"b","type":"text","isDeleted":true},

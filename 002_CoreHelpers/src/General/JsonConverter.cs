@@ -20,6 +20,7 @@ public class JsonConverter : IJsonConverter
     /// they are, with no camel casing applied.
     /// </summary>
     private static readonly JsonSerializerOptions fastOptions = new() {PropertyNameCaseInsensitive = true};
+    private static readonly JsonSerializerOptions fastCamelCaseOptions = new() {PropertyNameCaseInsensitive = true, PropertyNamingPolicy = System.Text.Json.JsonNamingPolicy.CamelCase};
     private readonly Func<TrackerContext> _dbFactory;
 
     public JsonConverter(Func<TrackerContext> dbFactory)
@@ -113,7 +114,7 @@ public class JsonConverter : IJsonConverter
 
     public string SerializeObjectAsCamelCaseFast(object value)
     {
-        return JsonSerializer.Serialize(value, fastOptions);
+        return JsonSerializer.Serialize(value, fastCamelCaseOptions);
     }
 
     public string SerializeObjectAsCamelCase(object value)
