@@ -160,7 +160,7 @@ namespace Core.Helpers.Graphs
                 TimeZoneInfo? timeZone = _dateTimeHelper.ConvertClientTimeZone(clientTimeZone);
                 // The offset comes from the converted time, so month boundaries below follow the
                 // client's zone, not the server's.
-                var clientToday = (DateTimeOffset)TimeZoneInfo.ConvertTime(clientDate, timeZone);
+                var clientToday = TimeZoneInfo.ConvertTime((DateTimeOffset)clientDate, timeZone);
 
                 abscissas.Add(clientToday);
 
@@ -177,10 +177,9 @@ namespace Core.Helpers.Graphs
                 {
                     abscissas.Add(firstDayOfMonth.AddMonths(1 - month));
 
-                    // The boundaries go through .DateTime, which drops the offset, and are then
-                    // converted with the server's local zone.
-                    var lessThan = abscissas.ElementAt(month - 1).DateTime.ToUniversalTime();
-                    var greaterThan = abscissas.ElementAt(month).DateTime.ToUniversalTime();
+                    // The boundaries are converted to UTC using their own client offset.
+                    var lessThan = abscissas.ElementAt(month - 1).UtcDateTime;
+                    var greaterThan = abscissas.ElementAt(month).UtcDateTime;
 
                     if (isPlusTZ)
                     {
