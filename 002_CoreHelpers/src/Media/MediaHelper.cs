@@ -156,8 +156,8 @@ namespace Core.Helpers.Media
 
 		public string ConvertMetadataToHtmlList(string jsonString)
 		{
-			// Any parse error returns the input unchanged, so non-JSON metadata is shown as raw
-			// text.
+			// Any parse error returns the input HTML-encoded, so non-JSON metadata is shown as
+			// plain text.
 			try
 			{
 				if (!string.IsNullOrEmpty(jsonString))
@@ -181,7 +181,7 @@ namespace Core.Helpers.Media
 			}
 			catch (Exception)
 			{
-				return jsonString;
+				return WebUtility.HtmlEncode(jsonString);
 			}
 			return jsonString;
 		}
