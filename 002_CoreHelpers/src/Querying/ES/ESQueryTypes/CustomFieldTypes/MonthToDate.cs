@@ -9,7 +9,7 @@ using Nest;
 namespace Core.Helpers.Querying.ES.ESQueryTypes.CustomFieldTypes;
 
 /// <summary>
-/// Matches dates from the first day of the user's local month up to the client-supplied moment.
+/// Matches dates from the first day of the user's local month up to the user's local date and time.
 /// </summary>
 public class MonthToDate : CustomEsQueryTypeBase
 {
@@ -30,15 +30,14 @@ public class MonthToDate : CustomEsQueryTypeBase
 
         var clientDate = DateTimeOffset.Parse(model.ClientDate);
         var localDate = _dateTimeHelper.ConvertUTCToLocalDateTime(clientDate.DateTime, model.ClientTz, model.TimezoneOffset);
-        // The lower bound is taken from the local date, while the upper bound uses the parsed
-        // ClientDate's own clock time.
+        // Both the lower and the upper bound are taken from the local date.
         var firstDayOfMonth = _dateTimeHelper.FirstDayOfMonth(localDate.DateTime);
 
         var dateRangeQuery = new DateRangeQuery
         {
             Field = formFieldNameES,
             GreaterThanOrEqualTo = firstDayOfMonth,
-            LessThan = clientDate.DateTime
+            LessThan = localDate.DateTime
         };
 
         AddNestedFormAndQuery(dateRangeQuery);
