@@ -276,9 +276,9 @@ namespace Core.Helpers.Querying.ES
                 };
 
                 queryBase = orgTermsQuery && userIdQuery;
-                // In the split-name case users must match on alias plus first or middle name,
-                // while non-users below must match on last name plus first or middle name.
-                queryBase1 = queryBase && aliasLcQuery && (firstNameMatch || middleNameMatch);
+                // In the split-name case users and non-users must both match on last name plus
+                // first or middle name.
+                queryBase1 = queryBase && lastNameMatch && (firstNameMatch || middleNameMatch);
                 queryBase = orgTermsQuery && isNotAdminQuery;
                 queryBase2 = queryBase && lastNameMatch && (firstNameMatch || middleNameMatch);
             }
