@@ -165,6 +165,8 @@ public class QueryTypesTests : SqliteTests
                 new() { FieldName = "Tags", Model = new List<object> { 7L }, SearchCriteria = (int)FormSearchTypes.IsNot } },
             OfficeIds = new() { office }, PageNumber = 1, PageSize = 10, OrderBy = "Id", OrderByAsc = true
         };
+        var byStatus = new SearchViewModelV2 { StaticFields = new() { new() { FieldName = "StatusId", Model = 2, SearchCriteria = (int)FormSearchTypes.Is } }, OfficeIds = new() { office } };
+        Assert.Equal(1, await builder.PerformESCalculation(byStatus, org));
 
         var found = (await builder.PerformSearchAsync(model, org)).Item1.Single();
         Assert.Equal(2L, found.Id);

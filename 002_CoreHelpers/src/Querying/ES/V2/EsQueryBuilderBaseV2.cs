@@ -26,8 +26,8 @@ namespace Core.Helpers.Querying.ES.V2
         private readonly IESQueryTypesBuilderV2 eSQueryTypesBuilderV2;
         private readonly IElasticSearchConfig esConfig;
         /// <summary>
-        /// Queries pile up in this holder across calls and are never cleared, so each search on one
-        /// instance adds to the filters of earlier ones.
+        /// Queries collect in this holder during one call and are cleared once the request query is
+        /// built, so each search on one instance starts from an empty holder.
         /// </summary>
         private readonly ElasticQueryContainerHolder queryContainerHolder = new ElasticQueryContainerHolder();
         private ElasticClient client;
@@ -188,6 +188,8 @@ namespace Core.Helpers.Querying.ES.V2
         {
             var orQueries = this.queryContainerHolder.OrQueries.Select(x => GetQueries(x)).ToList();
             var andQueries = this.queryContainerHolder.AndQueries.Select(x => GetQueries(x)).ToList();
+            this.queryContainerHolder.OrQueries.Clear();
+            this.queryContainerHolder.AndQueries.Clear();
             // At least one or-group must match only when or-groups exist; with zero, documents are
             // filtered by the and-groups alone.
             var minShouldMatchCount = orQueries.Any() ? 1 : 0;
@@ -356,6 +358,8 @@ namespace Core.Helpers.Querying.ES.V2
             CreateSearchTree();
             var orQueries = this.queryContainerHolder.OrQueries.Select(x => GetQueries(x)).ToList();
             var andQueries = this.queryContainerHolder.AndQueries.Select(x => GetQueries(x)).ToList();
+            this.queryContainerHolder.OrQueries.Clear();
+            this.queryContainerHolder.AndQueries.Clear();
             var minShouldMatchCount = orQueries.Any() ? 1 : 0;
 
             var request = new CountRequest(NestIndices.Index<TViewModel>())
