@@ -121,9 +121,8 @@ namespace Core.Helpers.Querying.Mongo
             {
                 var formParams2 = model.ThenOrderBy.GetCustomFieldParams();
                 var fieldKey2 = EscapeQuoted(formParams2.Item2);
-                // Value is only read on this path. It throws if a custom then-order is requested
-                // with a null direction.
-                var lastItem = model.ThenOrderByAsc.Value ? "'----------'" : "null";
+                // A null direction counts as ascending, as it does for sortItem2.
+                var lastItem = model.ThenOrderByAsc != false ? "'----------'" : "null";
                 string addCustomField2 =
                     $"{{ '$addFields': {{ 'customField2': {{$cond: [{{$ifNull: ['$FormData.Data.{fieldKey2}', false]}}, '$FormData.Data.{fieldKey2}', {lastItem}]}}}}}}";
                 addCustomField2Bson = BsonSerializer.Deserialize<BsonDocument>(addCustomField2);
