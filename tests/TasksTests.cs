@@ -421,12 +421,12 @@ public class TasksTests : SqliteTests
         return (task, formId, update);
     }
 
-    private async Task<string> PerformUpdate(long task, EditedTaskBasicInfo update)
+    private async Task<string> PerformUpdate(long task, EditedTaskBasicInfo update, long? userId = null)
     {
         var helper = NewTaskHelpers().Tasks;
         using var db = dbFactory();
         var taskFromDb = db.Tsks.Include(t => t.AssignedUsers).Include(t => t.UserGroups).Include(t => t.Forms).ThenInclude(f => f.FormValues).Single(t => t.Id == task);
-        return await helper.PerformUpdateTask(db, update, taskFromDb, false, false, orgId, officeId, annId, false, false, 0);
+        return await helper.PerformUpdateTask(db, update, taskFromDb, false, false, orgId, officeId, userId ?? annId, false, false, 0);
     }
 
     [Fact]
@@ -446,6 +446,18 @@ public class TasksTests : SqliteTests
         Assert.Equal(log + "Notes was changed from \"\" to \"abc\"<br>", outbox.Outbox.Single().NoteContext);
     }
 
+    [Fact]
+    public async Task UpdateTask_KeepsTheTemplateThatANonCreatorAsksToChange()
+    {
+        var (task, _, update) = SeedUpdate(DateTime.UtcNow.Date.AddDays(10), "notes", "abc");
+        update.TaskTemplateId = auditTemplateId;
+
+        Assert.Equal("", await PerformUpdate(task, update, bobId));
+
+        using var check = dbFactory();
+        Assert.Equal(generalTemplateId, check.Tsks.Single(t => t.Id == task).TaskTemplateId);
+    }
+
     [Theory]
     [InlineData(-1, "notes", "abc", "Review Date cannot be in the past")]
     [InlineData(1, "colour", "red", "Field colour not found in form F")]
@@ -453,9 +465,16 @@ public class TasksTests : SqliteTests
     public async Task UpdateTask_ReturnsTheFirstReviewDateOrFormDataError(int reviewInDays, string field, string value, string error)
     {
         var (task, _, update) = SeedUpdate(DateTime.UtcNow.Date.AddDays(reviewInDays), field, value);
+        using (var db = dbFactory())
+        {
+            db.Add(new TskUser { Tsk_Id = task, User_Id = annId });
+            db.SaveChangesNoHistory();
+        }
 
         Assert.Equal(error, await PerformUpdate(task, update));
         Assert.Empty(outbox.Outbox);
+        using var check = dbFactory();
+        Assert.Equal(new[] { annId }, check.Tsks.Include(t => t.AssignedUsers).Single(t => t.Id == task).AssignedUsers.Select(u => u.User_Id));
     }
 }
 

@@ -469,7 +469,7 @@ namespace Core.Helpers.Tasks
                 AssignedUsers = new List<TskUser>(),
                 UserGroups = new List<UserGroupTsk>(),
                 DueDate = taskFromDb.DueDate,
-                TaskTemplateId = taskUpdate.TaskTemplateId
+                TaskTemplateId = taskFromDb.TaskTemplateId
             };
 
             // Admins are treated as creators; only creators may change the due date.
@@ -485,11 +485,11 @@ namespace Core.Helpers.Tasks
                     editedTask.DueDate = taskUpdate.DueDate;
                 }
 
-                // When the template differs the stored template is put back on the edited copy,
-                // yet taskFromDb later takes the requested template from editedTaskValues.
+                // When the template differs the requested template is put on the edited copy,
+                // and taskFromDb later takes it from editedTaskValues.
                 if (taskUpdate.TaskTemplateId != taskFromDb.TaskTemplateId)
                 {
-                    editedTask.TaskTemplateId = taskFromDb.TaskTemplateId;
+                    editedTask.TaskTemplateId = taskUpdate.TaskTemplateId;
                 }
             }
 
@@ -557,7 +557,7 @@ namespace Core.Helpers.Tasks
                 ReviewDate = taskUpdate.ReviewDate,
                 ReviewDateNotes = taskUpdate.ReviewDateNotes,
                 DueDate = editedTask.DueDate,
-                TaskTemplateId = taskUpdate.TaskTemplateId,
+                TaskTemplateId = editedTask.TaskTemplateId.Value,
             };
 
             // Changes are logged before the restriction checks, so a later rejection can still
@@ -606,6 +606,7 @@ namespace Core.Helpers.Tasks
 
             // The old assignments are dropped and saved before the new ones are added, so each
             // user and group is rebuilt from the ids in the request.
+            using var transaction = await db.Database.BeginTransactionAsync();
             taskFromDb.AssignedUsers = new List<TskUser>();
             taskFromDb.UserGroups = new List<UserGroupTsk>();
 
@@ -645,13 +646,14 @@ namespace Core.Helpers.Tasks
                 }
                 catch (FormDataInvalidException err)
                 {
-                    // Form errors are returned after the task fields and assignees were already
-                    // saved above.
+                    // Form errors are returned before the task fields and assignees are
+                    // committed.
                     return errorMessage += err.Message;
                 }
             }
 
             await db.SaveChangesAsync();
+            await transaction.CommitAsync();
             var postNoteContextAttachments = string.Empty;
             if (isMassUpdate == false)
             {
