@@ -133,6 +133,23 @@ public class ItemTransactionTests : ItemMongoFixture, IDisposable
         Assert.True(Items.Find(FilterDefinition<BsonDocument>.Empty).Single().GetValue("CustodyOrgId", BsonNull.Value).IsBsonNull);
     }
 
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public async Task CreateCheckIn_ByAnotherOrganizationTakesCustodyOfASharedItemAndEndsItsOwnLoan(bool shared)
+    {
+        using var es = await StartEs(3);
+        var item = await Stored(3, statuses.Out, orgB, custodyOrgId: shared ? orgB : null);
+        Items.UpdateOne(Builders<BsonDocument>.Filter.Eq("_id", 3L), Builders<BsonDocument>.Update.Set("LoaningOrgId", orgA));
+        item.LoaningOrgId = orgA;
+        var tx = new TransactionViewModel<CheckIn> { Sigdata = Signature, Transaction = new CheckIn { ReturnedById = 12, LocationId = shelfA, Items = { item } } };
+
+        Assert.Equal("", await Transactions(es).CreateCheckIn(tx, userId, true, false, orgA, officeA, 0));
+
+        var stored = Items.Find(FilterDefinition<BsonDocument>.Empty).Single();
+        Assert.Equal(((BsonValue)(shared ? orgA : null) ?? BsonNull.Value, BsonNull.Value), (stored["CustodyOrgId"], stored["LoaningOrgId"]));
+    }
+
     [Fact]
     public async Task CreateCheckOut_SharingToAnotherOrganizationTakesItsPersonAndRecordsTheShare()
     {

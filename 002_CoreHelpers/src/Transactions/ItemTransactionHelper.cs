@@ -237,6 +237,11 @@ namespace Core.Helpers.Transactions
                 // failure in SaveChangesAsync leaves the item stores already changed.
                 await CreateCheckinToDbs(items, tx.Transaction);
 
+                if (isOrgItemSharingCheckInBackToAnotherSharingOrg)
+                {
+                    await UpdateCustodyOrgOnCheckIn(items.Select(i => i.Id).ToArray(), orgId);
+                }
+
                 db.CheckIns.Add(tx.Transaction);
                 await db.SaveChangesAsync();
             }
@@ -302,6 +307,26 @@ namespace Core.Helpers.Transactions
             return null;
         }
 
+        private async Task UpdateCustodyOrgOnCheckIn(long[] mongoItemIds, long orgId)
+        {
+            var filter = Builders<BsonDocument>.Filter.In("_id", mongoItemIds);
+            var change = Builders<BsonDocument>.Update.Set(nameof(ItemViewModel.CustodyOrgId), orgId);
+
+            await mongoFactory.GetCollection<BsonDocument>("items")
+                              .UpdateManyAsync(filter, change);
+
+            if (elasticSearchConfig.UseElasticSearch && mongoItemIds.Any())
+            {
+                var esParams = new Dictionary<string, object> { { "custodyOrgId", orgId } };
+                var result = await esUpdateHelper.ExecuteInIterations(esUpdateHelper.GetESClient(), mongoItemIds, "ctx._source.CustodyOrgId = params.custodyOrgId;", orgId, esParams);
+
+                if (!result.IsValid)
+                {
+                    throw new Exception("Error updating items in elastic search", result.OriginalException);
+                }
+            }
+        }
+
         /// <summary>
         /// Links SQL item rows to the check-in and updates Mongo and Elasticsearch in three groups
         /// with different field resets.
@@ -323,7 +348,7 @@ namespace Core.Helpers.Transactions
                 // Items fall into three exclusive groups, and the creating-org test wins over the
                 // loaning-org test. The first two groups get LoaningOrgId cleared in Mongo; the
                 // returned group also gets custody and last home office cleared.
-                var isItemReturningToLoaningOrg = checkin.OrganizationId == item.LoaningOrgId;
+                var isItemReturningToLoaningOrg = checkin.OrganizationId == item.LoaningOrgId || item.LoaningOrgId == null;
 
                 var isItemReturningToCreatingOrg = checkin.OrganizationId == item.CreatingOrgId;
                 if (isItemReturningToCreatingOrg)
@@ -1002,6 +1027,7 @@ namespace Core.Helpers.Transactions
             var medium = new MediumMove();
             tasks.Add(transactionUpdateHelper.UploadMedium(tx.Sigdata, userId, medium));
             tx.Transaction.MediumMove = medium;
+            await Task.WhenAll(tasks);
 
             // The target may have been created just above, so store rights are checked against the
             // final id.
@@ -1367,6 +1393,7 @@ namespace Core.Helpers.Transactions
             var medium = new MediumCheckOut();
             tasks.Add(transactionUpdateHelper.UploadMedium(tx.Sigdata, userId, medium));
             tx.Transaction.MediumCheckOut = medium;
+            await Task.WhenAll(tasks);
 
             transactionUpdateHelper.FillTransactionFields(tx, officeId, orgId);
 
@@ -1550,7 +1577,7 @@ namespace Core.Helpers.Transactions
                 sb.Append("ctx._source.Status = params.status;");
                 sb.Append("ctx._source.CustodianId = params.custodianId;");
                 sb.Append("ctx._source.Custodian = params.custodian;");
-                sb.Append("ctx._source.CustodianLC = params.custodian;");
+                sb.Append("ctx._source.CustodianLC = params.custodianLC;");
                 sb.Append("ctx._source.LocationId = params.locationId;");
                 sb.Append("ctx._source.Location = params.location;");
                 sb.Append("ctx._source.LocationLC = params.locationLC;");
@@ -1561,6 +1588,7 @@ namespace Core.Helpers.Transactions
                     { "status", itemStatusList.OutName },
                     { "custodianId", takenById },
                     { "custodian", takenByName },
+                    { "custodianLC", takenByName?.ToLower() },
                     { "locationId", null },
                     { "location", null },
                     { "locationLC", null },
@@ -1670,8 +1698,9 @@ namespace Core.Helpers.Transactions
             var medium = new MediumDisposal();
             tasks.Add(transactionUpdateHelper.UploadMedium(tx.Sigdata, userId, medium));
             tx.Transaction.MediumDisposal = medium;
+            await Task.WhenAll(tasks);
 
-            // The signature upload task is started but not awaited before the items are changed.
+            // The signature upload is awaited before the items are changed.
             var result = SetDisposalItemDetails(items);
 
             if (!string.IsNullOrEmpty(result))
