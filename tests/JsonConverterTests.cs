@@ -26,6 +26,11 @@ public class JsonConverterTests
         Assert.Equal((0L, 0L, null), ((long)note["id"], (long)note["entityId"], (string)note["text"]));
         Assert.Equal("Seen at the shed", (string)Write(new NoteItem { Text = "Seen at the shed" })["text"]);
         Assert.Equal(9, JsonSerializer.Deserialize<NoteItem>("""{"entityId":"9"}""", options).EntityId);
+
+        var task = new Tsk { Id = 4, Title = "Check the shed", IsForbidden = true };
+        var forbiddenNote = new NoteTask { Id = 3, Text = "Seen at the shed", IsForbidden = true };
+        Assert.DoesNotContain("shed", Newtonsoft.Json.JsonConvert.SerializeObject(task) + Newtonsoft.Json.JsonConvert.SerializeObject(forbiddenNote));
+        Assert.Equal((4L, "Check the shed", 3L, "Seen at the shed"), (task.Id, task.Title, forbiddenNote.Id, forbiddenNote.Text));
     }
 
     [Fact]

@@ -75,13 +75,14 @@ namespace Core.Db.Models
         public override bool IsForbidden { get; set; }
         /// <summary>
         /// Before serialising a forbidden note, every writable Note property is cleared, so only
-        /// non-Note fields such as TaskNumber go out.
+        /// non-Note fields such as TaskNumber go out. The values are put back once output is done.
         /// </summary>
         [OnSerializing]
         internal void OnSerializingMethod(StreamingContext context)
         {
             if (IsForbidden)
             {
+                _forbiddenSnapshot = new Dictionary<PropertyInfo, object>();
                 // Only properties declared through Note are cleared; value typed ones are set to
                 // their defaults.
                 var noteProperties = typeof(Note).GetProperties();
@@ -89,12 +90,24 @@ namespace Core.Db.Models
                 {
                     if (prop.CanWrite)
                     {
-                        // This changes the tracked entity itself, so a later save would store the
-                        // cleared values.
+                        _forbiddenSnapshot[prop] = prop.GetValue(this);
                         prop.SetValue(this, null);
                     }
                 }
             }
+        }
+
+        private Dictionary<PropertyInfo, object> _forbiddenSnapshot;
+
+        [OnSerialized]
+        internal void OnSerializedMethod(StreamingContext context)
+        {
+            if (_forbiddenSnapshot == null) return;
+            foreach (var entry in _forbiddenSnapshot)
+            {
+                entry.Key.SetValue(this, entry.Value);
+            }
+            _forbiddenSnapshot = null;
         }
         /// <summary>
         /// Null when Tsk is not loaded.
