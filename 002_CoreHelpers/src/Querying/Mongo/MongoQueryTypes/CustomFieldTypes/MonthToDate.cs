@@ -4,7 +4,7 @@ using Core.Helpers.General;
 namespace Core.Helpers.Querying.Mongo.MongoQueryTypes.CustomFieldTypes
 {
     /// <summary>
-    /// From the start of the user's month up to the client's date and time.
+    /// From the start of the user's month up to the user's local date and time.
     /// </summary>
     public class MonthToDate : ClientDateRangeBase
     {
@@ -14,7 +14,7 @@ namespace Core.Helpers.Querying.Mongo.MongoQueryTypes.CustomFieldTypes
 
         protected override (DateTime Start, DateTime End) Range(DateTimeOffset clientDate, DateTimeOffset localDate)
         {
-            return (_dateTimeHelper.FirstDayOfMonth(localDate.DateTime), clientDate.DateTime);
+            return (_dateTimeHelper.FirstDayOfMonth(localDate.DateTime), localDate.DateTime);
         }
     }
 }
