@@ -202,7 +202,7 @@ namespace Core.Helpers.Querying.ES
             // and a minimum of 1 the bool query would match no documents.
             int minShouldMatchCount = _queryContainer.orQuery.Count > 0 ? 1 : 0;
 
-            var s = new SearchRequest(typeof(TViewModel))
+            var request = new SearchRequest(typeof(TViewModel))
             {
                 Source = new Nest.SourceFilter
                 {
@@ -218,7 +218,7 @@ namespace Core.Helpers.Querying.ES
                 Size = MaxRelatedFilterReturn
             };
 
-            var result = _client.Search<TViewModel>(s);
+            var result = _client.Search<TViewModel>(request);
             // NestedProjectionProperty is read by reflection from the returned documents, so it
             // must name a public property of TViewModel and must also be included in the source
             // filter above.
@@ -757,17 +757,17 @@ namespace Core.Helpers.Querying.ES
             {
                 // One nested query per form, so fields from different forms may match different
                 // nested entries of the same document.
-                foreach (var forms in _model.DynamicFields.GroupBy(x => x.FormId))
+                foreach (var formFields in _model.DynamicFields.GroupBy(x => x.FormId))
                 {
                     StartNewNestedQuery();
 
-                    CustomFormCache customForm = _dataCache.GetFormCustomFields(forms.Key);
+                    CustomFormCache customForm = _dataCache.GetFormCustomFields(formFields.Key);
 
                     // Restricting to the form id keeps field conditions from matching another
                     // form's entry that uses the same index field name.
-                    AddNestedAndTermQuery(FormDataString + "." + FormIdString, forms.Key);
+                    AddNestedAndTermQuery(FormDataString + "." + FormIdString, formFields.Key);
 
-                    foreach (var searchField in forms)
+                    foreach (var searchField in formFields)
                     {
                         if (searchField.SearchJustForm) continue;
 
@@ -878,10 +878,10 @@ namespace Core.Helpers.Querying.ES
                 }
             };
 
-            var count = await _client.CountAsync(countRequest);
+            var countResponse = await _client.CountAsync(countRequest);
 
             // The count is returned as a double so all statistics share one return type.
-            return count.Count;
+            return countResponse.Count;
         }
 
 

@@ -375,8 +375,8 @@ namespace Core.Helpers.Querying.ES.V2
 
             };
 
-            var count = await client.CountAsync(request);
-            return count.Count;
+            var countResponse = await client.CountAsync(request);
+            return countResponse.Count;
         }
         protected async Task<ISearchResponse<TViewModel>> PerformSearchScroll(SearchViewModelV2 model)
         {
