@@ -192,8 +192,8 @@ namespace Core.Helpers.Querying.ES
         private MultiSearchRequest GetPeopleTypeaheadSearchRequest(long orgId, string firstName, string lastName, string busName, bool searchInactive, IEnumerable<string> hiddenFields = null, int resultsCountLimit = 20)
         {
             QueryBase queryBase = null;
-            QueryBase queryBase1 = null;
-            QueryBase queryBase2 = null;
+            QueryBase usersQuery = null;
+            QueryBase notUsersQuery = null;
 
             var orgTermsQuery = GetOrganizationTermsQueryBase(orgId, searchInactive);
 
@@ -243,7 +243,7 @@ namespace Core.Helpers.Querying.ES
 
             // Non-users are people whose UserId is 0 or absent; both cases are needed because a
             // missing field never matches a term query on 0.
-            QueryBase isNotAdminQuery = new TermQuery
+            QueryBase notUserQuery = new TermQuery
             {
                 Field = _propUtils.GetPropertyName<PersonViewModelES>(x => x.UserId),
                 Value = 0
@@ -252,9 +252,9 @@ namespace Core.Helpers.Querying.ES
             // Equal first and last names are treated as one search term, so the term is matched
             // against every name, alias, email and business field instead of pairing first and
             // last name.
-            var businessNames = firstName == lastName;
+            var isSingleSearchTerm = firstName == lastName;
 
-            if (businessNames)
+            if (isSingleSearchTerm)
             {
                 var lastNameMatch = new MatchPhrasePrefixQuery
                 {
@@ -263,9 +263,9 @@ namespace Core.Helpers.Querying.ES
                 };
 
                 queryBase = orgTermsQuery && userIdQuery;
-                queryBase1 = queryBase && (aliasLcQuery || emailQuery || businessFirstNameMatch || businessNameMatch || lastNameMatch || firstNameMatch || middleNameMatch);
-                queryBase = orgTermsQuery && isNotAdminQuery;
-                queryBase2 = queryBase && (aliasLcQuery || emailQuery || businessFirstNameMatch || businessNameMatch || lastNameMatch || firstNameMatch || middleNameMatch);
+                usersQuery = queryBase && (aliasLcQuery || emailQuery || businessFirstNameMatch || businessNameMatch || lastNameMatch || firstNameMatch || middleNameMatch);
+                queryBase = orgTermsQuery && notUserQuery;
+                notUsersQuery = queryBase && (aliasLcQuery || emailQuery || businessFirstNameMatch || businessNameMatch || lastNameMatch || firstNameMatch || middleNameMatch);
             }
             else
             {
@@ -278,9 +278,9 @@ namespace Core.Helpers.Querying.ES
                 queryBase = orgTermsQuery && userIdQuery;
                 // In the split-name case users and non-users must both match on last name plus
                 // first or middle name.
-                queryBase1 = queryBase && lastNameMatch && (firstNameMatch || middleNameMatch);
-                queryBase = orgTermsQuery && isNotAdminQuery;
-                queryBase2 = queryBase && lastNameMatch && (firstNameMatch || middleNameMatch);
+                usersQuery = queryBase && lastNameMatch && (firstNameMatch || middleNameMatch);
+                queryBase = orgTermsQuery && notUserQuery;
+                notUsersQuery = queryBase && lastNameMatch && (firstNameMatch || middleNameMatch);
             }
 
             // One extra hit is requested beyond the limit, presumably so the caller can tell there
@@ -288,7 +288,7 @@ namespace Core.Helpers.Querying.ES
             SearchRequest<PersonViewModelES> usersSearchRequest = new SearchRequest<PersonViewModelES>(typeof(PersonViewModelES))
             {
                 Source = new Nest.SourceFilter { Excludes = GetFieldsToExcludeFromSource(hiddenFields) },
-                Query = queryBase1,
+                Query = usersQuery,
                 Sort = new List<ISort>
                 {
                    GetSortField(_propUtils.GetPropertyName<PersonViewModelES>(x => x.LastName), true)
@@ -300,7 +300,7 @@ namespace Core.Helpers.Querying.ES
             SearchRequest<PersonViewModelES> notUserSearchRequest = new SearchRequest<PersonViewModelES>(typeof(PersonViewModelES))
             {
                 Source = new Nest.SourceFilter { Excludes = GetFieldsToExcludeFromSource(hiddenFields) },
-                Query = queryBase2,
+                Query = notUsersQuery,
                 Sort = new List<ISort>
                 {
                    GetSortField(_propUtils.GetPropertyName<PersonViewModelES>(x => x.LastName),true)
