@@ -83,7 +83,7 @@ namespace Core.Helpers.Querying.ES
             // Search strings are lowercased to match the lowercase LC fields.
             foreach (var searchString in searchStrings.Select(x => x.ToLower()))
             {
-                List<QueryContainer> lst = new List<QueryContainer>
+                List<QueryContainer> searchStringQueries = new List<QueryContainer>
                 {
                     SetQueryForGlobalSearch(_propUtils.GetPropertyName<CaseViewModelES>(x => x.CaseNumberLC), searchString),
                     SetQueryForGlobalSearch(_propUtils.GetPropertyName<CaseViewModelES>(x => x.CaseOfficerLC), searchString),
@@ -97,7 +97,7 @@ namespace Core.Helpers.Querying.ES
                     await GetFormFieldsForGlobalSearch(db, orgId, searchString, ModelType.Cases, checkBoxFormIds)
                 };
 
-                paramList.Add(lst);
+                paramList.Add(searchStringQueries);
             }
             AddTermQuery(_propUtils.GetPropertyName<CaseViewModelES>(x => x.OrganizationId), orgId);
             OfficesFilterDefinition(officeIds, new StaticField { SearchCriteria = (int)FormSearchTypes.Equal }, _propUtils.GetPropertyName<CaseViewModelES>(x => x.OfficeId));

@@ -145,10 +145,10 @@ namespace Core.Helpers.Querying.ES
         {
             if (_model.PeopleIds != null && _model.PeopleIds.Count > 0)
             {
-                var lstObj = new List<object>();
-                foreach (var peopleId in _model.PeopleIds) lstObj.Add(peopleId);
+                var peopleIds = new List<object>();
+                foreach (var peopleId in _model.PeopleIds) peopleIds.Add(peopleId);
 
-                AddTermsQuery(_propUtils.GetPropertyName<ItemViewModelES>(x => x.PeopleIds), lstObj);
+                AddTermsQuery(_propUtils.GetPropertyName<ItemViewModelES>(x => x.PeopleIds), peopleIds);
             }
 
             // The flag counts only when the field's Model is a boxed bool true. A missing field, a
@@ -294,56 +294,56 @@ namespace Core.Helpers.Querying.ES
             // its own list of per-field queries, which is passed to the base global search.
             foreach (var searchString in searchStrings.Select(x => x.ToLower()))
             {
-                var lst = new List<QueryContainer>();
+                var searchStringQueries = new List<QueryContainer>();
 
-                lst.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.DescriptionLC),
-                    searchString));
-
-                lst.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.RecoveryLocationLC),
+                searchStringQueries.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.DescriptionLC),
                     searchString));
 
-                lst.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.LocationLC),
+                searchStringQueries.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.RecoveryLocationLC),
                     searchString));
 
-                lst.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.Status),
+                searchStringQueries.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.LocationLC),
                     searchString));
 
-                lst.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.Category),
-                    searchString));
-                lst.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.CustodyReason),
+                searchStringQueries.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.Status),
                     searchString));
 
-                lst.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.RecoveredByLC),
+                searchStringQueries.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.Category),
+                    searchString));
+                searchStringQueries.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.CustodyReason),
                     searchString));
 
-                lst.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.SubmittedByLC),
+                searchStringQueries.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.RecoveredByLC),
                     searchString));
 
-                lst.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.CustodianLC),
-                    searchString));
-                lst.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.CurrentOfficeNameLC),
+                searchStringQueries.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.SubmittedByLC),
                     searchString));
 
-                lst.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.PrimaryCaseNumberLC),
+                searchStringQueries.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.CustodianLC),
+                    searchString));
+                searchStringQueries.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.CurrentOfficeNameLC),
                     searchString));
 
-                lst.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.RecoveredByLC),
+                searchStringQueries.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.PrimaryCaseNumberLC),
                     searchString));
 
-                lst.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.MakeLC),
+                searchStringQueries.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.RecoveredByLC),
                     searchString));
 
-                lst.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.ModelLC),
+                searchStringQueries.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.MakeLC),
                     searchString));
 
-                lst.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.SerialNumberLC),
+                searchStringQueries.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.ModelLC),
                     searchString));
-                lst.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.RecoveredByLC),
+
+                searchStringQueries.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.SerialNumberLC),
                     searchString));
-                lst.Add(await GetFormFieldsForGlobalSearch(db, orgId, searchString, ModelType.Items, checkBoxFormIds));
-                lst.Add(SetTagQueryForGlobalSearch(searchString));
-                lst.Add(SetBarcodeQueryForGlobalSearch(searchString));
-                paramList.Add(lst);
+                searchStringQueries.Add(SetQueryForGlobalSearch(_propUtils.GetPropertyName<ItemViewModelES>(x => x.RecoveredByLC),
+                    searchString));
+                searchStringQueries.Add(await GetFormFieldsForGlobalSearch(db, orgId, searchString, ModelType.Items, checkBoxFormIds));
+                searchStringQueries.Add(SetTagQueryForGlobalSearch(searchString));
+                searchStringQueries.Add(SetBarcodeQueryForGlobalSearch(searchString));
+                paramList.Add(searchStringQueries);
             }
 
             var response = await PerformSearchGlobal(orderBy, orderByAsc, paramList, hiddenFields, pageNumber,

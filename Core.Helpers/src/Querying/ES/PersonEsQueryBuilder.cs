@@ -120,7 +120,7 @@ namespace Core.Helpers.Querying.ES
             // Search strings are lowercased to match the lowercase LC fields.
             foreach (var searchString in searchStrings.Select(x => x.ToLower()))
             {
-                List<QueryContainer> lst = new List<QueryContainer>
+                List<QueryContainer> searchStringQueries = new List<QueryContainer>
                 {
                     SetQueryForGlobalSearch(_propUtils.GetPropertyName<PersonViewModelES>(x => x.BusinessNameLC), searchString),
                     SetQueryForGlobalSearch(_propUtils.GetPropertyName<PersonViewModelES>(x => x.NameLC), searchString),
@@ -138,7 +138,7 @@ namespace Core.Helpers.Querying.ES
                     await GetFormFieldsForGlobalSearch(db, orgId, searchString, ModelType.Users, checkBoxFormIds)
                 };
 
-                paramList.Add(lst);
+                paramList.Add(searchStringQueries);
             }
             // Global search always filters on OrganizationId only, so external organization ids
             // are not matched here, unlike InitialFilterDefinition.
