@@ -34,14 +34,14 @@ public class CurrentWeek : CustomEsQueryTypeBase
         var localDate = _dateTimeHelper.ConvertUTCToLocalDateTime(clientDate.DateTime, model.ClientTz, model.TimezoneOffset);
         // The upper bound is midnight of the local day and is exclusive, so anything dated today
         // is left out.
-        var parsedDate = _dateTimeHelper.StartOfDay(localDate);
-        var startOfDateRange = _dateTimeHelper.FirstDayOfWeekUtc(parsedDate);
+        var startOfLocalDay = _dateTimeHelper.StartOfDay(localDate);
+        var startOfDateRange = _dateTimeHelper.FirstDayOfWeekUtc(startOfLocalDay);
 
         var dateRangeQuery = new DateRangeQuery
         {
             Field = formFieldNameES,
             GreaterThanOrEqualTo = startOfDateRange,
-            LessThan = parsedDate.DateTime
+            LessThan = startOfLocalDay.DateTime
         };
 
         AddNestedFormAndQuery(dateRangeQuery);

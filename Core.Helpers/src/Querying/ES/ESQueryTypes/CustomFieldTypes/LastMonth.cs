@@ -32,16 +32,16 @@ public class LastMonth : CustomEsQueryTypeBase
         var localDate = _dateTimeHelper.ConvertUTCToLocalDateTime(clientDate.DateTime, model.ClientTz, model.TimezoneOffset);
         // The first day of the current month is the exclusive upper bound. Example: local date
         // 2024-03-15 gives the range [2024-02-01, 2024-03-01).
-        var lastDayOfLastMonth = _dateTimeHelper.FirstDayOfMonth(localDate.DateTime);
+        var firstDayOfThisMonth = _dateTimeHelper.FirstDayOfMonth(localDate.DateTime);
         // AddMonths(-1) crosses year boundaries correctly. January gives December of the previous
         // year.
-        var firstDayOfLastMonth = lastDayOfLastMonth.AddMonths(-1);
+        var firstDayOfLastMonth = firstDayOfThisMonth.AddMonths(-1);
 
         var dateRangeQuery = new DateRangeQuery
         {
             Field = formFieldNameES,
             GreaterThanOrEqualTo = firstDayOfLastMonth,
-            LessThan = lastDayOfLastMonth
+            LessThan = firstDayOfThisMonth
         };
 
         AddNestedFormAndQuery(dateRangeQuery);

@@ -32,9 +32,9 @@ public class LastWeek : CustomEsQueryTypeBase
         var localDate = _dateTimeHelper.ConvertUTCToLocalDateTime(clientDate.DateTime, model.ClientTz, model.TimezoneOffset);
         // Normalising to the start of the local day first keeps the week bounds independent of the
         // time of day.
-        var parsedDate = _dateTimeHelper.StartOfDay(localDate);
-        var startOfDateRange = _dateTimeHelper.FirstDayOfLastWeekUtc(parsedDate);
-        var endOfDateRange = _dateTimeHelper.LastDayOfLastWeekUtc(parsedDate);
+        var startOfLocalDay = _dateTimeHelper.StartOfDay(localDate);
+        var startOfDateRange = _dateTimeHelper.FirstDayOfLastWeekUtc(startOfLocalDay);
+        var endOfDateRange = _dateTimeHelper.LastDayOfLastWeekUtc(startOfLocalDay);
 
         // The start is inclusive and the end is exclusive, so a record exactly at the end bound
         // falls outside this range.

@@ -33,12 +33,12 @@ public class LastYear : CustomEsQueryTypeBase
         var firstDateOfYear = _dateTimeHelper.FirstDayOfYear(localDate);
         // Example: local date 2024-06-10 gives the range [2023-01-01, 2024-01-01), so 1 January of
         // this year is excluded.
-        var firstDateofLastYear = firstDateOfYear.AddYears(-1);
+        var firstDateOfLastYear = firstDateOfYear.AddYears(-1);
 
         var dateRangeQuery = new DateRangeQuery
         {
             Field = formFieldNameES,
-            GreaterThanOrEqualTo = firstDateofLastYear,
+            GreaterThanOrEqualTo = firstDateOfLastYear,
             LessThan = firstDateOfYear
         };
 
