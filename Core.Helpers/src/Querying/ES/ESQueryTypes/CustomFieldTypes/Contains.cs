@@ -27,13 +27,13 @@ public class Contains : CustomEsQueryTypeBase
 
             // The option's display text forms part of the field path, so the path looks like
             // "field.Name.<text>".
-            var infoCheck = new TermQuery
+            var termQuery = new TermQuery
             {
                 Field = $"{formFieldNameES}.Name.{option.Text}",
                 Value = true
             };
 
-            AddNestedFormAndQuery(infoCheck);
+            AddNestedFormAndQuery(termQuery);
         }
         else
         {

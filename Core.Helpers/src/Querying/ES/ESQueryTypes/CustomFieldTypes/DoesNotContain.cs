@@ -20,7 +20,7 @@ public class DoesNotContain : CustomEsQueryTypeBase
 
         SetQueryContainer(queryContainer);
 
-        var fuzzyQuery = new MatchPhrasePrefixQuery
+        var phrasePrefixQuery = new MatchPhrasePrefixQuery
         {
             Field = formFieldNameES,
             Query = searchField.Model
@@ -28,6 +28,6 @@ public class DoesNotContain : CustomEsQueryTypeBase
 
         // This uses the excluding group, unlike StartsWith, which builds the same query for the
         // matching group.
-        AddNestedFormNAndQuery(fuzzyQuery);
+        AddNestedFormNAndQuery(phrasePrefixQuery);
     }
 }

@@ -25,23 +25,23 @@ public class Equals : CustomEsQueryTypeBase
 
         if (fieldType.Type == "number")
         {
-            var infoCheck = new TermQuery
+            var termQuery = new TermQuery
             {
                 Field = formFieldNameES,
                 Value = GetNumberOrNull(searchField.Model)
             };
 
-            AddNestedFormAndQuery(infoCheck);
+            AddNestedFormAndQuery(termQuery);
         }
         else if (fieldType.Type == "checkbox")
         {
-            var infoCheck = new TermQuery
+            var termQuery = new TermQuery
             {
                 Field = formFieldNameES,
                 Value = Convert.ToBoolean(searchField.Model)
             };
 
-            AddNestedFormAndQuery(infoCheck);
+            AddNestedFormAndQuery(termQuery);
         }
         else if (fieldType.Type == "checkboxlist")
         {
@@ -49,7 +49,7 @@ public class Equals : CustomEsQueryTypeBase
             CustomFormOptions option = fieldType.Options.Single(i => i.Value == searchField.Model);
             // Both conditions must hold: the option's Name matches its text and its Value flag is
             // true.
-            var infoCheck = new BoolQuery
+            var optionQuery = new BoolQuery
             {
                 Must = new List<QueryContainer>
                 {
@@ -66,18 +66,18 @@ public class Equals : CustomEsQueryTypeBase
                 }
             };
 
-            AddNestedFormAndQuery(infoCheck);
+            AddNestedFormAndQuery(optionQuery);
         }
         else if (fieldType.Type == "selectlist" || fieldType.Type == "radiobuttonlist")
         {
             CustomFormOptions option = fieldType.Options.Single(i => i.Value == searchField.Model);
-            var infoCheck = new TermQuery
+            var termQuery = new TermQuery
             {
                 Field = formFieldNameES + ".keyword",
                 Value = option.Text
             };
 
-            AddNestedFormAndQuery(infoCheck);
+            AddNestedFormAndQuery(termQuery);
         }
         else if (fieldType.Type == "dropdowntypeahead")
         {
@@ -93,13 +93,13 @@ public class Equals : CustomEsQueryTypeBase
         else
         {
             // Any other field type gets a phrase match on the raw Model text.
-            var fuzzyQuery = new MatchPhraseQuery
+            var phraseQuery = new MatchPhraseQuery
             {
                 Field = formFieldNameES,
                 Query = searchField.Model
             };
 
-            AddNestedFormAndQuery(fuzzyQuery);
+            AddNestedFormAndQuery(phraseQuery);
         }
     }
 }

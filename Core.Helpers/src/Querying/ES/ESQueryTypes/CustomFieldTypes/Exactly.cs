@@ -25,23 +25,23 @@ public class Exactly : CustomEsQueryTypeBase
         {
             if (searchField.Model == string.Empty) return;
 
-            var infoCheck = new TermQuery
+            var termQuery = new TermQuery
             {
                 Field = formFieldNameES,
                 Value = Convert.ToDateTime(searchField.Model)
             };
 
-            AddNestedFormAndQuery(infoCheck);
+            AddNestedFormAndQuery(termQuery);
         }
         else
         {
-            var infoCheck = new TermQuery
+            var termQuery = new TermQuery
             {
                 Field = formFieldNameES,
                 Value = GetNumberOrNull(searchField.Model)
             };
 
-            AddNestedFormAndQuery(infoCheck);
+            AddNestedFormAndQuery(termQuery);
         }
     }
 }

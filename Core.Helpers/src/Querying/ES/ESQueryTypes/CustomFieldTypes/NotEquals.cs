@@ -23,23 +23,23 @@ public class NotEquals : CustomEsQueryTypeBase
 
         if (fieldType.Type == "number")
         {
-            var infoCheck = new TermQuery
+            var termQuery = new TermQuery
             {
                 Field = formFieldNameES,
                 Value = GetNumberOrNull(searchField.Model)
             };
 
-            AddNestedFormNAndQuery(infoCheck);
+            AddNestedFormNAndQuery(termQuery);
         }
         else if (fieldType.Type == "checkbox")
         {
-            var infoCheck = new TermQuery
+            var termQuery = new TermQuery
             {
                 Field = formFieldNameES,
                 Value = Convert.ToBoolean(searchField.Model)
             };
 
-            AddNestedFormNAndQuery(infoCheck);
+            AddNestedFormNAndQuery(termQuery);
         }
         else if (fieldType.Type == "checkboxlist")
         {
@@ -47,24 +47,24 @@ public class NotEquals : CustomEsQueryTypeBase
             CustomFormOptions option = fieldType.Options.Single(i => i.Value == searchField.Model);
             // This branch adds to the matching group, requiring the option's flag to be false,
             // rather than excluding a true flag.
-            var infoCheck = new TermQuery
+            var termQuery = new TermQuery
             {
                 Field = $"{formFieldNameES}.Name.{option.Text}",
                 Value = false
             };
 
-            AddNestedFormAndQuery(infoCheck);
+            AddNestedFormAndQuery(termQuery);
         }
         else if (fieldType.Type == "selectlist" || fieldType.Type == "radiobuttonlist")
         {
             CustomFormOptions option = fieldType.Options.Single(i => i.Value == searchField.Model);
-            var infoCheck = new TermQuery
+            var termQuery = new TermQuery
             {
                 Field = formFieldNameES + ".keyword",
                 Value = option.Text
             };
 
-            AddNestedFormNAndQuery(infoCheck);
+            AddNestedFormNAndQuery(termQuery);
         }
         else if (fieldType.Type == "dropdowntypeahead")
 
@@ -81,13 +81,13 @@ public class NotEquals : CustomEsQueryTypeBase
         else
         {
             // Any other field type excludes documents that match the raw text as a phrase.
-            var fuzzyQuery = new MatchPhraseQuery
+            var phraseQuery = new MatchPhraseQuery
             {
                 Field = formFieldNameES,
                 Query = searchField.Model
             };
 
-            AddNestedFormNAndQuery(fuzzyQuery);
+            AddNestedFormNAndQuery(phraseQuery);
         }
     }
 }

@@ -21,12 +21,12 @@ public class StartsWith : CustomEsQueryTypeBase
         SetQueryContainer(queryContainer);
 
         // The last word of Model is treated as a prefix, so "new yo" matches "new york".
-        var fuzzyQuery = new MatchPhrasePrefixQuery
+        var phrasePrefixQuery = new MatchPhrasePrefixQuery
         {
             Field = formFieldNameES,
             Query = searchField.Model
         };
 
-        AddNestedFormAndQuery(fuzzyQuery);
+        AddNestedFormAndQuery(phrasePrefixQuery);
     }
 }
