@@ -247,21 +247,21 @@ namespace Core.Helpers.Querying.ES.V2
             // becomes one group; both lists are reversed at the end to restore input order.
             while (index >= 0)
             {
-                var field = new GroupedFields();
-                field.Fields.Add(fields[index--]);
-                field.IsGrouped = isGrouped;
+                var group = new GroupedFields();
+                group.Fields.Add(fields[index--]);
+                group.IsGrouped = isGrouped;
                 while (index >= 0 && isGrouped == fields[index].GroupWithPrevious)
                 {
-                    field.Fields.Add(fields[index--]);
+                    group.Fields.Add(fields[index--]);
                 }
                 // A run flagged as grouped also takes the field just before it, since
                 // GroupWithPrevious ties a field to its predecessor. Example: flags [F,T,T] give
                 // one group of all three fields.
                 if (index >= 0 && isGrouped)
                 {
-                    field.Fields.Add(fields[index--]);
+                    group.Fields.Add(fields[index--]);
                 }
-                result.Add(field);
+                result.Add(group);
                 if (index >= 0)
                     isGrouped = fields[index].GroupWithPrevious;
             }
@@ -285,38 +285,38 @@ namespace Core.Helpers.Querying.ES.V2
             }
             GroupedFields previousGroup = null;
 
-            foreach (var field in groupedFields.ToList())
+            foreach (var group in groupedFields.ToList())
             {
                 ElasticQueryContainer boolQuery = new ElasticQueryContainer();
                 // A grouped block takes its join from the previous group's last field, or from its
                 // own last field when it is the first group; otherwise the join left over from the
                 // previous loop iteration is used.
-                if (field.IsGrouped)
+                if (group.IsGrouped)
                 {
-                    if (field == groupedFields.First())
+                    if (group == groupedFields.First())
                     {
-                        andOr = field.Fields.Last().AndOr;
+                        andOr = group.Fields.Last().AndOr;
                     }
                     else
                     {
                         andOr = previousGroup.Fields.Last().AndOr;
                     }
                 }
-                previousGroup = field;
+                previousGroup = group;
                 if (andOr == SearchV2AndOrEnum.And)
                     this.queryContainerHolder.AndQueries.Add(boolQuery);
                 else
                     this.queryContainerHolder.OrQueries.Add(boolQuery);
 
-                for (int i = 0; i < field.Fields.Count; i++)
+                for (int i = 0; i < group.Fields.Count; i++)
                 {
-                    var currentElement = field.Fields[i];
+                    var currentElement = group.Fields[i];
                     var grouping = currentElement.AndOr;
                     // Inside a group each field is joined by the AndOr of the field before it, so
                     // the first field's own AndOr only applies to the first element.
                     if (i != 0)
                     {
-                        grouping = field.Fields[i - 1].AndOr;
+                        grouping = group.Fields[i - 1].AndOr;
                     }
                     var val = this.ConvertToStaticFieldType(currentElement);
                     staticFieldTypes[(FormSearchTypes)currentElement.SearchCriteria].CreateQuery(boolQuery, currentElement, model, val, StringPropertyNames.Contains(currentElement.FieldName), grouping);
