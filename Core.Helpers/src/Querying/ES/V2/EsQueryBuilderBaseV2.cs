@@ -281,7 +281,7 @@ namespace Core.Helpers.Querying.ES.V2
             // rather than an optional should clause.
             if (groupedFields.Count == 1 && groupedFields[0].Fields.Count == 1)
             {
-                groupedFields[0].Fields[0].AndOr = andOr = 0;
+                groupedFields[0].Fields[0].AndOr = andOr = SearchV2AndOrEnum.And;
             }
             GroupedFields previousGroup = null;
 
