@@ -63,14 +63,14 @@ public abstract class MongoQueryBuilderBase<TViewModel> : IMongoQueryBuilderGene
         _nestedFilterBuilder = nestedFilterBuilder;
         _mongoQueryTypesBuilder = mongoQueryTypesBuilder;
         _permissionsHelper = permissionsHelper;
-        SetProptypes();
+        SetPropertyTypes();
     }
 
     /// <summary>
     /// Sorts the view model's public properties into numeric and boolean name lists, so static
     /// field values can be converted to matching BSON types.
     /// </summary>
-    private void SetProptypes()
+    private void SetPropertyTypes()
     {
         var propertyList = typeof(TViewModel).GetProperties(BindingFlags.Instance
                                                             | BindingFlags.Public).ToList();
