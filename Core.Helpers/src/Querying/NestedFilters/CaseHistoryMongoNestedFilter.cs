@@ -102,9 +102,9 @@ namespace Core.Helpers.Querying.NestedFilters
             {
                 // Every projected value must be a BSON array of 64-bit integers. A missing field,
                 // a non-array or an Int32 element throws.
-                foreach (var items in list.SelectMany(entity => entity.AsBsonArray))
+                foreach (var id in list.SelectMany(entity => entity.AsBsonArray))
                 {
-                    ids.Add(items.AsInt64);
+                    ids.Add(id.AsInt64);
                 }
             }
 

@@ -101,9 +101,9 @@ namespace Core.Helpers.Querying.NestedFilters
             {
                 // Projected values must be BSON arrays of Int64 elements, or AsBsonArray and
                 // AsInt64 throw. The HashSet drops IDs that appear in more than one document.
-                foreach (var items in list.SelectMany(entity => entity.AsBsonArray))
+                foreach (var id in list.SelectMany(entity => entity.AsBsonArray))
                 {
-                    ids.Add(items.AsInt64);
+                    ids.Add(id.AsInt64);
                 }
             }
 

@@ -108,13 +108,13 @@ namespace Core.Helpers.Querying.NestedFilters {
                     foreach (var child in savedSearch.Children) {
                         // The child is reloaded with its own children, because the navigation
                         // object may not carry the next level.
-                        var children = db.SavedSearches.Include(x => x.Children).ThenInclude(x => x.Child).FirstOrDefault(x => x.Id == child.Child.Id);
+                        var reloadedChild = db.SavedSearches.Include(x => x.Children).ThenInclude(x => x.Child).FirstOrDefault(x => x.Id == child.Child.Id);
                         // The filter type is chosen from the navigation object, but it is
                         // configured with the reloaded entity.
                         var nestedFilter = GetNestedFilter(child.Child);
 
                         if(nestedFilter != null) {
-                            nestedFilter.Configure(children, clientDate, clientTz, timeZoneOffset);
+                            nestedFilter.Configure(reloadedChild, clientDate, clientTz, timeZoneOffset);
                             nestedFilters.Add(nestedFilter);
                         }
                     }

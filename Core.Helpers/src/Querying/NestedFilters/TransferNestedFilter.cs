@@ -47,10 +47,10 @@ namespace Core.Helpers.Querying.NestedFilters {
 
             // One transfer can hold several items, so ids are flattened and may repeat if an item
             // was transferred more than once.
-            var moveItemLinks = query.SelectMany(x => x.ItemIds).Select(i => i.ItemId).ToList();
+            var transferItemIds = query.SelectMany(x => x.ItemIds).Select(i => i.ItemId).ToList();
             // Relational item ids are mapped to document store ids, because the enclosing filter
             // runs against the document store.
-            ids = _itemHelper.GetMongoIdsFromSqlIds(moveItemLinks);
+            ids = _itemHelper.GetMongoIdsFromSqlIds(transferItemIds);
             return ids;
         }
     }
