@@ -232,10 +232,7 @@ namespace Core.Helpers.Querying.ES
             // The projection property must be an ICollection<long> on TViewModel; each hit
             // contributes all ids in that collection, and at most MaxRelatedFilterReturn hits are
             // read, so ids beyond the first 10000 documents are not returned.
-            var ids = result.Documents.SelectMany(i => prop.GetValue(i) as ICollection<long>).ToList();
-
-
-            return ids;
+            return result.Documents.SelectMany(i => prop.GetValue(i) as ICollection<long>).ToList();
         }
 
         /// <summary>
@@ -381,8 +378,7 @@ namespace Core.Helpers.Querying.ES
             InitializeVariables(model, hiddenFields);
             PerformSearchEx();
 
-            var result = _client.Search<TViewModel>(searchRequest);
-            return result;
+            return _client.Search<TViewModel>(searchRequest);
         }
 
         protected async Task<ISearchResponse<TViewModel>> PerformSearchAsync(
@@ -395,8 +391,7 @@ namespace Core.Helpers.Querying.ES
             // at the engine default of 10000.
             searchRequest.TrackTotalHits = true;
 
-            var res = await _client.SearchAsync<TViewModel>(searchRequest);
-            return res;
+            return await _client.SearchAsync<TViewModel>(searchRequest);
         }
 
         /// <summary>
@@ -544,8 +539,7 @@ namespace Core.Helpers.Querying.ES
                 Size = pageSize
             };
 
-            var result = await _client.SearchAsync<TViewModel>(searchRequest);
-            return result;
+            return await _client.SearchAsync<TViewModel>(searchRequest);
         }
 
         protected async Task<ISearchResponse<TViewModel>> PerformSearchScroll(SearchViewModel model)
@@ -1012,11 +1006,9 @@ namespace Core.Helpers.Querying.ES
             var formIds = formAggregation
                         .Terms(FormIdString);
 
-            var formIdBucket = formIds?
+            return formIds?
                     .Buckets?
                     .FirstOrDefault(b => b.Key == formId.ToString());
-
-            return formIdBucket;
         }
 
         private async Task<List<CustomFormCache>> GetFormFieldsForGlobalSearch(

@@ -377,9 +377,7 @@ namespace Core.Helpers.Querying.ES
             var hiddenFields = _organizationFieldsSettingsHelper.GetHiddenFields(FieldEntityType.Item, orgId);
             var searchRequest = this.GetGuidScanItemsSearchRequest<Core.Db.ElasticSearch.ItemViewModelES>(orgId, officeId, barcodeGuids, scanBatchSize, hiddenFields);
             var client = _itemEsUpdateHelper.GetESClient();
-            var resp = await client.SearchAsync<Core.Db.ElasticSearch.ItemViewModelES>(searchRequest);
-
-            return resp;
+            return await client.SearchAsync<Core.Db.ElasticSearch.ItemViewModelES>(searchRequest);
         }
 
         public override async Task<ISearchResponse<Core.Db.ElasticSearch.ItemViewModelES>> PerformBarcodesSearch<T>(
@@ -392,9 +390,7 @@ namespace Core.Helpers.Querying.ES
             var hiddenFields = _organizationFieldsSettingsHelper.GetHiddenFields(FieldEntityType.Item, orgId);
             var searchRequest = this.GetScanItemsSearchRequest<Core.Db.ElasticSearch.ItemViewModelES>(orgId, officeId, barcodeList, scanBatchSize, hiddenFields);
             var client = _itemEsUpdateHelper.GetESClient();
-            var resp = await client.SearchAsync<Core.Db.ElasticSearch.ItemViewModelES>(searchRequest);
-
-            return resp;
+            return await client.SearchAsync<Core.Db.ElasticSearch.ItemViewModelES>(searchRequest);
         }
 
         /// <summary>
@@ -425,7 +421,7 @@ namespace Core.Helpers.Querying.ES
             elasticQueryContainer.orQuery.Add(new TermQuery { Field = _propUtils.GetPropertyName<Core.Db.ElasticSearch.ItemViewModelES>(x => x.CreatingOrgId), Value = orgId });
             elasticQueryContainer.orQuery.Add(new TermQuery { Field = _propUtils.GetPropertyName<Core.Db.ElasticSearch.ItemViewModelES>(x => x.CustodyOrgId), Value = orgId });
 
-            var query = new SearchRequest<T>(typeof(T))
+            return new SearchRequest<T>(typeof(T))
             {
                 Source = new Nest.SourceFilter
 
@@ -441,9 +437,6 @@ namespace Core.Helpers.Querying.ES
                 From = 0,
                 Size = (int)scanBatchSize
             };
-
-
-            return query;
         }
 
 
@@ -495,7 +488,7 @@ namespace Core.Helpers.Querying.ES
             elasticQueryContainer.orQuery.Add(new TermQuery { Field = _propUtils.GetPropertyName<Core.Db.ElasticSearch.ItemViewModelES>(x => x.CreatingOrgId), Value = orgId });
             elasticQueryContainer.orQuery.Add(new TermQuery { Field = _propUtils.GetPropertyName<Core.Db.ElasticSearch.ItemViewModelES>(x => x.CustodyOrgId), Value = orgId });
 
-            var query = new SearchRequest<T>(typeof(T))
+            return new SearchRequest<T>(typeof(T))
             {
                 Source = new Nest.SourceFilter
 
@@ -511,9 +504,6 @@ namespace Core.Helpers.Querying.ES
                 From = 0,
                 Size = (int)scanBatchSize
             };
-
-
-            return query;
         }
 
         /// <summary>

@@ -181,8 +181,7 @@ namespace Core.Helpers.Querying.ES
             // Union drops duplicate references, but the two queries split on UserId so a person
             // can only appear in one response; users come first, then non-users, each sorted by
             // last name.
-            var allPeople = users.Documents.Union(notUsers.Documents);
-            return allPeople;
+            return users.Documents.Union(notUsers.Documents);
         }
         /// <summary>
         /// Builds the typeahead multi-search for users and non-users, both limited to the
@@ -311,7 +310,7 @@ namespace Core.Helpers.Querying.ES
 
             // The keys "users" and "notUsers" are what PerformTypeaheadSearch reads the responses
             // by.
-            var multiSearchRequest = new MultiSearchRequest
+            return new MultiSearchRequest
             {
                 Operations = new Dictionary<string, ISearchRequest>
                 {
@@ -319,8 +318,6 @@ namespace Core.Helpers.Querying.ES
                     { "notUsers", notUserSearchRequest }
                 }
             };
-
-            return multiSearchRequest;
         }
         public List<PersonViewModelES> PerformUserTypeaheadSearch(string firstName, long orgId, bool searchInactive)
         {
@@ -355,7 +352,7 @@ namespace Core.Helpers.Querying.ES
 
             queryBase = orgTermsQuery && userIdQuery && aliasLcQuery;
 
-            SearchRequest<PersonViewModelES> searchRequest = new SearchRequest<PersonViewModelES>(typeof(PersonViewModelES))
+            return new SearchRequest<PersonViewModelES>(typeof(PersonViewModelES))
             {
                 Query = queryBase,
                 Sort = new List<ISort>
@@ -365,8 +362,6 @@ namespace Core.Helpers.Querying.ES
                 From = 0,
                 Size = 10
             };
-
-            return searchRequest;
         }
         /// <summary>
         /// Matches people of the organization directly or through external organization ids, and

@@ -71,8 +71,7 @@ namespace Core.Helpers.Querying.NestedFilters
 
             var searchModel = parameters.ToSearchViewModel(_clientDate, _clientTz, _timeZoneOffset, officeIds, caseOfficerIds);
 
-            var results = _caseEsSearch.GetNestedFilterIds(searchModel, _savedSearch.OrganizationId);
-            return results;
+            return _caseEsSearch.GetNestedFilterIds(searchModel, _savedSearch.OrganizationId);
         }
     }
 }
