@@ -45,8 +45,7 @@ namespace Core.Helpers.Querying
                 model.CustodyOrgIds.Count == 0 &&
                 model.FromOrgIds.Count == 0)
             {
-                var translation = translationsHelperBase.GetTranslationOrKey("SEARCH.ERROR_NO_OFFICE_SELECTED", languageTemplateId);
-                return translation;
+                return translationsHelperBase.GetTranslationOrKey("SEARCH.ERROR_NO_OFFICE_SELECTED", languageTemplateId);
             }
 
             // Custody and from organization IDs are not passed to the permission check; only
@@ -82,8 +81,7 @@ namespace Core.Helpers.Querying
             if (isSelectedOfficesRequired &&
                 model.OfficeIds.Count == 0)
             {
-                var translation = translationsHelperBase.GetTranslationOrKey("SEARCH.ERROR_NO_OFFICE_SELECTED", languageTemplateId);
-                return translation;
+                return translationsHelperBase.GetTranslationOrKey("SEARCH.ERROR_NO_OFFICE_SELECTED", languageTemplateId);
             }
 
             if (model.OfficeIds.Count > 0)

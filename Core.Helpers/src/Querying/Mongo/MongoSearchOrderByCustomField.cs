@@ -163,8 +163,7 @@ namespace Core.Helpers.Querying.Mongo
             // takes 20.
             queriedItems = queriedItems.AppendStage<BsonDocument>(sortBson).AppendStage<BsonDocument>(groupFieldsBson).AppendStage<BsonDocument>(sortBson).Skip((model.PageNumber - 1) * model.PageSize).Limit(model.PageSize);
             var docs = (await queriedItems.ToListAsync()).Select(x => x["document"].AsBsonDocument).ToList();
-            var result = await mapper.AutoMap<BsonDocument, T>(docs);
-            return result;
+            return await mapper.AutoMap<BsonDocument, T>(docs);
         }
 
         /// <summary>

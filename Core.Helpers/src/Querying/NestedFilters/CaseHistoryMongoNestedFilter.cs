@@ -108,8 +108,7 @@ namespace Core.Helpers.Querying.NestedFilters
                 }
             }
 
-            var report_ids = ids.ToList();
-            return report_ids;
+            return ids.ToList();
         }
 
         /// <summary>

@@ -107,8 +107,7 @@ namespace Core.Helpers.Querying.NestedFilters
                 }
             }
 
-            var report_ids = ids.ToList();
-            return report_ids;
+            return ids.ToList();
         }
 
         /// <summary>

@@ -109,9 +109,7 @@ namespace Core.Helpers.Querying.NestedFilters
                 }
             }
 
-            var searchResults = caseIds.ToList();
-
-            return searchResults;
+            return caseIds.ToList();
         }
     }
 }
