@@ -333,7 +333,7 @@ namespace Core.Helpers.Transactions
         /// </summary>
         public async Task CreateCheckinToDbs(List<ItemViewModel> items, CheckIn checkin)
         {
-            // 3b. Update Sql
+            // Update Sql
             var mongoItemIdsOfReceivedItems = items.Select(i => i.Id).ToList();
             var sqlToMongoIdReferenceForReceivedItems = await itemHelper.GetItemIdsFromMongoIds(mongoItemIdsOfReceivedItems);
 
@@ -797,7 +797,7 @@ namespace Core.Helpers.Transactions
                 return true;
             }
 
-            // 1a. Do they have permission via CLP?
+            // Do they have permission via CLP?
             caseLevelPermissionsHelper.PopulateBase(organizationId);
 
             // Restricted items must each pass the case-level check for this model type; one
@@ -822,7 +822,7 @@ namespace Core.Helpers.Transactions
                 }
             }
 
-            // 1b. Do they have permission via office?
+            // Do they have permission via office?
             var officeIdsWithAccess = permissionsHelper.GetOfficeIdsAccessible(userId, modelType, accessType, isSysAdmin, organizationId, true, true);
             return officeIdsWithAccess.Contains(officeId);
         }
@@ -1089,7 +1089,7 @@ namespace Core.Helpers.Transactions
         /// </summary>
         public async Task CreateMoveToDbs(List<ItemViewModel> items, Move move)
         {
-            // 3b. Update Sql
+            // Update Sql
             var mongoItemIdsOfReceivedItems = items.Select(i => i.Id).ToList();
             var sqlToMongoIdReferenceForReceivedItems = await itemHelper.GetItemIdsFromMongoIds(mongoItemIdsOfReceivedItems);
 
@@ -1224,7 +1224,7 @@ namespace Core.Helpers.Transactions
 
             tx.Transaction.TransferredToName = personBsonTransferredTo.GetValue("Name")?.AsString;
 
-            // 3b. Update Sql
+            // Update Sql
             var mongoItemIdsOfReceivedItems = items.Select(i => i.Id).ToList();
 
             using (var _db = dbFactory())
@@ -1305,7 +1305,7 @@ namespace Core.Helpers.Transactions
 
         public async Task CreateTransferToDbs(List<ItemViewModel> items, Transfer transfer)
         {
-            // 3b. Update Sql
+            // Update Sql
             var mongoItemIdsOfReceivedItems = items.Select(i => i.Id).ToList();
 
             var sqlToMongoIdReferenceForReceivedItems = await itemHelper.GetItemIdsFromMongoIds(mongoItemIdsOfReceivedItems);
@@ -1489,7 +1489,7 @@ namespace Core.Helpers.Transactions
 
         public async Task CreateCheckOutToDbs(List<ItemViewModel> items, CheckOut checkout, bool isOrgItemSharingCheckOut, bool isOrgItemSharingCheckOutFromCreatingOrg)
         {
-            // 3a. Save to mongo & set sql id
+            // Save to mongo & set sql id
             var mongoItemIdsOfReceivedItems = items.Select(i => i.Id).ToList();
 
             var sqlToMongoIdReferenceForReceivedItems = await itemHelper.GetItemIdsFromMongoIds(mongoItemIdsOfReceivedItems);
@@ -1817,7 +1817,7 @@ namespace Core.Helpers.Transactions
 
         public async Task CreateDisposalToDbs(List<ItemViewModel> items, Disposal disposal)
         {
-            // 3b. Save to sql, set mongo id on sql item.
+            // Save to sql, set mongo id on sql item.
             var mongoItemIdsOfReceivedItems = items.Select(i => i.Id).ToList();
 
             var sqlToMongoIdReferenceForReceivedItems = await itemHelper.GetItemIdsFromMongoIds(mongoItemIdsOfReceivedItems);
