@@ -393,21 +393,21 @@ namespace Core.Helpers.Transactions
             // quarter of the count. For example, 400 ids give 4 batches of 100, and 401 ids give
             // batches of 100 with a fifth batch of 1. The batches run concurrently through
             // Task.WhenAll.
-            foreach (var returnedItemId in returnedItemIds.Split(returnedItemIds.Count > 100 ? returnedItemIds.Count / 4 : returnedItemIds.Count))
+            foreach (var batchOfReturnedItemIds in returnedItemIds.Split(returnedItemIds.Count > 100 ? returnedItemIds.Count / 4 : returnedItemIds.Count))
             {
                 // The trailing true marks creating-org returns, so these batches also null
                 // CustodyOrgId and LastHomeOfficeId.
-                tasks.Add(UpdateMultipleItemsOnCheckIn(returnedItemId.ToArray(), checkin.Office, checkin.OrganizationId, location.Id, location.Name, true, esClient, true));
+                tasks.Add(UpdateMultipleItemsOnCheckIn(batchOfReturnedItemIds.ToArray(), checkin.Office, checkin.OrganizationId, location.Id, location.Name, true, esClient, true));
             }
 
-            foreach (var itemwLoaningOrg in itemsWithUpdatedLoaningOrgId.Split(itemsWithUpdatedLoaningOrgId.Count > 100 ? itemsWithUpdatedLoaningOrgId.Count / 4 : itemsWithUpdatedLoaningOrgId.Count))
+            foreach (var batchWithUpdatedLoaningOrgId in itemsWithUpdatedLoaningOrgId.Split(itemsWithUpdatedLoaningOrgId.Count > 100 ? itemsWithUpdatedLoaningOrgId.Count / 4 : itemsWithUpdatedLoaningOrgId.Count))
             {
-                tasks.Add(UpdateMultipleItemsOnCheckIn(itemwLoaningOrg.ToArray(), checkin.Office, checkin.OrganizationId, location.Id, location.Name, true, esClient));
+                tasks.Add(UpdateMultipleItemsOnCheckIn(batchWithUpdatedLoaningOrgId.ToArray(), checkin.Office, checkin.OrganizationId, location.Id, location.Name, true, esClient));
             }
 
-            foreach (var itemWithUnchangedOrgId in itemsWithUnchangedLoaningOrgId.Split(itemsWithUnchangedLoaningOrgId.Count > 100 ? itemsWithUnchangedLoaningOrgId.Count / 4 : itemsWithUnchangedLoaningOrgId.Count))
+            foreach (var batchWithUnchangedLoaningOrgId in itemsWithUnchangedLoaningOrgId.Split(itemsWithUnchangedLoaningOrgId.Count > 100 ? itemsWithUnchangedLoaningOrgId.Count / 4 : itemsWithUnchangedLoaningOrgId.Count))
             {
-                tasks.Add(UpdateMultipleItemsOnCheckIn(itemWithUnchangedOrgId.ToArray(), checkin.Office, checkin.OrganizationId, location.Id, location.Name, false, esClient));
+                tasks.Add(UpdateMultipleItemsOnCheckIn(batchWithUnchangedLoaningOrgId.ToArray(), checkin.Office, checkin.OrganizationId, location.Id, location.Name, false, esClient));
             }
 
             await Task.WhenAll(tasks);
@@ -1245,9 +1245,9 @@ namespace Core.Helpers.Transactions
                 }
 
                 // In case there are too many ids, we create a charted promise for updating
-                foreach (var monoItemIds in mongoItemIdsOfReceivedItems.Split(1000))
+                foreach (var mongoItemIds in mongoItemIdsOfReceivedItems.Split(1000))
                 {
-                    tasks.Add(UpdateMultipleItemsOnTransfer(monoItemIds.ToArray(), tx.Transaction.TransferredToId,
+                    tasks.Add(UpdateMultipleItemsOnTransfer(mongoItemIds.ToArray(), tx.Transaction.TransferredToId,
                         tx.Transaction.OrganizationId, tx.Transaction.TransferredToName));
                 }
 
