@@ -3,6 +3,7 @@ using Core.Db;
 using Core.Db.ElasticSearch;
 using Core.Db.Helpers;
 using Core.Db.Models;
+using Core.Db.Models.Enums;
 using Core.Db.Mongo;
 using Core.Helpers.Automapper;
 using Core.Helpers.Enums;
@@ -843,7 +844,7 @@ namespace Core.Helpers.Transactions
         {
             // Change the status of all the items received
             // Unreviewed status, has statusId of 1. Check out "dbadmin.DisposalAuthorizationStatus"
-            var dispositionAuthorizationStatusId = (long)1;
+            var dispositionAuthorizationStatusId = (long)DispoAuthStatus.Unreviewed;
             var dispositionAuthorizationStatus = "Unreviewed";
 
             // Do not run the query unless needed
@@ -1727,7 +1728,7 @@ namespace Core.Helpers.Transactions
         {
             // Disposal sets the disposition authorization to 2 "Disposed"; check-in resets it to
             // 1.
-            var dispoAuthStatusId = (long)2;
+            var dispoAuthStatusId = (long)DispoAuthStatus.Disposed;
             var dispoAuthStatus = "Disposed";
 
             var idsOfItemsToUpdate = new BsonArray();
