@@ -124,11 +124,11 @@ public class DateTimeHelper : IDateTimeHelper
 
     public DateTimeOffset ToStartOfDay(DateTimeOffset utcNow, string timezone, long timezoneOffset)
     {
-        var s = ConvertUTCToLocalDateTime(utcNow.DateTime, timezone, timezoneOffset);
-        var r = StartOfDay(s);
+        var localNow = ConvertUTCToLocalDateTime(utcNow.DateTime, timezone, timezoneOffset);
+        var localStartOfDay = StartOfDay(localNow);
         // The local time since midnight, subtracted from utcNow, gives the UTC instant of the
         // client's local midnight.
-        var diff = s - r;
+        var diff = localNow - localStartOfDay;
         var x = utcNow.Add(-diff);
         return x;
     }
