@@ -129,8 +129,7 @@ public class DateTimeHelper : IDateTimeHelper
         // The local time since midnight, subtracted from utcNow, gives the UTC instant of the
         // client's local midnight.
         var diff = localNow - localStartOfDay;
-        var x = utcNow.Add(-diff);
-        return x;
+        return utcNow.Add(-diff);
     }
 
     /// <summary>
@@ -174,8 +173,7 @@ public class DateTimeHelper : IDateTimeHelper
             windowsTimezoneId = clientTimeZone;
         }
 
-        TimeZoneInfo timeZone = TimeZoneInfo.FindSystemTimeZoneById(windowsTimezoneId);
-        return timeZone;
+        return TimeZoneInfo.FindSystemTimeZoneById(windowsTimezoneId);
     }
 
     public DateTime GetUtcNow() => DateTime.UtcNow;

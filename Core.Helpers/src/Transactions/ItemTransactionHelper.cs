@@ -1010,8 +1010,7 @@ namespace Core.Helpers.Transactions
                 {
                     // Container errors arrive as translation keys and are translated with the
                     // default template.
-                    string errorMessage = translationsHelperBase.GetTranslationOrEmpty(ex.Message);
-                    return errorMessage;
+                    return translationsHelperBase.GetTranslationOrEmpty(ex.Message);
                 }
             }
 
@@ -1130,10 +1129,9 @@ namespace Core.Helpers.Transactions
             var builder = Builders<BsonDocument>.Filter;
             var filter = builder.In("_id", checkinItemsIds)
                          & builder.Eq(nameof(ItemViewModel.LocationId), moveToLocationId);
-            var any = mongoFactory.GetCollection<BsonDocument>("items")
+            return mongoFactory.GetCollection<BsonDocument>("items")
                                  .Find(filter)
                                  .Any();
-            return any;
         }
 
         public async Task UpdateMultipleItemsOnMove(IEnumerable<long> mongoItemIdsOfReceivedItems, Location location, long orgId)
