@@ -171,13 +171,13 @@ namespace Core.Helpers.ChainOfCustody
 			}
 			else
 			{
-				string resposnedOnDate = string.Empty;
+				string respondedOnDate = string.Empty;
 				if (responseDate != null)
 				{
-					resposnedOnDate = _dateFormattingHelper.FormatDateTime((_dateTimeHelper.ConvertUTCToLocalDateTime(responseDate.Value.DateTime, INAZone, timeZoneOffset)).DateTime);
+					respondedOnDate = _dateFormattingHelper.FormatDateTime((_dateTimeHelper.ConvertUTCToLocalDateTime(responseDate.Value.DateTime, INAZone, timeZoneOffset)).DateTime);
 				}
 				
-				result = result + "\nVerification: " + statusName + "\nResponse Date: " + resposnedOnDate;
+				result = result + "\nVerification: " + statusName + "\nResponse Date: " + respondedOnDate;
 			}
 
 			return result;
