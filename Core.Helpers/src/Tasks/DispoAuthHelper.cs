@@ -68,7 +68,7 @@ public partial class DispoAuthHelper : IDispoAuthHelper
             return "Please set Disposition Authorization Actions for all Items";
         }
 
-        var taskDatesSet = await AllItemsRequredDatesSet(taskItemIds);
+        var taskDatesSet = await AllItemsRequiredDatesSet(taskItemIds);
         if (!taskDatesSet)
         {
             return "Please enter the date for Time Disposition Approval action";
@@ -107,7 +107,7 @@ public partial class DispoAuthHelper : IDispoAuthHelper
 
         //Verifying that all required dates are set
         var taskItemIds = await GetTaskItemIds(taskId);
-        var taskDatesSet = await AllItemsRequredDatesSet(taskItemIds);
+        var taskDatesSet = await AllItemsRequiredDatesSet(taskItemIds);
         if (!taskDatesSet)
         {
             return "Please enter the date for Time Disposition Approval action";
@@ -255,7 +255,7 @@ public partial class DispoAuthHelper : IDispoAuthHelper
         return foundItemsCount == itemIds.Length;
     }
 
-    private async Task<bool> AllItemsRequredDatesSet(long[] itemIds)
+    private async Task<bool> AllItemsRequiredDatesSet(long[] itemIds)
     {
         var timedDispositionApprovalActionId = _dataCache.GetDispositionAuthActionId("Timed Disposition Approval");
 
