@@ -1856,7 +1856,7 @@ namespace Core.Helpers.Transactions
 
             using (var _db = dbFactory())
             {
-                var ti = _db.ItemIds
+                var itemWithTransactions = _db.ItemIds
                     .Include(x => x.CheckOuts)
                     .ThenInclude(x => x.CheckOut)
                     .ThenInclude(x => x.Reason)
@@ -1871,11 +1871,11 @@ namespace Core.Helpers.Transactions
                     .ThenInclude(x => x.Witness)
                     .Where(i => i.Item_Id == item.Id).SingleOrDefault();
 
-                if (ti != null)
+                if (itemWithTransactions != null)
                 {
-                    if (item.StatusId == itemStatusList.Out && ti.CheckOuts != null && ti.CheckOuts.Count > 0)
+                    if (item.StatusId == itemStatusList.Out && itemWithTransactions.CheckOuts != null && itemWithTransactions.CheckOuts.Count > 0)
                     {
-                        var checkOutActions = ti.CheckOuts.Select(x => x.CheckOut);
+                        var checkOutActions = itemWithTransactions.CheckOuts.Select(x => x.CheckOut);
 
                         if (notAfterDate != null)
                         {
@@ -1898,9 +1898,9 @@ namespace Core.Helpers.Transactions
                             item.CheckoutNotes = checkOut.Notes;
                         }
                     }
-                    else if (item.StatusId == itemStatusList.Disposed && ti.Disposals != null && ti.Disposals.Count > 0)
+                    else if (item.StatusId == itemStatusList.Disposed && itemWithTransactions.Disposals != null && itemWithTransactions.Disposals.Count > 0)
                     {
-                        var disposalActions = ti.Disposals.Select(x => x.Disposal);
+                        var disposalActions = itemWithTransactions.Disposals.Select(x => x.Disposal);
 
                         if (notAfterDate != null)
                         {
