@@ -615,10 +615,10 @@ namespace Core.Helpers.Tasks
                             Builders<BsonDocument>.Filter.Eq("OrganizationId", organizationId) &
                             Builders<BsonDocument>.Filter.AnyNe("CreatorId", userId);
 
-                        var cases = await _mongoCases.Find(casesFilter)
+                        var casesNotOwnedCount = await _mongoCases.Find(casesFilter)
                         .CountDocumentsAsync();
 
-                        if (cases > 0)
+                        if (casesNotOwnedCount > 0)
                         {
                             return true;
                         }
@@ -636,10 +636,10 @@ namespace Core.Helpers.Tasks
                             Builders<BsonDocument>.Filter.Eq("CreatingOrgId", organizationId) &
                             Builders<BsonDocument>.Filter.AnyNe("SubmittedById", userId);
 
-                        var items = await _mongoItems.Find(itemsFilter)
+                        var itemsNotOwnedCount = await _mongoItems.Find(itemsFilter)
                             .CountDocumentsAsync();
 
-                        if (items > 0)
+                        if (itemsNotOwnedCount > 0)
                         {
                             return true;
                         }
