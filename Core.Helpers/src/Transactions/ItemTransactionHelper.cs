@@ -566,11 +566,11 @@ namespace Core.Helpers.Transactions
 
                 // For check-ins, locationId is the target location. The default of -1 applies only
                 // to other transaction types.
-                var canStoreInLocation = await locationHelper.CanUserStoreInLocation(userId, locationId, isAdmin, isOrgAdmin, orgId);
+                var storeInLocationError = await locationHelper.CanUserStoreInLocation(userId, locationId, isAdmin, isOrgAdmin, orgId);
 
-                if (!string.IsNullOrWhiteSpace(canStoreInLocation))
+                if (!string.IsNullOrWhiteSpace(storeInLocationError))
                 {
-                    return translationsHelperBase.GetTranslationOrEmpty(canStoreInLocation, languageTemplateId);
+                    return translationsHelperBase.GetTranslationOrEmpty(storeInLocationError, languageTemplateId);
                 }
             }
 
@@ -1125,9 +1125,9 @@ namespace Core.Helpers.Transactions
 
         public bool IsMoveToSameLocation(List<ItemViewModel> items, long moveToLocationId)
         {
-            var checkinItemsIds = items.Select(x => x.Id);
+            var movedItemsIds = items.Select(x => x.Id);
             var builder = Builders<BsonDocument>.Filter;
-            var filter = builder.In("_id", checkinItemsIds)
+            var filter = builder.In("_id", movedItemsIds)
                          & builder.Eq(nameof(ItemViewModel.LocationId), moveToLocationId);
             return mongoFactory.GetCollection<BsonDocument>("items")
                                  .Find(filter)
