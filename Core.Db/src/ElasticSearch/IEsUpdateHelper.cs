@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using MongoDB.Bson.Serialization.Serializers;
 using MongoDB.Bson;
 using Newtonsoft.Json.Linq;
-using NestArray = Nest.SourceFilter;
 using System.Dynamic;
 using Microsoft.EntityFrameworkCore;
 using Nest;
