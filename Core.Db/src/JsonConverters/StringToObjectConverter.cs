@@ -37,7 +37,7 @@ public class StringToObjectConverter : JsonConverter<object?>
                 return reader.GetString();
 
             case JsonTokenType.StartArray:
-                List<object> l_list = new List<object>();
+                List<object> items = new List<object>();
                 // Within arrays only numbers, as long (or double when fractional), and objects, as
                 // their ToString text, are kept. Strings, booleans and nested arrays are skipped.
                 while (reader.Read())
@@ -46,25 +46,25 @@ public class StringToObjectConverter : JsonConverter<object?>
                     {
                         if (reader.TryGetInt64(out long n))
                         {
-                            l_list.Add(n);
+                            items.Add(n);
                         }
                         else
                         {
-                            l_list.Add(reader.GetDouble());
+                            items.Add(reader.GetDouble());
                         }
                     }
                     if (reader.TokenType == JsonTokenType.EndArray)
                     {
-                        return l_list;
+                        return items;
                     }
                     if (reader.TokenType == JsonTokenType.StartObject)
                     {
                         object bsonObject = JsonSerializer.Deserialize<object>(ref reader, options);
-                        l_list.Add(bsonObject.ToString());
+                        items.Add(bsonObject.ToString());
                     }
                     if (reader.TokenType == JsonTokenType.StartArray) reader.Skip();
                 }
-                return l_list;
+                return items;
 
             case JsonTokenType.StartObject:
                 // Objects come back flattened to their ToString text, not as a structure.
