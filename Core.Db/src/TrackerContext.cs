@@ -513,9 +513,7 @@ namespace Core.Db
 
             // The output parameter is at index 0 of the array. The cast throws if the procedure
             // returns a database null, which comes back as DBNull.
-            long x = (long)sqlParams[0].Value;
-
-            return x;
+            return (long)sqlParams[0].Value;
         }
 
 
@@ -544,9 +542,7 @@ namespace Core.Db
              var asdf = await Database.ExecuteSqlRawAsync("exec SetNextOrgItemHistoryId @orgId, @incrementAmount, @returnVal OUTPUT", sqlParams);
 
             // Reads the output parameter at index 0. The cast fails on DBNull.
-            long x = (long)sqlParams[0].Value;
-
-            return x;
+            return (long)sqlParams[0].Value;
 
         }
         public virtual async Task<string> GetNextContainerNumber(long orgId)
