@@ -539,7 +539,7 @@ namespace Core.Db
 
              // Here @OrgId is declared with a capital O but written @orgId in the text; SQL Server
              // parameter names are matched case-insensitively under the usual collations.
-             var asdf = await Database.ExecuteSqlRawAsync("exec SetNextOrgItemHistoryId @orgId, @incrementAmount, @returnVal OUTPUT", sqlParams);
+             await Database.ExecuteSqlRawAsync("exec SetNextOrgItemHistoryId @orgId, @incrementAmount, @returnVal OUTPUT", sqlParams);
 
             // Reads the output parameter at index 0. The cast fails on DBNull.
             return (long)sqlParams[0].Value;
