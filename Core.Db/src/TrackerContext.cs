@@ -159,32 +159,32 @@ namespace Core.Db
             List<T> createdEntities = new List<T>();
             // Entities in the Detached state can't appear in Entries, so the only states left here
             // are Added, Modified and Deleted.
-            foreach (var history in ChangeTracker.Entries<T>().Where( e => e.State != EntityState.Unchanged ))
+            foreach (var entry in ChangeTracker.Entries<T>().Where( e => e.State != EntityState.Unchanged ))
             {
-                if (history.State == EntityState.Added)
+                if (entry.State == EntityState.Added)
                 {
-                    createdEntities.Add(history.Entity);
+                    createdEntities.Add(entry.Entity);
                     continue;
                 }
                 else
                 {
-                    K h;
+                    K history;
                     // Modified and Deleted take the same path. CreateHistoryEntity is called here,
                     // before the save, so for a modified entity it copies the values as the entity
                     // holds them now.
-                    if (history.State == EntityState.Modified)
+                    if (entry.State == EntityState.Modified)
                     {
-                        h = history.Entity.CreateHistoryEntity();
-                        h.HistoryUserId = UserId;
+                        history = entry.Entity.CreateHistoryEntity();
+                        history.HistoryUserId = UserId;
                         // The history row is only staged here; it is written by the next base
                         // save.
-                        Set<K>().Add(h);
+                        Set<K>().Add(history);
                     }
-                    else if (history.State == EntityState.Deleted)
+                    else if (entry.State == EntityState.Deleted)
                     {
-                        h = history.Entity.CreateHistoryEntity();
-                        h.HistoryUserId = UserId;
-                        Set<K>().Add(h);
+                        history = entry.Entity.CreateHistoryEntity();
+                        history.HistoryUserId = UserId;
+                        Set<K>().Add(history);
                     }
                 }
             }
@@ -592,11 +592,11 @@ namespace Core.Db
             // Only properties whose type lives directly in the System namespace (such as int,
             // string, DateTime or Nullable) or that are enums are copied. Navigation properties
             // and collections are skipped.
-            PropertyDescriptor[] propertys = TypeDescriptor.GetProperties(typeof(T)).Cast<PropertyDescriptor>()
+            PropertyDescriptor[] properties = TypeDescriptor.GetProperties(typeof(T)).Cast<PropertyDescriptor>()
                 .Where(propertyInfo => propertyInfo.PropertyType.Namespace.Equals("System")
                                        || propertyInfo.PropertyType.IsEnum).ToArray();
 
-            foreach (var propertyInfo in propertys)
+            foreach (var propertyInfo in properties)
             {
                 // Columns are mapped by property name, so each included property needs a
                 // destination column with the same name.
@@ -608,13 +608,13 @@ namespace Core.Db
 
             // One buffer is reused for every row. This works because Rows.Add copies the values
             // into the new row.
-            object[] values = new object[propertys.Length];
+            object[] values = new object[properties.Length];
 
             foreach (var item in list)
             {
                 for (int i = 0; i < values.Length; i++)
                 {
-                    values[i] = propertys[i].GetValue(item);
+                    values[i] = properties[i].GetValue(item);
                 }
 
                 table.Rows.Add(values);
