@@ -20,8 +20,7 @@ namespace Core.Db
             // The office ids are loaded into memory here, so this runs one query now, and the
             // returned location query later embeds those ids as a constant list.
             var idsOfOfficesInOrgsWhereUserIsAdmin = db.Offices.Where(o => idsOfOrgsWhereUserIsAdmin.Contains(o.OrganizationId)).Select(o => o.Id).ToList();
-            var locationsWhereUserIsOrgAdmin = db.Locations.Where(l => idsOfOfficesInOrgsWhereUserIsAdmin.Contains(l.OfficeId)).Select(l => l.Id);
-            return locationsWhereUserIsOrgAdmin;
+            return db.Locations.Where(l => idsOfOfficesInOrgsWhereUserIsAdmin.Contains(l.OfficeId)).Select(l => l.Id);
         }
     }
 }
