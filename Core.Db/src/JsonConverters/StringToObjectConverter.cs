@@ -59,8 +59,8 @@ public class StringToObjectConverter : JsonConverter<object?>
                     }
                     if (reader.TokenType == JsonTokenType.StartObject)
                     {
-                        object bsonObject = JsonSerializer.Deserialize<object>(ref reader, options);
-                        items.Add(bsonObject.ToString());
+                        object jsonObject = JsonSerializer.Deserialize<object>(ref reader, options);
+                        items.Add(jsonObject.ToString());
                     }
                     if (reader.TokenType == JsonTokenType.StartArray) reader.Skip();
                 }
