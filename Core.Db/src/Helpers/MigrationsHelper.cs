@@ -173,9 +173,9 @@ public class MigrationsHelper
     /// </summary>
     public static async Task AddMongoIndexes(string? itemsIndex = null, string? casesIndex = null)
     {
-        var mongoClient = GetMongoClient();
-        var mongoItems = mongoClient.GetCollection<BsonDocument>("items");
-        var mongoCases = mongoClient.GetCollection<BsonDocument>("cases");
+        var mongoDatabase = GetMongoDatabase();
+        var mongoItems = mongoDatabase.GetCollection<BsonDocument>("items");
+        var mongoCases = mongoDatabase.GetCollection<BsonDocument>("cases");
 
         if (!String.IsNullOrWhiteSpace(itemsIndex))
         {
@@ -190,7 +190,7 @@ public class MigrationsHelper
         }
     }
 
-    private static IMongoDatabase GetMongoClient()
+    private static IMongoDatabase GetMongoDatabase()
     {
         var mongoParameters = GetMongoParameters();
         var mongoClient = new MongoClient(mongoParameters.Item1);
@@ -215,9 +215,9 @@ public class MigrationsHelper
                                 .GetSection("Mongo")
                                 .GetSection("MongoUri").Value;
 
-        var mongoConnectionName = config
+        var mongoDatabaseName = config
                       .GetSection("Mongo")
                       .GetSection("MongoDatabase").Value;
-        return (mongoConnectionString, mongoConnectionName);
+        return (mongoConnectionString, mongoDatabaseName);
     }
 }
