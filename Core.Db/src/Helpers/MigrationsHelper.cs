@@ -195,8 +195,7 @@ public class MigrationsHelper
         var mongoParameters = GetMongoParameters();
         var mongoClient = new MongoClient(mongoParameters.Item1);
 
-        var database = mongoClient.GetDatabase(mongoParameters.Item2);
-        return database;
+        return mongoClient.GetDatabase(mongoParameters.Item2);
     }
 
     /// <summary>
