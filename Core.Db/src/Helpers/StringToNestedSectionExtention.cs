@@ -20,20 +20,20 @@ namespace Core.Db.Helpers
             NestedSection? current = null;
             // Only digits separated by single dots pass; empty segments, signs or spaces are
             // rejected before parsing.
-            Regex notWordSymbolsRegex = new Regex(@"^[0-9]+?(\.[0-9]+?)*?$");
-            if (!notWordSymbolsRegex.IsMatch(sequentialCaseId))
+            Regex dottedNumbersRegex = new Regex(@"^[0-9]+?(\.[0-9]+?)*?$");
+            if (!dottedNumbersRegex.IsMatch(sequentialCaseId))
             {
                 throw new Exception($"Sequential Case Id is '{sequentialCaseId}' but has to consist of numbers divided by dots.\n");
             }
 
-            var consequences = sequentialCaseId.Split('.');
+            var sections = sequentialCaseId.Split('.');
             // Walks the segments from last to first so each new node can wrap the one built before
             // it.
-            for (int i = consequences.Length - 1; i >= 0; i--)
+            for (int i = sections.Length - 1; i >= 0; i--)
             {
                 // A segment too large for Int32 passes the pattern check but throws here on
                 // overflow.
-                head = new NestedSection(Int32.Parse(consequences[i]), null) { Nested = current };
+                head = new NestedSection(Int32.Parse(sections[i]), null) { Nested = current };
                 current = head;
             }
             return head;
