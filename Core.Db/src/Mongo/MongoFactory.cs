@@ -29,16 +29,14 @@ namespace Core.Db.Mongo
 
         public IMongoCollection<TDocument> GetCollection<TDocument>(string collection)
         {
-            var mongoCollection = _mongoDb.GetCollection<TDocument>(collection);
-            return mongoCollection;
+            return _mongoDb.GetCollection<TDocument>(collection);
         }
         /// <summary>
         /// Throws a NullReferenceException when no log database was configured.
         /// </summary>
         public IMongoCollection<TDocument> GetLogCollection<TDocument>(string collection)
         {
-            var mongoCollection = _mongoLogDb.GetCollection<TDocument>(collection);
-            return mongoCollection;
+            return _mongoLogDb.GetCollection<TDocument>(collection);
         }
 
         public MongoClient GetMongoClient() => mongoClient;

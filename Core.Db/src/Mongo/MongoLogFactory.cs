@@ -21,8 +21,7 @@ namespace Core.Db.Mongo
 
         public IMongoCollection<TDocument> GetCollection<TDocument>(string collection)
         {
-            var mongoCollection = _mongoLogDb.GetCollection<TDocument>(collection);
-            return mongoCollection;
+            return _mongoLogDb.GetCollection<TDocument>(collection);
         }
     }
 }
