@@ -12,10 +12,10 @@ namespace Core.Db.Mongo
         {
             // A missing Tags field gives null here, and so does a stored BSON null, because it
             // maps to .NET null. Either way the result is an empty list.
-            var tagsAreEmpty = source.Contains("Tags") ? BsonTypeMapper.MapToDotNetValue(source.GetValue("Tags")) : null;
+            var tagsValue = source.Contains("Tags") ? BsonTypeMapper.MapToDotNetValue(source.GetValue("Tags")) : null;
             // Distinct uses BsonValue equality, so tag documents with identical content are mapped
             // once.
-            var bsonObjects = tagsAreEmpty != null ? source.GetValue("Tags").AsBsonArray.ToList().Distinct() : null;
+            var bsonObjects = tagsValue != null ? source.GetValue("Tags").AsBsonArray.ToList().Distinct() : null;
             var models = new List<TagViewModel>();
             if (bsonObjects != null)
                 models.AddRange(bsonObjects.Cast<BsonDocument>().Select(t => mapper.Map<BsonDocument, TagViewModel>(t)));
