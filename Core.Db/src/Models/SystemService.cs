@@ -33,8 +33,8 @@ namespace Core.Db.Models
                 }
                 // Compares against local Now. DateTimeOffset subtraction takes offsets into
                 // account.
-                var tsp = (DateTimeOffset.Now - lastUpdate);
-                var minutes = tsp.TotalMinutes;
+                var elapsed = (DateTimeOffset.Now - lastUpdate);
+                var minutes = elapsed.TotalMinutes;
                 // 2 minutes or less is Green and 5 minutes or less is Yellow. For example, 3.5
                 // minutes gives Yellow and 6 gives Red.
                 return minutes <= 2 ? SystemServiceStatus.Green : minutes <= 5 ? SystemServiceStatus.Yellow : SystemServiceStatus.Red;  
