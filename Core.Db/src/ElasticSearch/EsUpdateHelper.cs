@@ -540,7 +540,7 @@ namespace Core.Db.ElasticSearch
                 // therefore silently ignored here, unlike the id-based update methods.
                 UpdateByQueryResponse response = client.UpdateByQuery<T>(u => u
                     .Query(q => q.Term(IdField, sourceId))
-                    .MaximumDocuments(1000)
+                    .MaximumDocuments(Helpers.ModelConstants.ESMaxUpdateSize)
                     .Script(sn => sn
                     .Source($"ctx._source.{fieldName}+={incValue};")
                     ).Conflicts(Conflicts.Abort)
@@ -604,7 +604,7 @@ namespace Core.Db.ElasticSearch
                 var client = GetESClient();
                 UpdateByQueryResponse result = await client.UpdateByQueryAsync<T>(u => u
                     .Query(q => q.Term(IdField, sourceId))
-                    .MaximumDocuments(1_000)
+                    .MaximumDocuments(Helpers.ModelConstants.ESMaxUpdateSize)
                     .Index(GetIndex())
                     .Script($"ctx._source.remove(\"{fieldName}\")")
                     .Conflicts(Conflicts.Abort)
@@ -643,7 +643,7 @@ namespace Core.Db.ElasticSearch
                             .Term(q => q.CreatingOrgId, orgId)
                             || q.Term(q => q.CustodyOrgId, orgId))
                         )
-                    .MaximumDocuments(1000)
+                    .MaximumDocuments(Helpers.ModelConstants.ESMaxUpdateSize)
                     .Script(sn => sn
                         .Source(script)
                         .Params(v =>
@@ -696,7 +696,7 @@ namespace Core.Db.ElasticSearch
                         ) && q
                             .Term(q => q.OrganizationId, orgId)
                         )
-                    .MaximumDocuments(1000)
+                    .MaximumDocuments(Helpers.ModelConstants.ESMaxUpdateSize)
                     .Script(sn => sn
                         .Source(script)
                         .Params(v =>
