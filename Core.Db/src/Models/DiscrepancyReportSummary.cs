@@ -27,7 +27,7 @@ namespace Core.Db.Models
         /// </summary>
         public DateTime CreatedOn { get; set; }
         [NotMapped]
-        public DateTimeOffset CreatedOnAsLocalDateTime => (DateTimeOffset)DateTime.SpecifyKind(CreatedOn, DateTimeKind.Utc);
+        public DateTimeOffset CreatedOnAsLocalDateTime => DateTime.SpecifyKind(CreatedOn, DateTimeKind.Utc);
         public long CreatedById { get; set; }
         [ForeignKey("CreatedById")]
         public User? User { get; set; }
