@@ -166,11 +166,11 @@ namespace Core.Helpers.Media
 					// Only a JSON object of objects is rendered. Each top-level property becomes a
 					// list heading, and its child properties become list items; values that are
 					// not objects add no items.
-					var jArray = JObject.Parse(jsonString);
-					foreach (var obj in jArray.Children<JProperty>())
+					var metadata = JObject.Parse(jsonString);
+					foreach (var section in metadata.Children<JProperty>())
 					{
-						str.Append($"<ul>{WebUtility.HtmlEncode(obj.Name)}");
-						foreach (var item in obj.Value.Children<JProperty>())
+						str.Append($"<ul>{WebUtility.HtmlEncode(section.Name)}");
+						foreach (var item in section.Value.Children<JProperty>())
 						{
 							str.Append($"<li style=\"width:400px;\">{WebUtility.HtmlEncode(item.Name)}:&nbsp;{WebUtility.HtmlEncode(item.Value?.ToString())}</li>");
 						}
@@ -568,10 +568,10 @@ namespace Core.Helpers.Media
 					mediaTypeAssociation.Append("<ul><li><b>Item Check In Transaction</b></li>");
 					foreach (var checkIn in transactionMediaCheckIn)
 					{
-						var checkInItems = await (from co in db.CheckInItems
-												  join it in db.ItemIds on co.ItemId equals it.Id
-												  where co.CheckInId == checkIn.EntityId
-												  select new { Item_Id = it.Item_Id, CheckInId = co.CheckInId }).Select(k => k.Item_Id).ToListAsync();
+						var checkInItems = await (from ci in db.CheckInItems
+												  join it in db.ItemIds on ci.ItemId equals it.Id
+												  where ci.CheckInId == checkIn.EntityId
+												  select new { Item_Id = it.Item_Id, CheckInId = ci.CheckInId }).Select(k => k.Item_Id).ToListAsync();
 
 						await GetAssociatedTransactionsForEmail(organizationId, mediaTypeAssociation, checkIn, checkInItems);
 					}
@@ -585,10 +585,10 @@ namespace Core.Helpers.Media
 					mediaTypeAssociation.Append("<ul><li><b>Item Transfer Transaction</b></li>");
 					foreach (var transfer in transactionMediaTransfer)
 					{
-						var transferItems = await (from co in db.TransferItems
-												   join it in db.ItemIds on co.ItemId equals it.Id
-												   where co.TransferId == transfer.EntityId
-												   select new { Item_Id = it.Item_Id, TransferId = co.TransferId }).Select(k => k.Item_Id).ToListAsync();
+						var transferItems = await (from ti in db.TransferItems
+												   join it in db.ItemIds on ti.ItemId equals it.Id
+												   where ti.TransferId == transfer.EntityId
+												   select new { Item_Id = it.Item_Id, TransferId = ti.TransferId }).Select(k => k.Item_Id).ToListAsync();
 
 						await GetAssociatedTransactionsForEmail(organizationId, mediaTypeAssociation, transfer, transferItems);
 					}
@@ -602,10 +602,10 @@ namespace Core.Helpers.Media
 					mediaTypeAssociation.Append("<ul><li><b>Item Move Transaction</b></li>");
 					foreach (var move in transactionMediaMove)
 					{
-						var moveItems = await (from co in db.MoveItems
-											   join it in db.ItemIds on co.ItemId equals it.Id
-											   where co.MoveId == move.EntityId
-											   select new { Item_Id = it.Item_Id, MoveId = co.MoveId }).Select(k => k.Item_Id).ToListAsync();
+						var moveItems = await (from mi in db.MoveItems
+											   join it in db.ItemIds on mi.ItemId equals it.Id
+											   where mi.MoveId == move.EntityId
+											   select new { Item_Id = it.Item_Id, MoveId = mi.MoveId }).Select(k => k.Item_Id).ToListAsync();
 
 						await GetAssociatedTransactionsForEmail(organizationId, mediaTypeAssociation, move, moveItems);
 					}
@@ -619,10 +619,10 @@ namespace Core.Helpers.Media
 					mediaTypeAssociation.Append("<ul><li><b>Item Disposal Transaction</b></li>");
 					foreach (var disposal in transactionMediaDisposal)
 					{
-						var disposalItems = await (from co in db.DisposalItems
-												   join it in db.ItemIds on co.ItemId equals it.Id
-												   where co.DisposalId == disposal.EntityId
-												   select new { Item_Id = it.Item_Id, DisposalId = co.DisposalId }).Select(k => k.Item_Id).ToListAsync();
+						var disposalItems = await (from di in db.DisposalItems
+												   join it in db.ItemIds on di.ItemId equals it.Id
+												   where di.DisposalId == disposal.EntityId
+												   select new { Item_Id = it.Item_Id, DisposalId = di.DisposalId }).Select(k => k.Item_Id).ToListAsync();
 
 						await GetAssociatedTransactionsForEmail(organizationId, mediaTypeAssociation, disposal, disposalItems);
 					}
@@ -685,9 +685,9 @@ namespace Core.Helpers.Media
 
 				if (primaryCases != null && primaryCases.Any())
 				{
-					foreach (var checkedoutItem in checkOutItems)
+					foreach (var itemId in checkOutItems)
 					{
-						var item = items.FirstOrDefault(i => i.GetValue("_id").AsInt64 == checkedoutItem);
+						var item = items.FirstOrDefault(i => i.GetValue("_id").AsInt64 == itemId);
 						if (item != null)
 						{
 							var primaryCaseId = item.GetValue("PrimaryCaseId").AsInt64;
@@ -880,8 +880,8 @@ namespace Core.Helpers.Media
 			if (restrictMediaToOwner && mediaAmount > 0)
 			{
 				var media = doc.GetValue("Media").AsBsonArray.Select(i => i.AsInt64).ToArray();
-				using TrackerContext _db = _dbFactory();
-				return await _db.Media.CountAsync(i => i.UploadUserId == userId && media.Contains(i.Id));
+				using TrackerContext db = _dbFactory();
+				return await db.Media.CountAsync(i => i.UploadUserId == userId && media.Contains(i.Id));
 			}
 
 			return mediaAmount;
