@@ -826,8 +826,7 @@ namespace Core.Helpers.Media
 			long userId, bool restrictToOwner)
 		{
 			using TrackerContext db = _dbFactory();
-			var results = await GetMediaQuery(db, mediaType, entityId, folderId, rootFolderId, userId, restrictToOwner).CountAsync();
-			return results;
+			return await GetMediaQuery(db, mediaType, entityId, folderId, rootFolderId, userId, restrictToOwner).CountAsync();
 		}
 
 		public async Task<int> CountFoldersMedia(List<long> folderIds, bool restrictMediaToOwner, long userId)
@@ -838,9 +837,7 @@ namespace Core.Helpers.Media
 			if (restrictMediaToOwner)
 				query = query.Where(i => i.UploadUserId == userId);
 
-			var result = await query.CountAsync(m => m.MediaFolderId.HasValue && folderIds.Contains(m.MediaFolderId.Value));
-
-			return result;
+			return await query.CountAsync(m => m.MediaFolderId.HasValue && folderIds.Contains(m.MediaFolderId.Value));
 		}
 
 		public async Task<List<long>> GetCaseItemIdsWithMedia(long caseId, long organizationId)
@@ -892,12 +889,10 @@ namespace Core.Helpers.Media
 			using TrackerContext db = _dbFactory();
 			// Level greater than zero excludes the folder's own self-row, so the result holds
 			// every active descendant at any depth, sorted by name.
-			var result = await db.MediaFolders.Join(db.MediaFoldersTree, mf => mf.Id, t => t.DescedantId, (mf, t) => new { mf = mf, t = t })
+			return await db.MediaFolders.Join(db.MediaFoldersTree, mf => mf.Id, t => t.DescedantId, (mf, t) => new { mf = mf, t = t })
 				.Where(i => i.t.AncestorId == parentFolderId && i.t.Level > 0 && i.mf.Active)
 				.OrderBy(i => i.mf.Name)
 				.Select(i => i.mf).ToListAsync();
-
-			return result;
 		}
 
 		public async Task<List<MediaFoldersTreeView>> GetMediaCountForMediaFolders(long rootFolderId,
