@@ -126,7 +126,7 @@ namespace Core.Helpers.ElasticSearch
     private void ParseFieldAsValue(FormDataES newFormData, CustomFormItem schemaField, BsonElement field, FormEsMap esMap)
     {
       object? fieldValue = null;
-      string field_id = esMap.FieldNameES;
+      string esFieldName = esMap.FieldNameES;
       switch (schemaField.Type)
       {
         case "text":
@@ -268,7 +268,7 @@ namespace Core.Helpers.ElasticSearch
       }
       // The slot name from the map selects the property to write; a type not covered above writes
       // null into it.
-      SetPropertyValue(newFormData, field_id, fieldValue);
+      SetPropertyValue(newFormData, esFieldName, fieldValue);
     }
 
     /// <summary>
