@@ -660,19 +660,19 @@ namespace Core.Helpers.Automapper
                             // A missing array field becomes an empty list. Officer and group names
                             // that are null or empty are left out, so the name lists can be
                             // shorter than the id lists.
-                            var cos = caseRecord.GetValue("CaseOfficerIds", new BsonArray()).AsBsonArray.Values.Select(co => co.AsInt64).ToList();
-                            var co = caseRecord.GetValue("CaseOfficers", new BsonArray()).AsBsonArray.Values.Select(x => x?.AsString).Where(x => !string.IsNullOrEmpty(x)).ToList();
-                            var cogrp = caseRecord.GetValue("CaseOfficerGroupIds", new BsonArray()).AsBsonArray.Values.Select(x => x.AsInt64).ToList();
-                            var cogp = caseRecord.GetValue("CaseOfficerGroups", new BsonArray()).AsBsonArray.Values.Select(x => x?.AsString).Where(x => !string.IsNullOrEmpty(x)).ToList();
+                            var caseOfficerIds = caseRecord.GetValue("CaseOfficerIds", new BsonArray()).AsBsonArray.Values.Select(co => co.AsInt64).ToList();
+                            var caseOfficers = caseRecord.GetValue("CaseOfficers", new BsonArray()).AsBsonArray.Values.Select(x => x?.AsString).Where(x => !string.IsNullOrEmpty(x)).ToList();
+                            var caseOfficerGroupIds = caseRecord.GetValue("CaseOfficerGroupIds", new BsonArray()).AsBsonArray.Values.Select(x => x.AsInt64).ToList();
+                            var caseOfficerGroups = caseRecord.GetValue("CaseOfficerGroups", new BsonArray()).AsBsonArray.Values.Select(x => x?.AsString).Where(x => !string.IsNullOrEmpty(x)).ToList();
                             // CaseNumber and OffenseTypeId are read without a default, so a case
                             // document without them throws instead of being cached. A missing
                             // CaseOfficerId becomes 0.
                             var toReturn = new CaseCacheViewModel
                             {
-                                CaseOfficerIds = cos,
-                                CaseOfficers = co,
-                                CaseOfficerGroupIds = cogrp,
-                                CaseOfficerGroups = cogp,
+                                CaseOfficerIds = caseOfficerIds,
+                                CaseOfficers = caseOfficers,
+                                CaseOfficerGroupIds = caseOfficerGroupIds,
+                                CaseOfficerGroups = caseOfficerGroups,
                                 CaseOfficerId = caseRecord.GetValueDefaultIfNull("CaseOfficerId",0L).AsInt64,
                                 CaseOfficer = caseRecord.GetValueDefaultIfNull("CaseOfficer", string.Empty).ToNullSafeString(),
                                 CaseNumber = caseRecord["CaseNumber"].AsString,
