@@ -217,7 +217,7 @@ namespace API.Classes
         {
             await AddFilterIfAccessibleOnly();
 
-            var l = _selectedLocations
+            var locationsWithParents = _selectedLocations
                     .Select(l => new LocationWithParents
                         {
                             Id = l.Id,
@@ -225,7 +225,7 @@ namespace API.Classes
                         }
                     );
 
-            var t = l.ToList()
+            var locationParentPairs = locationsWithParents.ToList()
                 .SelectMany(location =>
                             location.ParentIds.Select(parent =>
                                  new
@@ -237,7 +237,7 @@ namespace API.Classes
 
             
 
-            var loccAll = t.DistinctBy(r => r.LocationId)
+            var typeaheadLocations = locationParentPairs.DistinctBy(r => r.LocationId)
                 .SelectMany(r => _officeLocations
                                   .Where(i => i.Id == r.LocationId))
                 .Where(k => k.Active)
@@ -255,16 +255,16 @@ namespace API.Classes
                 .OrderByDescending(k => k.IsContainer)
                 .ToList();
                 
-            var locc = loccAll.ToList();
+            var typeaheadLocationList = typeaheadLocations.ToList();
 
             // Inactive locations are already excluded by the query above, so the third group is
             // always empty on this path. The order is still containers first.
-            var locationContainers = locc
+            var locationContainers = typeaheadLocationList
                                 .Where(k => k.IsContainer && k.Active);
                             
-            var locationsNotContainers = loccAll
+            var locationsNotContainers = typeaheadLocations
                                 .Where(k => !k.IsContainer && k.Active);
-            var locationsNotActive = loccAll
+            var locationsNotActive = typeaheadLocations
                                 .Where(k => !k.Active);
             var locations = new List<LocationTypeAdheadViewModel>();
             locations.AddRange(locationContainers.ToList());
@@ -343,7 +343,7 @@ namespace API.Classes
 
                     var sb = new StringBuilder();
 
-                    var linageSb = new StringBuilder();
+                    var lineageSb = new StringBuilder();
 
                     // When the search ends in "/", every segment is an exact parent name.
                     // Otherwise the last segment is only a partial name to match. For "/A/B/C" the
@@ -392,7 +392,7 @@ namespace API.Classes
                         // prefix. With @Id0 = 12 and @Id1 = 34 the pattern becomes '/12/34/%'. If
                         // a name fails to resolve, its @Id stays NULL, the concatenation becomes
                         // NULL, and no rows match.
-                        linageSb.Append($" + CONVERT(varchar(MAX), @Id{i}) + '/'");
+                        lineageSb.Append($" + CONVERT(varchar(MAX), @Id{i}) + '/'");
                     }
 
                     string sqlQuery = String.Empty;
@@ -407,7 +407,7 @@ namespace API.Classes
                           join [dbo].LocationHierarchyView v
                           on l.Id = v.Id
                           WHERE l.OfficeID = @pOfficeId and
-                                (v.ParentLineage like '/' {linageSb} + '%') and
+                                (v.ParentLineage like '/' {lineageSb} + '%') and
                                 v.Level = {locationsNameList.Count + 1}
                           ";
 
@@ -426,7 +426,7 @@ namespace API.Classes
                           join [dbo].LocationHierarchyView v
                           on l.Id = v.Id
                           WHERE l.OfficeID = @pOfficeId and
-                                (v.ParentLineage like '%/' {linageSb} + '%') and
+                                (v.ParentLineage like '%/' {lineageSb} + '%') and
                                 l.Name like @pNameLast and
                                   v.Level = (case when @pIsContainersSearch = 1 then v.Level else {locationsNameList.Distinct().Count()} end)
                         ";
@@ -465,10 +465,10 @@ namespace API.Classes
 
         private async Task GetIdsOfGroupsUserBelongsTo(TrackerContext db)
         {
-            var g = db.UserOfficePermissions.Where(op => op.UserId == _userId && op.OfficeId == _officeId)
+            var groupIds = db.UserOfficePermissions.Where(op => op.UserId == _userId && op.OfficeId == _officeId)
                                             .Select(op => op.GroupId)
                                             .Distinct();
-            _idsOfGroupsUserBelongsTo = await g.ToListAsync();
+            _idsOfGroupsUserBelongsTo = await groupIds.ToListAsync();
         }
 
         private async Task GetTopLevelHierarchy()
@@ -649,7 +649,7 @@ namespace API.Classes
 
         private async Task SetPathAndCount(LocationTypeAdheadViewModel vm)
         {
-            using (var _db = dbFactory())
+            using (var db = dbFactory())
             {
                 // The lineage holds ids separated by slashes, for example "/3/17/42/". Empty
                 // segments from the leading and trailing slash are dropped, giving 3, 17, 42.
@@ -664,7 +664,7 @@ namespace API.Classes
                 // Otherwise Convert or Single throws.
                 foreach (var locationId in lineage.Select(i => Convert.ToInt64(i)))
                 {
-                    var location = _db.Locations.Single(i => i.Id == locationId);
+                    var location = db.Locations.Single(i => i.Id == locationId);
 
                     path += location.Name + "/";
                 }
