@@ -57,7 +57,7 @@ public class DiscReportMethods : IDiscReportMethods
     /// </summary>
     public async Task<List<LocationsAndSublocationsViewModel>> GetLocationAndSublocationsAsync(long passedRootLocationId, bool containersOnly = false)
     {
-        using var _db = _dbFactory();
+        using var db = _dbFactory();
         string sqlCommand = @"
                 SELECT Hierarchy.ToString()  
                   FROM [dbo].[LocationHierarchy]
@@ -65,7 +65,7 @@ public class DiscReportMethods : IDiscReportMethods
         // If the root id has no hierarchy row, the empty string is cast to a hierarchyid. Every
         // row at or under that value then qualifies, so the result is not empty.
         string hierarchyOfBaseLocation = "";
-        DbConnection connection = _db.Database.GetDbConnection();
+        DbConnection connection = db.Database.GetDbConnection();
         using (DbCommand command = connection.CreateCommand())
         {
             command.CommandText = sqlCommand;
@@ -142,14 +142,14 @@ public class DiscReportMethods : IDiscReportMethods
     /// </summary>
     public async Task<List<long>?> GetLocationAndSublocationIdsAsync(long id)
     {
-        using var _db = _dbFactory();
+        using var db = _dbFactory();
         long passedRootLocationId = id;
         string selectHierarchy = @"
                 SELECT Hierarchy.ToString()  
                   FROM [dbo].[LocationHierarchy]
                   WHERE Id = @id;";
         string hierarchyOfBaseLocation = "";
-        DbConnection connection = _db.Database.GetDbConnection();
+        DbConnection connection = db.Database.GetDbConnection();
         using (DbCommand command = connection.CreateCommand())
         {
             command.CommandText = selectHierarchy;
@@ -620,7 +620,7 @@ public class DiscReportMethods : IDiscReportMethods
 
         var listOfResults = detectedErrors.Where(r => r.Error != "noError").ToList();
 
-        var SummaryViewModel = await db.DiscrepancyReportSummaries
+        var summaryViewModel = await db.DiscrepancyReportSummaries
             .Where(s => s.Id == summaryId)
             .Select(s => new DrSummaryViewModel
             {
@@ -666,13 +666,13 @@ public class DiscReportMethods : IDiscReportMethods
                 Description = e.Description,
             }).ToListAsync();
 
-        SummaryViewModel.AuditLocationName = await locationHelper.GetFullLocation(SummaryViewModel.AuditLocationId, orgId);
+        summaryViewModel.AuditLocationName = await locationHelper.GetFullLocation(summaryViewModel.AuditLocationId, orgId);
         List<DrErrorViewModel> errorsDto = await AddFullLocationPaths(errorsWithoutFullLocation, orgId);
-        List<string> locationsScanned = await GetFullPathsAllScannedLocations(SummaryViewModel);
+        List<string> locationsScanned = await GetFullPathsAllScannedLocations(summaryViewModel);
 
         DiscrepancyReportErrorListViewModel summaryAndErrors = new()
         {
-            Summary = SummaryViewModel,
+            Summary = summaryViewModel,
             Errors = errorsDto,
             LocationsScanned = locationsScanned
         };
@@ -747,7 +747,7 @@ public class DiscReportMethods : IDiscReportMethods
         await db.SaveChangesAsync();
         var listOfResults = detectedErrors.Where(r => r.Error != "noError").ToList();
 
-        var SummaryViewModel = await db.DiscrepancyReportSummaries
+        var summaryViewModel = await db.DiscrepancyReportSummaries
             .Where(s => s.Id == summaryId)
             .Select(s => new DrSummaryViewModel
             {
@@ -793,16 +793,16 @@ public class DiscReportMethods : IDiscReportMethods
                 Description = e.Description
             }).ToListAsync();
 
-        SummaryViewModel.AuditLocationName = await locationHelper.GetFullLocation(SummaryViewModel.AuditLocationId, orgId);
+        summaryViewModel.AuditLocationName = await locationHelper.GetFullLocation(summaryViewModel.AuditLocationId, orgId);
 
         //add full paths
         List<DrErrorViewModel> errorsDto = await AddFullLocationPaths(errorsWithoutFullLocation, orgId);
 
-        List<string> locationsScanned = await GetFullPathsAllScannedLocations(SummaryViewModel);
+        List<string> locationsScanned = await GetFullPathsAllScannedLocations(summaryViewModel);
 
         DiscrepancyReportErrorListViewModel summaryAndErrors = new()
         {
-            Summary = SummaryViewModel,
+            Summary = summaryViewModel,
             Errors = errorsDto,
             LocationsScanned = locationsScanned
         };
@@ -945,10 +945,10 @@ public class DiscReportMethods : IDiscReportMethods
                         // barcodes.
                         foreach (var extraBarcode in itemDataFromDb!.Barcodes)
                         {
-                            var item2 = allItemsFromSelectedLocations.Where(x => x.Barcodes.Contains(extraBarcode)).FirstOrDefault();
-                            if (item2 != null)
+                            var itemWithExtraBarcode = allItemsFromSelectedLocations.Where(x => x.Barcodes.Contains(extraBarcode)).FirstOrDefault();
+                            if (itemWithExtraBarcode != null)
                             {
-                                locationId = item2.LocationId;
+                                locationId = itemWithExtraBarcode.LocationId;
                                 break;
                             }
                         }
@@ -1227,7 +1227,7 @@ public class DiscReportMethods : IDiscReportMethods
     {
         using var db = _dbFactory();
 
-        var SummaryViewModel = await db.DiscrepancyReportSummaries
+        var summaryViewModel = await db.DiscrepancyReportSummaries
             .Where(s => s.Id == summaryId && s.OrganizationId == orgId)
             .Select(s => new DrSummaryViewModel
             {
@@ -1251,12 +1251,12 @@ public class DiscReportMethods : IDiscReportMethods
                 NumberOfDiscrepanciesFound = s.NumberOfDiscrepanciesFound
             }).SingleOrDefaultAsync();
 
-        if (SummaryViewModel == null)
+        if (summaryViewModel == null)
         {
             throw new NotFoundException();
         }
 
-        if (restrictDiscrepancyReportsToOwner && SummaryViewModel.CreatedById != userId)
+        if (restrictDiscrepancyReportsToOwner && summaryViewModel.CreatedById != userId)
         {
             throw new NotFoundException();
         }
@@ -1283,17 +1283,17 @@ public class DiscReportMethods : IDiscReportMethods
                 Description = e.Description
             }).ToListAsync();
 
-        SummaryViewModel.AuditLocationName = await locationHelper.GetFullLocation(SummaryViewModel.AuditLocationId, orgId);
+        summaryViewModel.AuditLocationName = await locationHelper.GetFullLocation(summaryViewModel.AuditLocationId, orgId);
         await SetErrorTags(errorsWithoutFullLocation);
 
         //add full paths
         await AddFullLocationPaths(errorsWithoutFullLocation, orgId);
 
-        List<string> locationsScanned = await GetFullPathsAllScannedLocations(SummaryViewModel);
+        List<string> locationsScanned = await GetFullPathsAllScannedLocations(summaryViewModel);
 
         DiscrepancyReportErrorListViewModel summaryAndErrors = new()
         {
-            Summary = SummaryViewModel,
+            Summary = summaryViewModel,
             Errors = errorsWithoutFullLocation,
             LocationsScanned = locationsScanned
         };
