@@ -505,8 +505,7 @@ public class DiscReportMethods : IDiscReportMethods
         var byLocation = Builders<BsonDocument>.Filter.Eq("LocationId", locationId);
         var byOrgAndLocation = selectedOrgFilter & byLocation;
 
-        var items = await _mongoItems.Find(byOrgAndLocation).CountDocumentsAsync();
-        return items;
+        return await _mongoItems.Find(byOrgAndLocation).CountDocumentsAsync();
     }
 
     private async Task<List<LocationsAndSublocationsViewModel>> GetContainers(List<long> allScannedLocationsIds, long orgId)
