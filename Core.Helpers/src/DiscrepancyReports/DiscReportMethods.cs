@@ -1131,14 +1131,14 @@ public class DiscReportMethods : IDiscReportMethods
     {
         // SubsetTypeSelection 0 returns every match and 1 treats the quantity as a percentage; any
         // other value treats it as an absolute cap.
-        bool requestIsNotASubset = (exportJob.SubsetTypeSelection == 0);
+        bool requestIsNotASubset = (exportJob.SubsetTypeSelection == (int)SubsetTypeEnum.All);
 
         if (requestIsNotASubset)
         {
             return countOfItemsMatchingUserSearchCriteria;
         }
 
-        bool requestIsASubsetBasedOnPercentage = (exportJob.SubsetTypeSelection == 1);
+        bool requestIsASubsetBasedOnPercentage = (exportJob.SubsetTypeSelection == (int)SubsetTypeEnum.Percentage);
         long subsetAmountFromJob = exportJob.QuantityOrPercentageOfItems;
 
         if (requestIsASubsetBasedOnPercentage)
