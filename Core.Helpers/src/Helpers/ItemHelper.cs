@@ -1064,7 +1064,7 @@ namespace Core.Helpers.Helpers
 
             var destinationBarcodes = destination["Barcodes"].AsBsonArray;
 
-            using (var _db = dbFactory())
+            using (var db = dbFactory())
             {
                 // The loop runs over a copy because barcodes are removed from the live array
                 // inside it.
@@ -1088,30 +1088,30 @@ namespace Core.Helpers.Helpers
                     // add new barcode to both SQL and mongoItem
                     if (extraBarcode.Id == 0)
                     {
-                        var barcodeBson = await AddNewBarcodeToSql(_db, extraBarcode, source.Id, source.CreatingOrgId);
+                        var barcodeBson = await AddNewBarcodeToSql(db, extraBarcode, source.Id, source.CreatingOrgId);
                         destinationBarcodes.Add(barcodeBson);
                     }
                     else
                     {
-                        var dbBarcode = await _db.BarcodeItems.SingleOrDefaultAsync(b => b.Id == extraBarcode.Id && b.EntityId == source.Id);
+                        var dbBarcode = await db.BarcodeItems.SingleOrDefaultAsync(b => b.Id == extraBarcode.Id && b.EntityId == source.Id);
                         var mongoBarcode = destinationBarcodes.SingleOrDefault(mb => mb.AsBsonDocument["_id"] == extraBarcode.Id);
 
                         // Present in the document but not in SQL, so a new SQL row is created and
                         // its document is appended.
                         if (dbBarcode == null && mongoBarcode != null)
                         {
-                            var barcodeBson = await AddNewBarcodeToSql(_db, extraBarcode, source.Id, source.CreatingOrgId);
+                            var barcodeBson = await AddNewBarcodeToSql(db, extraBarcode, source.Id, source.CreatingOrgId);
                             destinationBarcodes.Add(barcodeBson);
                         }
                         else if (dbBarcode != null && mongoBarcode == null)
                         {
-                            _db.BarcodeItems.Remove(dbBarcode);
-                            await _db.SaveChangesAsync();
+                            db.BarcodeItems.Remove(dbBarcode);
+                            await db.SaveChangesAsync();
                         }
                         else if (dbBarcode != null && mongoBarcode != null)
                         {
                             dbBarcode.Value = extraBarcode.Value;
-                            await _db.SaveChangesAsync();
+                            await db.SaveChangesAsync();
 
                             mongoBarcode.AsBsonDocument["Value"] = extraBarcode.Value;
                             mongoBarcode.AsBsonDocument["ValueLC"] = extraBarcode.ValueLC;
@@ -1627,14 +1627,14 @@ namespace Core.Helpers.Helpers
             // A fresh Version is stamped before replacing. The replace is checked against the
             // caller's previous version.
             itemBson["Version"] = Guid.NewGuid().ToString();
-            var res = await mongoItemHandler.ReplaceItem(itemBson, orgId, version);
+            var replacedCount = await mongoItemHandler.ReplaceItem(itemBson, orgId, version);
             // Zero replaced documents means a version or org mismatch, and no history entry is
             // written.
-            if (res == 0) return res;
+            if (replacedCount == 0) return replacedCount;
 
             await mongoItemHandler.AddItemHistory(itemBson, userId, HistoryType.Update, orgId);
 
-            return res;
+            return replacedCount;
         }
 
         public List<IdText> ConvertToMiniItems(List<ItemViewModel> items, long orgId)
@@ -1770,8 +1770,8 @@ namespace Core.Helpers.Helpers
             using (var db = dbFactory())
             {
                 // Same 5000-id batching as GetMongoIdsFromSqlIds.
-                var mIds = mongoItemIds.Split(5000);
-                foreach (var ids in mIds)
+                var idBatches = mongoItemIds.Split(5000);
+                foreach (var ids in idBatches)
                 {
                     itemIds.AddRange(db.ItemIds.Where(i => ids.Contains(i.Item_Id)));
                 }
@@ -1918,10 +1918,10 @@ namespace Core.Helpers.Helpers
             // Regex.Escape makes the search text match literally as a prefix. An empty search
             // becomes "^" and matches every description in the office.
             var startingWithSearchRegEx = "^" + Regex.Escape(search);
-            var bsonSearchRexEx = new BsonRegularExpression(startingWithSearchRegEx);
+            var bsonSearchRegEx = new BsonRegularExpression(startingWithSearchRegEx);
 
             var officeFilter = Builders<BsonDocument>.Filter.Eq("CurrentOfficeId", officeId);
-            var regExFilter = Builders<BsonDocument>.Filter.Regex("DescriptionLC", bsonSearchRexEx);
+            var regExFilter = Builders<BsonDocument>.Filter.Regex("DescriptionLC", bsonSearchRegEx);
             var compositeFilter = officeFilter & regExFilter;
             var mongoItems = mongoFactory.GetCollection<BsonDocument>("items");
 
