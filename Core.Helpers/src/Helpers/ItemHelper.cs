@@ -118,9 +118,7 @@ namespace Core.Helpers.Helpers
                 return null;
 
             var resultArray = nestedSequentialCaseId.Take(nestedSequentialCaseId.Length - 1).ToArray();
-            var result = String.Join(".", resultArray);
-
-            return result;
+            return String.Join(".", resultArray);
         }
 
         public async Task UpdateChildParentRelationships(ItemViewModel item)
@@ -678,8 +676,7 @@ namespace Core.Helpers.Helpers
         public bool HasTheItemPrimaryCaseIdChanged(BsonDocument itemFromDb, ItemViewModel updatedItem)
         {
             var primaryCaseId = itemFromDb.GetValue("PrimaryCaseId").ToInt64();
-            var retval = !(primaryCaseId == updatedItem.PrimaryCaseId);
-            return retval;
+            return !(primaryCaseId == updatedItem.PrimaryCaseId);
         }
 
         public bool HasSequentialOrgIdChanged(BsonDocument itemFromDb, long sequentialOrgId)
@@ -1703,8 +1700,7 @@ namespace Core.Helpers.Helpers
 
                 var pageTaskViewModels = pageTasks.Select(x => mapper.Map<TaskViewModel>(x, opts => opts.Items["DetailedView"] = false)).ToList();
 
-                var listsInfo = new TaskListAndPaginationInfo(paginationInfo, pageTaskViewModels);
-                return listsInfo;
+                return new TaskListAndPaginationInfo(paginationInfo, pageTaskViewModels);
             }
         }
 
