@@ -329,14 +329,14 @@ namespace Core.Helpers.ElasticSearch
     /// </summary>
     private List<CheckBoxListItem> ParseCheckBoxList(BsonElement field, CustomFormItem schemaField)
     {
-      var lst = new List<CheckBoxListItem>();
+      var checkBoxItems = new List<CheckBoxListItem>();
       if (field.Value != MongoDB.Bson.BsonNull.Value)
       {
         foreach (var option in schemaField.Options)
         {
           if (field.Name == null)
           {
-            lst.Add(new CheckBoxListItem { Name = option.Text, Value = false });
+            checkBoxItems.Add(new CheckBoxListItem { Name = option.Text, Value = false });
           }
           else
           {
@@ -344,13 +344,13 @@ namespace Core.Helpers.ElasticSearch
             {
               if (option.Value == cboxItem.Name)
               {
-                lst.Add(new CheckBoxListItem { Name = option.Text, Value = cboxItem.Value == true ? true : false });
+                checkBoxItems.Add(new CheckBoxListItem { Name = option.Text, Value = cboxItem.Value == true ? true : false });
               }
             }
           }
         }
       }
-      return lst;
+      return checkBoxItems;
     }
 
 
@@ -438,7 +438,7 @@ namespace Core.Helpers.ElasticSearch
     /// </summary>
     public void ConvertFormSchemaToEs(Core.Db.Models.Form form)
     {
-      int intNum = 1, strNum = 1, dateNum = 1, selectListNum = 1, radioButtonNum = 1, boolNum = 1, objectNum = 1, stringListNum = 1;
+      int doubleNum = 1, strNum = 1, dateNum = 1, selectListNum = 1, radioButtonNum = 1, boolNum = 1, objectNum = 1, stringListNum = 1;
 
       if (form.FormEsMaps == null) form.FormEsMaps = new List<FormEsMap>();
 
@@ -459,7 +459,7 @@ namespace Core.Helpers.ElasticSearch
             propName = "String" + strNum++;
             break;
           case "number":
-            propName = "Double" + intNum++;
+            propName = "Double" + doubleNum++;
             break;
           case "date":
             propName = "Date" + dateNum++;
