@@ -342,22 +342,22 @@ namespace Core.Helpers.Automapper
                 itemView.ParentCreatingOrgId = source.GetValue("ParentCreatingOrgId", BsonNull.Value).AsNullableInt64;
 
 
-                if (source.TryGetValue("MediaAmount", out BsonValue mediaA))
+                if (source.TryGetValue("MediaAmount", out BsonValue fieldValue))
                 {
                     // MediaAmount and MediaIds are set together, only when MediaAmount exists and
                     // Media is not null.
                     if (source.GetValue("Media") != BsonNull.Value)
                     {
-                        itemView.MediaAmount = mediaA.AsInt32;
+                        itemView.MediaAmount = fieldValue.AsInt32;
                         itemView.MediaIds = source.GetValue("Media")
                                                    .AsBsonArray
                                                    .Select(i => i.AsInt64)
                                                    .ToList();
                     }
                 }
-                if (source.TryGetValue("FormDataAmount", out mediaA))
+                if (source.TryGetValue("FormDataAmount", out fieldValue))
                 {
-                    itemView.FormDataAmount = mediaA.AsInt32;
+                    itemView.FormDataAmount = fieldValue.AsInt32;
                     // Form data is mapped only when the stored count is above zero and the array
                     // is present and non-null. Each mapped entry gets the item's Id as its
                     // EntityId.
@@ -376,27 +376,27 @@ namespace Core.Helpers.Automapper
                 // Null or missing counts read as 0.
                 itemView.BarcodesAmount = source.GetValueDefaultIfNull("BarcodesAmount", 0).AsInt32;
                 itemView.TagsAmount = source.GetValueDefaultIfNull("TagsAmount", 0).AsInt32;
-                if (source.TryGetValue("NotesAmount", out mediaA) && !mediaA.IsBsonUndefined)
+                if (source.TryGetValue("NotesAmount", out fieldValue) && !fieldValue.IsBsonUndefined)
                 {
-                    itemView.NotesAmount = mediaA.AsInt32;
+                    itemView.NotesAmount = fieldValue.AsInt32;
                 }
                 // The NotesAmount, Notes, ChildItemsAmount and TasksAmount checks below skip only
                 // BSON undefined. Only LastHomeOfficeId also skips null.
-                if (source.TryGetValue("LastHomeOfficeId", out mediaA) && !mediaA.IsBsonUndefined && !mediaA.IsBsonNull)
+                if (source.TryGetValue("LastHomeOfficeId", out fieldValue) && !fieldValue.IsBsonUndefined && !fieldValue.IsBsonNull)
                 {
-                    itemView.LastHomeOfficeId = mediaA.AsInt64;
+                    itemView.LastHomeOfficeId = fieldValue.AsInt64;
                 }
-                if (source.TryGetValue("Notes", out mediaA) && !mediaA.IsBsonUndefined)
+                if (source.TryGetValue("Notes", out fieldValue) && !fieldValue.IsBsonUndefined)
                 {
-                    itemView.Notes = mediaA.AsBsonArray.Select(n => n.AsInt64).ToList();
+                    itemView.Notes = fieldValue.AsBsonArray.Select(n => n.AsInt64).ToList();
                 }
-                if (source.TryGetValue("ChildItemsAmount", out mediaA) && !mediaA.IsBsonUndefined)
+                if (source.TryGetValue("ChildItemsAmount", out fieldValue) && !fieldValue.IsBsonUndefined)
                 {
-                    itemView.ChildItemsAmount = mediaA.AsInt32;
+                    itemView.ChildItemsAmount = fieldValue.AsInt32;
                 }
-                if (source.TryGetValue("TasksAmount", out mediaA) && !mediaA.IsBsonUndefined)
+                if (source.TryGetValue("TasksAmount", out fieldValue) && !fieldValue.IsBsonUndefined)
                 {
-                    itemView.TasksAmount = mediaA.AsInt32;
+                    itemView.TasksAmount = fieldValue.AsInt32;
                 }
 
                 // MapToDotNetValue returns null for BsonNull, which is the default used when the
@@ -453,7 +453,7 @@ namespace Core.Helpers.Automapper
                         itemView.PeopleGuids = people.Select(p => p.Guid)
                                         .ToList();
                     }
-                    else if (source.TryGetValue("PeopleNames", out mediaA))
+                    else if (source.TryGetValue("PeopleNames", out fieldValue))
                     {
                         var peopleNamesArr = BsonTypeMapper.MapToDotNetValue(source.GetValue("PeopleNames"));
                         itemView.PeopleNames = peopleNamesArr != null
@@ -472,7 +472,7 @@ namespace Core.Helpers.Automapper
                 {
                     itemView.PeopleNames = new List<string>();
                 }
-                if (source.TryGetValue("Tasks", out mediaA))
+                if (source.TryGetValue("Tasks", out fieldValue))
                 {
                     var taskArr = BsonTypeMapper.MapToDotNetValue(source.GetValue("Tasks")) != null
                                     ? source.GetValue("Tasks").AsBsonArray
