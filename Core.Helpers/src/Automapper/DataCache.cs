@@ -546,14 +546,14 @@ namespace Core.Helpers.Automapper
         public string GetUser(long id, long orgId)
         {
             var cacheItem = String.Format(UserCacheKey, id);
-            var dict = cacheStrategy.Get<string>(cacheItem);
+            var cachedName = cacheStrategy.Get<string>(cacheItem);
 
-            if (dict == null)
+            if (cachedName == null)
             {
                 lock (_userLock)
                 {
-                    dict = cacheStrategy.Get<string>(cacheItem);
-                    if (dict == null)
+                    cachedName = cacheStrategy.Get<string>(cacheItem);
+                    if (cachedName == null)
                     {
                         using (var context = _dbFactory())
                         {
@@ -592,7 +592,7 @@ namespace Core.Helpers.Automapper
                 }
 
             }
-            return dict;
+            return cachedName;
         }
 
         /// <summary>
@@ -601,14 +601,14 @@ namespace Core.Helpers.Automapper
         public bool GetOrganizationUseCaseLevelPermissions(long orgId)
         {
             var cacheItem = String.Format(OrganizationCacheKey, orgId);
-            var dict = cacheStrategy.Get<OrganizationCache>(cacheItem);
+            var cachedOrganization = cacheStrategy.Get<OrganizationCache>(cacheItem);
 
-            if (dict == null)
+            if (cachedOrganization == null)
             {
                 lock (_organizationLock)
                 {
-                    dict = cacheStrategy.Get<OrganizationCache>(cacheItem);
-                    if (dict == null)
+                    cachedOrganization = cacheStrategy.Get<OrganizationCache>(cacheItem);
+                    if (cachedOrganization == null)
                     {
                         using (var context = _dbFactory())
                         {
@@ -632,7 +632,7 @@ namespace Core.Helpers.Automapper
                 }
 
             }
-            return dict.UseCaseLevelPermissions;
+            return cachedOrganization.UseCaseLevelPermissions;
         }
 
 
@@ -643,13 +643,13 @@ namespace Core.Helpers.Automapper
         public CaseCacheViewModel GetCaseForItem(long id)
         {
             var cacheItem = String.Format(CaseCacheKey, id);
-            var dict = cacheStrategy.Get<CaseCacheViewModel>(cacheItem);
-            if (dict == null)
+            var cachedCase = cacheStrategy.Get<CaseCacheViewModel>(cacheItem);
+            if (cachedCase == null)
             {
                 lock (_caseLock)
                 {
-                    dict = cacheStrategy.Get<CaseCacheViewModel>(cacheItem);
-                    if (dict == null)
+                    cachedCase = cacheStrategy.Get<CaseCacheViewModel>(cacheItem);
+                    if (cachedCase == null)
                     {
                         var builder = Builders<BsonDocument>.Filter;
                         var filter = builder.Eq("_id", id);
@@ -685,7 +685,7 @@ namespace Core.Helpers.Automapper
                     }
                 }
             }
-            return dict;
+            return cachedCase;
         }
 
         /// <summary>
@@ -712,8 +712,8 @@ namespace Core.Helpers.Automapper
                 foreach (var personId in peopleIds)
                 {
                     var cacheKeyPerson = String.Format(PersonCacheKey, personId);
-                    var pcp = cacheStrategy.GetFast<PersonNamesContainer>(cacheKeyPerson);
-                    if (pcp == null)
+                    var cachedPerson = cacheStrategy.GetFast<PersonNamesContainer>(cacheKeyPerson);
+                    if (cachedPerson == null)
                     {
                         peopleIdsToGet.Add(personId);
                     }
@@ -736,14 +736,14 @@ namespace Core.Helpers.Automapper
                     foreach (var person in people)
                     {
                         var cacheKeyPerson = String.Format(PersonCacheKey, person.Id);
-                        var pcp = new PersonNamesContainer
+                        var personNames = new PersonNamesContainer
                         {
                             Id = person.Id.AsInt64,
                             Name = person.Name.ToNullSafeString(),
                             BusinessName = person.BusinessName.ToNullSafeString(),
                             Guid = person.Guid.AsGuid,
                         };
-                        cacheStrategy.SetFast<PersonNamesContainer>(cacheKeyPerson, pcp);
+                        cacheStrategy.SetFast<PersonNamesContainer>(cacheKeyPerson, personNames);
                     }
                 }
             }
@@ -757,15 +757,15 @@ namespace Core.Helpers.Automapper
         public CustomFormCache GetFormCustomFields(long formId)
         {
             var cacheItem = String.Format(FormCacheKey, formId);
-            var dict = cacheStrategy.Get<CustomFormCache>(cacheItem);
-            if (dict == null)
+            var cachedForm = cacheStrategy.Get<CustomFormCache>(cacheItem);
+            if (cachedForm == null)
             {
                 lock (_formsLock)
                 {
                     using (var context = _dbFactory())
                     {
-                        dict = cacheStrategy.Get<CustomFormCache>(cacheItem);
-                        if (dict == null)
+                        cachedForm = cacheStrategy.Get<CustomFormCache>(cacheItem);
+                        if (cachedForm == null)
                         {
                             var dbForm = context.Forms
                                 .Include(f => f.FormEsMaps)
@@ -796,7 +796,7 @@ namespace Core.Helpers.Automapper
                     }
                 }
             }
-            return dict;
+            return cachedForm;
         }
 
         /// <summary>
@@ -976,12 +976,12 @@ namespace Core.Helpers.Automapper
         /// </summary>
         public async Task InvalidateCases(IEnumerable<long> caseIds)
         {
-            var tsks = new List<Task>();
+            var removals = new List<Task>();
             foreach (var caseId in caseIds)
             {
-                tsks.Add(InvalidateCase(caseId));
+                removals.Add(InvalidateCase(caseId));
             }
-            await Task.WhenAll(tsks);
+            await Task.WhenAll(removals);
         }
 
         public async Task SetItemViewModel(ItemViewModelList item)
@@ -1006,12 +1006,12 @@ namespace Core.Helpers.Automapper
         }
         public async Task InvalidateItemViewModels(IEnumerable<long> itemIds)
         {
-            var tsks = new List<Task>();
+            var removals = new List<Task>();
             foreach (var itemId in itemIds)
             {
-                tsks.Add(InvalidateItemViewModel(itemId));
+                removals.Add(InvalidateItemViewModel(itemId));
             }
-            await Task.WhenAll(tsks);
+            await Task.WhenAll(removals);
         }
 
         /// <summary>
@@ -1021,9 +1021,9 @@ namespace Core.Helpers.Automapper
         public async Task InvalidateItemViewModel(long itemId)
         {
             var cacheKey = string.Format(ItemViewModelCacheKey, itemId);
-            var cacheKey2 = string.Format(ItemViewModelCondensedCacheKey, itemId);
+            var condensedCacheKey = string.Format(ItemViewModelCondensedCacheKey, itemId);
             await cacheStrategy.RemoveAsync(cacheKey);
-            await cacheStrategy.RemoveAsync(cacheKey2);
+            await cacheStrategy.RemoveAsync(condensedCacheKey);
 
         }
     }
