@@ -568,14 +568,14 @@ public class DiscReportMethods : IDiscReportMethods
         {
             numberOfDiscrepanciesFound = await HandleItem(summaryId, orgId, allItemsFromSelectedLocations, containers, scannedItems, numberOfDiscrepanciesFound, detectedErrors, i, allItemStatuses);
         }
-        foreach (var ii in allItemsFromSelectedLocations)
+        foreach (var expectedItem in allItemsFromSelectedLocations)
         {
             // An item counts as not scanned only when no scan matches its primary Barcode and no
             // scan matches any of its extra Barcodes. Both tests ignore case, so a scan taken
             // under an alternate barcode still marks the item as found.
-            if (scannedItems.Any(si => si.Barcode.ToLower() == ii.Barcode.ToString().ToLower()) == false && scannedItems.Any(sii => ii.Barcodes.Any(iib => iib.ToLower() == sii.Barcode.ToLower())) == false)
+            if (scannedItems.Any(si => si.Barcode.ToLower() == expectedItem.Barcode.ToString().ToLower()) == false && scannedItems.Any(sii => expectedItem.Barcodes.Any(iib => iib.ToLower() == sii.Barcode.ToLower())) == false)
             {
-                DiscrepancyReportResult error = new(ii.SequentialCaseId, ii.SequentialOrgId, ii.PrimaryCaseId, ii.PrimaryCaseNumber, summaryId, ii.Barcode.ToString().ToUpper(), ii.Id, null, ii.LocationId, "notScanned", ii.Description, ii.CategoryId);
+                DiscrepancyReportResult error = new(expectedItem.SequentialCaseId, expectedItem.SequentialOrgId, expectedItem.PrimaryCaseId, expectedItem.PrimaryCaseNumber, summaryId, expectedItem.Barcode.ToString().ToUpper(), expectedItem.Id, null, expectedItem.LocationId, "notScanned", expectedItem.Description, expectedItem.CategoryId);
                 detectedErrors.Add(error);
                 numberOfDiscrepanciesFound++;
             }
@@ -699,11 +699,11 @@ public class DiscReportMethods : IDiscReportMethods
         {
             numberOfDiscrepanciesFound = await HandleItem(summaryId, orgId, allItemsFromSelectedLocations, containers, scannedItems, numberOfDiscrepanciesFound, detectedErrors, i, allItemStatuses);
         }
-        foreach (var ii in allItemsFromSelectedLocations)
+        foreach (var expectedItem in allItemsFromSelectedLocations)
         {
-            if (scannedItems.Any(si => si.Barcode.ToLower() == ii.Barcode.ToString().ToLower()) == false && scannedItems.Any(sii => ii.Barcodes.Any(iib => iib.ToLower() == sii.Barcode.ToLower())) == false)
+            if (scannedItems.Any(si => si.Barcode.ToLower() == expectedItem.Barcode.ToString().ToLower()) == false && scannedItems.Any(sii => expectedItem.Barcodes.Any(iib => iib.ToLower() == sii.Barcode.ToLower())) == false)
             {
-                DiscrepancyReportResult error = new(ii.SequentialCaseId, ii.SequentialOrgId, ii.PrimaryCaseId, ii.PrimaryCaseNumber, summaryId, ii.Barcode.ToString().ToUpper(), ii.Id, null, ii.LocationId, "notScanned", ii.Description, ii.CategoryId);
+                DiscrepancyReportResult error = new(expectedItem.SequentialCaseId, expectedItem.SequentialOrgId, expectedItem.PrimaryCaseId, expectedItem.PrimaryCaseNumber, summaryId, expectedItem.Barcode.ToString().ToUpper(), expectedItem.Id, null, expectedItem.LocationId, "notScanned", expectedItem.Description, expectedItem.CategoryId);
                 detectedErrors.Add(error);
                 numberOfDiscrepanciesFound++;
             }
