@@ -1624,14 +1624,14 @@ namespace Core.Helpers.Helpers
             // A fresh Version is stamped before replacing. The replace is checked against the
             // caller's previous version.
             itemBson["Version"] = Guid.NewGuid().ToString();
-            var replacedCount = await mongoItemHandler.ReplaceItem(itemBson, orgId, version);
+            var matchedCount = await mongoItemHandler.ReplaceItem(itemBson, orgId, version);
             // Zero replaced documents means a version or org mismatch, and no history entry is
             // written.
-            if (replacedCount == 0) return replacedCount;
+            if (matchedCount == 0) return matchedCount;
 
             await mongoItemHandler.AddItemHistory(itemBson, userId, HistoryType.Update, orgId);
 
-            return replacedCount;
+            return matchedCount;
         }
 
         public List<IdText> ConvertToMiniItems(List<ItemViewModel> items, long orgId)
