@@ -156,10 +156,10 @@ namespace Core.Helpers.Mongo
             if (items.Count == 0)
                 return;
 
-            long first;
+            long firstHistoryId;
             using (var db = dbFactory())
             {
-                first = await db.GetNextOrgItemHistoryId(orgId, items.Count);
+                firstHistoryId = await db.GetNextOrgItemHistoryId(orgId, items.Count);
             }
             var userName = dataCache.GetUser(userId, orgId);
 
@@ -174,7 +174,7 @@ namespace Core.Helpers.Mongo
                     { "HistoryUserId", userId },
                     { "HistoryUserName", (BsonValue)userName ?? BsonNull.Value },
                     { "HistoryType", (int)historyType },
-                    { "SeqOrgItemHistoryId", first + i },
+                    { "SeqOrgItemHistoryId", firstHistoryId + i },
                     { "IsImportUpdated", false },
                     { "Item", snapshot }
                 };
