@@ -33,8 +33,8 @@ namespace Core.Helpers.Enums {
         /// created or queried.
         /// </summary>
         public ItemStatusList(Func<TrackerContext> dbFactory) {
-            using var _context = dbFactory.Invoke();
-            Statuses = _context.Statuses.ToList();
+            using var context = dbFactory.Invoke();
+            Statuses = context.Statuses.ToList();
             In = GetStatusId(InName);
             Out = GetStatusId(OutName);
             Disposed = GetStatusId(DisposedName);
