@@ -461,8 +461,7 @@ namespace Core.Helpers.Automapper
         {
             var dict = GetDispositionAuthActionDict();
 
-            var key = dict.FirstOrDefault(x => x.Value == name).Key;
-            return key;
+            return dict.FirstOrDefault(x => x.Value == name).Key;
         }
 
         private Dictionary<long, string> GetDispositionAuthActionDict()
