@@ -27,7 +27,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using System.Linq.Dynamic.Core;
-using Core.Helpers.Users;
 
 namespace Core.Helpers.Transactions
 {
