@@ -224,7 +224,7 @@ public class ItemMongoTests : ItemMongoFixture
     [Fact]
     public async Task UpdateChildParentRelationships_LinksTheChildToTheItemOneSectionUpAndATopLevelItemToNone()
     {
-        using var es = await StartEs(1);
+        using var es = await StartEs(1, 2);
         Items.InsertMany(new[] { NewItem(1, orgA, sequentialCaseId: "1"), NewItem(2, orgA, sequentialCaseId: "1.1") });
         var helper = NewItemHelper(es);
 
@@ -234,6 +234,9 @@ public class ItemMongoTests : ItemMongoFixture
         var byId = Items.Find(FilterDefinition<BsonDocument>.Empty).ToList().ToDictionary(i => i["_id"].AsInt64);
         Assert.Equal((BsonNull.Value, 1L), (byId[1]["ParentItemId"], byId[2]["ParentItemId"].AsInt64));
         Assert.Equal((1, 2L), (byId[1]["ChildItemsAmount"].AsInt32, byId[1]["ChildItems"][0]["_id"].ToInt64()));
+        var index = new EsUpdateHelper<ItemViewModelES>(new StandInElasticSearchConfig(es.Uri), mapper).GetESClient();
+        var (parentDoc, childDoc) = ((await index.GetAsync<ItemViewModelES>(1)).Source, (await index.GetAsync<ItemViewModelES>(2)).Source);
+        Assert.Equal((null, 1L, orgA, "Knife 1"), (parentDoc.ParentItemDescription, childDoc.ParentItemId, childDoc.ParentCreatingOrgId, childDoc.ParentItemDescription));
     }
 
     [Fact]
@@ -242,6 +245,25 @@ public class ItemMongoTests : ItemMongoFixture
         Items.InsertOne(NewItem(1, orgA, sequentialCaseId: "4"));
 
         Assert.Equal("4.1", await NewItemHelper().GetChildItemSequentialCaseId(new ItemViewModel { ParentItemId = 1 }));
+    }
+
+    [Theory]
+    [InlineData("4.12", true)]
+    [InlineData("4.0", false)]
+    [InlineData("4.a", false)]
+    public void IsSequentialCaseIdInRange_EverySectionMustBeANumberInRange(string caseId, bool valid)
+    {
+        Assert.Equal(valid, NewItemHelper().IsSequentialCaseIdInRange(caseId));
+    }
+
+    [Fact]
+    public void GetFullLocation_StopsAtAParentThatIsNotLoaded()
+    {
+        var helper = NewItemHelper();
+        Assert.Equal("Room 1/Shelf A", helper.GetFullLocation(shelfA, orgA));
+        helper.UpdateLocationsList(new Location { Id = shelfA, Name = "Shelf A", OfficeId = officeA, ParentId = 1339 });
+
+        Assert.True(Task.Run(() => Assert.Equal("Shelf A", helper.GetFullLocation(shelfA, orgA))).Wait(TimeSpan.FromSeconds(10)));
     }
 
     [Fact]
@@ -349,20 +371,32 @@ public class ItemMongoTests : ItemMongoFixture
     }
 
     /// <summary>
-    /// The host's ItemHelper for a scan, Ann holding List access to the items of A's office only.
+    /// The host's ItemHelper for a scan, Ann holding List access (or the given access) to the items of A's office only.
     /// </summary>
-    private ItemHelper ScanningHelper()
+    private ItemHelper ScanningHelper(AccessType access = AccessType.List)
     {
         using (var db = dbFactory())
         {
             var group = new Group { OrganizationId = orgA };
-            db.AddRange(new ModelTypeModel { Id = (long)ModelType.Items }, new AccessTypeModel { Id = (long)AccessType.List }, group);
+            db.AddRange(new ModelTypeModel { Id = (long)ModelType.Items }, new AccessTypeModel { Id = (long)access }, group);
             db.SaveChangesNoHistory();
             db.AddRange(new UserOfficePermission { UserId = userId, OfficeId = officeA, GroupId = group.Id },
-                ACLOrganizations.Build(orgA, group.Id, (long)ModelType.Items, (long)AccessType.List, true));
+                ACLOrganizations.Build(orgA, group.Id, (long)ModelType.Items, (long)access, true));
             db.SaveChangesNoHistory();
         }
         return NewItemHelper();
+    }
+
+    [Fact]
+    public async Task GetItemsBsonList_AnIfOwnerUserGetsOnlyTheItemsTheySubmitted()
+    {
+        var helper = ScanningHelper(AccessType.IfOwner);
+        var othersItem = NewItem(2, orgA);
+        othersItem["SubmittedById"] = userId + 1;
+        Items.InsertMany(new[] { NewItem(1, orgA), othersItem });
+
+        Assert.Equal(new[] { 1L }, (await helper.GetItemsBsonList(new long[] { 1, 2 }, orgA, officeA, userId, false)).Select(i => i["_id"].AsInt64));
+        Assert.Equal(2, (await helper.GetItemsBsonList(new long[] { 1, 2 }, orgA, officeA, userId, true)).Count);
     }
 
     [Fact]

@@ -140,8 +140,8 @@ namespace Core.Helpers.Helpers
         }
 
         /// <summary>
-        /// Writes the parent's id, description and numbers onto the child document, then pushes the
-        /// parent-side change to ES.
+        /// Writes the parent's id, description and numbers onto the child document, then pushes
+        /// them to the child's ES document.
         /// </summary>
         private async Task<BsonDocument> UpdateChildParentRelationships(ItemViewModel child, ItemViewModel parent, bool isNewChild = true)
         {
@@ -165,10 +165,11 @@ namespace Core.Helpers.Helpers
                 await AddNewChildItemToParent(child);
             }
 
-            // update the parent change in elastic search
-            await itemEsUpdateHelper.UpdatePartialDocAsync(child.ParentItemId.Value, new
+            // update the parent fields of the child in elastic search
+            await itemEsUpdateHelper.UpdatePartialDocAsync(child.Id, new
             {
-                ParentCreatingOrgId = parent.Id, // send the parent id, because when there is oldest parent the db should have already update the value of itemId
+                ParentItemId = parent.Id,
+                ParentCreatingOrgId = parent.CreatingOrgId,
                 ParentItemDescription = parent.Description,
                 ParentSequentialOrgId = parent.SequentialOrgId
             });
@@ -346,10 +347,9 @@ namespace Core.Helpers.Helpers
                 }
                 foreach (var tempCaseId in splittedCaseId)
                 {
-                    // Convert.ToInt64 throws on a non-numeric section such as "1.a". Each
-                    // dot-separated section must lie in 1 to 999999999.
-                    var caseIdNumber = Convert.ToInt64(tempCaseId);
-                    if (caseIdNumber < 1 || caseIdNumber > 999999999)
+                    // Each dot-separated section must be a number in 1 to 999999999, so a
+                    // non-numeric section such as "1.a" is not valid.
+                    if (!long.TryParse(tempCaseId, out var caseIdNumber) || caseIdNumber < 1 || caseIdNumber > 999999999)
                     {
                         valid = false;
                         break;
@@ -1392,8 +1392,8 @@ namespace Core.Helpers.Helpers
             var fullLocation = currentLocation.Name;
             int counter = 0;
             // With anyDepth false the bound compares counter with itself and always holds, so the
-            // walk climbs until a location has no ParentId. With anyDepth true it stops after 11
-            // parent steps.
+            // walk climbs until a location has no ParentId or a parent that is not loaded. With
+            // anyDepth true it stops after 11 parent steps.
             while (currentLocation.ParentId.HasValue && counter <= (anyDepth ? 10 : counter))
             {
                 counter++;
@@ -1402,6 +1402,10 @@ namespace Core.Helpers.Helpers
                     var parentLocation = officeLocations[currentLocation.ParentId.Value];
                     fullLocation = parentLocation.Name + "/" + fullLocation;
                     currentLocation = parentLocation;
+                }
+                else
+                {
+                    break;
                 }
             }
 
@@ -1839,7 +1843,27 @@ namespace Core.Helpers.Helpers
                 return new List<BsonDocument>();
             }
 
-            return await mongoItemHandler.GetItemsBsonByIds(itemIds, orgId, OrgFilterType.CreatingOrgOnly, applyFieldsSettingsRules);
+            var itemsBson = await mongoItemHandler.GetItemsBsonByIds(itemIds, orgId, OrgFilterType.CreatingOrgOnly, applyFieldsSettingsRules);
+            if (hasAdminAccess)
+            {
+                return itemsBson;
+            }
+
+            // Same ownership rule as GetItemBson, applied to each item of the list.
+            caseLevelPermissionsHelper.PopulateBase(orgId);
+            var visibleItems = new List<BsonDocument>();
+            foreach (var itemBson in itemsBson)
+            {
+                var isNotOwner = itemBson["SubmittedById"].AsInt64 != userId;
+                if (isNotOwner)
+                    isNotOwner = await caseLevelPermissionsHelper.IsIfOwnerRestrictionApplied(itemBson["_id"].AsInt64, userId, officeId, ModelType.Items, AccessType.List, hasAdminAccess);
+                if (!isNotOwner)
+                {
+                    visibleItems.Add(itemBson);
+                }
+            }
+
+            return visibleItems;
         }
 
         public async Task<ItemViewModel> GetItemByUpdateHistoryNumber(long seqUpdateOrgId, long orgId, long officeId, long userId, bool hasAdminAccess)
