@@ -569,6 +569,31 @@ public class TaskItemTests : ItemMongoFixture
     }
 
     [Fact]
+    public async Task SetTaskAttachments_NotesOnlyTheItemsAttachedOrDetachedAndEmptiesARestrictedTask()
+    {
+        Items.InsertMany(new[] { NewItem(1405, orgA), NewItem(1406, orgA), NewItem(1407, orgA) });
+        var task = new Tsk { TaskNumber = "T-1", OrganizationId = orgA, OfficeId = officeA, DateCreated = DateTimeOffset.UtcNow, TaskTemplateId = templateId,
+            TaskAttachments = new List<TaskAttachment> { new() { EntityId = 1405, EntityType = TaskAttachmentType.Item }, new() { EntityId = 1406, EntityType = TaskAttachmentType.Item } } };
+        using (var db = dbFactory())
+        {
+            task.TaskTypeId = db.TaskTemplates.Find(templateId).TaskTypeId;
+            db.Add(task);
+            db.SaveChangesNoHistory();
+        }
+        var attachments = NewTaskHelpers().Attachments;
+        List<TaskAttachment> Attached(params long[] ids) => ids.Select(id => new TaskAttachment { TaskId = task.Id, EntityId = id, EntityType = TaskAttachmentType.Item }).ToList();
+
+        Assert.Matches(@"^1 Entities Attached<br>Attach Item Knife 1407 [^<,]* Task$",
+            await attachments.SetTaskAttachments(task.Id, AttachmentsMode.AppendOnly, Attached(1405, 1407), false, false, userId, orgA, officeA, 0));
+        Assert.Matches(@"^2 Entities Detached<br>Detach Items Knife 1406 [^<]*, Knife 1407 [^<,]* Task$",
+            await attachments.SetTaskAttachments(task.Id, AttachmentsMode.Overwrite, Attached(1405), false, false, userId, orgA, officeA, 0));
+        Assert.StartsWith("1 Entities Detached", await attachments.SetTaskAttachments(task.Id, AttachmentsMode.Overwrite, Attached(), true, true, userId, orgA, officeA, 0));
+
+        using var check = dbFactory();
+        Assert.Empty(check.Tsks.Include(t => t.TaskAttachments).Single(t => t.Id == task.Id).TaskAttachments);
+    }
+
+    [Fact]
     public async Task CreateTask_OnADispoAuthTemplateMarksTheAttachedPendingItemNotApprovedAndKeepsItsHiddenFields()
     {
         using var es = await StartEs(1403);

@@ -103,13 +103,14 @@ namespace Core.Helpers.Tasks
 
                 // Both differences are computed before the Replace reset below. Once that reset
                 // runs, the task's collection no longer reflects what was stored, so computing
-                // them afterwards would give the wrong attach/detach counts.
+                // them afterwards would give the wrong attach/detach counts. Append mode detaches
+                // nothing.
                 var attachedEntities = taskAttachments.Except(taskFromDb.TaskAttachments, comparer).ToList();
-                var detachedEntities = taskFromDb.TaskAttachments.Except(taskAttachments, comparer).ToList();
+                var detachedEntities = mode == AttachmentsMode.Overwrite ? taskFromDb.TaskAttachments.Except(taskAttachments, comparer).ToList() : new List<TaskAttachment>();
 
                 // This keeps a copy of the stored collection before Replace swaps it out. The
-                // note step uses it to split the incoming list into entities that were already
-                // attached and entities that are new.
+                // note step uses it to split the attached and detached entities into entities
+                // that were stored and entities that are new.
                 var taskAttachmentsFromDb = taskFromDb.TaskAttachments.ToList();
 
                 if (mode == AttachmentsMode.Overwrite)
@@ -188,12 +189,12 @@ namespace Core.Helpers.Tasks
                     _caseLevelPermissionsHelper.RemoveEntityCLPs(new CLPEntityIdAndType(taskId, PermissionsEntityType.Task), relatedEntities);
                     db.SaveChangesNoHistory();
                 }
-                else if (isTaskToBeRestricted)
+                else if (isTaskToBeRestricted && taskAttachments.Count > 0)
                 {
-                    // The restriction parent is taken from the first attachment only. An empty
-                    // taskAttachments makes First() throw here. The permission is set only when
-                    // that first entity is a case or an item, so a task whose first attachment is
-                    // a person gets no restriction.
+                    // The restriction parent is taken from the first attachment only, so with no
+                    // attachments the task keeps its restriction as it is. The permission is set
+                    // only when that first entity is a case or an item, so a task whose first
+                    // attachment is a person gets no restriction.
                     var parentEntityType = _tasksPermissions.TranslateTaskAttachmentTypeToPermissionsEntityType(taskAttachments.First().EntityType);
 
                     if (parentEntityType == PermissionsEntityType.Case || parentEntityType == PermissionsEntityType.Item)
@@ -205,7 +206,7 @@ namespace Core.Helpers.Tasks
                     }
                 }
 
-                return await PostNoteAttachDetachEntities(taskId, taskAttachments, taskAttachmentsFromDb, attachedEntities, detachedEntities, userId, organizationId, officeId, languageTemplateId);
+                return await PostNoteAttachDetachEntities(taskId, attachedEntities.Concat(detachedEntities).ToList(), taskAttachmentsFromDb, attachedEntities, detachedEntities, userId, organizationId, officeId, languageTemplateId);
             }
         }
 
@@ -221,8 +222,9 @@ namespace Core.Helpers.Tasks
         {
             var now = DateTimeOffset.UtcNow;
 
-            // The grouping key is true for entities already stored on the task and false for new
-            // ones. A group missing from the input is simply absent, so its note is skipped.
+            // The grouping key is true for entities already stored on the task (the detached ones)
+            // and false for new ones (the attached ones). A group missing from the input is simply
+            // absent, so its note is skipped.
             var operatedEntitiesVariants = taskAttachments.GroupBy(t => dbTaskAttachments.Contains(t))
                 .ToDictionary(t => t.Key, t => t.ToList() as ICollection<TaskAttachment>);
 
@@ -333,7 +335,7 @@ namespace Core.Helpers.Tasks
 
                     // The true group (entities already stored) produces the "detached" note, and
                     // the false group (new entities) produces the "attached" note. The number
-                    // shown is the overall detached or attached total, not the size of this group.
+                    // shown is the overall detached or attached total, which is this group's size.
                     if (operatedEntitiesVariant.Key)
                     {
                         if (detachedEntities.Count > 0)
