@@ -230,6 +230,9 @@ public class QueryTypesTests : SqliteTests
         var result = await builder.PerformSearchAsync(model, org);
 
         Assert.Equal(new[] { 4L, 1L }, result.Item1.Select(p => p.Id));
+        model.StaticFields[1].AndOr = (SearchV2AndOrEnum)1; // any value but And joins by or
+        model.StaticFields.Add(new() { FieldName = "LastName", Model = "Smyth", SearchCriteria = (int)FormSearchTypes.Is });
+        Assert.Equal(new[] { 1L }, (await builder.PerformSearchAsync(model, org)).Item1.Select(p => p.Id));
     }
 
     [Fact]

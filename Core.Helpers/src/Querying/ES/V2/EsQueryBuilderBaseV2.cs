@@ -163,9 +163,9 @@ namespace Core.Helpers.Querying.ES.V2
                 }
             }
             boolQuery.Should = queryContainer.orQuery;
-            // With more than one should clause at least one must match; with exactly one and a
-            // non-empty must list, Elasticsearch would treat that should clause as optional.
-            if (queryContainer.orQuery.Count > 1)
+            // With any should clause at least one must match; left unset, Elasticsearch would
+            // treat a should clause beside a non-empty must list as optional.
+            if (queryContainer.orQuery.Count > 0)
             {
                 boolQuery.MinimumShouldMatch = 1;
             }
