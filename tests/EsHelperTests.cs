@@ -68,5 +68,7 @@ public class EsHelperTests
         Assert.Equal((7.0, seen, true, "Two"), (es.Double1, es.Date1, es.Bool1, es.SelectList1));
         Assert.Equal("X=True Y=False", string.Join(" ", es.CheckBoxList1.Select(c => c.Name + "=" + c.Value)));
         Assert.Equal(new List<string> { "user-42" }, es.StringList1);
+        data["d"] = new BsonDateTime(seen).MillisecondsSinceEpoch;
+        Assert.Equal(seen, Assert.Single(helper.ConvertFormDataFromDoc(source)).Date1);
     }
 }

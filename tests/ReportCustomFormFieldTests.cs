@@ -91,6 +91,7 @@ public class ReportCustomFormFieldTests : ItemMongoFixture
                 Assert.Equal($"Ann Lee, Clerks", helper.ParseFieldAsValue(fields["u"], Element("u", new BsonArray { $"user-{userId}", $"group-{groupId}" }), orgA, false));
                 Assert.Equal("Ann Lee", helper.ParseFieldAsValue(fields["u"], Element("u", userId), orgA, false));
                 Assert.Null(helper.ParseFieldAsValue(fields["d"], Element("d", " "), orgA, false));
+                Assert.Equal(Seen, helper.ParseFieldAsValue(fields["d"], Element("d", new BsonDateTime(Seen).MillisecondsSinceEpoch), orgA, false));
                 break;
             case "ParseFieldAsValueListValues":
                 Assert.Equal(new List<string> { "x" }, helper.ParseFieldAsValue(fields["cl"], data.GetElement("cl"), orgA, true));

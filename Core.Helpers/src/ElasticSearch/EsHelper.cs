@@ -184,6 +184,11 @@ namespace Core.Helpers.ElasticSearch
           {
             fieldValue = field.Value.ToUniversalTime();
           }
+          else if (field.Value.IsNumeric)
+          {
+            // An int Unix time counts milliseconds, as a BSON date does.
+            fieldValue = BsonUtils.ToDateTimeFromMillisecondsSinceEpoch(field.Value.ToInt64());
+          }
           else if (string.IsNullOrWhiteSpace(field.Value.AsString))
           {
             fieldValue = null;

@@ -70,7 +70,9 @@ namespace Core.Helpers.Reporting
                 case "date":
                     if (missing || value.IsString && string.IsNullOrWhiteSpace(value.AsString))
                         return null;
-                    return value.IsValidDateTime ? value.ToUniversalTime() : Convert.ToDateTime(value.AsString).ToUniversalTime();
+                    // An int Unix time counts milliseconds, as a BSON date does.
+                    return value.IsValidDateTime ? value.ToUniversalTime()
+                        : value.IsNumeric ? BsonUtils.ToDateTimeFromMillisecondsSinceEpoch(value.ToInt64()) : Convert.ToDateTime(value.AsString).ToUniversalTime();
                 case "checkbox":
                     return !missing && value.ToString() == "true";
                 case "selectlist":
