@@ -24,13 +24,13 @@ namespace Core.Db.Migrations {
 
 				// Fails if any existing row still holds a null name, so nulls must be cleared
 				// first.
-				q.AlterColumn<string>(nameof(Location.name), $"core.{nameof(Location)}{nameof(BaseTracked.translation)}", nullable: false);
+				q.AlterColumn<string>(nameof(Location.name), $"{nameof(Location)}{nameof(BaseTracked.translation)}", schema: "core", nullable: false);
 				// The empty-string default fills existing rows, which a non-nullable column added
 				// to a populated table requires.
-				q.AddColumn<string>(c, $"core.{nameof(Location)}{nameof(BaseTracked.translation)}", defaultValue: "", nullable: false);
+				q.AddColumn<string>(c, $"{nameof(Location)}{nameof(BaseTracked.translation)}", schema: "core", defaultValue: "", nullable: false);
 
 				{
-					var r = dbScript(GetType().Assembly, "Z_Core_LocationTranslation_InactiveTranslation_Down");
+					var r = dbScript(GetType().Assembly, "Z_Core_LocationTranslation_InactiveTranslation_Up");
 					q.Sql(r);
 				}
 			}
@@ -51,7 +51,7 @@ namespace Core.Db.Migrations {
 				q.DropColumn(name: nameof(Location.translationShortCode), schema: "core", table: $"{nameof(Location)}{nameof(BaseTracked.translation)}");
 
 				{
-					var r = dbScript(GetType().Assembly, "Z_Core_LocationTranslation_InactiveTranslation_Up");
+					var r = dbScript(GetType().Assembly, "Z_Core_LocationTranslation_InactiveTranslation_Down");
 					q.Sql(r);
 				}
 			}
