@@ -257,13 +257,13 @@ public class ItemMongoTests : ItemMongoFixture
     }
 
     [Fact]
-    public void GetFullLocation_StopsAtAParentThatIsNotLoaded()
+    public async Task GetFullLocation_StopsAtAParentThatIsNotLoaded()
     {
         var helper = NewItemHelper();
         Assert.Equal("Room 1/Shelf A", helper.GetFullLocation(shelfA, orgA));
         helper.UpdateLocationsList(new Location { Id = shelfA, Name = "Shelf A", OfficeId = officeA, ParentId = 1339 });
 
-        Assert.True(Task.Run(() => Assert.Equal("Shelf A", helper.GetFullLocation(shelfA, orgA))).Wait(TimeSpan.FromSeconds(10)));
+        Assert.Equal("Shelf A", await Task.Run(() => helper.GetFullLocation(shelfA, orgA)).WaitAsync(TimeSpan.FromSeconds(10)));
     }
 
     [Fact]
