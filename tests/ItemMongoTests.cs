@@ -371,7 +371,7 @@ public class ItemMongoTests : ItemMongoFixture
     }
 
     /// <summary>
-    /// The host's ItemHelper for a scan, Ann holding List access (or the given access) to the items of A's office only.
+    /// The host's ItemHelper for a scan, Ann holding List access, or the given one, to the items of A's office only.
     /// </summary>
     private ItemHelper ScanningHelper(AccessType access = AccessType.List)
     {

@@ -1854,10 +1854,8 @@ namespace Core.Helpers.Helpers
             var visibleItems = new List<BsonDocument>();
             foreach (var itemBson in itemsBson)
             {
-                var isNotOwner = itemBson["SubmittedById"].AsInt64 != userId;
-                if (isNotOwner)
-                    isNotOwner = await caseLevelPermissionsHelper.IsIfOwnerRestrictionApplied(itemBson["_id"].AsInt64, userId, officeId, ModelType.Items, AccessType.List, hasAdminAccess);
-                if (!isNotOwner)
+                if (itemBson["SubmittedById"].AsInt64 == userId
+                    || !await caseLevelPermissionsHelper.IsIfOwnerRestrictionApplied(itemBson["_id"].AsInt64, userId, officeId, ModelType.Items, AccessType.List, hasAdminAccess))
                 {
                     visibleItems.Add(itemBson);
                 }
